@@ -1,0 +1,11 @@
+namespace CALVAREN.Common.Interface.Structures
+{
+    [CALVARENComponent("CALVAREN.Internal.Implementation.FlexiField.FlexiField", "CALVAREN.Internal")]
+    public interface IFlexiField : IField
+    {
+        /// <summary>
+        /// Points back to the group that lists this field in FlexiFields.
+        /// </summary>
+        IFlexiGroup OwnerFlexiGroup { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace CALVAREN.Common.Interface.Structures.UI
+{
+    [CALVARENComponent("CALVAREN.Internal.Implementation.UI.FlexiField.UiFlexiField", "CALVAREN.Internal")]
+    public interface IUiFlexiField : IUiField
+    {
+        IUiFlexiGroup OwnerFlexiGroup { get; set; }
+        /// <summary>
+        /// Position of the field inside its group.
+        /// </summary>
+        int Order { get; set; }
+    }
+}

@@ -1,0 +1,33 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.InteropServices;
+
+/// <summary>
+/// Function that returns its second argument when more than one argument is given,
+/// otherwise its first argument. The value returned is a <see cref="string"/>.
+/// </summary>
+/// <see cref="ScalarFunction"/>
+[ComVisible( true )]
+public sealed class FirstOrSecondArgument : ScalarFunction
+{
+   /// <summary>
+   /// Evaluates the function with the given arguments.
+   /// </summary>
+   /// <returns>The instance of <see cref="FunctionResult"/> holding the selected argument.</returns>
+   /// <param name="arguments">Arguments.</param>
+   /// <param name="context">Evaluation context.</param>
+   public override FunctionResult Execute( IEnumerable <Argument> arguments, EvaluationContext context )
+   {
+      // At least one argument is required; GetArgument(arguments, 0) below relies on it.
+      ValidateArgumentCount(arguments, 1);
+
+      // Any count above one selects index 1; arguments past the second are ignored.
+      if ( Enumerable.Count( arguments ) > 1 )
+      {
+         return CreateResult(GetArgument(arguments, 1), DataType.String );
+      }
+
+      // Exactly one argument reaches here, so the first is returned as text.
+      return CreateResult(GetArgument(arguments, 0), DataType.String);
+   }
+}

@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+
+/// <summary>
+/// Wraps a stream that may be handed out or copied only once.
+/// </summary>
+public sealed class SingleUseStream : SigningTarget, DerivedKey
+{
+  private Stream stream;
+  private bool used;
+
+  public SingleUseStream(Stream stream)
+  {
+    this.stream = stream;
+  }
+
+  /// <summary>
+  /// GetStream and SetStream share one use, so after either of them the next call to both throws
+  /// InvalidOperationException.
+  /// </summary>
+  public Stream GetStream()
+  {
+    CheckSingleUsage();
+    return stream;
+  }
+
+  public void SetStream(Stream output)
+  {
+    CheckSingleUsage();
+    // Copies all remaining data into the output and closes the wrapped stream. The output stays
+    // open.
+    StreamUtilities.PipeAll(stream, output);
+    stream.Close();
+  }
+
+  [Obsolete]
+  public object GetStreamObject()
+  {
+    return GetStream();
+  }
+
+  private void CheckSingleUsage()
+  {
+    // The lock makes check and set atomic, so two threads cannot both pass.
+    lock (this)
+    {
+      if (used)
+      {
+        throw new InvalidOperationException("The stream can only be used once.");
+      }
+      used = true;
+    }
+  }
+}

@@ -1,0 +1,37 @@
+namespace CALVAREN.Galnelin.Common
+{
+    using System;
+    using Agresso.Foundation;
+
+	/// <summary>
+	/// Raises the session's DCSuper property to "1" for the life of the scope and puts it back on
+	/// dispose; wrap work in a using block so it is always dropped.
+	/// </summary>
+	internal class DataControlScope : IDisposable
+    {
+        private readonly bool _isDataSuper;
+
+        public DataControlScope()
+        {
+            this._isDataSuper = AppContext.Session.GetProperty("DCSuper") == "1";
+
+            if (!this._isDataSuper)
+            {
+                AppContext.Session.SetProperty("DCSuper", "1");
+            }
+        }
+
+        public void Dispose()
+        {
+            // A session that already had DCSuper set before the scope began keeps it untouched.
+            if (this._isDataSuper)
+            {
+                return;
+            }
+
+            AppContext.Session.SetProperty("DCSuper", "0");
+            AppContext.Session.RemoveData("DCSuper");
+			AppContext.Session.RemoveProperty("DCSuper");
+		}
+    }
+}

@@ -1,0 +1,32 @@
+using System;
+
+namespace CALVAREN.Internal.Helper
+{
+    internal sealed class InterceptProvider : IFormatProvider
+    {
+        public object GetFormat(Type requestedType)
+        {
+            Type formatType = requestedType;
+
+            if (formatType == typeof(System.Globalization.DateTimeFormatInfo))
+            {
+                if (Common.Settings.SettingsHandler.Settings.DateFormat != 0)
+                {
+                    // Any non-zero DateFormat setting selects US month-day-year; only zero gives
+                    // Spanish day-month-year.
+                    return new System.Globalization.CultureInfo("en-US").DateTimeFormat;
+                }
+                else
+                {
+                    return new System.Globalization.CultureInfo("es-ES").DateTimeFormat;
+                }
+            }
+
+            // Requests for any other format type get null, so the caller falls back to its own
+            // default.
+            return null;
+        }
+    }
+
+
+}

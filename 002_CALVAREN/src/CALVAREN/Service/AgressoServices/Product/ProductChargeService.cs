@@ -1,0 +1,43 @@
+using Agresso.Interface.ProcurementAndSales.Logistics;
+using Agresso.Interface.ProcurementAndSales.Product;
+using Agresso.Meta;
+using CALVAREN.Definition.Structures;
+using CALVAREN.Service.Base.Extensions;
+using CALVAREN.Service.AgressoServices.Base;
+
+namespace CALVAREN.Service.AgressoServices.Product
+{
+    /// <summary>
+    /// Adds or updates the charges of the current product, one charge code per related record.
+    /// </summary>
+    internal sealed class ProductChargeService : BaseMultipleRelationService<IProductMasterfile, ProductChargesEntity>
+    {
+        #region Overrides of BaseMultipleRelationService<IProductMasterfile,ProductChargesEntity>
+
+        protected override string RelatedMasterFileName { get { return "Charges"; } }
+
+        protected override TempTableQuery GetFilterQuery(IRelatedMasterFile relatedMasterFile)
+        {
+            // A charge row is identified by client, the current ProductService.ArticleId and the
+            // charge code, so ArticleId must be set before this runs.
+            return new TempTableQuery()
+                .AppendExpression("client", TempTableOperator.Equal, Ctx.Client).And()
+                .AppendExpression("article_id", TempTableOperator.Equal, ProductService.ArticleId).And()
+                .AppendExpression("charge_code", TempTableOperator.Equal, relatedMasterFile.GetFieldValue<string>("ChargeCode"));
+        }
+
+        protected override void BeforeEntityAction(ProductChargesEntity entity) { }
+
+        protected override void MapToRelatedEntity(IRelatedMasterFile relatedMasterFile, ProductChargesEntity entity)
+        {
+            // The charge code is part of the filter key, so it is set before the remaining fields
+            // are mapped by the base class.
+            entity.ChargeCode = relatedMasterFile.GetFieldValue<string>("ChargeCode");
+            SetAndValidateIfValueIsDifferent(entity, relatedMasterFile, "ChargeCode", "charge_code");
+
+            base.MapToRelatedEntity(relatedMasterFile, entity);
+        }
+
+        #endregion
+    }
+}

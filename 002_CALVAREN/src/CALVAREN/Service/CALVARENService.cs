@@ -1,0 +1,332 @@
+using Agresso.Data;
+using Agresso.Foundation;
+using Agresso.Interface.CoreServices;
+using Agresso.Types;
+using CALVAREN.Common;
+using CALVAREN.Common.CommonStructures;
+using CALVAREN.Common.Context;
+using CALVAREN.Common.Context.Account;
+using CALVAREN.Common.Context.Matrix;
+using CALVAREN.Common.Context.Structure;
+using CALVAREN.Definition;
+using CALVAREN.Definition.Structures;
+using CALVAREN.Service.Base;
+using CALVAREN.Service.Base.Types;
+using CALVAREN.Service.Base.Types.OtherStructures;
+using CALVAREN.Service.Retrieve;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+
+namespace CALVAREN.Service
+{
+    public class CALVARENService
+    {
+        private readonly Lazy<AttributeCatalog> _queryService;
+        private readonly Lazy<CalvarenRetrieveService> _retrieveService;
+
+        public CALVARENService()
+        {
+            _queryService = new Lazy<AttributeCatalog>(() => new AttributeCatalog());
+            _retrieveService = new Lazy<CalvarenRetrieveService>(() => new CalvarenRetrieveService());
+        }
+        private void CallAgressoServiceSaveUpdate(CalvarenServiceContext ctx)
+        {
+            var masterfileName = ctx.MasterFiles.First().MasterFileName;
+            switch (masterfileName)
+            {
+                case "Supplier":
+                    new SupplierParser(ctx).SaveUpdate();
+                    break;
+                case "Customer":
+                    new CustomerImportHandler(ctx).SaveUpdate();
+                    break;
+                case "Asset":
+                    new AssetMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "Product":
+                    new ProductArticleImporter(ctx).SaveUpdate();
+                    break;
+                case "Account":
+                    new AccountSaveUpdater(ctx).SaveUpdate();
+                    break;
+                case "Project":
+                    new ProjectSaveUpdater(ctx).SaveUpdate();
+                    break;
+                case "CourseEvent":
+                    new CourseEventMasterFile(ctx).SaveUpdate();
+                    break;
+                case "ExchangeRate":
+                    new ExchangeRateImport(ctx).SaveUpdate();
+                    break;
+                case "Balance":
+                    new BalanceMasterFileMapper(ctx).SaveUpdate();
+                    break;
+                case "BalanceValueReference":
+                case "RateValueReference":
+                    new RateValueReferenceHandler(ctx).SaveUpdate();
+                    break;
+                case "Rate":
+                    new RateEntityMapper(ctx).SaveUpdate();
+                    break;
+                case "Personnel":
+                    new PersonnelMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "PersonnelEmployment":
+                    new EmploymentSyncMapper(ctx).SaveUpdate();
+                    break;
+                case "PersonnelWorkSchedule":
+                    new ResScheduleMapper(ctx).SaveUpdate();
+                    break;
+                case "Role":
+                    new CustomRoleService(ctx).SaveUpdate();
+                    break;
+                case "User":
+                    new UserMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "Requisition":
+                    new RequisitionSaveUpdater(ctx).SaveUpdate();
+                    break;
+                case "HourlyCost":
+                    new HourlyCostMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "CustomerFactor":
+                    new CustomerFactoringMaster(ctx).SaveUpdate();
+                    break;
+                case "SupplierFactor":
+                    new SupplierFactorSaveUpdater(ctx).SaveUpdate();
+                    break;
+                case "PersonnelCostDistribution":
+                    new PersonnelCostDistributionSaveUpdater(ctx).SaveUpdate();
+                    break;
+                case "CustomerGroup":
+                    new CustomerGroupHandler(ctx).SaveUpdate();
+                    break;
+                case "SupplierGroup":
+                    new SupplierGroupMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "PositionCode":
+                    new PositionCodeMapping(ctx).SaveUpdate();
+                    break;
+                case "TrainingNeed":
+                    new TrainingReqMapping(ctx).SaveUpdate();
+                    break;
+                case "Position":
+                    new PositionMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "PurchaseOrder":
+                    new PurchaseOrderBatchImport(ctx).SaveUpdate();
+                    break;
+                case "GoodsReceived":
+                    new BatchInputService(ctx).SaveUpdate();
+                    break;
+                case "SalesOrder":
+                    new SalesOrderImport(ctx).SaveUpdate();
+                    break;
+                case "PaymentDispatch":
+                    new PaytransferSync(ctx).SaveUpdate();
+                    break;
+                case "WorkOrder":
+                    new CustomWorkOrderHandler(ctx).SaveUpdate();
+                    break;
+                case "PostingAr":
+                case "PostingAp":
+                case "PostingGl":
+                    new AcrBatchInputService(ctx).SaveUpdate();
+                    break;
+                case "PaymentAndDeduction":
+                    new PdRegisterService(ctx).SaveUpdate();
+                    break;
+                case "Attribute":
+                    new AttributeSaveUpdater(ctx).SaveUpdate();
+                    break;
+                case "PurchaseOrderAmendment":
+                    new PurchaseOrderHeaderHandler(ctx).SaveUpdate();
+                    break;
+                case "PayScale":
+                    new PayScaleHeaderRelations(ctx).SaveUpdate();
+                    break;
+                case "WorkSchedule":
+                    new WorkScheduleHeaderParser(ctx).SaveUpdate();
+                    break;
+                case "Course":
+                    new CourseMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "TransactionDocumentArchive":
+                    new TransactionDocumentArchiveMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "PersonnelRate":
+                    new RateMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "Applicant":
+                    new ApplicantMasterFileHandler(ctx).SaveUpdate();
+                    break;
+                case "StockEntry":
+                    new AlgBatchInputProcessor(ctx).SaveUpdate();
+                    break;
+                case "StockWithdrawal":
+                    new BatchInputService2(ctx).SaveUpdate();
+                    break;
+                default:
+                    ctx.AddError(new Exception("Invalid MasterFile"));
+                    break;
+            }
+        }
+        internal AttributeCatalog QueryService => _queryService.Value;
+        internal CalvarenRetrieveService RetrieveService => _retrieveService.Value;
+
+        private IAccessRights _accessRights;
+        private IAccessRights AccessRights
+        {
+            get
+            {
+                if (ValueUtil.IsNull(_accessRights))
+                {
+                    _accessRights = ObjectFactory.CreateInstance<IAccessRights>();
+                }
+                return _accessRights;
+            }
+        }
+        public DataSet GetDataSet(string sql)
+        {
+            return QueryService.ExecuteDataSet(sql);
+        }
+
+        public Dictionary<string, List<ValueDescriptionStructure>> GetSystemListValues()
+        {
+            return QueryService.GetSystemListValues();
+        }
+
+        public IDictionary<string, AssetAttributeStructure> GetAssetAttributeIds(string client)
+        {
+            return QueryService.GetAssetAttributes(client);
+        }
+        public IDictionary<string, ParameterStructure> GetParameters(string client)
+        {
+            return QueryService.GetParameters(client.ToUpper());
+        }
+
+        public TitleResponse GetTitles()
+        {
+            return QueryService.GetTitles();
+        }
+        public DocArchiveValueStructure GetDocArchiveDefinition(string client, string docType)
+        {
+            return QueryService.GetDocArchiveDefinition(client, docType);
+        }
+
+        public string GetSystemSetupCode(string client)
+        {
+            return QueryService.GetSystemSetupCode(client.ToUpper());
+        }
+        public string GetCompanyLanguage(string client)
+        {
+            return QueryService.GetClientLanguage(client.ToUpper());
+        }
+
+        public List<ValueDescriptionStructure> ExecuteValueDescriptionQuery(string valueColumn, string descriptionColumn,
+            string tableName, string filter, string orderColumn)
+        {
+            return QueryService.GetValueDescriptions(valueColumn, descriptionColumn, tableName, filter, orderColumn);
+        }
+
+        public List<ValueDescriptionStructure> ExecuteRawQuery(string query)
+        {
+            return QueryService.GetValueDescriptionsByQuery(query);
+        }
+
+        public (string dropTable, string createTable) GetAttributeValuesTempTable(TempTableContext htScope,
+            string attributeId)
+        {
+            return QueryService.CreateTempTables(htScope, attributeId);
+        }
+
+        public List<PersonnelEmploymentStructure> GetPersonnelEmploymentValues(string client,
+            string resourceId, string sequenceRef)
+        {
+            return QueryService.GetResourceEmploymentValues(client, resourceId, sequenceRef);
+        }
+
+        public AlternativeClientsDefinition GetAlternativeClientsTable(string client)
+        {
+            return QueryService.GetAlternativeClients(client);
+        }
+
+        public IDictionary<string, FlexiGroupContextStructure> GetFlexiFieldDefinitions(string client)
+        {
+            return QueryService.GetFlexiGroups(client.ToUpper());
+        }
+
+        public IDictionary<string, List<AccountRuleStructure>> GetAccountRulesDefinitions(string client)
+        {
+            return QueryService.GetAccountRules(client.ToUpper());
+        }
+
+        public MatrixStructure GetMatrixDefinition(string client, int matrixId)
+        {
+            return QueryService.GetMatrix(client.ToUpper(), matrixId);
+        }
+        public List<AssetGroupStructure> GetAssetGroupDefinitions(string client)
+        {
+            return QueryService.GetAssetGroups(client.ToUpper());
+        }
+
+        public IDictionary<string, AttributeStructure> GetAttributeDefinitions(string client)
+        {
+            return QueryService.GetAttributeDefinitions(client.ToUpper());
+        }
+
+        public SettingStructure GetSetting()
+        {
+            return QueryService.GetSettings();
+        }
+
+        public void SaveSettings(SettingStructure settings, List<BatchSizeSettingStructure> batchSizes)
+        {
+            QueryService.SaveSettings(settings, batchSizes);
+        }
+
+        public DataSet RetrieveData(MainSelect mainSelect, List<ChildSelect> childSelects)
+        {
+            return RetrieveService.BuildDataSet(mainSelect, childSelects);
+        }
+
+        public List<ValueDescriptionStructure> GetDataListValues(string assembly, string type, string arguments,
+            string fieldName, string tableName, string client)
+        {
+            using (var dataTable = new DataTable("datalist"))
+            {
+                var dataSet = new DataSet();
+                dataSet.Tables.Add(dataTable);
+                dataSet.Tables[0].Columns.Add("value");
+                dataSet.Tables[0].Columns.Add("description");
+                var context = new DataListContext((ClientContext)client, fieldName, tableName);
+
+                return new ListServiceDescriptor(type, assembly, string.Empty, arguments).Service.GetList(context, BatchOffset.AllRows).Select(x =>
+                    new ValueDescriptionStructure() { Description = x.Description, Value = x.Value.ToString() }).ToList();
+            }
+        }
+
+        public SystemInformation GetSystemInformation()
+        {
+            return new SystemInformation()
+            {
+                InstalledAgressoVersion = Helper.GetInstalledAgressoVersion(),
+                DataBaseProvider = (int)DatabaseContext.Current.Info.Provider
+            };
+        }
+        public SaveUpdateResult SaveUpdate(List<IMasterFile> masterfiles)
+        {
+            return CallMasterFileService(masterfiles);
+        }
+
+        private SaveUpdateResult CallMasterFileService(List<IMasterFile> masterfiles)
+        {
+            return (SaveUpdateResult)AgrExec.Inst.CallService(
+                GetType(),
+                AgrResources.Method_SaveUpdateBusinessObject, new object[] { this, masterfiles });
+        }
+
+    }
+}

@@ -1,0 +1,6 @@
+namespace CALVAREN.Service.Query
+{
+	internal sealed partial class QueryService
+	{
+	}
+}

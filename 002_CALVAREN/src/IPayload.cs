@@ -1,0 +1,11 @@
+internal interface IPayload
+{
+	int GetVersion();
+
+	byte[] GetData();
+
+	/// <summary>
+	/// Timestamp of the payload, as a long.
+	/// </summary>
+	long GetTimestamp();
+}
