@@ -1,0 +1,2 @@
+// Stand-in for the ERP SDK (see README).
+namespace Agresso.Foundation { internal static class StandIn { } }

@@ -1,0 +1,14 @@
+// Stand-in for the ERP host program (see README): it does for the plug-in only what the ERP does.
+using System;
+
+namespace ErpHost
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Console.Error.WriteLine("usage: ErpHost serve | screen TMFL0n ACTIONS... | run CALVAREN0n NAME=VALUE...");
+            return 2;
+        }
+    }
+}
