@@ -88,23 +88,4 @@ namespace CALVAREN.Common
         Read = 'R',
         Update = 'U'
     }
-
-    /// <summary>
-    /// The flag of one dimension of an account rule; the value is the flag's letter.
-    /// </summary>
-    public enum DimFlag
-    {
-        Mandatory = 'M',
-        Optional = 'O',
-        Fixed = 'F',
-        NoCheck = 'N'
-    }
-
-    /// <summary>
-    /// The key flag of a document archive index; the value is the flag's letter.
-    /// </summary>
-    public enum DocArchiveFlag
-    {
-        Mandatory = 'M'
-    }
 }
