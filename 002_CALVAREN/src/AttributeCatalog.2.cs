@@ -144,32 +144,32 @@ internal sealed partial class AttributeCatalog
 				// These customer-side attributes read values from the customer client of the
 				// alternative clients mapping instead of the session client. They still go through
 				// the generic attribute query.
-				query = BuildAttributeSource(new CALVAREN.Service.CALVARENService().GetAlternativeClientsTable(Agresso.Foundation.AppContext.Session.Client).CustomerClient, attributeId);
+				query = BuildAttributeQuery(new CALVAREN.Service.CALVARENService().GetAlternativeClientsTable(Agresso.Foundation.AppContext.Session.Client).CustomerClient, attributeId);
 				break;
 			case "AV":
 			case "A5":
 			case "GJ":
 				// These supplier-side attributes read values from the supplier client of the same
 				// mapping in the same way.
-				query = BuildAttributeSource(new CALVAREN.Service.CALVARENService().GetAlternativeClientsTable(Agresso.Foundation.AppContext.Session.Client).SuppClient, attributeId);
+				query = BuildAttributeQuery(new CALVAREN.Service.CALVARENService().GetAlternativeClientsTable(Agresso.Foundation.AppContext.Session.Client).SuppClient, attributeId);
 				break;
 			case "D0":
 				query = BuildArticleSource(Agresso.Foundation.AppContext.Session.Client);
 				break;
 			case "MFLPO":
-				query = BuildPurchaseOrderSource(Agresso.Foundation.AppContext.Session.Client);
+				query = BuildPurchaseOrderQuery(Agresso.Foundation.AppContext.Session.Client);
 				break;
 			case "A11":
 				query = BuildRoleSource();
 				break;
 			case "MFLREQ":
-				query = BuildRequisitionSource(Agresso.Foundation.AppContext.Session.Client);
+				query = BuildRequisitionQuery(Agresso.Foundation.AppContext.Session.Client);
 				break;
 			default:
                 // Any id without a case falls through to here. Asset attributes read from the
                 // dimension tables together with their asset relations, and all other ids use the
                 // generic attribute query for the session client.
-                query = IsAssetAttribute(attributeId) ? BuildDimensionSource(Agresso.Foundation.AppContext.Session.Client, attributeId) : BuildAttributeSource(Agresso.Foundation.AppContext.Session.Client, attributeId);
+                query = IsFlexiField(attributeId) ? BuildDimensionSource(Agresso.Foundation.AppContext.Session.Client, attributeId) : BuildAttributeQuery(Agresso.Foundation.AppContext.Session.Client, attributeId);
 				break;
         }
 

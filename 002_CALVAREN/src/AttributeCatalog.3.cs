@@ -405,17 +405,7 @@ internal sealed partial class AttributeCatalog
 
             IEnumerable<DataRow> rows = from DataRow row in table.Rows select row;
 
-            IEnumerable<DocArchiveIndexStructure> indexes = rows.Select(y => new DocArchiveIndexStructure
-            {
-                AttName = (string)y["att_name"],
-                DefaultValue = (string)y["default_value"],
-                DocType = (string)y["doc_type"],
-                SequenceNo = (decimal)y["sequence_no"],
-                ClosedFlag = Boolean.Parse(y["closed_flag"].ToString()),
-                DataLength = (int)y["data_length"],
-                DocKeyFlag = Boolean.Parse(y["doc_key_flag"].ToString()),
-                ParkedFlag = Boolean.Parse(y["parked_flag"].ToString()),
-            });
+            IEnumerable<DocArchiveIndexStructure> indexes = rows.Select(Map.MapDocArchiveIndex);
 
 
             DArch.Indexes.AddRange(indexes);
@@ -444,7 +434,12 @@ internal sealed partial class AttributeCatalog
 
             Dictionary<string, List<ValueDescriptionStructure>> dict = new Dictionary<string, List<ValueDescriptionStructure>>();
 
-            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(row => row != null))
+            // Rows with an empty name, value or description are dropped. This also drops
+            // nulls, because DBNull.ToString() is empty.
+            foreach (DataRow row in table.Rows.Cast<DataRow>().Where(row =>
+                         !string.IsNullOrEmpty(row["Name"].ToString()) &&
+                         !string.IsNullOrEmpty(row["Description"].ToString()) &&
+                         !string.IsNullOrEmpty(row["Value"].ToString())))
             {
                 if (dict.ContainsKey((string)row["Name"]))
                 {

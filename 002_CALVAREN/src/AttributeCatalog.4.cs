@@ -24,7 +24,7 @@ internal sealed partial class AttributeCatalog
             // the duplicate key.
             return result.Rows
                 .Cast<DataRow>()
-                .Select(row => new AssetAttributeStructure((string)row["AttributeId"], (string)row["Attribute"]))
+                .Select(Map.MapAssetAttribute)
                 .GroupBy(attr => attr.AttributeId)
                 .Select(group => group.First())
                 .ToDictionary(attr => attr.Attribute);
@@ -126,7 +126,7 @@ internal sealed partial class AttributeCatalog
             // Rows marked by Delete are still in Rows until AcceptChanges; reading Name on a
             // deleted row throws, and a name imported twice would make ToDictionary throw on the
             // duplicate key.
-            return result.Rows.Cast<DataRow>().ToDictionary(row => (string)row["Name"], row => new ParameterStructure(row));
+            return result.Rows.Cast<DataRow>().ToDictionary(row => (string)row["Name"], Map.MapParameter);
         }
         finally
         {
@@ -152,7 +152,7 @@ internal sealed partial class AttributeCatalog
 
         var titles = result.Rows
             .Cast<DataRow>()
-            .Select(row => new TitleDefinition((string)row["Title"], (int)(decimal)row["TitleNumber"]))
+            .Select(Map.MapTitleDefinition)
             .ToList();
 
         return new TitleResponse() { Values = titles };
@@ -354,12 +354,5 @@ internal sealed partial class AttributeCatalog
 
 
         return definitions;
-    }
-
-    private static string EscapeLiteral(string value)
-    {
-        // Doubles single quotes so the value stays a single SQL string literal; null passes
-        // through as null and concatenates as empty text.
-        return value?.Replace("'", "''");
     }
 }

@@ -168,17 +168,7 @@ internal sealed partial class AttributeCatalog {
                     DimAttribute = ReadValueOrDefault<string>(dRow["attribute"])
                 };
 
-                dto.Values.AddRange(queryResult.Rows.Cast<DataRow>().Select(row => new MatrixValue {
-                    Value = ReadValueOrDefault<string>(row["dim_value"]),
-                    AttributeFrom1 = ReadValueOrDefault<string>(row["att_val_from_1"]),
-                    AttributeFrom2 = ReadValueOrDefault<string>(row["att_val_from_2"]),
-                    AttributeFrom3 = ReadValueOrDefault<string>(row["att_val_from_3"]),
-                    AttributeFrom4 = ReadValueOrDefault<string>(row["att_val_from_4"]),
-                    AttributeTo1 = ReadValueOrDefault<string>(row["att_val_to_1"]),
-                    AttributeTo2 = ReadValueOrDefault<string>(row["att_val_to_2"]),
-                    AttributeTo3 = ReadValueOrDefault<string>(row["att_val_to_3"]),
-                    AttributeTo4 = ReadValueOrDefault<string>(row["att_val_to_4"])
-                }));
+                dto.Values.AddRange(queryResult.Rows.Cast<DataRow>().Select(Map.MapMatrixValue));
 
                 return dto;
             }
@@ -257,10 +247,7 @@ internal sealed partial class AttributeCatalog {
     public SettingStructure GetSettings() {
         string userId = AppContext.Session.UserId;
         using (DataTable queryResult = LoadGeneralSettings(HasGeneralSettings(userId) ? userId : string.Empty)) {
-            var dto = queryResult.Rows.Cast<DataRow>().Select(row => new SettingStructure {
-                BasePath = GetPath((string)row["BasePath"]),
-                TemplatePath = GetPath((string)row["TemplatePath"])
-            }).First();
+            var dto = queryResult.Rows.Cast<DataRow>().Select(Map.MapSettings).First();
             dto.BatchSizes = LoadBatchSizeSettings();
             return dto;
         }

@@ -36,13 +36,8 @@ internal sealed partial class AttributeCatalog
             // empty string rather than null.
             return dataTable.Rows
                             .Cast<DataRow>()
-                            .Select(row => new CALVAREN.Common.CommonStructures.BatchSizeSettingStructure
-                            {
-                                Name = row["name"].ToString(),
-                                BatchSize = row["batch_size"].ToString(),
-                                LockBatchSize = row["lock_batch_size"].ToString(),
-                            })
-                            .ToDictionary(setting => setting.Name, setting => setting);
+                            .Select(Map.MapBatchSizeSetting)
+                            .ToDictionary(Map.GetBatchSizeSettingName, Map.IdentityBatchSizeSetting);
         }
     }
 
@@ -239,6 +234,42 @@ internal sealed partial class AttributeCatalog
                                     PeriodId = (string)relationRow["RelationPeriod"] == "N" ? "" : (string)relationRow["RelationPeriod"],
                                     AllowValue = (string)relationRow["RelValue"] == "1",
                                 });
+    }
+
+    /// <summary>
+    /// Maps the rows of the attribute table to structures. Each row's relations are gathered from
+    /// all rows, so Rows must hold the whole table before MapAttribute runs.
+    /// </summary>
+    private sealed class AttributeLoader
+    {
+        internal List<DataRow> Rows;
+        internal List<AttributeStructure> Attributes;
+
+        internal void MapAttribute(DataRow row)
+        {
+            Attributes.Add(new AttributeStructure
+            {
+                Attribute = (string)row["Attribute"],
+                AttributeId = (string)row["AttributeId"],
+                DirectRelatedAttribute = (string)row["DirectRelatedAttribute"],
+                Length = int.Parse((string)row["DataLength"]),
+                ValuesCount = int.Parse((string)row["ValuesCount"]),
+                ActiveValuesCount = int.Parse((string)row["ActiveValuesCount"]),
+                Relations = GetRelations(Rows, row).ToList(),
+                MandatoryAddress = (string)row["MandatoryAddress"] == "1",
+                PeriodSet = (string)row["PeriodSet"] == "1",
+                Value = (string)row["Value"] == "1",
+                Status = (string)row["Status"],
+                DimNo = (string)row["DimNo"],
+                Maintenance = (string)row["Maintenance"],
+                Form = (string)row["Form"] == "1",
+                IsInWorkflow = (string)row["IsInWorkflow"] == "1",
+                HasAutonumbering = (string)row["HasAutonumbering"] == "1",
+                Alphanumeric = (string)row["AlphaNumeric"] == "1",
+                HasDatesInRelations = (string)row["HasDatesInRelations"] == "1",
+                HasDocumentArchive = (string)row["HasDocumentArchive"] == "1"
+            });
+        }
     }
 
     /// <summary>

@@ -7,6 +7,8 @@ using CALVAREN.Service.Base.Types;
 
 internal sealed partial class AttributeCatalog
 {
+	private static readonly DelegateCache Map = new DelegateCache();
+
 	private sealed partial class DelegateCache
 	{
 		internal AttributeStructure FirstOfAttributeGroup(IGrouping<string, AttributeStructure> group)

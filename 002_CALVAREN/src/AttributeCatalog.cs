@@ -1,10 +1,6 @@
 using CALVAREN.Common.Context.Structure;
 using Agresso.Foundation;
 using System.Data;
-using CALVAREN.Service.Base.Contracts.V16002;
-using CALVAREN.Service.Base.Contracts.V15718;
-using CALVAREN.Database.Database.SQLStatementHandler;
-using CALVAREN.Database.Database.Utilities;
 using System.Collections.Generic;
 using System.Linq;
 using Agresso.ServerExtension;
@@ -83,7 +79,7 @@ internal sealed partial class AttributeCatalog
             DatabaseContext.Current.Read(BuildCustomerAJQuery(client), attributeDataTable);
 
             // Synthetic rows are added after all database rows. A database attribute that shares a
-            // name with one of them loses to the synthetic row when both have equal Depth.
+            // name with one of them wins over the synthetic row.
             AddSyntheticAttributes(attributeDataTable, client);
 
             // The table is added to the DataSet only while loading. Both are disposed in the
@@ -98,13 +94,12 @@ internal sealed partial class AttributeCatalog
 
             // Several rows can share an attribute name, because each relation in aglrelation
             // produces its own row and supplier and customer attributes are read separately. Per
-            // name, the row with the greatest Depth is kept. The comparison is strict, so on a tie
-            // the later row wins: with Depth 2, 3, 3 the last row with 3 is kept. Row order
-            // therefore matters, and it is the order of the Read calls followed by the synthetic
-            // rows.
-            var results = loader.Attributes.GroupBy(kvp => kvp.AttributeName)
-               .Select(g => g.Aggregate((a, x) => a.Depth > x.Depth ? a : x))
-               .ToDictionary(kvp => kvp.AttributeName);
+            // name, the first row is kept (its relations are gathered from all rows of the name).
+            // Row order therefore matters, and it is the order of the Read calls followed by the
+            // synthetic rows.
+            var results = loader.Attributes.GroupBy(Map.GetAttributeName)
+               .Select(Map.FirstOfAttributeGroup)
+               .ToDictionary(Map.GetAttributeName);
 
             return results;
         }
@@ -473,8 +468,8 @@ internal sealed partial class AttributeCatalog
     }
 
     /// <summary>
-    /// The order of these calls sets the order of the synthetic rows. Among equal-Depth rows with
-    /// the same name, the last one added wins.
+    /// The order of these calls sets the order of the synthetic rows. Among rows with the same
+    /// name, the first one added wins.
     /// </summary>
     private static void AddSyntheticAttributes(DataTable attributeDataTable, string client)
     {

@@ -24,12 +24,12 @@ namespace CALVAREN.Service
     public class CALVARENService
     {
         private readonly Lazy<AttributeCatalog> _queryService;
-        private readonly Lazy<CalvarenRetrieveService> _retrieveService;
+        private readonly Lazy<RetrieveService> _retrieveService;
 
         public CALVARENService()
         {
             _queryService = new Lazy<AttributeCatalog>(() => new AttributeCatalog());
-            _retrieveService = new Lazy<CalvarenRetrieveService>(() => new CalvarenRetrieveService());
+            _retrieveService = new Lazy<RetrieveService>(() => new RetrieveService());
         }
         private void CallAgressoServiceSaveUpdate(CalvarenServiceContext ctx)
         {
@@ -174,7 +174,7 @@ namespace CALVAREN.Service
             }
         }
         internal AttributeCatalog QueryService => _queryService.Value;
-        internal CalvarenRetrieveService RetrieveService => _retrieveService.Value;
+        internal RetrieveService RetrieveService => _retrieveService.Value;
 
         private IAccessRights _accessRights;
         private IAccessRights AccessRights
@@ -190,12 +190,12 @@ namespace CALVAREN.Service
         }
         public DataSet GetDataSet(string sql)
         {
-            return QueryService.ExecuteDataSet(sql);
+            return QueryService.RunQuery(sql);
         }
 
         public Dictionary<string, List<ValueDescriptionStructure>> GetSystemListValues()
         {
-            return QueryService.GetSystemListValues();
+            return QueryService.GetValueLists();
         }
 
         public IDictionary<string, AssetAttributeStructure> GetAssetAttributeIds(string client)
@@ -213,7 +213,7 @@ namespace CALVAREN.Service
         }
         public DocArchiveValueStructure GetDocArchiveDefinition(string client, string docType)
         {
-            return QueryService.GetDocArchiveDefinition(client, docType);
+            return QueryService.GetDocArchiveValues(client, docType);
         }
 
         public string GetSystemSetupCode(string client)
@@ -245,7 +245,7 @@ namespace CALVAREN.Service
         public List<PersonnelEmploymentStructure> GetPersonnelEmploymentValues(string client,
             string resourceId, string sequenceRef)
         {
-            return QueryService.GetResourceEmploymentValues(client, resourceId, sequenceRef);
+            return QueryService.GetPersonnelEmployments(client, resourceId, sequenceRef);
         }
 
         public AlternativeClientsDefinition GetAlternativeClientsTable(string client)
@@ -274,7 +274,7 @@ namespace CALVAREN.Service
 
         public IDictionary<string, AttributeStructure> GetAttributeDefinitions(string client)
         {
-            return QueryService.GetAttributeDefinitions(client.ToUpper());
+            return QueryService.GetAttributes(client.ToUpper());
         }
 
         public SettingStructure GetSetting()
@@ -289,7 +289,7 @@ namespace CALVAREN.Service
 
         public DataSet RetrieveData(MainSelect mainSelect, List<ChildSelect> childSelects)
         {
-            return RetrieveService.BuildDataSet(mainSelect, childSelects);
+            return RetrieveService.RetrieveFilteredDataSet(mainSelect, childSelects);
         }
 
         public List<ValueDescriptionStructure> GetDataListValues(string assembly, string type, string arguments,
@@ -323,9 +323,23 @@ namespace CALVAREN.Service
 
         private SaveUpdateResult CallMasterFileService(List<IMasterFile> masterfiles)
         {
-            return (SaveUpdateResult)AgrExec.Inst.CallService(
-                GetType(),
-                AgrResources.Method_SaveUpdateBusinessObject, new object[] { this, masterfiles });
+            var ctx = new CalvarenServiceContext();
+            foreach (var masterfile in masterfiles)
+                ctx.MasterFiles.Add(masterfile);
+            try
+            {
+                CallAgressoServiceSaveUpdate(ctx);
+            }
+            catch (Exception e)
+            {
+                ctx.AddError(e);
+            }
+            return new SaveUpdateResult
+            {
+                Errors = ctx.GetErrors(),
+                Messages = ctx.GetMessages(),
+                MasterFilesIds = ctx.SavedInformation
+            };
         }
 
     }

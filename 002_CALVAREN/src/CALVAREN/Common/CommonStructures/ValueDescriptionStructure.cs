@@ -36,6 +36,10 @@ public class ValueDescriptionStructure
 		}
 	}
 
+	public ValueDescriptionStructure()
+	{
+	}
+
 	public ValueDescriptionStructure(string value, string description)
 	{
 		Value = value;
