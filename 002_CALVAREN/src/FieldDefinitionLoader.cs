@@ -110,7 +110,7 @@ internal abstract class FieldDefinitionLoader: ReportResources
         return fields;
     }
 
-    private static void RemovePeriodField(List<IField> fields, Structure.AttributeStructure attribute)
+    private static void RemovePeriodField(List<IField> fields, CALVAREN.Common.Context.Structure.AttributeStructure attribute)
     {
         if (!attribute.PeriodSet)
         {
@@ -127,7 +127,7 @@ internal abstract class FieldDefinitionLoader: ReportResources
         }
     }
 
-    private static void AddAttributeIdOnRelValue(IList<IField> fields, Structure.AttributeStructure attribute)
+    private static void AddAttributeIdOnRelValue(IList<IField> fields, CALVAREN.Common.Context.Structure.AttributeStructure attribute)
     {
         if (!string.IsNullOrEmpty(attribute.DirectRelatedAttribute))
         {

@@ -1,3 +1,4 @@
+using CALVAREN.Common;
 using Agresso.Foundation;
 using Agresso.Interface.CoreServices;
 using CALVAREN.Common.Context;

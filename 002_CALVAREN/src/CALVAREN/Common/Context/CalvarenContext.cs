@@ -1,16 +1,12 @@
 using Agresso.Interface.CommonExtension;
-using Agresso.Interface.Fundamentals.Reporting;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context.Matrix;
 using CALVAREN.Common.Context.Structure;
-using CALVAREN.Common.Exceptions.Extensions;
 using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Settings;
+using ParameterStructure = CALVAREN.Common.CommonStructures.ParameterStructure;
 using System;
-using Agresso.Interface.Fundamentals.CodeSetting;
-using CALVAREN.Exceptions;
 using CALVAREN.Service;
-using Agresso.Interface.HRMS.Personnel;
 
 namespace CALVAREN.Common.Context
 {

@@ -7,7 +7,6 @@ using Agresso.Types;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
 using CALVAREN.Common.Context.Structure;
-using CALVAREN.Common.Enums;
 using CALVAREN.Service;
 
 namespace CALVAREN.Common.Helpers

@@ -8,7 +8,6 @@ using CALVAREN.Common.Context;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.License;
 using CALVAREN.Common.Log;
-using CALVAREN.Service.Base.Helpers;
 using CALVAREN.Service.Base.Types;
 
 namespace CALVAREN.Common.Helpers
@@ -161,7 +160,7 @@ namespace CALVAREN.Common.Helpers
 
         public static string GetConfigurationDateFormat()
         {
-            return SettingsManager.GetSettings().DateFormat == DateFormat.MonthDayYear
+            return (DateFormat)SettingsManager.GetSettings().DateFormat == DateFormat.MonthDayYear
                 ? "MM'/'dd'/'yyyy"
                 : "dd'/'MM'/'yyyy";
         }

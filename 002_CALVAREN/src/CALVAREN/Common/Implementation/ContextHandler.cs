@@ -3,7 +3,6 @@ using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Log;
 using CALVAREN.Service;
-using CALVAREN.Service.Base.Helpers;
 using CALVAREN.Service.Base.Types;
 
 namespace CALVAREN.Common.Implementation

@@ -45,7 +45,7 @@ namespace CALVAREN.Common.Log
             // Resets the report text that was collected for a previous job.
             this.Sb.Length = 0;
 
-            this.Log("LANLERIO CALVAREN " + GlobalConstants.Version);
+            this.Log("LANLERIO CALVAREN " + CALVAREN.ACT.VersionInfo.Version);
             this.Log("Client: " + Agresso.Foundation.AppContext.Session.Client);
             this.Log("User: " + Agresso.Foundation.AppContext.Session.UserId);
             this.Log(SettingsManager.GetSettings().ToString());

@@ -1,6 +1,5 @@
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Service;
-using CALVAREN.Service.Exceptions;
 using System.Linq;
 
 namespace CALVAREN.Common.Settings

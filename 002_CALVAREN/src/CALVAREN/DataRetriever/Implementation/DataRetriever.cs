@@ -1,10 +1,8 @@
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
-using CALVAREN.Common.Enum;
 using CALVAREN.Common.Log;
 using CALVAREN.Definition;
 using CALVAREN.Definition.Structures.UI;
-using CALVAREN.ServerExtensions.Wrappers;
 
 using System.Collections.Generic;
 using System.Linq;
@@ -29,7 +27,7 @@ public sealed class DataRetriever : IDataRetriever
         Logger.Instance.LogVerbose("Retrieving dataset");
         // The dataset is disposed on return, so LoadMasterFiles must fully read it before
         // returning; a lazily evaluated result would touch a disposed dataset.
-        using (var dataSet = DatasetRetriever.RetrieveDataSet(masterFileDefinition, masterFile, filters))
+        using (var dataSet = MasterFileDataRetriever.RetrieveDataSet(masterFileDefinition, masterFile, filters))
         {
             Logger.Instance.LogVerbose("Extracting dataset");
             return MasterFileDataLoader.LoadMasterFiles(masterFileDefinition, dataSet);

@@ -77,7 +77,7 @@ namespace CALVAREN.Definition.Implementation;
             masterFile.Attribute              = (string.IsNullOrEmpty(attribute)) ? AttributeHelper.GetAttributeById(masterFileNode["AttributeId"]?.InnerText) : attribute;
             // Set before GetFields, which runs after it and may depend on it.
             _workingAttribute = CalvarenContext.AttributeDefinitions[masterFile.Attribute];
-            masterFile.Fields           = GetFields(masterFile).ToList();
+            masterFile.Fields           = GetFieldDefinitions(masterFile).ToList();
             
             // Related masterfile must be specified AFTER the parent masterfile has been created.
             // Because it needs to create an object from itself.

@@ -84,7 +84,7 @@ namespace CALVAREN.Definition.Implementation
             relatedMF.DataSetTableName = relatedMasterFileNode["DataSetTableName"]?.InnerText;
             relatedMF.KeyColumns = SelectInnerTexts(relatedMasterFileNode.SelectNodes("KeyColumn"));
             relatedMF.SelectQuery = GetSelectQuery(relatedMasterFileNode);
-            relatedMF.Fields = GetFields(relatedMF).ToList();
+            relatedMF.Fields = GetFieldDefinitions(relatedMF).ToList();
 
             return relatedMF;
         }
@@ -105,7 +105,7 @@ namespace CALVAREN.Definition.Implementation
             // mandatory.
             relatedMF.Mandatory = relations.Any(r => r.Mandatory);
 
-            relatedMF.Fields = GetFields(relatedMF).ToList();
+            relatedMF.Fields = GetFieldDefinitions(relatedMF).ToList();
 
             return relatedMF;
         }
@@ -134,7 +134,7 @@ namespace CALVAREN.Definition.Implementation
             }
             
 
-            relatedMF.Fields = GetFields(relatedMF).ToList();
+            relatedMF.Fields = GetFieldDefinitions(relatedMF).ToList();
             // The address id field shows the same name as the parent's id field; both First calls
             // throw if no id field is found.
             relatedMF.Fields.First(x => x.IsRelatedIdOrMainIdField()).DisplayName = masterFile.Fields.First(x => x.IsRelatedIdOrMainIdField()).DisplayName;
@@ -153,7 +153,7 @@ namespace CALVAREN.Definition.Implementation
             relatedMF.KeyColumns = new[] { "dim_value" };
             relatedMF.Mandatory = false;
 
-            relatedMF.Fields = GetFields(relatedMF).ToList();
+            relatedMF.Fields = GetFieldDefinitions(relatedMF).ToList();
             relatedMF.Fields.First(x => x.IsRelatedIdOrMainIdField()).DisplayName = masterFile.Fields.First(x => x.IsRelatedIdOrMainIdField()).DisplayName;
 
             return relatedMF;

@@ -1,3 +1,4 @@
+using CALVAREN.Reader.Reader.Csv;
 using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
@@ -80,7 +81,7 @@ namespace CALVAREN.Reader.Implementation
                 // Only the parsed values are kept, in the order the parser returns them.
                 return
                     (from d in
-                        new CsvMasterFileParser(def).ParseCsv(fileNameAndContent)
+                        new CsvParser(def, new CsvDataFiller()).ParseMasterFiles(fileNameAndContent)
                     select d.Value).ToList();
             }
             catch (Exception ex)

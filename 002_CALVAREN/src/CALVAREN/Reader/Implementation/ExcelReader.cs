@@ -1,3 +1,4 @@
+using CALVAREN.Reader.Reader.Excel;
 using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
@@ -118,7 +119,7 @@ namespace CALVAREN.Reader.Implementation
                     // using block.
                     return
                         (from definition in
-                                new MasterFileReader(def).ReadMasterFiles(excelInstance)
+                                new ExcelParser(def, new ExcelDataFiller()).ParseMasterFiles(excelInstance)
                          select definition.Value).ToList();
                 }
                 catch (Exception ex)

@@ -6,7 +6,14 @@ using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Log;
 using CALVAREN.Definition.Structures;
+using CALVAREN.Reader.Validation.Attribute;
+using CALVAREN.Reader.Validation.Common;
+using CALVAREN.Reader.Validation.DocArchive;
+using CALVAREN.Reader.Validation.Personnel;
+using CALVAREN.Reader.Validation.PersonnelEmployment;
+using CALVAREN.Reader.Validation.Rate;
 using CALVAREN.Reader.Validation.Relation;
+using CALVAREN.Reader.Validation.Transaction;
 
 namespace CALVAREN.Reader.Validation
 {
@@ -110,13 +117,13 @@ namespace CALVAREN.Reader.Validation
 			{
 				if (definition.MasterFileName == "Attribute" || definition.MasterFileName == "Asset")
 				{
-					AttributeValidator.ValidateMandatoryField(masterFiles, definition);
-					AttributeValidator.ValidateOperationField(masterFiles, definition);
+					AttributeValidationHandler.ValidateAttributeExists(masterFiles, definition);
+					AttributeValidationHandler.ValidateAttributeIsTheSameInAllMasterFiles(masterFiles, definition);
 				}
 
 				if (CommonHelper.IsAttributeMasterFile(definition.MasterFileName))
 				{
-					AttributeValidator.ValidateMandatoryDataInRelatedMFAssumedRmfType(masterFiles);
+					AttributeValidationHandler.ValidateRepeatedAttributes(masterFiles);
 				}
 			}
 			catch (CalvarenExceptionBase ex)
@@ -127,15 +134,15 @@ namespace CALVAREN.Reader.Validation
 
 		private static void ValidateCalvarenMainOperation(IDictionary<IEnumerable<string>, IMasterFile> masterFiles, string masterFileName)
 		{
-			if (SettingsManager.GetSettings().CalvarenOperation != CalvarenOperation.OnlyValidateInput)
+			if ((CalvarenOperation)SettingsManager.GetSettings().CalvarenOperation != CalvarenOperation.InsertUpdate)
 			{
 				// Only mismatches are flagged: Insert records when running OnlyUpdate and Update
 				// records when running OnlyInsert. Records without an operation are never flagged,
 				// and OnlyValidateInput flags nothing.
 				List<IMasterFile> lista = masterFiles
 					.Where(x => x.Value.Operation.HasValue &&
-						((x.Value.Operation.Value == Operation.Insert && SettingsManager.GetSettings().CalvarenOperation == CalvarenOperation.OnlyUpdate) ||
-						 (x.Value.Operation.Value == Operation.Update && SettingsManager.GetSettings().CalvarenOperation == CalvarenOperation.OnlyInsert)))
+						((x.Value.Operation.Value == Operation.Insert && (CalvarenOperation)SettingsManager.GetSettings().CalvarenOperation == CalvarenOperation.Update) ||
+						 (x.Value.Operation.Value == Operation.Update && (CalvarenOperation)SettingsManager.GetSettings().CalvarenOperation == CalvarenOperation.Insert)))
 					.Select(x => x.Value).Reverse().ToList();
 
 				lista.ForEach(x =>
@@ -155,7 +162,7 @@ namespace CALVAREN.Reader.Validation
 			{
 				case "Rate":
 				case "PersonnelRate":
-					RateValidator.RateDateValidation(masterFiles.Values.ToArray());
+					RateValidator.ValidateOverlappedRateDates(masterFiles.Values.ToArray());
 					break;
 			}
 		}
@@ -164,7 +171,7 @@ namespace CALVAREN.Reader.Validation
 		{
 			if (masterFiles.FirstOrDefault().Value?.MasterFileName == "Personnel")
 			{
-				PersonnelValidator.ReportInvalidSuppliers(masterFiles.Values.ToArray());
+				PersonnelValidator.ValidateHsEqualParameter(masterFiles.Values.ToArray());
 			}
 		}
 
@@ -172,8 +179,8 @@ namespace CALVAREN.Reader.Validation
 		{
 			if (masterFiles.FirstOrDefault().Value?.MasterFileName == "PersonnelEmployment")
 			{
-				PersonnelEmploymentValidator.ValidateGroupedFiles(masterFiles.Values.ToArray());
-				PersonnelEmploymentValidator.ValidateRelations(masterFiles.Values.ToArray());
+				PersonnelEmploymentValidator.ValidateOverlappedEmploymentDates(masterFiles.Values.ToArray());
+				PersonnelEmploymentValidator.ValidateDefaultValuesForEmploymentRelations(masterFiles.Values.ToArray());
 			}
 		}
 
@@ -186,7 +193,7 @@ namespace CALVAREN.Reader.Validation
 				// skipped.
 				if (masterFiles.Count > 1)
 				{
-					TransactionValidator.MarkAllWithError(masterFiles.Values);
+					ValidationHelper.SetErrorToAllMasterfiles(masterFiles.Values);
 					Logger.Instance.LogToReport(new MoreThan1TransactionException(masterFiles.First().Value.Id));
 
 					return;
@@ -200,13 +207,14 @@ namespace CALVAREN.Reader.Validation
 															.SelectMany(p => p.RelatedMasterFiles
 																.Where(r => r.MasterFileName == r.ParentMasterFile.MasterFileName + "_Lines")).ToArray();
 
-				if (CollectionHelper.ArrayHasItems(relatedMasterFiles))
+				if (CollectionHelpers.ArrayHasItems(relatedMasterFiles))
 				{
-					new AmendmentValidator().Validate(relatedMasterFiles);
-					RelatedMasterFileOverlapValidator.Validate(relatedMasterFiles);
-					RelatedMasterFileLinkValidator.ValidateVoucherGroups(relatedMasterFiles);
-					RelatedMasterFileRuleValidator.FlagMissingExtInvRefs(relatedMasterFiles);
-					RelatedMasterFileStructureValidator.Validate(relatedMasterFiles);
+					new AccountRuleValidationHandler().ValidateTransactionAccountRules(relatedMasterFiles);
+					PeriodValidator.ValidatePeriods(relatedMasterFiles);
+					VoucherGroupValidator.ValidateVoucherGroups(relatedMasterFiles);
+					ExtInvRefValidator.ValidateExtInvRef(relatedMasterFiles);
+					AparValidator.ValidateApar(relatedMasterFiles);
+					AmountValidationHandler.ValidateAmounts(relatedMasterFiles);
 				}
 			}
 		}
@@ -216,12 +224,12 @@ namespace CALVAREN.Reader.Validation
 		{
 			if (CommonHelper.IsAmendmentMasterFile(definition.MasterFileName))
 			{
-				AmendmentValidator sourceDocumentNumberValidator = new AmendmentValidator();
+				AccountRuleValidationHandler sourceDocumentNumberValidator = new AccountRuleValidationHandler();
 
 				foreach (KeyValuePair<IEnumerable<string>, IMasterFile> item in masterFiles)
 				{
 					sourceDocumentNumberValidator
-						.Validate(item.Value.RelatedMasterFiles.Where(x => x.MasterFileName == x.ParentMasterFile.MasterFileName + "_Details"));
+						.ValidateAmendmentAccountRules(item.Value.RelatedMasterFiles.Where(x => x.MasterFileName == x.ParentMasterFile.MasterFileName + "_Details"));
 				}
 			}
 		}
@@ -236,8 +244,8 @@ namespace CALVAREN.Reader.Validation
 				documentArchiveInMasterFiles.SelectMany(x => x.RelatedMasterFiles.Where(r => r.MasterFileName == "DocumentArchive"))
 											.ToArray())
 			{
-				DocArchiveRelationValidator.ValidateDocumentArchiveFileExists(item);
-				DocArchiveRecordValidator.AttachFileContent(item);
+				FileValidator.ValidateFiles(item);
+				CustomIndexesValidator.ValidateIndexes(item);
 			}
 		}
 	}

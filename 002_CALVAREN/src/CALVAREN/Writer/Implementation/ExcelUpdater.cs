@@ -1,6 +1,5 @@
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
-using CALVAREN.Common.Enums;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Definition.Structures;
 using OfficeOpenXml;

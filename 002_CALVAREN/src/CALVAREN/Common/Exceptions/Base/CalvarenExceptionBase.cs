@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace CALVAREN.Common.Exceptions.Base
 {
-    public abstract class CalvarenExceptionBase : Exception, CALVAREN.Common.Exceptions.Interface.ICalvarenException
+    public abstract class CalvarenExceptionBase : Exception, CALVAREN.Service.Base.Exceptions.Interface.ICalvarenException
     {
         #region Members
 
@@ -72,6 +72,18 @@ namespace CALVAREN.Common.Exceptions.Base
 
         #endregion
 
+
+        string CALVAREN.Service.Base.Exceptions.Interface.ICalvarenException.Message
+        {
+            get => ExcMessage;
+            set => ExcMessage = value;
+        }
+
+        int CALVAREN.Service.Base.Exceptions.Interface.ICalvarenException.Id
+        {
+            get => int.TryParse(Id, out var id) ? id : 0;
+            set => Id = value.ToString();
+        }
 
         public override string ToString()
         {

@@ -1,6 +1,4 @@
 using CALVAREN.Common.Exceptions.Base;
-using CALVAREN.Common.Model.Enum;
-using CALVAREN.Common.Utils.SheetUtil;
 
 namespace CALVAREN.Common.Exceptions.Types
 {

@@ -1,6 +1,4 @@
 using CALVAREN.Common.Exceptions.Base;
-using CALVAREN.Common.Extensions;
-using CALVAREN.Definition.Enums;
 using System;
 
 namespace CALVAREN.Common.Exceptions.Types
@@ -21,7 +19,7 @@ namespace CALVAREN.Common.Exceptions.Types
             {
                 // The expected date pattern comes from the current settings, so the message
                 // follows whatever format is configured.
-                ExcMessage = "Id: " + id + ", Sheet: " + mfName + ". Invalid format in field \"" + fieldName + "\". The type of this field is a date in \"" + SettingsManager.GetSettings().DateFormat.DescriptionAttr() + "\" format. Also, cell format must be \"Text\" in Excel (" + value + ")";
+                ExcMessage = "Id: " + id + ", Sheet: " + mfName + ". Invalid format in field \"" + fieldName + "\". The type of this field is a date in \"" + ((DateFormat)SettingsManager.GetSettings().DateFormat).DescriptionAttr() + "\" format. Also, cell format must be \"Text\" in Excel (" + value + ")";
                 return;
             }
             else

@@ -1,5 +1,5 @@
+using CALVAREN.Common;
 using CALVAREN.Common.Exceptions.Base;
-using CALVAREN.Definition.Enums;
 
 namespace CALVAREN.Common.Exceptions.Types
 {
@@ -12,7 +12,7 @@ namespace CALVAREN.Common.Exceptions.Types
         public OperationException(string id)
         {
             SetIdNumber(ref id);
-            ExcMessage = (SettingsManager.GetSettings().CalvarenOperation == CalvarenOperation.Insert) ? "Id: " + id + ", exists in UBW. Check if LANLERIO CALVAREN load type 'Insert' is correct for your operation." : "Id: " + id + ", not exists in UBW. Check if LANLERIO CALVAREN load type 'Update' is correct for your operation.";
+            ExcMessage = ((CalvarenOperation)SettingsManager.GetSettings().CalvarenOperation == CalvarenOperation.Insert) ? "Id: " + id + ", exists in UBW. Check if LANLERIO CALVAREN load type 'Insert' is correct for your operation." : "Id: " + id + ", not exists in UBW. Check if LANLERIO CALVAREN load type 'Update' is correct for your operation.";
         }
     }
 }

@@ -8,7 +8,7 @@ namespace CALVAREN.Common.Exceptions.Types
     /// </summary>
     public sealed class PopupException : Exception
     {
-        public PopupException(string message, bool showStackTrace) : base(message)
+        public PopupException(string message, bool showStackTrace = false) : base(message)
         {
             ShowStackTrace = showStackTrace;
         }

@@ -371,7 +371,7 @@ internal abstract partial class FieldBase : IFieldBase
             return "";
         }
 
-        return FieldValueHelper.ConvertValue(this);
+        return Helper.InternalHelper.GetFieldValue(this);
     }
 
     protected virtual void ValidateField(string value)

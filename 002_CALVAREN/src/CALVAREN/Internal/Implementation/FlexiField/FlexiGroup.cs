@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ACT.Core;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Common.Context;
@@ -10,7 +9,6 @@ using CALVAREN.Common.Exceptions.Base;
 using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Log;
-using CALVAREN.Common.Util;
 using CALVAREN.Definition.Structures;
 
 namespace CALVAREN.Internal.Implementation.FlexiField
@@ -96,7 +94,7 @@ namespace CALVAREN.Internal.Implementation.FlexiField
         public string GetFlexiFieldValue(string fieldName)
         {
             // A missing field is passed on as null, and the helper supplies the default.
-            return FieldValueHelper.GetValueOrDefault(this.FlexiFields.FirstOrDefault(x => x.FieldName == fieldName));
+            return Helper.InternalHelper.GetFieldValue(this.FlexiFields.FirstOrDefault(x => x.FieldName == fieldName));
         }
 
         public IMasterFile OwnerMasterFile { get; set; }

@@ -1,3 +1,4 @@
+using CALVAREN.Common;
 using System.Collections.Generic;
 using System.Linq;
 using CALVAREN.Common.Exceptions.Types;

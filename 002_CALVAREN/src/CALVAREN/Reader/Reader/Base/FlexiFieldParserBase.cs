@@ -1,10 +1,7 @@
 using System.Linq;
 using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Log;
-using CALVAREN.Common.Validation.Interfaces;
 using CALVAREN.Definition.Structures;
-using CALVAREN.FlexiQuery;
-using CALVAREN.Interfaces;
 
 namespace CALVAREN.Reader.Reader.Base
 {
@@ -14,6 +11,10 @@ namespace CALVAREN.Reader.Reader.Base
     /// </summary>
     internal abstract class FlexiFieldParserBase : ParserBase
     {
+        protected FlexiFieldParserBase(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Methods
 
         protected void CreateFlexiGroup(IFlexiGroup flexiGroupDefinition, int row)
@@ -65,7 +66,7 @@ namespace CALVAREN.Reader.Reader.Base
                 throw new PopupException("FlexiField structure has changed. Please regenerate the excel.");
             }
 
-            var flexiField = flexiGroupDefinition.FlexiFields.First(x => x.FieldName == fieldName).ShallowClone();
+            var flexiField = (IFlexiField)flexiGroupDefinition.FlexiFields.First(x => x.FieldName == fieldName).ShallowClone();
             // The clone still points at the definition's group until reassigned here.
             flexiField.OwnerFlexiGroup = flexiGroup;
 

@@ -81,7 +81,7 @@ namespace CALVAREN.Reader.Reader.Base
                 {
                     // On an update, an empty mandatory cell leaves the field out entirely, so the
                     // record keeps its stored value instead of failing the mandatory check.
-                    if ((string.IsNullOrEmpty(value) && field.Mandatory) && masterFile.Operation == Operation.Update)
+                    if ((string.IsNullOrEmpty(value) && field.Mandatory.IsMandatory()) && masterFile.Operation == Operation.Update)
                     {
                         continue;
                     }

@@ -1,10 +1,7 @@
 using System;
 using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Log;
-using CALVAREN.Common.Validation.Interfaces;
 using CALVAREN.Definition.Structures;
-using CALVAREN.FlexiQuery;
-using CALVAREN.Interfaces;
 using CALVAREN.Reader.Validation;
 
 namespace CALVAREN.Reader.Reader.Base
@@ -15,6 +12,10 @@ namespace CALVAREN.Reader.Reader.Base
     /// </summary>
     internal abstract class RelationParserBase : ParserBase
     {
+        protected RelationParserBase(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Fields
 
         private static readonly RelatedMasterFileValidator relatedMasterFileValidator = new RelatedMasterFileValidator();

@@ -3,7 +3,6 @@ using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Log;
 using CALVAREN.Definition;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Interfaces;
 using CALVAREN.Reader.Validation;
 
 namespace CALVAREN.Reader.Reader.Csv
@@ -14,12 +13,18 @@ namespace CALVAREN.Reader.Reader.Csv
     /// </summary>
     internal class CsvParser : Base.ParserBase
     {
+        public CsvParser(IMasterFile definition, Base.DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Methods
 
         public System.Collections.Generic.IDictionary<System.Collections.Generic.IEnumerable<string>, IMasterFile> ParseMasterFiles(System.Collections.Generic.KeyValuePair<string, string>[] files)
         {
             try
             {
+                // The rows of an earlier load are dropped, so each load returns only its own rows.
+                MasterFiles.Clear();
                 Logger.Instance.Log("Reading CSV file...");
                 // The first pair's key is the sheet name used in error messages, its value the
                 // file text.

@@ -11,6 +11,10 @@ namespace CALVAREN.Reader.Reader.Csv
     /// </summary>
     internal class FlexiFieldCsvParser : FlexiFieldParserBase
     {
+        public FlexiFieldCsvParser(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Methods
 
         public void ParseFlexiGroups(Dictionary<string, string> fileNameAndContentDictionary)

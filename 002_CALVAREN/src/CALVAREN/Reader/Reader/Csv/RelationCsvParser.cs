@@ -1,5 +1,5 @@
+using System.Linq;
 using System.Collections.Generic;
-using CALVAREN.Common.Extensions;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Reader.Reader.Base;
 
@@ -11,6 +11,10 @@ namespace CALVAREN.Reader.Reader.Csv
     /// </summary>
     internal class RelationCsvParser : RelationParserBase
     {
+        public RelationCsvParser(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Public Methods
         public void ParseRelations(Dictionary<string, string> availableFiles)
         {
@@ -40,7 +44,7 @@ namespace CALVAREN.Reader.Reader.Csv
 
                 // An empty file leaves the shared data untouched, so the previous file's values
                 // are not reprocessed here.
-                if (lines.HasAtLeastSpecifiedCountOfItems())
+                if (lines.Any())
                 {
                     ((CsvDataFiller)Data).FillValues(lines, relatedMasterFile);
                     ProcessRelatedMasterFile(relatedMasterFile);

@@ -9,6 +9,10 @@ namespace CALVAREN.Reader.Reader.Excel
 {
     internal sealed class ExcelParser : ParserBase
     {
+        public ExcelParser(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Public Methods
         /// <summary>
         /// Order matters: the main records must be parsed first, because relation and flexi group
@@ -16,6 +20,8 @@ namespace CALVAREN.Reader.Reader.Excel
         /// </summary>
         public IDictionary<IEnumerable<string>, IMasterFile> ParseMasterFiles(ExcelPackage excelPackage)
         {
+            // The rows of an earlier load are dropped, so each load returns only its own rows.
+            MasterFiles.Clear();
             Logger.Instance.Log("Reading Excel file...");
             ParseMasterFileData(excelPackage);
             ParseMasterFileValues();

@@ -6,6 +6,10 @@ namespace CALVAREN.Reader.Reader.Excel
 {
     internal sealed class FlexiFieldExcelParser : FlexiFieldParserBase
     {
+        public FlexiFieldExcelParser(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Public Methods
         /// <summary>
         /// Nothing is attached when no master files were parsed.

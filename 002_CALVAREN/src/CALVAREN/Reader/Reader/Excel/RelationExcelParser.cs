@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using CALVAREN.Common.Extensions;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Reader.Reader.Base;
 using OfficeOpenXml;
@@ -12,6 +11,10 @@ namespace CALVAREN.Reader.Reader.Excel
     /// </summary>
     internal sealed class RelationExcelParser : RelationParserBase
     {
+        public RelationExcelParser(IMasterFile definition, DataFiller data) : base(definition, data)
+        {
+        }
+
         #region Public Methods
         public void ParseRelations(ExcelPackage excelPackage)
         {

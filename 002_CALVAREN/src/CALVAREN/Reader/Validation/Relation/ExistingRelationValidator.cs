@@ -40,7 +40,7 @@ namespace CALVAREN.Reader.Validation.Relation
                         RelationValidator.ValidateRelationValues(attributeRelations.Key,
                                                                  attributeRelations);
                     }
-                    catch (Common.Exceptions.Base.CalvarenExceptionBase)
+                    catch (CALVAREN.Common.Exceptions.Base.CalvarenExceptionBase)
                     {
                         // A conflict is written to the report and the loop goes on to the next
                         // related attribute instead of stopping the load.

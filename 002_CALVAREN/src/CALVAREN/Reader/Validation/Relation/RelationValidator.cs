@@ -1,3 +1,4 @@
+using CALVAREN.Common;
 using CALVAREN.Common.Context;
 using CALVAREN.Common.Context.Structure;
 using CALVAREN.Common.Exceptions.Base;
