@@ -1,4 +1,3 @@
-using CALVAREN.Communication;
 using System;
 
 namespace CALVAREN.ACT

@@ -16,10 +16,10 @@ namespace CALVAREN.Common.Settings
         private readonly static CALVARENService Service = new CALVARENService();
 
         /// <summary>
-        /// Lazily built on first read; the empty structure is returned as is because no earlier
-        /// settings exist to merge in.
+        /// The settings of the load: the same cache that SettingsManager holds and the loader
+        /// fills, so the validators see the user's settings and the load's parameters.
         /// </summary>
-        public static SettingStructure Settings { get { return _settings ?? (_settings = Instance.MergeSettings(new SettingStructure())); } }
+        public static SettingStructure Settings { get { return SettingsManager.GetSettings(); } }
 
         public static SettingsHandler Instance
         {

@@ -11,6 +11,7 @@ using CALVAREN.Definition.Structures;
 using CALVAREN.Enumerations.Enumerations;
 using CALVAREN.Service.Base.Enumerations;
 using CALVAREN.Service.Base.Types;
+using CALVAREN.Service.Base.Exceptions.Interface;
 
 namespace CALVAREN.Service.Base
 {
@@ -81,32 +82,32 @@ namespace CALVAREN.Service.Base
             return MasterFiles.Single(x => x.Id == relatedMasterFile.Id);
         }
         public void AddError(Exception e) => Exceptions.Add(e);
-        public void AddError(string msg) => AddError(new MessageException(msg));
+        public void AddError(string msg) => AddError(new global::CALVAREN.Service.Base.Exceptions.SimpleException(msg));
 
         public List<string> GetErrors()
         {
-            var errors = new List<ErrorItem>();
+            var errors = new List<ICalvarenException>();
 
-            // Exceptions that are not ErrorItem are wrapped so every entry exposes a code and a
+            // Exceptions that are not ICalvarenException are wrapped so every entry exposes a code and a
             // text.
             foreach (var exception in Exceptions)
             {
-                if (exception is ErrorItem e)
+                if (exception is ICalvarenException e)
                 {
                     errors.Add(e);
                 }
                 else
                 {
-                    errors.Add(new ExceptionErrorItem(exception));
+                    errors.Add(new global::CALVAREN.Service.Base.Exceptions.UnhandledException(exception));
                 }
             }
 
             // Errors with empty text are dropped before sorting. OrderBy is stable, but the bag
             // gives no fixed order, so errors with equal codes can come out in any order.
             return errors
-                .Where(x => !string.IsNullOrEmpty(x.GetErrorText()))
-                .OrderBy(x => x.GetErrorCode())
-                .Select(x => x.GetErrorText()).ToList();
+                .Where(x => !string.IsNullOrEmpty(x.Message))
+                .OrderBy(x => x.Id)
+                .Select(x => x.Message).ToList();
         }
 
         internal void AddMessage(string m) => ServiceMessages.Add(m);

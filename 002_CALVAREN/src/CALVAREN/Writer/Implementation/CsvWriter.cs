@@ -3,6 +3,7 @@ using System.Linq;
 using System.IO.Compression;
 using System.Collections.Generic;
 using CALVAREN.Common.Helpers;
+using CALVAREN.Writer.Helper;
 using CALVAREN.Definition.Structures;
 using System.Text;
 using CALVAREN.Definition.Structures.UI;
@@ -85,7 +86,7 @@ namespace CALVAREN.Writer.Implementation
         /// </summary>
         private static void WriteContents(IEnumerable<IUiField> fields, ZipArchiveEntry file)
         {
-            using (var memStream = new MemoryStream(Encoding.UTF8.GetBytes(GetContents(UiFieldHelper.GetRequiredVisibleFields(fields)))))
+            using (var memStream = new MemoryStream(Encoding.UTF8.GetBytes(GetContents(WriterHelper.GetActiveFields(fields)))))
             {
                 using (var entryStream = file.Open())
                 {
