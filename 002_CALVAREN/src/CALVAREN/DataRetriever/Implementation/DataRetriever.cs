@@ -4,6 +4,7 @@ using CALVAREN.Common.Enum;
 using CALVAREN.Common.Log;
 using CALVAREN.Definition;
 using CALVAREN.Definition.Structures.UI;
+using CALVAREN.DataRetriever.Handlers;
 using CALVAREN.ServerExtensions.Wrappers;
 
 using System.Collections.Generic;
@@ -29,7 +30,7 @@ public sealed class DataRetriever : IDataRetriever
         Logger.Instance.LogVerbose("Retrieving dataset");
         // The dataset is disposed on return, so LoadMasterFiles must fully read it before
         // returning; a lazily evaluated result would touch a disposed dataset.
-        using (var dataSet = DatasetRetriever.RetrieveDataSet(masterFileDefinition, masterFile, filters))
+        using (var dataSet = DataSetHandler.RetrieveDataSetFromAgresso(masterFileDefinition, masterFile, filters))
         {
             Logger.Instance.LogVerbose("Extracting dataset");
             return MasterFileDataLoader.LoadMasterFiles(masterFileDefinition, dataSet);
