@@ -125,7 +125,8 @@ internal sealed partial class AttributeCatalog
 
             // Rows marked by Delete are still in Rows until AcceptChanges; reading Name on a
             // deleted row throws, and a name imported twice would make ToDictionary throw on the
-            // duplicate key.
+            // duplicate key. AcceptChanges drops the rows marked by Delete first.
+            result.AcceptChanges();
             return result.Rows.Cast<DataRow>().ToDictionary(row => (string)row["Name"], Map.MapParameter);
         }
         finally
