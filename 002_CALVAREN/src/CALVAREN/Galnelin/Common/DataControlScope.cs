@@ -2,6 +2,7 @@ namespace CALVAREN.Galnelin.Common
 {
     using System;
     using Agresso.Foundation;
+    using AppContext = Agresso.Foundation.AppContext;
 
 	/// <summary>
 	/// Raises the session's DCSuper property to "1" for the life of the scope and puts it back on

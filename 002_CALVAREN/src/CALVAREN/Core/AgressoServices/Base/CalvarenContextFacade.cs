@@ -1,6 +1,7 @@
 using Agresso.Driver.Database;
 using Agresso.Foundation;
 using System;
+using AppContext = Agresso.Foundation.AppContext;
 
 namespace CALVAREN.Core.AgressoServices.Base
 {

@@ -3,6 +3,7 @@ using Agresso.Driver.Database.Linq.Entities;
 using Agresso.Foundation;
 using System;
 using System.Reflection;
+using AppContext = Agresso.Foundation.AppContext;
 
 namespace CALVAREN.Core.AgressoServices.Base
 {
