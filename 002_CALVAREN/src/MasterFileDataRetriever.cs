@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Log;
-using CALVAREN.DataRetriever;
 using CALVAREN.DataRetriever.Handlers;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Definition.Structures.UI;
@@ -35,7 +34,7 @@ internal static class MasterFileDataRetriever
 
     MainSelect mainSelect = new MainSelect
     {
-      Sql = QueryGenerator.BuildSelectQuery(currentMasterFile, currentFilters),
+      Sql = RetrieveQueryBuilder.BuildSelectQuery(currentMasterFile, currentFilters),
       TableName = currentMasterFile.TableName,
       DataSetTableName = currentMasterFile.DataSetTableName
     };
@@ -56,7 +55,7 @@ internal static class MasterFileDataRetriever
       {
         relations.Add(new ParentColumnRelation { KeyColumn = "resource_id", ChildColumn = "resource_id" });
       }
-      RetrieveQuery query = QueryGenerator.BuildRelatedRetrieveQuery(currentMasterFile, related, currentFilters);
+      RetrieveQuery query = RetrieveQueryBuilder.BuildRelatedRetrieveQuery(currentMasterFile, related, currentFilters);
       // SqlWithFilter stays null when the query has no filters, leaving only the unfiltered SQL.
       childSelects.Add(new ChildSelect
       {
@@ -81,7 +80,7 @@ internal static class MasterFileDataRetriever
         // First throws if the master file has no key columns.
         relations.Add(new ParentColumnRelation { KeyColumn = masterFile.KeyColumns.First(), ChildColumn = "dim_value" });
       }
-      RetrieveQuery query = QueryGenerator.BuildFlexiGroupRetrieveQuery(currentMasterFile, flexiGroup, currentFilters);
+      RetrieveQuery query = RetrieveQueryBuilder.BuildFlexiGroupRetrieveQuery(currentMasterFile, flexiGroup, currentFilters);
       childSelects.Add(new ChildSelect
       {
         SqlWithFilter = query.HasFilters ? query.QueryWithFilters : null,
@@ -100,7 +99,7 @@ internal static class MasterFileDataRetriever
   {
     // Posting files use only the first remaining related file; First throws if pruning left none.
     IRelatedMasterFile related = currentMasterFile.RelatedMasterFiles.First();
-    string sql = QueryGenerator.BuildRelatedSelectQuery(currentMasterFile, related, currentFilters);
+    string sql = RetrieveQueryBuilder.BuildRelatedSelectQuery(currentMasterFile, related, currentFilters);
     DataSet dataSet = service.GetDataSet(sql);
     // The result table is named after the related table rather than the master file.
     dataSet.Tables[0].TableName = related.TableName;

@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
-using Agresso.Foundation;
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Definition.Structures;
 using static Agresso.Foundation.AppContext;
+using SqlOperator = CALVAREN.Common.SqlOperator;
 
 namespace CALVAREN.DataRetriever.Handlers
 {

@@ -1,11 +1,9 @@
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
-using CALVAREN.Common.Enum;
 using CALVAREN.Common.Log;
 using CALVAREN.Definition;
 using CALVAREN.Definition.Structures.UI;
 using CALVAREN.DataRetriever.Handlers;
-using CALVAREN.ServerExtensions.Wrappers;
 
 using System.Collections.Generic;
 using System.Linq;

@@ -2,8 +2,6 @@ using System;
 using System.Linq;
 using System.Xml;
 
-using Agresso.Interface.Fundamentals;
-using Agresso.SchemaExtension;
 
 using CALVAREN.Common;
 using CALVAREN.Common.Context;
