@@ -28,6 +28,11 @@ namespace Agresso.Foundation
         ISql And();
         ISql Operator(SqlOperator op);
         ISql Param(string name, object value);
+        ISql InsertInto(string tableName);
+        ISql ParentOpen();
+        ISql Values();
+        ISql ValuesEnd();
+        ISql WriteRaw(string text);
     }
 
     public class Sql : ISql
@@ -96,6 +101,17 @@ namespace Agresso.Foundation
             Parameters[name] = value;
             return Word("@" + name);
         }
+
+        public ISql InsertInto(string tableName) => Word("INSERT INTO " + tableName);
+
+        public ISql ParentOpen() => Word("(");
+
+        /// <summary>Closes the column list and opens the value list.</summary>
+        public ISql Values() => Word(") VALUES (");
+
+        public ISql ValuesEnd() => Word(")");
+
+        public ISql WriteRaw(string text) => Append(text);
 
         private ISql Word(string word)
         {
