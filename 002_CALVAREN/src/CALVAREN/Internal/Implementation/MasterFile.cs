@@ -15,7 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-internal sealed class MasterFile : MasterFileBase
+internal sealed class MasterFile : MasterFileBase, IMasterFile
 {
     private List<IRelatedMasterFile> _relatedMasterFiles = new();
 

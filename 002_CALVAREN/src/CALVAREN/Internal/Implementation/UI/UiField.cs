@@ -4,7 +4,7 @@ using CALVAREN.Definition.Structures.UI;
 
 namespace CALVAREN.Internal.Implementation.UI
 {
-    internal class UiField : IUiSelectableField
+    internal class UiField : IUiField
     {
         private bool _selected;
 

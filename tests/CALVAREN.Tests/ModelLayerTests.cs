@@ -1,0 +1,132 @@
+using System.Collections.Generic;
+using System.Linq;
+using CALVAREN.Common;
+using CALVAREN.Common.CommonStructures;
+using CALVAREN.Common.Interface;
+using CALVAREN.Definition;
+using CALVAREN.Definition.Structures;
+using CALVAREN.Definition.Structures.UI;
+using CALVAREN.Reader;
+using CALVAREN.Writer;
+using Xunit;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>
+    /// The model layer as the load and generate jobs use it: definitions, the template writer,
+    /// the Excel and CSV readers with their validations, and the field templates. The ERP database
+    /// holds supplier 10001 (attribute A5, SUPPLIER) and no other supplier.
+    /// </summary>
+    [Collection("ErpDatabase")]
+    public class ModelLayerTests
+    {
+        public ModelLayerTests(ErpDatabaseFixture database)
+        {
+            Factory.CreateObject<IContextHandler>().RefreshContext();
+            SettingsManager.SyncSettings();
+        }
+
+        private static IUiMasterFile SupplierUi()
+        {
+            var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Supplier");
+            ui.Fields.ForEach(f => f.IsSelected = true);
+            return ui;
+        }
+
+        private static void SetRow(OfficeOpenXml.ExcelWorksheet sheet, int row, IDictionary<string, string> values)
+        {
+            for (var column = 2; column <= sheet.Dimension.End.Column; column++)
+            {
+                if (sheet.Cells[3, column].Value is string name && values.TryGetValue(name, out var value))
+                {
+                    sheet.Cells[row, column].Value = value;
+                }
+            }
+        }
+
+        [Fact]
+        public void AWorkbookFromTheTemplateWriterReadsBackAsUpdateAndInsertsAndFlagsAnInsertWithoutItsMandatoryName()
+        {
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");
+            byte[] workbook;
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(), definition, null, false, false, null))
+            {
+                var sheet = package.Workbook.Worksheets[definition.DisplayName];
+                SetRow(sheet, 5, new Dictionary<string, string> { ["SupplierID"] = "10001", ["ShortName"] = "FIRST2" });
+                SetRow(sheet, 6, new Dictionary<string, string> { ["SupplierID"] = "20001", ["SupplierName"] = "New supplier", ["SupplierGroupID"] = "S1" });
+                SetRow(sheet, 7, new Dictionary<string, string> { ["SupplierID"] = "20002", ["SupplierGroupID"] = "S1" });
+                workbook = package.GetAsByteArray();
+            }
+
+            var reader = Factory.CreateObject<IExcelReader>();
+            Assert.Equal("Supplier", reader.ReadControlValues(workbook).MasterFile);
+            var masterFiles = reader.Read(workbook).ToDictionary(m => m.GetFieldValue("SupplierID"));
+
+            Assert.Equal(new[] { "10001", "20001", "20002" }, masterFiles.Keys.OrderBy(k => k));
+            Assert.Equal(Operation.Update, masterFiles["10001"].Operation);
+            Assert.False(masterFiles["10001"].HasError);
+            Assert.Equal("FIRST2", masterFiles["10001"].GetFieldValue("ShortName"));
+            Assert.Equal(Operation.Insert, masterFiles["20001"].Operation);
+            Assert.False(masterFiles["20001"].HasError);
+            Assert.True(masterFiles["20002"].HasError);
+        }
+
+        [Fact]
+        public void ACsvSetAttachesAddressesToTheirSupplierAndFlagsAnInsertWithoutItsMandatoryName()
+        {
+            var files = new[]
+            {
+                new KeyValuePair<string, string>("Supplier_A5.csv",
+                    "SupplierID,SupplierName,ShortName,SupplierGroupID\n20003,Third supplier,THIRD,S1\n20004,,FOURTH,S1"),
+                new KeyValuePair<string, string>("Supplier_Address.csv",
+                    "RelatedId,AddressType,SequenceNo,Address\n20003,1,1,Main street 1"),
+            };
+
+            var masterFiles = Factory.CreateObject<ICsvReader>().Read(files).ToDictionary(m => m.GetFieldValue("SupplierID"));
+
+            Assert.False(masterFiles["20003"].HasError);
+            var address = Assert.Single(masterFiles["20003"].RelatedMasterFiles);
+            Assert.Equal("Main street 1", address.GetFieldValue("Address"));
+            Assert.Same(masterFiles["20003"], address.ParentMasterFile);
+            Assert.True(masterFiles["20004"].HasError);
+            Assert.Empty(masterFiles["20004"].RelatedMasterFiles);
+        }
+
+        [Fact]
+        public void ACsvSetWithAnAddressButNoGeneralAddressIsFlagged()
+        {
+            var files = new[]
+            {
+                new KeyValuePair<string, string>("Supplier_A5.csv",
+                    "SupplierID,SupplierName,ShortName,SupplierGroupID\n20005,Fifth supplier,FIFTH,S1"),
+                new KeyValuePair<string, string>("Supplier_Address.csv",
+                    "RelatedId,AddressType,SequenceNo,Address\n20005,2,1,Side street 2"),
+            };
+
+            var masterFile = Assert.Single(Factory.CreateObject<ICsvReader>().Read(files));
+
+            Assert.True(masterFile.HasError);
+        }
+
+        [Fact]
+        public void AFieldTemplateSavesTheSelectedFieldsAndFiltersAndLoadsThemBack()
+        {
+            var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Supplier");
+            ui.Fields.ForEach(f => f.IsSelected = f.FieldName == "ShortName");
+            var filter = new Filter { MasterFileName = "Supplier", FieldName = "SupplierID", Operator = SqlOperator.Like, Value = "100%" };
+
+            var template = Factory.CreateObject<ITemplate>();
+            var loaded = template.LoadTemplate(template.GetTemplate(ui, new[] { filter }));
+
+            Assert.Equal("Supplier", loaded.MasterFile);
+            var sheet = loaded.Sheets.First();
+            Assert.Equal("Supplier", sheet.Name);
+            Assert.True(sheet.Fields.Single(f => f.FieldName == "ShortName").Selected);
+            Assert.True(sheet.Fields.Single(f => f.FieldName == "SupplierID").Selected);
+            Assert.False(sheet.Fields.Single(f => f.FieldName == "HeadOffice").Selected);
+            var loadedFilter = Assert.Single(loaded.Filters);
+            Assert.Equal(SqlOperator.Like, loadedFilter.Operator);
+            Assert.Equal("100%", loadedFilter.Value);
+        }
+    }
+}
