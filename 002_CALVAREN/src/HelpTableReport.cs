@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 
-using Agresso.Interface.Common;
 using Agresso.Interface.CommonExtension;
 using Agresso.Interface.Fundamentals;
 using Agresso.Interface.Fundamentals.Reporting;

@@ -239,3 +239,40 @@ namespace Agresso.Interface.Fundamentals.Reporting
         }
     }
 }
+
+namespace Agresso.Server.Foundation
+{
+    /// <summary>The ERP's own licence: the customer it is licensed to.</summary>
+    public sealed class ActiveLicense
+    {
+        public string CustomerName { get; set; }
+    }
+
+    public interface IApplicationInfoService
+    {
+        ActiveLicense GetActiveLicense();
+    }
+
+    /// <summary>The customer name comes from the setting ERP_CUSTOMER, as the ERP's installation records it.</summary>
+    internal sealed class ApplicationInfoService : IApplicationInfoService
+    {
+        public ActiveLicense GetActiveLicense() => new ActiveLicense { CustomerName = ErpSettings.Get("ERP_CUSTOMER", string.Empty) };
+    }
+}
+
+namespace Agresso.Types
+{
+    public static partial class ValueUtil
+    {
+        public static byte[] ConvertStreamToByteArray(Stream stream)
+        {
+            if (stream is MemoryStream memory)
+                return memory.ToArray();
+            using (var copy = new MemoryStream())
+            {
+                stream.CopyTo(copy);
+                return copy.ToArray();
+            }
+        }
+    }
+}

@@ -2,19 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using ACT.Common.Data;
-using ACT.Common.Forms;
-using ACT.Common.Forms.FormController;
-using ACT.Common.Forms.FormExtension;
-using ACT.Common.Forms.FormExtension.FormDecoration;
-using ACT.Common.Forms.FormExtension.FormStatus;
-using ACT.Common.Forms.FormView.ViewData;
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
-using ACT.Common.Annotations;
 using Agresso.Interface.TopGenExtension;
-using Agresso.Interface.TopGenExtension.Data;
-using Agresso.Interface.TopGenExtension.ErrorHandling;
-using Agresso.Interface.TopGenExtension.Utils;
 
 namespace CALVAREN.ACT.Screen.Settings
 {

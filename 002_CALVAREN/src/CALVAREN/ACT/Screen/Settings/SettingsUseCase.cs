@@ -1,8 +1,5 @@
-using Agresso.Interface.CommonExtension.templates;
 using Agresso.Interface.TopGenExtension;
 using Agresso.Interface.TopGenExtension.UseCase;
-using Agresso.Interface.TopGenExtension.Utils;
-using Agresso.Interface.TopGenExtension.Data;
 using Agresso.Interface.CommonExtension.Data;
 
 namespace CALVAREN.ACT.Screen.Settings
