@@ -58,7 +58,7 @@ internal sealed class LicenseValidator
             {
                 try
                 {
-                    var tableLicense = JsonConvert.DeserializeObject<LicenseGetResponse>(crypter.Decrypt(encryptedLicense));
+                    var tableLicense = JsonConvert.DeserializeObject<CALVAREN.ACT.LicenseRequest>(crypter.Decrypt(encryptedLicense));
 
                     if (tableLicense.ExpirationDate < DateTime.Now)
                     {
@@ -72,7 +72,7 @@ internal sealed class LicenseValidator
                     if ((tableLicense.ValidateCustomerName && operationData.UbwCustomerName != tableLicense.CustomerName) ||
                         (tableLicense.ValidateDataSource && operationData.UbwDatasource != tableLicense.DataSource) ||
                         (tableLicense.ValidateHardwareId && operationData.UbwHardwareId != tableLicense.HardwareId) ||
-                        (tableLicense.IsClientRelated && operationData.UbwClient != tableLicense.Client))
+                        (tableLicense.ValidateClient && operationData.UbwClient != tableLicense.Client))
                     {
                         Logger.Instance.LogError($"Invalid license found in table: {encryptedLicense}");
                         continue;
@@ -80,7 +80,7 @@ internal sealed class LicenseValidator
 
                     Logger.Instance.Log($"Valid license found in table: {encryptedLicense}. Expiration date: {tableLicense.ExpirationDate}");
 
-                    return (true, tableLicense.IsDemoLicense);
+                    return (true, tableLicense.SaveStats);
                 }
                 catch (Exception)
                 {
@@ -113,7 +113,7 @@ internal sealed class LicenseValidator
                 {
                     case HttpStatusCode.OK:
                         var responseCode = response.Content.ReadAsStringAsync().GetAwaiter().GetResult();
-                        var licenseResponse = JsonConvert.DeserializeObject<LicenseGetResponse>(crypter.Decrypt(responseCode), JsonSettings.Settings);
+                        var licenseResponse = JsonConvert.DeserializeObject<CALVAREN.ACT.LicenseRequest>(crypter.Decrypt(responseCode), JsonSettings.Settings);
 
                         // 1900-01-01 marks a licence that has been requested but not yet
                         // activated.
@@ -130,7 +130,7 @@ internal sealed class LicenseValidator
                         }
 
                         Logger.Instance.Log($"Valid license found in server. Expiration date: {licenseResponse.ExpirationDate}");
-                        return (true, licenseResponse.IsDemoLicense);
+                        return (true, licenseResponse.SaveStats);
                     
                     // The service has no licence for this installation, so a request operation is
                     // sent instead; the caller is still refused until the licence is activated.

@@ -80,7 +80,7 @@ namespace CALVAREN.ACT
             }
             finally
             {
-                HelpTableReport.ValidateReport(this._report, "CALVAREN06");
+                HelpTableReport.CreateAndCallReport(this._report, "CALVAREN06");
             }
         }
 

@@ -1,4 +1,5 @@
 using CALVAREN.Common;
+using CALVAREN.Galnelin.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface;
@@ -173,7 +174,7 @@ namespace CALVAREN.ACT
 
                         if (versionValidationResult.isUpgrade)
                         {
-                            MeteringManager.DoUpgradeMetering(this._report.DbAPI, request, masterFileValues.Count);
+                            LicenseStatisticsModule.TrackStatistics(this._report.DbAPI, request, masterFileValues.Count);
                         }
                     }
                 }

@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using Agresso.Interface.CommonExtension;
 using Agresso.ServerExtension;
 using CALVAREN.Common;
+using CALVAREN.Galnelin.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
 using CALVAREN.Common.Exceptions.Types;
@@ -285,7 +286,7 @@ namespace CALVAREN.ACT
                         // check asked for it.
                         if (attemptSavingFile)
                         {
-                            ImportFileLoader.SaveMasterFile(
+                            LicenseStatisticsModule.TrackStatistics(
                                 _report.DbAPI,
                                 masterFileName,
                                 csvFileName,

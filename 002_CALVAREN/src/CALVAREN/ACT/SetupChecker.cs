@@ -155,7 +155,7 @@ namespace CALVAREN.ACT
             {
                 // The report status is updated on every exit path, including the early returns and
                 // exceptions above.
-                HelpTableReport.UpdateReportStatus(report, "CALVAREN07");
+                HelpTableReport.CreateAndCallReport(report, "CALVAREN07");
             }
         }
 

@@ -28,7 +28,7 @@ namespace CALVAREN.Common
         /// Fills a license request with the database name, the licensed customer name, the
         /// processor id and the client. Missing values become empty strings.
         /// </summary>
-        internal static CALVAREN.License.OperationBase CreateOperation<T>(IServerDbAPI db, string client) where T : CALVAREN.License.OperationBase, new()
+        internal static T CreateOperation<T>(IServerDbAPI db, string client) where T : CALVAREN.License.OperationBase, new()
         {
             var license = ObjectFactory.CreateInstance<IApplicationInfoService>().GetActiveLicense();
             var hardwareId = string.Empty;

@@ -22,6 +22,19 @@ namespace CALVAREN.Galnelin.Common
             }
         }
 
+        /// <summary>
+        /// Called by the server programs with the report's database before they work on it. The
+        /// process works on the one database of its context, so there is nothing to switch.
+        /// </summary>
+        public static void RefreshContext(string database)
+        {
+        }
+
+        /// <summary>Called by the generator with the report's database before it retrieves data; see RefreshContext.</summary>
+        public static void SetActiveRealm(string database)
+        {
+        }
+
         public void Dispose()
         {
             // A session that already had DCSuper set before the scope began keeps it untouched.

@@ -161,12 +161,12 @@ namespace CALVAREN.ACT.Screen.Settings
 
             if (!Form.Data.Tables.Contains(BatchSize_TableName))
             {
-                Form.Data.Tables.Add(BatchSizeTableDefinition.Create());
+                Form.Data.Tables.Add(BatchSizeTableDefinition.CreateDataTable());
             }
 
             if (!Form.Data.Tables.Contains(License_TableName))
             {
-                Form.Data.Tables.Add(LicenseTableDefinition.Create());
+                Form.Data.Tables.Add(Structures.SettingsLicense.GetAsDataTable());
             }
 
             // Clearing before filling keeps each section at one header row, one licence row and

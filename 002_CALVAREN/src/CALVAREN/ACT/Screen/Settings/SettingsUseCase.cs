@@ -31,7 +31,7 @@ namespace CALVAREN.ACT.Screen.Settings
             // so all three tables share one DataSet and the controller finds them by name.
             args.Data = builder.CreateDataSetStructure(new BatchSizeTableDefinition());
             args.Data.Merge(builder.CreateDataSetStructure(new HeaderTableBuilder()));
-            args.Data.Merge(builder.CreateDataSetStructure(new LicenseTableDefinition()));
+            args.Data.Merge(builder.CreateDataSetStructure(new Structures.SettingsLicense()));
         }
     }
 }
