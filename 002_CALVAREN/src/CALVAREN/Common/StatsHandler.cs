@@ -32,7 +32,7 @@ namespace CALVAREN.Common
             statsLoadOperation.Masterfile = masterFile;
             statsLoadOperation.UserId = Agresso.Foundation.AppContext.Session.UserId;
             statsLoadOperation.Client = Agresso.Foundation.AppContext.Session.Client;
-            statsLoadOperation.ContinueOnError = SettingsHandler.Settings.ContinueOnError;
+            statsLoadOperation.ContinueOnError = SettingsManager.GetSettings().ContinueOnError;
             statsLoadOperation.ExcelRecords = excelRecords;
             statsLoadOperation.FileSize = fileSize;
             statsLoadOperation.FileName = fileName;

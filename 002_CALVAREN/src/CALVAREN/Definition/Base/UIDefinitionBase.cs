@@ -111,7 +111,7 @@ namespace CALVAREN.Definition.Base
                     case "{MAXDATE}":
                         // MAXDATE is 2099-12-31 in the configured day/month order, e.g.
                         // "12/31/2099" for USA and "31/12/2099" otherwise.
-                        if (SettingsHandler.Settings.DateFormat == Settings.DateFormat.USA)
+                        if (SettingsManager.GetSettings().DateFormat == Settings.DateFormat.USA)
                             return "12/31/2099";
                         return "31/12/2099";
 
@@ -121,7 +121,7 @@ namespace CALVAREN.Definition.Base
                         return "01/01/1900";
 
                     case "{TODAY}":
-                        if (SettingsHandler.Settings.DateFormat == Settings.DateFormat.USA)
+                        if (SettingsManager.GetSettings().DateFormat == Settings.DateFormat.USA)
                             return $"{DateTime.Today.Month:00}/{DateTime.Today.Day:00}/{DateTime.Today.Year:0000}";
                         return $"{DateTime.Today.Day:00}/{DateTime.Today.Month:00}/{DateTime.Today.Year:0000}";
                     default:

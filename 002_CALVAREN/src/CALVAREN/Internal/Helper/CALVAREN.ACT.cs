@@ -10,7 +10,7 @@ namespace CALVAREN.Internal.Helper
 
             if (formatType == typeof(System.Globalization.DateTimeFormatInfo))
             {
-                if (Common.Settings.SettingsHandler.Settings.DateFormat != 0)
+                if (SettingsManager.GetSettings().DateFormat != 0)
                 {
                     // Any non-zero DateFormat setting selects US month-day-year; only zero gives
                     // Spanish day-month-year.

@@ -75,7 +75,7 @@ namespace CALVAREN.Reader.Reader.Csv
 
                 if (cells.Count != TotalColumns)
                 {
-                    if (!SettingsHandler.Settings.AllowEmptyCsvFields)
+                    if (!SettingsManager.GetSettings().AllowEmptyCsvFields)
                     {
                         throw new PopupException(string.Format("Line {0} has {1} fields and it should have {2}. ", row, cells.Count, TotalColumns) +
                                                  "The same number of fields as the header row");

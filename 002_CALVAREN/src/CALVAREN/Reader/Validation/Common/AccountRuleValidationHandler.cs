@@ -47,7 +47,7 @@ namespace CALVAREN.Reader.Validation.Common
         internal void ValidateTransactionAccountRules(IRelatedMasterFile[] masterFiles)
         {
             // Either skip setting turns off the whole account rule check.
-            if(SettingsHandler.Settings.SkipAccRuleValidation || SettingsHandler.Settings.SkipAttributeValidation) return;
+            if(SettingsManager.GetSettings().SkipAccRuleValidation || SettingsManager.GetSettings().SkipAttributeValidation) return;
 
             var accountsDictionary = service.GetAccountRulesDefinitions(CurrentContext.Session.Client);
 
@@ -91,7 +91,7 @@ namespace CALVAREN.Reader.Validation.Common
         /// </summary>
         internal void ValidateAmendmentAccountRules(IEnumerable<IRelatedMasterFile> masterFiles)
         {
-            if (SettingsHandler.Settings.SkipAccRuleValidation || SettingsHandler.Settings.SkipAttributeValidation) return;
+            if (SettingsManager.GetSettings().SkipAccRuleValidation || SettingsManager.GetSettings().SkipAttributeValidation) return;
 
             var accountsDictionary = service.GetAccountRulesDefinitions(CurrentContext.Session.Client);
 

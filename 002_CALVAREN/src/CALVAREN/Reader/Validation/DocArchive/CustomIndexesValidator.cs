@@ -105,7 +105,7 @@ namespace CALVAREN.Reader.Validation.DocArchive
                             // Indexes without an attribute, or every index when
                             // SkipAttributeValidation is set, are not checked at all, including
                             // the mandatory check.
-                            if (!string.IsNullOrEmpty(index.value.Attribute) && !SettingsHandler.Settings.SkipAttributeValidation)
+                            if (!string.IsNullOrEmpty(index.value.Attribute) && !SettingsManager.GetSettings().SkipAttributeValidation)
                             {
                                 string value_fieldValue = relatedMasterfile.GetFieldValue("CustomIndex" + (index.i + 1));
 

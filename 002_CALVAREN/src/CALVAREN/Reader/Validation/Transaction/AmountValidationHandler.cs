@@ -14,7 +14,7 @@ internal sealed class AmountValidationHandler
 {
     public static void ValidateAmounts(IRelatedMasterFile[] relatedMasters)
     {
-        if (!SettingsHandler.Settings.ValidateAmount)
+        if (!SettingsManager.GetSettings().ValidateAmount)
         {
             return;
         }

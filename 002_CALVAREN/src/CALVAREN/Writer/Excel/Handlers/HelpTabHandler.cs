@@ -322,7 +322,7 @@ namespace CALVAREN.Writer.Excel.Handlers
 
             // Fields with as many values as the setting or more get a single merged notice row
             // instead of the list, so the block stays two rows high.
-            if (totalCount < SettingsHandler.Settings.MaxHelpTabItems)
+            if (totalCount < SettingsManager.GetSettings().MaxHelpTabItems)
             {
                 currentRow++;
                 var fieldValues = currentField.Restriction.AcceptedValues.ToArray();
@@ -344,7 +344,7 @@ namespace CALVAREN.Writer.Excel.Handlers
             else
             {
                 currentRow++;
-                worksheet.Cells[currentRow, 1].Value = String.Format("Too many values. Maximum is: {0}", SettingsHandler.Settings.MaxHelpTabItems);
+                worksheet.Cells[currentRow, 1].Value = String.Format("Too many values. Maximum is: {0}", SettingsManager.GetSettings().MaxHelpTabItems);
                 var cell = worksheet.Cells[currentRow, 1, currentRow, 2];
                 cell.Merge = true;
                 cell.Style.HorizontalAlignment = OfficeOpenXml.Style.ExcelHorizontalAlignment.Center;
