@@ -514,3 +514,67 @@ namespace ACT.Common.Data
         public static IValueDescriptionList Create<T>() => new ValueDescriptionList<T>();
     }
 }
+
+namespace Agresso.Interface.TopGenExtension
+{
+    using Agresso.Interface.TopGenExtension.UseCase;
+
+    /// <summary>
+    /// Opens a TopGen screen as the ERP does: the use case builds the data set, the form gets the
+    /// sections of the screen's definition, the controller is initialised, the model is loaded and
+    /// the form is cleared (which fills it).
+    /// </summary>
+    public static class TopGenScreen
+    {
+        /// <summary>
+        /// The screen definitions of the plug-in's screens (ERP-side data): per section its path
+        /// (dialog/section), type, table and fields.
+        /// </summary>
+        public static readonly Dictionary<string, string[]> Definitions = new Dictionary<string, string[]>
+        {
+            ["TMFL01"] = new[]
+            {
+                "Header:InputGroup:dtlHeader:date_format,calvaren_operation,work_book_password,test_mode,validate_amount,continue_on_error,stop_when_trans_warning,detailed_log,skip_acc_rule_val,skip_attr_val,allow_ent_csv,max_hlptab_items",
+                "BatchSize:Grid:dtlBatchSize:name,batch_size,lock_batch_size",
+                "License:InputGroup:dtlLicense:version,lanlerio_web,support,documentation"
+            },
+            ["TMFL02"] = new[]
+            {
+                "HeaderSection:InputGroup:header_table:masterfile,attribute",
+                "FilterSection:Grid:filter_table:masterfile,field,operator,value",
+                "OptionsSection:InputGroup:options_table:protected_workbook,accepted_values",
+                "UploadTemplateDialog:Dialog::",
+                "UploadTemplateDialog/TemplateUploadSection:InputGroup:template_table:template_upload"
+            },
+            ["TMFL03"] = new[]
+            {
+                "Header:InputGroup:dtlHeader:variant,fileUpload"
+            }
+        };
+
+        public static StandInForm Open(string screenId, IProjectUseCase useCase, IProjectTopGen controller, string client)
+        {
+            var events = new UseCaseEvents();
+            useCase?.Initialize(events);
+            var form = new StandInForm(client, events.CreateStructure());
+
+            foreach (var definition in Definitions[screenId])
+            {
+                var parts = definition.Split(':');
+                var path = parts[0].Split('/');
+                var type = (SectionType)Enum.Parse(typeof(SectionType), parts[1]);
+                var section = path.Length == 1
+                    ? form.Sections.Create(path[0], type)
+                    : form.GetSection(path[0]).Sections.Create(path[1], type);
+                section.TableName = parts[2].Length == 0 ? null : parts[2];
+                foreach (var field in parts[3].Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+                    section.AddField(field);
+            }
+
+            controller.Initialize(form);
+            form.LoadModel();
+            form.Clear();
+            return form;
+        }
+    }
+}
