@@ -38,6 +38,7 @@ namespace Agresso.ServerExtension
         string ReportName { get; }
         string Client { get; }
         void StopReport(string message);
+        void SetMessage(string message);
     }
 
     public interface IServerProgram
@@ -84,6 +85,11 @@ namespace Agresso.ServerExtension
             Log.Append(text);
             _log.Write(text);
         }
+
+        /// <summary>The report's message, shown with the order once the report is done.</summary>
+        public string Message { get; private set; }
+
+        public void SetMessage(string message) => Message = message;
 
         public void StopReport(string message)
         {

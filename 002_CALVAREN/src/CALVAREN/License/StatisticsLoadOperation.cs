@@ -22,7 +22,7 @@ namespace CALVAREN.License
         /// <summary>
         /// Fixed to Load so consumers can tell this record apart from other operation statistics.
         /// </summary>
-        public override OperationType OperationType => OperationType.Load;
+        public override OperationType OperationType => OperationType.StatisticsLoad;
 
         public string FileName
         {

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using CALVAREN.Definition.Structures.UI;
+using CALVAREN.Writer.Helper;
 using PdfSharp.Drawing;
 using PdfSharp.Fonts;
 using PdfSharp.Pdf;
@@ -74,7 +75,7 @@ namespace CALVAREN.Writer.Implementation
             WriteLine(name, new XFont(PackagedFontResolver.Family, 12, XFontStyleEx.Bold), 0, 18);
             WriteRow(bold, "Field", "Table field", "Type", "Mandatory", "Description");
 
-            foreach (var field in UiFieldHelper.GetRequiredVisibleFields(fields))
+            foreach (var field in WriterHelper.GetActiveFields(fields))
             {
                 WriteRow(regular, field.DisplayName ?? field.FieldName, field.DatabaseName, field.Type,
                     field.Mandatory.ToString(), field.Description);

@@ -158,7 +158,7 @@ namespace CALVAREN.ACT.Screen.Generate
 
         private bool IsAttributeMasterFile()
         {
-            return GetSelectedMasterFile().IsDynamicAttributeMasterFile();
+            return CommonHelper.IsDynamicAttributeMasterFile(GetSelectedMasterFile());
         }
 
         /// <summary>
