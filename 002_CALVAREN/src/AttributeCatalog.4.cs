@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Linq;
 using Agresso.Foundation;
+using CALVAREN.Common;
 using CALVAREN.Service.Base.Types;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context.Structure;

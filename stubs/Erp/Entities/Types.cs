@@ -17,7 +17,7 @@ namespace Agresso.Types
     /// <summary>A counter value (sequence numbers); stored as a long.</summary>
     public class TCounter
     {
-        public static readonly TCounter ZeroCounter = new TCounter(0L);
+        public static TCounter ZeroCounter() => new TCounter(0L);
         public long Value { get; }
 
         public TCounter(object value) => Value = value == null || value is DBNull ? 0L : Convert.ToInt64(value);

@@ -21,7 +21,7 @@ using System.Linq;
 
 namespace CALVAREN.Service
 {
-    public class CALVARENService
+    public partial class CALVARENService
     {
         private readonly Lazy<AttributeCatalog> _queryService;
         private readonly Lazy<RetrieveService> _retrieveService;
@@ -30,148 +30,6 @@ namespace CALVAREN.Service
         {
             _queryService = new Lazy<AttributeCatalog>(() => new AttributeCatalog());
             _retrieveService = new Lazy<RetrieveService>(() => new RetrieveService());
-        }
-        private void CallAgressoServiceSaveUpdate(CalvarenServiceContext ctx)
-        {
-            var masterfileName = ctx.MasterFiles.First().MasterFileName;
-            switch (masterfileName)
-            {
-                case "Supplier":
-                    new SupplierParser(ctx).SaveUpdate();
-                    break;
-                case "Customer":
-                    new CustomerImportHandler(ctx).SaveUpdate();
-                    break;
-                case "Asset":
-                    new AssetMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "Product":
-                    new ProductArticleImporter(ctx).SaveUpdate();
-                    break;
-                case "Account":
-                    new AccountSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "Project":
-                    new ProjectSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "CourseEvent":
-                    new CourseEventMasterFile(ctx).SaveUpdate();
-                    break;
-                case "ExchangeRate":
-                    new ExchangeRateImport(ctx).SaveUpdate();
-                    break;
-                case "Balance":
-                    new BalanceMasterFileMapper(ctx).SaveUpdate();
-                    break;
-                case "BalanceValueReference":
-                case "RateValueReference":
-                    new RateValueReferenceHandler(ctx).SaveUpdate();
-                    break;
-                case "Rate":
-                    new RateEntityMapper(ctx).SaveUpdate();
-                    break;
-                case "Personnel":
-                    new PersonnelMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PersonnelEmployment":
-                    new EmploymentSyncMapper(ctx).SaveUpdate();
-                    break;
-                case "PersonnelWorkSchedule":
-                    new ResScheduleMapper(ctx).SaveUpdate();
-                    break;
-                case "Role":
-                    new CustomRoleService(ctx).SaveUpdate();
-                    break;
-                case "User":
-                    new UserMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "Requisition":
-                    new RequisitionSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "HourlyCost":
-                    new HourlyCostMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "CustomerFactor":
-                    new CustomerFactoringMaster(ctx).SaveUpdate();
-                    break;
-                case "SupplierFactor":
-                    new SupplierFactorSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "PersonnelCostDistribution":
-                    new PersonnelCostDistributionSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "CustomerGroup":
-                    new CustomerGroupHandler(ctx).SaveUpdate();
-                    break;
-                case "SupplierGroup":
-                    new SupplierGroupMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PositionCode":
-                    new PositionCodeMapping(ctx).SaveUpdate();
-                    break;
-                case "TrainingNeed":
-                    new TrainingReqMapping(ctx).SaveUpdate();
-                    break;
-                case "Position":
-                    new PositionMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PurchaseOrder":
-                    new PurchaseOrderBatchImport(ctx).SaveUpdate();
-                    break;
-                case "GoodsReceived":
-                    new BatchInputService(ctx).SaveUpdate();
-                    break;
-                case "SalesOrder":
-                    new SalesOrderImport(ctx).SaveUpdate();
-                    break;
-                case "PaymentDispatch":
-                    new PaytransferSync(ctx).SaveUpdate();
-                    break;
-                case "WorkOrder":
-                    new CustomWorkOrderHandler(ctx).SaveUpdate();
-                    break;
-                case "PostingAr":
-                case "PostingAp":
-                case "PostingGl":
-                    new AcrBatchInputService(ctx).SaveUpdate();
-                    break;
-                case "PaymentAndDeduction":
-                    new PdRegisterService(ctx).SaveUpdate();
-                    break;
-                case "Attribute":
-                    new AttributeSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "PurchaseOrderAmendment":
-                    new PurchaseOrderHeaderHandler(ctx).SaveUpdate();
-                    break;
-                case "PayScale":
-                    new PayScaleHeaderRelations(ctx).SaveUpdate();
-                    break;
-                case "WorkSchedule":
-                    new WorkScheduleHeaderParser(ctx).SaveUpdate();
-                    break;
-                case "Course":
-                    new CourseMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "TransactionDocumentArchive":
-                    new TransactionDocumentArchiveMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PersonnelRate":
-                    new RateMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "Applicant":
-                    new ApplicantMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "StockEntry":
-                    new AlgBatchInputProcessor(ctx).SaveUpdate();
-                    break;
-                case "StockWithdrawal":
-                    new BatchInputService2(ctx).SaveUpdate();
-                    break;
-                default:
-                    ctx.AddError(new Exception("Invalid MasterFile"));
-                    break;
-            }
         }
         internal AttributeCatalog QueryService => _queryService.Value;
         internal RetrieveService RetrieveService => _retrieveService.Value;
@@ -314,31 +172,6 @@ namespace CALVAREN.Service
             {
                 InstalledAgressoVersion = Helper.GetInstalledAgressoVersion(),
                 DataBaseProvider = (int)DatabaseContext.Current.Info.Provider
-            };
-        }
-        public SaveUpdateResult SaveUpdate(List<IMasterFile> masterfiles)
-        {
-            return CallMasterFileService(masterfiles);
-        }
-
-        private SaveUpdateResult CallMasterFileService(List<IMasterFile> masterfiles)
-        {
-            var ctx = new CalvarenServiceContext();
-            foreach (var masterfile in masterfiles)
-                ctx.MasterFiles.Add(masterfile);
-            try
-            {
-                CallAgressoServiceSaveUpdate(ctx);
-            }
-            catch (Exception e)
-            {
-                ctx.AddError(e);
-            }
-            return new SaveUpdateResult
-            {
-                Errors = ctx.GetErrors(),
-                Messages = ctx.GetMessages(),
-                MasterFilesIds = ctx.SavedInformation
             };
         }
 
