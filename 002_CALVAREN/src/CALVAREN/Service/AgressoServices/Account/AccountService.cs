@@ -17,6 +17,8 @@ namespace CALVAREN.Service.AgressoServices.Account
 	/// </summary>
 	internal sealed class AccountService : BaseMasterFileService<IAccount, AccountEntity>
 	{
+		internal AccountService(CalvarenServiceContext ctx) : base(ctx) { }
+
 	    protected internal override FlexiFieldService<IAccount, AccountEntity> FlexiFieldService => new FlexiFieldService<IAccount, AccountEntity>(Ctx, CalvarenDataCarrier);
 
         protected internal override IRelationService RelationService => new AccountRelationService(Ctx);

@@ -18,6 +18,8 @@ namespace CALVAREN.Service.AgressoServices.Applicant
     /// </summary>
     internal sealed class ApplicantService : BaseMasterFileService<IApplicant, ApplicantEntity>
     {
+        internal ApplicantService(CalvarenServiceContext ctx) : base(ctx) { }
+
         protected internal override FlexiFieldService<IApplicant, ApplicantEntity> FlexiFieldService => new FlexiFieldService<IApplicant, ApplicantEntity>(Ctx, CalvarenDataCarrier);
         protected internal override AddressService AddressService => new AddressService(Ctx, CalvarenDataCarrier, null);
         protected internal override IRelationService RelationService => new RelationService(Ctx, CalvarenDataCarrier);

@@ -16,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Asset
   /// </summary>
   internal sealed class AssetBookService : BaseMultipleRelationService<IAsset, AssetBookEntity>
   {
+      internal AssetBookService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
     protected override string RelatedMasterFileName => "Book";
     
 

@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Asset
   /// </summary>
   internal class AssetRelationService : BaseMultipleRelationService<IAsset, AssetRelvalueEntity>
   {
+      internal AssetRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
     protected override string RelatedMasterFileName => "_Relation";
 
     protected override void BeforeEntityAction(AssetRelvalueEntity aRelationEntity)

@@ -21,6 +21,8 @@ namespace CALVAREN.Service.AgressoServices.Asset
     /// </summary>
     internal sealed class AssetService : BaseMasterFileService<IAssetMasterFile, AssetEntity>
     {
+        internal AssetService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         private AssetBookService AssetBookService => new AssetBookService(Ctx, CalvarenDataCarrier);
         private IAssetRelationValue assetRelationValue => Agresso.Foundation.ObjectFactory.CreateInstance<IAssetRelationValue>();
 

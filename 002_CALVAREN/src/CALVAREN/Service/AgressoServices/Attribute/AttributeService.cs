@@ -16,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Attribute
 {
     internal sealed class AttributeService : BaseMasterFileService<ICustomAttribute, AttributeValueMasterFileEntity>
     {
+        internal AttributeService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Each access creates a new service instance.
         /// </summary>

@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Balance
     /// </summary>
     internal sealed class BalanceService : BaseMasterFileService<IBalance, BalanceEntity>
     {
+        internal BalanceService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         protected override bool HasAutoNumbering => false;
 
         protected internal override EntityQuery GetSelectQuery()

@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.BalanceRateValue
     /// </summary>
     internal sealed class BalanceRateValueService : BaseMasterFileService<IValuedef, ValuedefEntity>
     {
+        internal BalanceRateValueService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         private bool _isRateValueRef;
 
         protected override bool HasAutoNumbering => false;

@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Course
     /// <seealso cref="BaseMultipleRelationService{TUseCase,TEntity}" />
     internal sealed class CourseCompetenceService : BaseMultipleRelationService<ICourse, CourseCompetenceEntity>
     {
+        internal CourseCompetenceService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         /// <inheritdoc />
         protected override string RelatedMasterFileName => "Competence";
 

@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Course
     /// <seealso cref="BaseMultipleRelationService{TUseCase,TEntity}" />
     internal sealed class CourseInformationService : BaseMultipleRelationService<ICourse, OutlineInfoEntity>
     {
+        internal CourseInformationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         /// <inheritdoc />
         protected override string RelatedMasterFileName => "Information";
 

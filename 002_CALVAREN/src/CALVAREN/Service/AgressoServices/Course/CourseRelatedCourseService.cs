@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.Course
     /// </summary>
     internal sealed class CourseRelatedCourseService : BaseMultipleRelationService<ICourse, DE_RelatedCourseEntity>
     {
+        internal CourseRelatedCourseService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "RelatedCourse";
 
         protected override TempTableQuery GetFilterQuery(IRelatedMasterFile relatedMasterFile)

@@ -18,6 +18,8 @@ namespace CALVAREN.Service.AgressoServices.Course;
 /// </summary>
 internal sealed class CourseService : BaseMasterFileService<ICourse, CourseEntity>
 {
+    internal CourseService(CalvarenServiceContext ctx) : base(ctx) { }
+
 	/// <summary>
 	/// Numeric operator code passed to the select filter on "course", paired with the value from
 	/// GetIdFilter.

@@ -9,6 +9,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent;
 /// </summary>
 internal sealed class CourseEventInformationService : BaseMultipleRelationService<ICourseEvent, OutlineInfoEntity>
 {
+    internal CourseEventInformationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 	/// <summary>
 	/// Numeric operator code used for every equality comparison in the filter.
 	/// </summary>

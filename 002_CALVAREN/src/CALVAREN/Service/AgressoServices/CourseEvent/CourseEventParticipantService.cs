@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 	/// <seealso cref="CALVAREN.Service.AgressoServices.Base.BaseMultipleRelationService{Agresso.Interface.HRMS.Training.ICourseEvent, Agresso.Interface.HRMS.Training.CourseParticipantEntity}" />
 	internal sealed class CourseEventParticipantService : BaseMultipleRelationService<ICourseEvent, CourseParticipantEntity>
 	{
+		internal CourseEventParticipantService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 		protected override void BeforeEntityAction(CourseParticipantEntity entity)
 		{
 		}

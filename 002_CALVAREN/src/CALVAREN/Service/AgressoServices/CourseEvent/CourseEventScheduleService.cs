@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 	/// <seealso cref="CALVAREN.Service.AgressoServices.Base.BaseMultipleRelationService{Agresso.Interface.HRMS.Training.ICourseEvent, Agresso.Interface.HRMS.Training.CourseScheduleEntity}" />
 	internal sealed class CourseEventScheduleService : BaseMultipleRelationService<ICourseEvent, CourseScheduleEntity>
 	{
+		internal CourseEventScheduleService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 		protected override string RelatedMasterFileName => "Schedule";
 
 		protected override TempTableQuery GetFilterQuery(IRelatedMasterFile relatedMasterFile)

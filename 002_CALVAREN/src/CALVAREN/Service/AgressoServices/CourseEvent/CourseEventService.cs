@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 	/// <seealso cref="CALVAREN.Service.AgressoServices.Base.BaseMasterFileService{Agresso.Interface.HRMS.Training.ICourseEvent, Agresso.Interface.HRMS.Training.CourseEventEntity}" />
 	internal sealed class CourseEventService : BaseMasterFileService<ICourseEvent, CourseEventEntity>
 	{
+		internal CourseEventService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
 		/// <summary>
 		/// Each access builds a new service instance, so no state carries over between calls.
 		/// </summary>

@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
     /// </summary>
     internal sealed class CourseEventWaitService : BaseMultipleRelationService<ICourseEvent, CourseParticipantEntity>
     {
+        internal CourseEventWaitService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override void BeforeEntityAction(CourseParticipantEntity courseParticipant)
         {
         }

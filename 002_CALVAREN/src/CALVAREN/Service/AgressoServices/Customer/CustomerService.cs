@@ -19,6 +19,8 @@ namespace CALVAREN.Service.AgressoServices.Customer
 {
     internal sealed class CustomerService : BaseMasterFileService<ICustomer, CustomerEntity>
     {
+        internal CustomerService(CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
         private bool? _autoNumberManualAllowed;
         private string _headOffice;

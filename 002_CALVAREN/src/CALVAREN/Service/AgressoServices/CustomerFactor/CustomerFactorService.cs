@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.CustomerFactor
     /// </summary>
     internal sealed class CustomerFactorService : BaseMasterFileService<ICustomerFactoring, CustomerFactoringEntity>
     {
+        internal CustomerFactorService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
 
         protected internal override FlexiFieldService<ICustomerFactoring, CustomerFactoringEntity> FlexiFieldService =>

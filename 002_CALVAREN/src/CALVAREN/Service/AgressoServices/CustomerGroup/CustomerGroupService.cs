@@ -62,6 +62,8 @@ namespace CALVAREN.Service.AgressoServices.CustomerGroup
 
     internal sealed class CustomerGroupService : BaseMasterFileService<ICustomerGroup, CustomerGroupEntity>
     {
+        internal CustomerGroupService(CalvarenServiceContext ctx) : base(ctx) { }
+
         #region FlexiField service and Document archive service
 
         /// <summary>

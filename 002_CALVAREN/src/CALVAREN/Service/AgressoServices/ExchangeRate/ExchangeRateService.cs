@@ -62,6 +62,8 @@ namespace CALVAREN.Service.AgressoServices.ExchangeRate
     #endregion
     internal sealed class ExchangeRateService : BaseMasterFileService<ICustomExchangeRateService, ExchangeRateEntity>
     {
+        internal ExchangeRateService(CalvarenServiceContext ctx) : base(ctx) { }
+
         #region Agresso Definition
         /// <summary>
         /// Set in BeforeStartParsing from the exchange-rate client; queries and mappings rely on it

@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.PayScale
 {
     internal sealed class PayScaleAlternativeService : BaseMultipleRelationService<IPayScale, WageRuleEntity>
     {
+        internal PayScaleAlternativeService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Alternative"; }

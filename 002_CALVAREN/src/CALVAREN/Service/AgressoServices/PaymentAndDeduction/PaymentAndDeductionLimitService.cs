@@ -8,6 +8,8 @@ namespace CALVAREN.Service.AgressoServices.PaymentAndDeduction
 {
     internal sealed class PaymentAndDeductionLimitService : BaseMultipleRelationService<IPDRegister, PDRegisterLimitEntity>
     {
+        internal PaymentAndDeductionLimitService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Limit"; }

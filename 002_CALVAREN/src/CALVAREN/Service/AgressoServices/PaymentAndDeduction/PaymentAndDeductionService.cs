@@ -176,6 +176,8 @@ namespace CALVAREN.Service.AgressoServices.PaymentAndDeduction
     internal sealed class PaymentAndDeductionTransferFromService :
         BaseMultipleRelationService<IPDRegister, PdrelEntity>
     {
+        internal PaymentAndDeductionTransferFromService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "TransferFrom";
 
         /// <summary>
@@ -207,6 +209,8 @@ namespace CALVAREN.Service.AgressoServices.PaymentAndDeduction
     internal sealed class PaymentAndDeductionTransferToService :
         BaseMultipleRelationService<IPDRegister, PdrelEntity>
     {
+        internal PaymentAndDeductionTransferToService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "TransferTo";
 
         /// <summary>

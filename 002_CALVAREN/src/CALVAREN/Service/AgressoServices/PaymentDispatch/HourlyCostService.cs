@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.PaymentDispatch
     /// </summary>
     internal sealed class HourlyCostService : BaseMasterFileService<ICostRates, CostRatesEntity>
     {
+        internal HourlyCostService(CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Off because the key is made up entirely of fields from the import.
         /// </summary>

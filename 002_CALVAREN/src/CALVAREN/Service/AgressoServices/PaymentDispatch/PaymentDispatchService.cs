@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.PaymentDispatch
     internal sealed class
         PaymentDispatchService : BaseMasterFileService<IPaytransfer, PaytransferEntity>
     {
+        internal PaymentDispatchService(CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Off because both the resource id and the sequence number come from the import.
         /// </summary>

@@ -16,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Personnel
     /// </summary>
     internal sealed class PersonnelContactService : BaseMultipleRelationService<IRelatives, RelativesEntity>
     {
+        internal PersonnelContactService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Properties and variables
 
         /// <summary>

@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.Personnel
 	/// </summary>
 	internal sealed partial class PersonnelRelationService : BaseMultipleRelationService<IPersonnel, ResourceRelValueEntity>
 	{
+		internal PersonnelRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 		#region Properties and Variables
 
 		/// <summary>

@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.PersonnelEmployment
     /*DocUid="360722df-f9d8-4749-905f-98bf3b366932"*/
     internal sealed partial class PersonnelEmploymentRelationService : BaseMultipleRelationService<IEmployment, EmploymentRelValueEntity>
     {
+        internal PersonnelEmploymentRelationService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "_Relation";
 
         protected override TempTableQuery GetFilterQuery(IRelatedMasterFile relatedMasterFile)

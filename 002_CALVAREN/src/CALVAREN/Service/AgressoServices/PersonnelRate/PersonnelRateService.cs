@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.PersonnelRate
 {
   internal sealed class PersonnelRateService : BaseMasterFileService<IRate, RateEntity>
   {
+      internal PersonnelRateService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
     /// <summary>
     /// Rate keys come from the import file and are not generated.
     /// </summary>

@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.PersonnelWorkSchedule
     /// </summary>
     internal class PersonnelWorkScheduleService : BaseMasterFileService<IResSchedule, ResScheduleEntity>
     {
+        internal PersonnelWorkScheduleService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Performs actions before saving the work schedule entity.
         /// </summary>

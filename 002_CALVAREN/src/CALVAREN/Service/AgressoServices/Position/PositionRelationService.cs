@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.Position
     /// </summary>
     internal sealed class PositionRelationService : BaseMultipleRelationService<IPosition, EmploymentRelValueEntity>
     {
+        internal PositionRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         /// <summary>
         /// Gets the name of the related master file.
         /// </summary>

@@ -22,6 +22,8 @@ namespace CALVAREN.Service.AgressoServices.PositionCode
     /// </summary>
     internal sealed class PositionCodeService : BaseMasterFileService<IPositionCode, PositionCodeEntity>
     {
+        internal PositionCodeService(CalvarenServiceContext ctx) : base(ctx) { }
+
         protected override string AutoNumberEntityTable => "aprposcode";
 
         protected override string AutoNumberField => "post_code";

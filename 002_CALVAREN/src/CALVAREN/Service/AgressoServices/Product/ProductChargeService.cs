@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductChargeService : BaseMultipleRelationService<IProductMasterfile, ProductChargesEntity>
     {
+        internal ProductChargeService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,ProductChargesEntity>
 
         protected override string RelatedMasterFileName { get { return "Charges"; } }

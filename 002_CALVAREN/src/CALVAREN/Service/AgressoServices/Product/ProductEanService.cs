@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductEanService : BaseMultipleRelationService<IProductMasterfile, EanCodesEntity>
     {
+        internal ProductEanService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,EanCodesEntity>
 
         protected override string RelatedMasterFileName { get { return "Ean"; } }

@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductInformationService : BaseMultipleRelationService<IProductMasterfile, ArtdescrEntity>
     {
+        internal ProductInformationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,ArtdescrEntity>
 
         protected override string RelatedMasterFileName { get { return "Information"; } }

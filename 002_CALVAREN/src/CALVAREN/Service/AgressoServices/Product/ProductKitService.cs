@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductKitService : BaseMultipleRelationService<IProductMasterfile, KitComponentEntity>
     {
+        internal ProductKitService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,KitComponentEntity>
 
         protected override string RelatedMasterFileName { get { return "Kit"; } }

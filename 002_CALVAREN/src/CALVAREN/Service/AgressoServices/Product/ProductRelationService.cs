@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductRelationService : BaseMultipleRelationService<IProductMasterfile, ArticleRelValueEntity>
     {
+        internal ProductRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,ArticleRelValueEntity>
 
         protected override string RelatedMasterFileName { get { return "_Relation"; } }

@@ -16,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductSalesService : BaseMultipleRelationService<IProductMasterfile, SalesPriceEntity>
     {
+        internal ProductSalesService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Sales"; }

@@ -21,6 +21,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductService : BaseMasterFileService<IProductMasterfile, ProductEntity>
     {
+        internal ProductService(CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// These statics are shared with the relation services and are overwritten for each
         /// product. They only hold the right values while one product is handled at a time.

@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductSupplierService : BaseMultipleRelationService<IProductMasterfile, PurchasePriceEntity>
     {
+        internal ProductSupplierService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Supplier"; }

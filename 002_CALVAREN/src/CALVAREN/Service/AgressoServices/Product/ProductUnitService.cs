@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductUnitService : BaseMultipleRelationService<IProductMasterfile, UnitEntity>
     {
+        internal ProductUnitService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Unit"; }

@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectActivityService : BaseMultipleRelationService<IProject, ActivityEntity>
     {
+        internal ProjectActivityService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Activity"; }

@@ -14,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectConnectionService : BaseMultipleRelationService<IProject, ConnectEntity>
     {
+        internal ProjectConnectionService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Connection";
         protected override TempTableQuery GetFilterQuery(IRelatedMasterFile dummyRelatedMasterFile)
         {

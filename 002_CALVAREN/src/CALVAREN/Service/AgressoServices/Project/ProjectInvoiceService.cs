@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectInvoiceService : BaseSingleRelationService<IProject, InvinfoEntity>
     {
+        internal ProjectInvoiceService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Invoice";
 
         protected override TempTableQuery GetFilterQuery(IRelatedMasterFile dummyRelatedMasterFile)

@@ -9,6 +9,8 @@ namespace CALVAREN.Service.AgressoServices.Project
 {
     internal class ProjectMilestoneService : BaseMultipleRelationService<IProject, MilestoneEntity>
     {
+        internal ProjectMilestoneService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Milestone";
 
         /// <summary>

@@ -24,6 +24,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectService : BaseMasterFileService<IProject, ProjectEntity>
     {
+        internal ProjectService(CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <inheritdoc/>
         protected override string AutoNumberEntityTable => "atsproject";
 

@@ -9,6 +9,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectWorkOrderService : BaseMultipleRelationService<Agresso.Interface.PCB.Project.IProject, WorkOrderEntity>
     {
+        internal ProjectWorkOrderService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         /// <inheritdoc/>
         protected override string RelatedMasterFileName => "WorkOrder";
 

@@ -17,6 +17,8 @@ namespace CALVAREN.Service.AgressoServices.PurchaseOrderAmendment;
 
 internal sealed class PurchaseOrderAmendmentService : BaseMasterFileService<IPurchaseOrderRegistration, PurchaseOrderHeaderEntity>
 {
+    internal PurchaseOrderAmendmentService(CalvarenServiceContext ctx) : base(ctx) { }
+
     internal const string ProductsAmountSet = "ProductsAmountSet";
     private static readonly IVoucherNumberGenerator _voucherNumberGenerator = ObjectFactory.CreateInstance<IVoucherNumberGenerator>();
 

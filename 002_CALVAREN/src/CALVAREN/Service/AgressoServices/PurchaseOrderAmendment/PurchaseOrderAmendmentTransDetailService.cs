@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.PurchaseOrderAmendment
     /// </summary>
     internal sealed class PurchaseOrderAmendmentTransDetailService : BaseMultipleRelationService<IPurchaseOrderRegistration, POTransDetailViewEntity>
     {
+        internal PurchaseOrderAmendmentTransDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "PurchaseOrderAmendment_Details"; }

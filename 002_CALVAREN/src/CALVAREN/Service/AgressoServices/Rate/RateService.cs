@@ -16,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Rate
     /// </summary>
     internal sealed class RateService : BaseMasterFileService<IRate, RateEntity>
     {
+        internal RateService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         #region Protected Properties
 
         protected override bool HasAutoNumbering

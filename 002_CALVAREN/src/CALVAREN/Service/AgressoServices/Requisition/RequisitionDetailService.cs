@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.Requisition
     /// </summary>
     internal sealed class RequisitionDetailService : BaseMultipleRelationService<IRequisition, ReqdetailEntity>
     {
+        internal RequisitionDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Requisition_Details";
 
         /// <summary>

@@ -29,6 +29,8 @@ namespace CALVAREN.Service.AgressoServices.Requisition
 {
     internal sealed class RequisitionService : BaseMasterFileService<IRequisition, ReqHeaderEntity>
     {
+        internal RequisitionService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         #region ***** Fields *****
 
         internal const string ProductsAmountSet = "ProductsAmountSet";

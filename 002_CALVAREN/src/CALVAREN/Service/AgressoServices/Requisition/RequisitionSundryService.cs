@@ -9,6 +9,8 @@ namespace CALVAREN.Service.AgressoServices.Requisition
 {
     internal sealed class RequisitionSundryService : BaseMultipleRelationService<IRequisition, ReqSundryEntity>
     {
+        internal RequisitionSundryService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region ***** Protected overriden methods *****
 
         protected override string RelatedMasterFileName

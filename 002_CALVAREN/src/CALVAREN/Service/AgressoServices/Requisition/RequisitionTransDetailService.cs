@@ -23,6 +23,8 @@ namespace CALVAREN.Service.AgressoServices.Requisition
     /// </summary>
     internal sealed class RequisitionTransDetailService : BaseMultipleRelationService<IRequisition, ReqTransDetailEntity>
     {
+        internal RequisitionTransDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Requisition_Details";
 
         /// <summary>

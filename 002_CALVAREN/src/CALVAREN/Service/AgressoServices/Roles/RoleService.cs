@@ -18,6 +18,8 @@ namespace CALVAREN.Service.AgressoServices.Roles
     /// </summary>
     internal sealed class RoleService : BaseMasterFileService<ICustomRoles, RoleHeaderEntity>
     {
+        internal RoleService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Bit values in Bflag: 1, 4, 16 and 32. Each present field sets or clears its own bit and
         /// leaves the others as they were; e.g. Bflag 5 with WorkFlow false becomes 1.

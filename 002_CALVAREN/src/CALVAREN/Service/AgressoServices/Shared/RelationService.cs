@@ -30,6 +30,8 @@ namespace CALVAREN.Service.AgressoServices.Shared
     /// </summary>
     internal sealed class RelationService : BaseMultipleRelationService<IRelValue, RelValueEntity>
     {
+        internal RelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "_Relation";
 
         public override void RetrieveValues(IMasterFile masterFile)

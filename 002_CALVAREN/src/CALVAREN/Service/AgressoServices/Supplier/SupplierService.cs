@@ -17,6 +17,8 @@ namespace CALVAREN.Service.AgressoServices.Supplier
 {
     internal sealed class SupplierService : BaseMasterFileService<ISupplier, SupplierEntity>
     {
+        internal SupplierService(CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
         private string _autoId;
 

@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.SupplierFactor
 {
     internal sealed class SupplierFactorService : BaseMasterFileService<ISupplierFactoring, SupplierFactoringEntity>
     {
+        internal SupplierFactorService(CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
         protected internal override FlexiFieldService<ISupplierFactoring, SupplierFactoringEntity> FlexiFieldService => new FlexiFieldService<ISupplierFactoring, SupplierFactoringEntity>(Ctx, CalvarenDataCarrier);
 

@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.SupplierGroup
     /// </summary>
     internal sealed class SupplierGroupService : BaseMasterFileService<Agresso.Interface.Financials.CustomerSupplier.ISupplierGroup, Agresso.Interface.Financials.CustomerSupplier.SupplierGroupEntity>
     {
+        internal SupplierGroupService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Supplier client taken from the alternative clients when parsing starts; every query,
         /// mapping and archive link in this service uses it instead of the context client.

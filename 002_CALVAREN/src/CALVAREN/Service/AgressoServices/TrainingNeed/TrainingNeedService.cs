@@ -11,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.TrainingNeed
     /// </summary>
     internal sealed class TrainingNeedService : BaseMasterFileService<ITrainingReq, TrainingReqEntity>
     {
+        internal TrainingNeedService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// The CALVAREN type do not have automatic numbering.
         /// </summary>

@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.TransactionDocumentArchive
     /// </summary>
     internal sealed class TransactionDocumentArchiveService : BaseMasterFileService<IDocArchive, DocumentEntity>
     {
+        internal TransactionDocumentArchiveService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         protected internal override EntityQuery GetSelectQuery()
         {
             // Returns nothing to load or match, since this type only links archive documents and

@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.User
     /// </summary>
     internal sealed class UserRoleClientService : BaseMultipleRelationService<IUser, UserDetailEntity>
     {
+        internal UserRoleClientService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         private string _roleId;
 
         protected override string RelatedMasterFileName

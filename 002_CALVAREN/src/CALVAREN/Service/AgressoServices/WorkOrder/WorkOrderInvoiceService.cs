@@ -12,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.WorkOrder
     internal sealed class WorkOrderInvoiceService : Base.BaseSingleRelationService<ICustomWorkOrder, InvinfoEntity>
 
     {
+        internal WorkOrderInvoiceService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName { get { return "Invoice"; } }
         /// <summary>
         /// Finds the existing invoice row by client and the parent work order id.

@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.WorkOrder
 {
     internal sealed class WorkOrderService : Base.BaseMasterFileService<ICustomWorkOrder, WorkOrderEntity>
     {
+        internal WorkOrderService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         private WorkOrderInvoiceService WorkOrderInvoiceService => new WorkOrderInvoiceService(Ctx, CalvarenDataCarrier);
         protected internal override Shared.FlexiFieldService<ICustomWorkOrder, WorkOrderEntity> FlexiFieldService => new Shared.FlexiFieldService<ICustomWorkOrder, WorkOrderEntity>(Ctx, CalvarenDataCarrier);
         protected internal override Base.Interface.IRelationService RelationService => new Shared.RelationService(Ctx, CalvarenDataCarrier);

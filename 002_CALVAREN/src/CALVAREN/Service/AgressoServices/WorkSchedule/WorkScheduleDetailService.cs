@@ -13,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.WorkSchedule
 	/// </summary>
 	internal sealed class WorkScheduleDetailService : Base.BaseMultipleRelationService<IWorkSchedule, WorkScheduleEntity>
 	{
+		internal WorkScheduleDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 		protected override string RelatedMasterFileName { get { return "Detail"; } }
 
 		/// <summary>

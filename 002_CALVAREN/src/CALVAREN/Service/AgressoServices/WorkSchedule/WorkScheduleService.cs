@@ -18,6 +18,8 @@ namespace CALVAREN.Service.AgressoServices.WorkSchedule
     /// </summary>
     internal sealed class WorkScheduleService: BaseMasterFileService<IWorkSchedule, WorkScheduleHeaderEntity>
     {
+        internal WorkScheduleService(CalvarenServiceContext ctx) : base(ctx) { }
+
        protected override string AutoNumberEntityTable => "ahsworkschedule";
        protected override string AutoNumberField => "work_schedule";
        
