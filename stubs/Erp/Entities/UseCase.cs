@@ -9,6 +9,7 @@ using System.Globalization;
 using System.Linq;
 using Agresso.Meta;
 using Agresso.Types;
+using Agresso.Driver.Database;
 
 namespace Agresso.Foundation
 {
@@ -111,68 +112,57 @@ namespace Agresso.Foundation
         public virtual void SetDefaultValues(IRow row, bool newRow) { }
     }
 
-    /// <summary>Reads and writes data carrier tables in the ERP database.</summary>
+    /// <summary>Reads and writes data carrier tables in the ERP database (the current database context).</summary>
     public static class EntityStore
     {
-        /// <summary>Opens a connection to the ERP database.</summary>
-        public static Func<IDbConnection> Connect;
-
         public static void Load(DataCarrier dc, EntityQuery query)
         {
             var meta = EntityMeta.Of(query.EntityType);
             var table = dc.EnsureTable(meta.TableName, meta);
-            using (var con = Connect())
-            using (var cmd = con.CreateCommand())
+            var sql = new Sql("SELECT * FROM " + meta.TableName);
+            int n = 0;
+            foreach (var f in query.Filters)
             {
-                var where = new List<string>();
-                int n = 0;
-                foreach (var f in query.Filters)
+                sql.Append(n == 0 ? " WHERE " : " AND ");
+                List<string> items;
+                if ((f.Operator == BinOpType.In || f.Operator == BinOpType.Equal) && EntityQuery.TryParseList(f.Value, out items))
                 {
-                    List<string> items;
-                    if ((f.Operator == BinOpType.In || f.Operator == BinOpType.Equal) && EntityQuery.TryParseList(f.Value, out items))
-                    {
-                        var names = items.Select(v => AddParameter(cmd, "p" + n++, v)).ToList();
-                        where.Add(names.Count == 0 ? "1 = 0" : f.Column + " IN (" + string.Join(", ", names) + ")");
-                        continue;
-                    }
-                    var p = AddParameter(cmd, "p" + n++, ToDb(f.Value));
-                    switch (f.Operator)
-                    {
-                        case BinOpType.Like: where.Add(f.Column + " LIKE " + p); break;
-                        case BinOpType.NotEqual: where.Add(f.Column + " <> " + p); break;
-                        case BinOpType.LessThan: where.Add(f.Column + " < " + p); break;
-                        case BinOpType.LessThanOrEqual: where.Add(f.Column + " <= " + p); break;
-                        case BinOpType.GreaterThan: where.Add(f.Column + " > " + p); break;
-                        case BinOpType.GreaterThanOrEqual: where.Add(f.Column + " >= " + p); break;
-                        default: where.Add(f.Column + " = " + p); break;
-                    }
+                    var names = items.Select(v => Param(sql, "p" + n++, v)).ToList();
+                    sql.Append(names.Count == 0 ? "1 = 0" : f.Column + " IN (" + string.Join(", ", names) + ")");
+                    continue;
                 }
-                cmd.CommandText = "SELECT * FROM " + meta.TableName + (where.Count > 0 ? " WHERE " + string.Join(" AND ", where) : "");
-                using (var reader = cmd.ExecuteReader())
+                var p = Param(sql, "p" + n++, ToDb(f.Value));
+                switch (f.Operator)
                 {
-                    while (reader.Read())
-                    {
-                        var row = dc.NewRow(query.EntityType, null);
-                        for (int i = 0; i < reader.FieldCount; i++)
-                        {
-                            var name = reader.GetName(i);
-                            if (!table.Columns.Contains(name)) table.Columns.Add(name, typeof(string));
-                            var v = reader.GetValue(i);
-                            row[name] = v is DBNull ? EntityMeta.DefaultFor(table.Columns[name].DataType) : FromDb(v, table.Columns[name].DataType);
-                        }
-                        table.Rows.Add(row);
-                        row.AcceptChanges();
-                    }
+                    case BinOpType.Like: sql.Append(f.Column + " LIKE " + p); break;
+                    case BinOpType.NotEqual: sql.Append(f.Column + " <> " + p); break;
+                    case BinOpType.LessThan: sql.Append(f.Column + " < " + p); break;
+                    case BinOpType.LessThanOrEqual: sql.Append(f.Column + " <= " + p); break;
+                    case BinOpType.GreaterThan: sql.Append(f.Column + " > " + p); break;
+                    case BinOpType.GreaterThanOrEqual: sql.Append(f.Column + " >= " + p); break;
+                    default: sql.Append(f.Column + " = " + p); break;
                 }
+            }
+            var read = new DataTable();
+            DatabaseContext.Current.Read(sql, read);
+            foreach (DataRow source in read.Rows)
+            {
+                var row = dc.NewRow(query.EntityType, null);
+                foreach (DataColumn c in read.Columns)
+                {
+                    if (!table.Columns.Contains(c.ColumnName)) table.Columns.Add(c.ColumnName, typeof(string));
+                    var v = source[c];
+                    var type = table.Columns[c.ColumnName].DataType;
+                    row[c.ColumnName] = v is DBNull ? EntityMeta.DefaultFor(type) : FromDb(v, type);
+                }
+                table.Rows.Add(row);
+                row.AcceptChanges();
             }
         }
 
-        private static string AddParameter(IDbCommand cmd, string name, object value)
+        private static string Param(Sql sql, string name, object value)
         {
-            var p = cmd.CreateParameter();
-            p.ParameterName = "@" + name;
-            p.Value = value ?? DBNull.Value;
-            cmd.Parameters.Add(p);
+            sql[name] = value;
             return "@" + name;
         }
 
@@ -196,16 +186,11 @@ namespace Agresso.Foundation
             return RowBase.ConvertTo(value, type);
         }
 
-        private static HashSet<string> DbColumns(IDbConnection con, string table)
+        private static HashSet<string> DbColumns(IDatabase db, string table)
         {
-            var columns = new HashSet<string>(StringComparer.OrdinalIgnoreCase);
-            using (var cmd = con.CreateCommand())
-            {
-                cmd.CommandText = "PRAGMA table_info(" + table + ")";
-                using (var r = cmd.ExecuteReader())
-                    while (r.Read()) columns.Add(r.GetString(1));
-            }
-            return columns;
+            var info = new DataTable();
+            db.Read("PRAGMA table_info(" + table + ")", info);
+            return new HashSet<string>(info.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["name"])), StringComparer.OrdinalIgnoreCase);
         }
 
         /// <summary>
@@ -215,12 +200,13 @@ namespace Agresso.Foundation
         /// </summary>
         public static void Save(DataCarrier dc)
         {
-            using (var con = Connect())
-            using (var tx = con.BeginTransaction())
+            var db = DatabaseContext.Current;
+            db.BeginTransaction();
+            try
             {
                 foreach (DataTable table in dc.Set.Tables)
                 {
-                    var dbColumns = DbColumns(con, table.TableName);
+                    var dbColumns = DbColumns(db, table.TableName);
                     if (dbColumns.Count == 0) continue;
                     var keys = EntityMeta.OfTable(table.TableName)?.Keys ?? new string[0];
                     var columns = table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(dbColumns.Contains).ToList();
@@ -230,53 +216,49 @@ namespace Agresso.Foundation
                         {
                             case DataRowState.Added:
                             case DataRowState.Modified:
-                                if (keys.Length == 0 || Update(con, tx, table.TableName, columns, keys, row) == 0)
-                                    Insert(con, tx, table.TableName, columns, row);
+                                if (keys.Length == 0 || Update(db, table.TableName, columns, keys, row) == 0)
+                                    Insert(db, table.TableName, columns, row);
                                 break;
                             case DataRowState.Deleted:
-                                if (keys.Length > 0) Delete(con, tx, table.TableName, keys, row);
+                                if (keys.Length > 0) Delete(db, table.TableName, keys, row);
                                 break;
                         }
                     }
                 }
-                tx.Commit();
+                db.CommitTransaction();
+            }
+            catch
+            {
+                db.AbortTransaction();
+                throw;
             }
             dc.Set.AcceptChanges();
         }
 
-        private static int Update(IDbConnection con, IDbTransaction tx, string table, List<string> columns, string[] keys, DataRow row)
+        private static int Update(IDatabase db, string table, List<string> columns, string[] keys, DataRow row)
         {
-            using (var cmd = con.CreateCommand())
-            {
-                cmd.Transaction = tx;
-                var version = row.RowState == DataRowState.Modified ? DataRowVersion.Original : DataRowVersion.Current;
-                var sets = columns.Select((c, i) => c + " = " + AddParameter(cmd, "v" + i, ToDb(row[c]))).ToList();
-                var where = keys.Select((k, i) => k + " = " + AddParameter(cmd, "k" + i, ToDb(row[k, version]))).ToList();
-                cmd.CommandText = "UPDATE " + table + " SET " + string.Join(", ", sets) + " WHERE " + string.Join(" AND ", where);
-                return cmd.ExecuteNonQuery();
-            }
+            var sql = new Sql();
+            var version = row.RowState == DataRowState.Modified ? DataRowVersion.Original : DataRowVersion.Current;
+            var sets = columns.Select((c, i) => c + " = " + Param(sql, "v" + i, ToDb(row[c]))).ToList();
+            var where = keys.Select((k, i) => k + " = " + Param(sql, "k" + i, ToDb(row[k, version]))).ToList();
+            sql.Append("UPDATE " + table + " SET " + string.Join(", ", sets) + " WHERE " + string.Join(" AND ", where));
+            return db.Execute(sql);
         }
 
-        private static void Insert(IDbConnection con, IDbTransaction tx, string table, List<string> columns, DataRow row)
+        private static void Insert(IDatabase db, string table, List<string> columns, DataRow row)
         {
-            using (var cmd = con.CreateCommand())
-            {
-                cmd.Transaction = tx;
-                var values = columns.Select((c, i) => AddParameter(cmd, "v" + i, ToDb(row[c]))).ToList();
-                cmd.CommandText = "INSERT INTO " + table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")";
-                cmd.ExecuteNonQuery();
-            }
+            var sql = new Sql();
+            var values = columns.Select((c, i) => Param(sql, "v" + i, ToDb(row[c]))).ToList();
+            sql.Append("INSERT INTO " + table + " (" + string.Join(", ", columns) + ") VALUES (" + string.Join(", ", values) + ")");
+            db.Execute(sql);
         }
 
-        private static void Delete(IDbConnection con, IDbTransaction tx, string table, string[] keys, DataRow row)
+        private static void Delete(IDatabase db, string table, string[] keys, DataRow row)
         {
-            using (var cmd = con.CreateCommand())
-            {
-                cmd.Transaction = tx;
-                var where = keys.Select((k, i) => k + " = " + AddParameter(cmd, "k" + i, ToDb(row[k, DataRowVersion.Original]))).ToList();
-                cmd.CommandText = "DELETE FROM " + table + " WHERE " + string.Join(" AND ", where);
-                cmd.ExecuteNonQuery();
-            }
+            var sql = new Sql();
+            var where = keys.Select((k, i) => k + " = " + Param(sql, "k" + i, ToDb(row[k, DataRowVersion.Original]))).ToList();
+            sql.Append("DELETE FROM " + table + " WHERE " + string.Join(" AND ", where));
+            db.Execute(sql);
         }
     }
 }
