@@ -37,136 +37,136 @@ namespace CALVAREN.Service
             switch (masterfileName)
             {
                 case "Supplier":
-                    new SupplierParser(ctx).SaveUpdate();
+                    new AgressoServices.Supplier.SupplierService(ctx).SaveUpdate();
                     break;
                 case "Customer":
-                    new CustomerImportHandler(ctx).SaveUpdate();
+                    new AgressoServices.Customer.CustomerService(ctx).SaveUpdate();
                     break;
                 case "Asset":
-                    new AssetMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.Asset.AssetService(ctx).SaveUpdate();
                     break;
                 case "Product":
-                    new ProductArticleImporter(ctx).SaveUpdate();
+                    new AgressoServices.Product.ProductService(ctx).SaveUpdate();
                     break;
                 case "Account":
-                    new AccountSaveUpdater(ctx).SaveUpdate();
+                    new AgressoServices.Account.AccountService(ctx).SaveUpdate();
                     break;
                 case "Project":
-                    new ProjectSaveUpdater(ctx).SaveUpdate();
+                    new AgressoServices.Project.ProjectService(ctx).SaveUpdate();
                     break;
                 case "CourseEvent":
-                    new CourseEventMasterFile(ctx).SaveUpdate();
+                    new AgressoServices.CourseEvent.CourseEventService(ctx).SaveUpdate();
                     break;
                 case "ExchangeRate":
-                    new ExchangeRateImport(ctx).SaveUpdate();
+                    new AgressoServices.ExchangeRate.ExchangeRateService(ctx).SaveUpdate();
                     break;
                 case "Balance":
-                    new BalanceMasterFileMapper(ctx).SaveUpdate();
+                    new AgressoServices.Balance.BalanceService(ctx).SaveUpdate();
                     break;
                 case "BalanceValueReference":
                 case "RateValueReference":
-                    new RateValueReferenceHandler(ctx).SaveUpdate();
+                    new AgressoServices.BalanceRateValue.BalanceRateValueService(ctx).SaveUpdate();
                     break;
                 case "Rate":
-                    new RateEntityMapper(ctx).SaveUpdate();
+                    new AgressoServices.Rate.RateService(ctx).SaveUpdate();
                     break;
                 case "Personnel":
-                    new PersonnelMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.Personnel.PersonnelService(ctx).SaveUpdate();
                     break;
                 case "PersonnelEmployment":
-                    new EmploymentSyncMapper(ctx).SaveUpdate();
+                    new AgressoServices.PersonnelEmployment.PersonnelEmploymentService(ctx).SaveUpdate();
                     break;
                 case "PersonnelWorkSchedule":
-                    new ResScheduleMapper(ctx).SaveUpdate();
+                    new AgressoServices.PersonnelWorkSchedule.PersonnelWorkScheduleService(ctx).SaveUpdate();
                     break;
                 case "Role":
-                    new CustomRoleService(ctx).SaveUpdate();
+                    new AgressoServices.Roles.RoleService(ctx).SaveUpdate();
                     break;
                 case "User":
-                    new UserMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.User.UserService(ctx).SaveUpdate();
                     break;
                 case "Requisition":
-                    new RequisitionSaveUpdater(ctx).SaveUpdate();
+                    new AgressoServices.Requisition.RequisitionService(ctx).SaveUpdate();
                     break;
                 case "HourlyCost":
-                    new HourlyCostMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.PaymentDispatch.HourlyCostService(ctx).SaveUpdate();
                     break;
                 case "CustomerFactor":
-                    new CustomerFactoringMaster(ctx).SaveUpdate();
+                    new AgressoServices.CustomerFactor.CustomerFactorService(ctx).SaveUpdate();
                     break;
                 case "SupplierFactor":
-                    new SupplierFactorSaveUpdater(ctx).SaveUpdate();
+                    new AgressoServices.SupplierFactor.SupplierFactorService(ctx).SaveUpdate();
                     break;
                 case "PersonnelCostDistribution":
-                    new PersonnelCostDistributionSaveUpdater(ctx).SaveUpdate();
+                    new AgressoServices.PersonnelCostDistribution.PersonnelCostDistributionService(ctx).SaveUpdate();
                     break;
                 case "CustomerGroup":
-                    new CustomerGroupHandler(ctx).SaveUpdate();
+                    new AgressoServices.CustomerGroup.CustomerGroupService(ctx).SaveUpdate();
                     break;
                 case "SupplierGroup":
-                    new SupplierGroupMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.SupplierGroup.SupplierGroupService(ctx).SaveUpdate();
                     break;
                 case "PositionCode":
-                    new PositionCodeMapping(ctx).SaveUpdate();
+                    new AgressoServices.PositionCode.PositionCodeService(ctx).SaveUpdate();
                     break;
                 case "TrainingNeed":
-                    new TrainingReqMapping(ctx).SaveUpdate();
+                    new AgressoServices.TrainingNeed.TrainingNeedService(ctx).SaveUpdate();
                     break;
                 case "Position":
-                    new PositionMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.Position.PositionService(ctx).SaveUpdate();
                     break;
                 case "PurchaseOrder":
-                    new PurchaseOrderBatchImport(ctx).SaveUpdate();
+                    new AgressoServices.PurchaseOrder.PurchaseOrderService(ctx).SaveUpdate();
                     break;
                 case "GoodsReceived":
-                    new BatchInputService(ctx).SaveUpdate();
+                    new AgressoServices.GoodsReceived.GoodsReceivedService(ctx).SaveUpdate();
                     break;
                 case "SalesOrder":
-                    new SalesOrderImport(ctx).SaveUpdate();
+                    new AgressoServices.SalesOrder.SalesOrderService(ctx).SaveUpdate();
                     break;
                 case "PaymentDispatch":
-                    new PaytransferSync(ctx).SaveUpdate();
+                    new AgressoServices.PaymentDispatch.PaymentDispatchService(ctx).SaveUpdate();
                     break;
                 case "WorkOrder":
-                    new CustomWorkOrderHandler(ctx).SaveUpdate();
+                    new AgressoServices.WorkOrder.WorkOrderService(ctx).SaveUpdate();
                     break;
                 case "PostingAr":
                 case "PostingAp":
                 case "PostingGl":
-                    new AcrBatchInputService(ctx).SaveUpdate();
+                    new AgressoServices.Posting.PostingService(ctx).SaveUpdate();
                     break;
                 case "PaymentAndDeduction":
-                    new PdRegisterService(ctx).SaveUpdate();
+                    new AgressoServices.PaymentAndDeduction.PaymentAndDeductionService(ctx).SaveUpdate();
                     break;
                 case "Attribute":
-                    new AttributeSaveUpdater(ctx).SaveUpdate();
+                    new AgressoServices.Attribute.AttributeService(ctx).SaveUpdate();
                     break;
                 case "PurchaseOrderAmendment":
-                    new PurchaseOrderHeaderHandler(ctx).SaveUpdate();
+                    new AgressoServices.PurchaseOrderAmendment.PurchaseOrderAmendmentService(ctx).SaveUpdate();
                     break;
                 case "PayScale":
-                    new PayScaleHeaderRelations(ctx).SaveUpdate();
+                    new AgressoServices.PayScale.PayScaleService(ctx).SaveUpdate();
                     break;
                 case "WorkSchedule":
-                    new WorkScheduleHeaderParser(ctx).SaveUpdate();
+                    new AgressoServices.WorkSchedule.WorkScheduleService(ctx).SaveUpdate();
                     break;
                 case "Course":
-                    new CourseMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.Course.CourseService(ctx).SaveUpdate();
                     break;
                 case "TransactionDocumentArchive":
-                    new TransactionDocumentArchiveMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.TransactionDocumentArchive.TransactionDocumentArchiveService(ctx).SaveUpdate();
                     break;
                 case "PersonnelRate":
-                    new RateMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.PersonnelRate.PersonnelRateService(ctx).SaveUpdate();
                     break;
                 case "Applicant":
-                    new ApplicantMasterFileHandler(ctx).SaveUpdate();
+                    new AgressoServices.Applicant.ApplicantService(ctx).SaveUpdate();
                     break;
                 case "StockEntry":
-                    new AlgBatchInputProcessor(ctx).SaveUpdate();
+                    new AgressoServices.StockEntry.StockEntryService(ctx).SaveUpdate();
                     break;
                 case "StockWithdrawal":
-                    new BatchInputService2(ctx).SaveUpdate();
+                    new AgressoServices.StockWithdrawal.StockWithdrawalService(ctx).SaveUpdate();
                     break;
                 default:
                     ctx.AddError(new Exception("Invalid MasterFile"));

@@ -69,8 +69,8 @@ public sealed class SystemSetupValues: IDictionary<string, List<ParameterStructu
                             .ColumnName("text3").Comma()
                             .ColumnName("sequence_no")
                             .From().TableName("aagsysvalues")
-                            .Where().ColumnName("name").Operator(SqlOperator.Equal).Param("name", name)
-                            .And().ColumnName("sys_setup_code").Operator(SqlOperator.Equal).Param("sysSetupCode", "EN");
+                            .Where().ColumnName("name").Operator(Agresso.Foundation.SqlOperator.Equal).Param("name", name)
+                            .And().ColumnName("sys_setup_code").Operator(Agresso.Foundation.SqlOperator.Equal).Param("sysSetupCode", "EN");
 
         using DataSet dataSet = new ();
         using DataTable dataTable = new();
