@@ -1,0 +1,24 @@
+// Stand-in for the ERP SDK (see README): the Currency entities and use cases the
+// plug-in's save services call, as thin declarations over the generic entity layer.
+using System;
+using System.Collections.Generic;
+using Agresso.Foundation;
+using Agresso.Meta;
+using Agresso.Types;
+
+namespace Agresso.Interface.AccountingStructure.Currency
+{
+    public class ExchangeRateEntity : EntityBase
+    {
+        public ExchangeRateEntity(IRow row) : base(row) { }
+    }
+
+    public interface ICustomExchangeRateService : IUseCase
+    {
+    }
+
+    internal sealed class CustomExchangeRateServiceUseCase : EntityUseCase, ICustomExchangeRateService
+    {
+        public CustomExchangeRateServiceUseCase() : base(typeof(Agresso.Interface.AccountingStructure.Currency.ExchangeRateEntity)) { }
+    }
+}

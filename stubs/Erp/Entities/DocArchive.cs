@@ -1,0 +1,20 @@
+// Stand-in for the ERP SDK (see README): the DocArchive entities and use cases the
+// plug-in's save services call, as thin declarations over the generic entity layer.
+using System;
+using System.Collections.Generic;
+using Agresso.Foundation;
+using Agresso.Meta;
+using Agresso.Types;
+
+namespace Agresso.Interface.DocArchive
+{
+    public class DocumentEntity : EntityBase
+    {
+        public DocumentEntity(IRow row) : base(row) { }
+    }
+
+    public class DocIndexValueEntity : EntityBase
+    {
+        public DocIndexValueEntity(IRow row) : base(row) { }
+    }
+}

@@ -1,0 +1,19 @@
+// Stand-in for the ERP SDK (see README): the DocArchive entities and use cases the
+// plug-in's save services call, as thin declarations over the generic entity layer.
+using System;
+using System.Collections.Generic;
+using Agresso.Foundation;
+using Agresso.Meta;
+using Agresso.Types;
+
+namespace Agresso.Interface.Fundamentals.DocArchive
+{
+    public interface IDocArchive : IUseCase
+    {
+    }
+
+    internal sealed class DocArchiveUseCase : EntityUseCase, IDocArchive
+    {
+        public DocArchiveUseCase() : base(typeof(Agresso.Interface.DocArchive.DocumentEntity)) { }
+    }
+}
