@@ -12,6 +12,12 @@ namespace Agresso.Interface.AccountingStructure.Accounting
     public class AccountEntity : EntityBase
     {
         public AccountEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string Account { get => Get<string>(); set => Set(value); }
+        public int PeriodFrom { get => Get<int>(); set => Set(value); }
+        public int PeriodTo { get => Get<int>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string AccountType { get => Get<string>(); set => Set(value); }
     }
 
     public interface IAccount : IUseCase

@@ -89,7 +89,7 @@ namespace Agresso.Meta
         internal DataRow NewRow(string table, RowBase parent)
         {
             var meta = EntityMeta.OfTable(table);
-            var row = (meta != null ? EnsureTable(table, meta) : Set.Tables[table]).NewRow();
+            var row = EnsureTable(table, meta).NewRow();
             row[IdColumn] = System.Threading.Interlocked.Increment(ref _nextRowId);
             if (parent != null && parent.Row.Table.Columns.Contains(IdColumn)) row[RowBase.ParentColumn] = parent.Row[IdColumn];
             return row;

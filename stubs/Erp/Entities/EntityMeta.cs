@@ -72,9 +72,17 @@ namespace Agresso.Meta
             return meta;
         }
 
+        private static readonly Lazy<bool> Registered = new Lazy<bool>(() =>
+        {
+            foreach (var t in typeof(EntityBase).Assembly.GetTypes())
+                if (t.IsClass && !t.IsAbstract && typeof(EntityBase).IsAssignableFrom(t) && t != typeof(EntityBase)) Of(t);
+            return true;
+        });
+
         public static EntityMeta OfTable(string table)
         {
             EntityMeta meta;
+            var unused = Registered.Value;
             return table != null && ByTable.TryGetValue(table, out meta) ? meta : null;
         }
 

@@ -40,4 +40,12 @@ namespace Agresso.Interface.Financials.Asset.Asset
     {
         public AssetMasterFileUseCase() : base(typeof(Agresso.Interface.Financials.Asset.Asset.AssetEntity)) { }
     }
+
+    public interface IAssetRelationValue
+    {
+    }
+
+    internal sealed class ErpAssetRelationValue : IAssetRelationValue
+    {
+    }
 }

@@ -76,6 +76,14 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class SupplierEntityBase : EntityBase
     {
         public SupplierEntityBase(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        [Column("apar_id")] public string SupplierID { get => Get<string>(); set => Set(value); }
+        [Column("apar_name")] [Mandatory] public string SupplierName { get => Get<string>(); set => Set(value); }
+        public string ShortName { get => Get<string>(); set => Set(value); }
+        [Column("apar_gr_id")] public string SupplierGroupID { get => Get<string>(); set => Set(value); }
+        [Column("main_apar_id")] public string HeadOffice { get => Get<string>(); set => Set(value); }
+        [Column("ext_apar_ref")] public string ExternalReference { get => Get<string>(); set => Set(value); }
+        [Column("customer_id")] public string CustomerID { get => Get<string>(); set => Set(value); }
     }
 
     [Table("asuheader", "client", "apar_id")]

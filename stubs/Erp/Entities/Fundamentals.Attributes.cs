@@ -12,6 +12,15 @@ namespace Agresso.Interface.Fundamentals.Attributes
     public class AddressEntity : EntityBase
     {
         public AddressEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string AddressType { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public string Address { get => Get<string>(); set => Set(value); }
+        public string Place { get => Get<string>(); set => Set(value); }
+        public string Province { get => Get<string>(); set => Set(value); }
+        public string ZipCode { get => Get<string>(); set => Set(value); }
     }
 
     public class AttributeValueMasterFileEntity : EntityBase
@@ -55,20 +64,40 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public RelationPerAttributeUseCase() : base(typeof(Agresso.Interface.Fundamentals.Attributes.RelValueEntity)) { }
     }
 
+    [Table("aagidheader", "client", "attribute_id", "no_series_id")]
     public class IdHeaderEntity : EntityBase
     {
         public IdHeaderEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string NoSeriesId { get => Get<string>(); set => Set(value); }
     }
 
     [Table("aglrelvalue", "client", "rel_id")]
     public class RelValueEntity : EntityBase
     {
         public RelValueEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public Guid RelId { get => Get<Guid>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string AttValue { get => Get<string>(); set => Set(value); }
+        public string RelAttrId { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public decimal Percentage { get => Get<decimal>(); set => Set(value); }
+        public decimal Value1 { get => Get<decimal>(); set => Set(value); }
+        [Column("att_val_from")] public string AttValFrom { get => Get<string>(); set => Set(value); }
+        [Column("att_val_to")] public string AttValTo { get => Get<string>(); set => Set(value); }
     }
 
     [Table("agldimvalue", "client", "attribute_id", "dim_value")]
     public class AttributeValueRelationEntity : EntityBase
     {
         public AttributeValueRelationEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
     }
 }

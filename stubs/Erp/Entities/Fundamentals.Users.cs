@@ -45,4 +45,12 @@ namespace Agresso.Interface.Fundamentals.Users
     {
         public UserEntity(IRow row) : base(row) { }
     }
+
+    public interface IRoleAccess
+    {
+    }
+
+    internal sealed class ErpRoleAccess : IRoleAccess
+    {
+    }
 }

@@ -21,4 +21,12 @@ namespace Agresso.Interface.HRMS.Common
     {
         public ResGLAnalysisEntity(IRow row) : base(row) { }
     }
+
+    public interface IResource
+    {
+    }
+
+    internal sealed class ErpResource : IResource
+    {
+    }
 }

@@ -79,4 +79,28 @@ namespace Agresso.Interface.HRMS.Personnel
     {
         public ResourceRelValueEntity(IRow row) : base(row) { }
     }
+
+    public interface IPersonnelDefaulter
+    {
+    }
+
+    internal sealed class ErpPersonnelDefaulter : IPersonnelDefaulter
+    {
+    }
+
+    public interface IPersonnelSupplierHandler
+    {
+    }
+
+    internal sealed class ErpPersonnelSupplierHandler : IPersonnelSupplierHandler
+    {
+    }
+
+    public interface IEmploymentRelValueHandler
+    {
+    }
+
+    internal sealed class ErpEmploymentRelValueHandler : IEmploymentRelValueHandler
+    {
+    }
 }

@@ -75,8 +75,9 @@ namespace Agresso.Interface.HRMS.Training
         public TrainingReqUseCase() : base(typeof(Agresso.Interface.HRMS.Training.TrainingReqEntity)) { }
     }
 
-    public class DE_RelatedCourseEntity : EntityBase
+    [Table("ahsrelcourse", "client", "course_id", "related_course")]
+    public class RelatedCourseEntity : EntityBase
     {
-        public DE_RelatedCourseEntity(IRow row) : base(row) { }
+        public RelatedCourseEntity(IRow row) : base(row) { }
     }
 }

@@ -26,4 +26,12 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     {
         public PurchaseOrderHeaderEntity(IRow row) : base(row) { }
     }
+
+    public interface IPOCommitmentController
+    {
+    }
+
+    internal sealed class ErpPOCommitmentController : IPOCommitmentController
+    {
+    }
 }

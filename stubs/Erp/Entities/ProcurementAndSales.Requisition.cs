@@ -36,4 +36,12 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
     {
         public ReqdetailEntity(IRow row) : base(row) { }
     }
+
+    public interface IRequisitionCommitmentController
+    {
+    }
+
+    internal sealed class ErpRequisitionCommitmentController : IRequisitionCommitmentController
+    {
+    }
 }

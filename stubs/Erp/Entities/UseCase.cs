@@ -143,14 +143,22 @@ namespace Agresso.Foundation
                     default: sql.Append(f.Column + " = " + p); break;
                 }
             }
+            LoadTable(dc, meta.TableName, sql, query.EntityType);
+        }
+
+        /// <summary>Reads the rows the select returns into the carrier's table, as stored rows.</summary>
+        public static void LoadTable(DataCarrier dc, string tableName, Sql sql, Type entityType = null)
+        {
+            var meta = entityType != null ? EntityMeta.Of(entityType) : EntityMeta.OfTable(tableName);
+            var table = dc.EnsureTable(tableName, meta);
             var read = new DataTable();
             DatabaseContext.Current.Read(sql, read);
             foreach (DataRow source in read.Rows)
             {
-                var row = dc.NewRow(query.EntityType, null);
+                var row = dc.NewRow(tableName, null);
                 foreach (DataColumn c in read.Columns)
                 {
-                    if (!table.Columns.Contains(c.ColumnName)) table.Columns.Add(c.ColumnName, typeof(string));
+                    if (!table.Columns.Contains(c.ColumnName)) table.Columns.Add(c.ColumnName, c.DataType == typeof(DBNull) ? typeof(string) : c.DataType);
                     var v = source[c];
                     var type = table.Columns[c.ColumnName].DataType;
                     row[c.ColumnName] = v is DBNull ? EntityMeta.DefaultFor(type) : FromDb(v, type);

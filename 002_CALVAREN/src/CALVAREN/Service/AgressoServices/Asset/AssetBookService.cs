@@ -2,11 +2,8 @@ using System;
 using Agresso.Interface.CommonExtension;
 using Agresso.Interface.Financials.Asset.Asset;
 using Agresso.Meta;
-using Agresso.Server.Application.FundamentalBase;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.Exceptions;
-using CALVAREN.Service.Helpers;
 using DateTime = System.DateTime;
 
 namespace CALVAREN.Service.AgressoServices.Asset

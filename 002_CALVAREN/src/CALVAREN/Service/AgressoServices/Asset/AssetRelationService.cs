@@ -5,7 +5,6 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.Helpers;
 
 namespace CALVAREN.Service.AgressoServices.Asset
 {

@@ -1,14 +1,11 @@
 using System;
 using System.Linq;
 
-using Agresso.Business;
 using Agresso.Foundation;
 using Agresso.Interface.DocArchive;
 using Agresso.Interface.Financials.Asset.Asset;
 using Agresso.Meta;
 using CALVAREN.Common;
-using CALVAREN.Common.Helpers;
-using CALVAREN.Definition.Attributes;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;

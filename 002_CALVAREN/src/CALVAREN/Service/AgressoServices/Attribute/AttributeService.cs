@@ -3,13 +3,10 @@ using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Definition;
-using CALVAREN.Definition.Interfaces;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.Attribute.Custom;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Utility;
 using System.Linq;
 
 namespace CALVAREN.Service.AgressoServices.Attribute

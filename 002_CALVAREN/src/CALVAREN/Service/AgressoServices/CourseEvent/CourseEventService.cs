@@ -2,7 +2,6 @@ using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.HRMS.Training;
 using Agresso.Meta;
-using CALVAREN.Definition.Helpers;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;

@@ -6,7 +6,6 @@ using Agresso.Meta;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Service.AgressoServices.Validation;
 
 namespace CALVAREN.Service.AgressoServices.CourseEvent
 {

@@ -6,13 +6,11 @@ using Agresso.Interface.Financials.CustomerSupplier;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Common;
-using CALVAREN.Definition.Exceptions;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.CourseEvent;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Service.AgressoServices.Validation;
 using CALVAREN.Service.Base;
 
 namespace CALVAREN.Service.AgressoServices.Customer

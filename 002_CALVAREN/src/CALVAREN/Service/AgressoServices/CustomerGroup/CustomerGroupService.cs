@@ -4,7 +4,6 @@ using Agresso.Interface.Financials.CustomerSupplier;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Service.AgressoServices.Shared.DataAdapters;
 using Agresso.Types;
 using Agresso.Meta;
 using CALVAREN.Service.Base;

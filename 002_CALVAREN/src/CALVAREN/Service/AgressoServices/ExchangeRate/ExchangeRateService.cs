@@ -4,8 +4,6 @@ using Agresso.Foundation;
 using Agresso.Interface.AccountingStructure.Currency;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.AgressoServices.ExchangeRate.Custom;
-using CALVAREN.Service.AgressoServices.Shared.DataAdapters;
 using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Service.Base;

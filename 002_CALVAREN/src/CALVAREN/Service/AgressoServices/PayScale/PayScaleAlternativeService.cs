@@ -2,7 +2,6 @@ using Agresso.Foundation;
 using Agresso.Interface.HRMS.Payroll;
 using Agresso.Interface.HRMS.Position;
 using Agresso.Meta;
-using Agresso.Meta.Util;
 using Agresso.Types;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;

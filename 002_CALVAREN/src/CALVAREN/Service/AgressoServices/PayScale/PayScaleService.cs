@@ -1,10 +1,8 @@
+using Agresso.Interface.CoreServices;
 using System;
 using Agresso.Foundation;
-using Agresso.Interface.CoreServices;
-using Agresso.Interface.Fundamentals.Constants;
 using Agresso.Interface.HRMS.Payroll;
 using Agresso.Meta;
-using Agresso.Meta.Util;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.Base;

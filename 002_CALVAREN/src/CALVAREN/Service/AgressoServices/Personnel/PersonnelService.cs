@@ -1,7 +1,7 @@
+using Agresso.Interface.CoreServices;
 using System;
 using System.Linq;
 using Agresso.Foundation;
-using Agresso.Interface.CoreServices;
 using Agresso.Interface.DocArchive;
 using Agresso.Interface.Financials.CustomerSupplier;
 using Agresso.Interface.Fundamentals.Attributes;

@@ -1,7 +1,6 @@
 using System;
 using Agresso.Meta;
 using Agresso.Interface.HRMS.Personnel;
-using Agresso.Foundation.Queries;
 using Agresso.Types;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Agresso.Foundation;
-using Agresso.Foundation.Queries;
 using Agresso.Interface.HRMS.Payroll;
 using Agresso.Interface.HRMS.Personnel;
 using Agresso.Meta;
@@ -10,7 +9,6 @@ using CALVAREN.Definition.Structures;
 using CALVAREN.Service.Base;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
-using Uniface;
 using ObjectFactory = Agresso.Foundation.ObjectFactory;
 
 namespace CALVAREN.Service.AgressoServices.PersonnelEmployment

@@ -3,7 +3,6 @@ using System.Linq;
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.RatesAndBalances;
 using Agresso.Meta;
-using CALVAREN.Common.Extensions;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 

@@ -1,3 +1,4 @@
+using Meta = Agresso.Meta;
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.Common;
 using Agresso.Interface.HRMS.Personnel;

@@ -1,7 +1,5 @@
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
-using CALVAREN.Service.AgressoServices.PositionAccounting;
-using CALVAREN.Service.AgressoServices.RateAndBalanceCategory;
 using CALVAREN.Service.AgressoServices.Shared;
 
 namespace CALVAREN.Service.AgressoServices.Position
@@ -20,7 +18,6 @@ namespace CALVAREN.Service.AgressoServices.Position
     using Agresso.Meta;
     using Agresso.Interface.DocArchive;
     using Agresso.Types;
-    using Agresso.PCB.PublicInterface;
     
 
     /// <summary>

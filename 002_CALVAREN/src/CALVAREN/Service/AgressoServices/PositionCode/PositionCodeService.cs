@@ -1,9 +1,9 @@
+using Agresso.Interface.Fundamentals.WorkFlow;
 using System;
 using System.Linq;
 using Agresso.Foundation;
 using Agresso.Interface.DocArchive;
 using Agresso.Interface.Fundamentals.Attributes;
-using Agresso.Interface.Fundamentals.WorkFlow;
 using Agresso.Interface.HRMS.Position;
 using Agresso.Meta;
 using Agresso.Types;

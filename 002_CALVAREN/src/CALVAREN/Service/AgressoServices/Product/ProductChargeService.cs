@@ -1,8 +1,6 @@
-using Agresso.Interface.ProcurementAndSales.Logistics;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.Base.Extensions;
 using CALVAREN.Service.AgressoServices.Base;
 
 namespace CALVAREN.Service.AgressoServices.Product

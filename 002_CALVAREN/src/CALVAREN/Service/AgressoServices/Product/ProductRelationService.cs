@@ -2,7 +2,6 @@ using System.Linq;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.Base.Extensions;
 using CALVAREN.Service.AgressoServices.Base;
 
 namespace CALVAREN.Service.AgressoServices.Product

@@ -5,7 +5,6 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Exceptions;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.Shared;

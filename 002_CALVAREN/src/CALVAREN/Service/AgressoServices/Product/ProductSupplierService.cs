@@ -1,4 +1,3 @@
-using Agresso.Interface.ProcurementAndSales.Logistics;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;

@@ -1,7 +1,5 @@
 using Agresso.Interface.PCB.Project;
 using Agresso.Meta;
-using CALVAREN.Definition.Enum;
-using CALVAREN.Definition.Interface;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 

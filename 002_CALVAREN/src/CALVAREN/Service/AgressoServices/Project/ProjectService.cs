@@ -1,12 +1,10 @@
-using Agresso.Foundation;
 using Agresso.Interface.CommitmentAccounting;
+using Agresso.Foundation;
 using Agresso.Interface.DocArchive;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.HRMS.Personnel;
 using Agresso.Interface.HRMS.Position;
 using Agresso.Interface.PCB.Project;
-using Agresso.Interface.ProcurementAndSales.Logistics;
-using Agresso.PCB.PublicInterface;
 using CALVAREN.Common;
 using CALVAREN.Definition;
 using CALVAREN.Definition.Structures;

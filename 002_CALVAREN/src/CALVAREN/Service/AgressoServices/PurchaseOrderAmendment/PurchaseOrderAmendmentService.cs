@@ -1,10 +1,9 @@
-using System;
-using System.Linq;
-using Agresso.AccountingStructure.Transactions.PublicInterface;
-using Agresso.CommitmentAccounting.FundsChecking.PublicInterface;
-using Agresso.Foundation;
+using Agresso.Interface.AccountingStructure.Transactions;
 using Agresso.Interface.CommitmentAccounting;
 using Agresso.Interface.Fundamentals.WorkFlow;
+using System;
+using System.Linq;
+using Agresso.Foundation;
 using Agresso.Interface.ProcurementAndSales.PurchaseOrder;
 using Agresso.Meta;
 using Agresso.Types;

@@ -5,7 +5,6 @@ using Agresso.Meta;
 
 namespace CALVAREN.Service.AgressoServices.PurchaseOrderAmendment
 {
-    using Agresso.Interface.Core.SOAP.UseCase;
     using CALVAREN.Definition.Structures;
     using global::CALVAREN.Service.AgressoServices.Base;
 

@@ -3,7 +3,6 @@ namespace CALVAREN.Service.AgressoServices.Rate
     using System;
     using System.Diagnostics.CodeAnalysis;
     using Agresso.Foundation;
-    using Agresso.Interface.Core.SOAP.UseCase;
     using Agresso.Interface.HRMS.RatesAndBalances;
     using Agresso.Meta;
     using CALVAREN.Common;

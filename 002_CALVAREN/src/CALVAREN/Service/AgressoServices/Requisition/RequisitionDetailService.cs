@@ -1,8 +1,7 @@
+using Agresso.Interface.AccountingStructure.Transactions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Agresso.ActScript;
-using Agresso.Interface.AccountingStructure.Transactions;
 using Agresso.Interface.ProcurementAndSales.Requisition;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;

@@ -1,15 +1,9 @@
+using Agresso.Interface.CommitmentAccounting;
 using System;
 using System.Data;
 using System.Linq;
 
-using Agresso.AccountingStructure.PublicInterface.Enum;
-using Agresso.AccountingStructure.PublicInterface.Interface;
-using Agresso.CommitmentAccounting.AutomaticCommitment.PublicInterface;
-using Agresso.CommitmentAccounting.Common.PublicInterface.Enum;
-using Agresso.CommitmentAccounting.FundsChecking.PublicInterface;
-using Agresso.Fundamentals.DocArchive.PublicInterface;
 using Agresso.Interface.AccountingStructure;
-using Agresso.Interface.CommitmentAccounting;
 using Agresso.Interface.Fundamentals;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Interface.ProcurementAndSales.Requisition;
@@ -19,7 +13,6 @@ using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Utility.CarrierHelper;
 
 using BinOpType = Agresso.Foundation.BinOpType;
 using EntityQuery = Agresso.Foundation.EntityQuery;

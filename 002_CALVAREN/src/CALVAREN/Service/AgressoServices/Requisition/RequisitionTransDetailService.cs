@@ -1,16 +1,9 @@
-using Agresso.Foundation.Logging;
-using Agresso.Interface.AccountingStructure.Base;
 using Agresso.Interface.AccountingStructure.Transactions;
-using Agresso.Interface.Financials.Common;
-using Agresso.Interface.ProcurementAndSales.Common;
 using Agresso.Interface.ProcurementAndSales.Requisition;
-using Agresso.Interface.ProcurementAndSales.Requisition.Authorization;
 using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Log;
-using CALVAREN.Parser;
 using CALVAREN.Service.AgressoServices.Base;
 using System;
 using System.Linq;

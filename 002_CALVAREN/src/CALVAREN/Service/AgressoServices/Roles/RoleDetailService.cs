@@ -3,9 +3,7 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Parser;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.AgressoServices.Roles.Custom;
 using CALVAREN.Service.Base;
 using System;
 

@@ -4,10 +4,7 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Log;
-using CALVAREN.Parser;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.AgressoServices.Roles.Custom;
 using System;
 using System.Linq;
 

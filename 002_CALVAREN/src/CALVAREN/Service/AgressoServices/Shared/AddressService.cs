@@ -1,5 +1,4 @@
 using Agresso.Foundation;
-using Agresso.Foundation.Query;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;

@@ -6,7 +6,6 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.AgressoServices.Module.Base.Base;
 using CALVAREN.Service.Base;
 using CALVAREN.Service.Base.Exceptions;
 
@@ -21,7 +20,7 @@ namespace CALVAREN.Service.AgressoServices.Shared
     {
         private int _lineNumber;
         private readonly Lazy<IFlexiFieldGeneric> _flexiFieldManager;
-        private readonly Lazy<IFlexiField> _flexiFieldManagerFlexiGroup;
+        private readonly Lazy<Agresso.Interface.Fundamentals.FlexiFields.IFlexiField> _flexiFieldManagerFlexiGroup;
         private bool _isInsert;
         private bool _isUpdate;
         private string _currentFlexiGroup;
@@ -30,13 +29,13 @@ namespace CALVAREN.Service.AgressoServices.Shared
         public FlexiFieldService(CalvarenServiceContext ctx, DataCarrier dc) : base(ctx, dc)
         {
             _flexiFieldManager = ObjectFactory.CreateInstanceLazy<IFlexiFieldGeneric>();
-            _flexiFieldManagerFlexiGroup = ObjectFactory.CreateInstanceLazy<IFlexiField>();
+            _flexiFieldManagerFlexiGroup = ObjectFactory.CreateInstanceLazy<Agresso.Interface.Fundamentals.FlexiFields.IFlexiField>();
             GetFieldManager().SetParentEntity(new EntityDefinitionAssembler().Create(typeof(TEntity)));
         }
 
         private int GetLineNumber() => _lineNumber;
         private void SetLineNumber(int lineNumber) => _lineNumber = lineNumber;
-        private IFlexiField GetFlexiGroupManager() => _flexiFieldManagerFlexiGroup.Value;
+        private Agresso.Interface.Fundamentals.FlexiFields.IFlexiField GetFlexiGroupManager() => _flexiFieldManagerFlexiGroup.Value;
         private IFlexiFieldGeneric GetFieldManager() => _flexiFieldManager.Value;
         private string GetCurrentFlexiGroup() => _currentFlexiGroup;
         private void SetCurrentFlexiGroup(string value) => _currentFlexiGroup = value;

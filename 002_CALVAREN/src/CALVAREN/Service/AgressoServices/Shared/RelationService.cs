@@ -8,16 +8,11 @@
 using System;
 using System.Linq;
 
-using Agresso.BusinessRules.Xml;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
-using Agresso.Structures.Xml;
-using Agresso.UniEnterprise;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.MasterFileServices.Helpers.Attributes;
 using Agresso.Types;
-using Agresso.Structures;
 using Agresso.Foundation;
 using CALVAREN.Service.Base.Exceptions;
 using Agresso.Driver.Database;

@@ -7,7 +7,6 @@ using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Interface.Financial;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.Shared;

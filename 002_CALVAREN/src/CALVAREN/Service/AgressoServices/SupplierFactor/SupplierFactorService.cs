@@ -3,7 +3,6 @@ using Agresso.Interface.Fundamentals;
 using Agresso.Interface.Financials.CustomerSupplier;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Interface.Financial;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
 using CALVAREN.Service.Base;

@@ -5,7 +5,6 @@ using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.Fundamentals.Users;
 using Agresso.Meta;
-using Agresso.Server.Data;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;

@@ -1,7 +1,7 @@
+using Meta = Agresso.Meta;
 using System;
 using Agresso.Interface.PCB.Project;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.WorkOrder.Custom;
 
 namespace CALVAREN.Service.AgressoServices.WorkOrder
 {

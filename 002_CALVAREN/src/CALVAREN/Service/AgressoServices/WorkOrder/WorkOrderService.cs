@@ -1,3 +1,4 @@
+using Meta = Agresso.Meta;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +8,6 @@ using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.PCB.Project;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.WorkOrder.Custom;
 
 using WorkOrderEntity = Agresso.Interface.PCB.Project.WorkOrderEntity;
 

@@ -4,7 +4,6 @@ using Agresso.Foundation;
 using Agresso.Interface.HRMS.WorkSchedule;
 using Agresso.Meta;
 using Agresso.Types;
-using CALVAREN.Definition.Enums;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
