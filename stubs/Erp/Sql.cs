@@ -46,7 +46,7 @@ namespace Agresso.Foundation
             set => Parameters[name] = value;
         }
 
-        public static explicit operator Sql(string text) => new Sql(text);
+        public static implicit operator Sql(string text) => new Sql(text);
 
         public ISql Append(string text)
         {

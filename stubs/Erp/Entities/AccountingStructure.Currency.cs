@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,6 +12,13 @@ namespace Agresso.Interface.AccountingStructure.Currency
     public class ExchangeRateEntity : EntityBase
     {
         public ExchangeRateEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string CurType { get => Get<string>(); set => Set(value); }
+        public string Currency { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public int RateExp { get => Get<int>(); set => Set(value); }
+        public double RegRate { get => Get<double>(); set => Set(value); }
     }
 
     public interface ICustomExchangeRateService : IUseCase

@@ -25,9 +25,26 @@ namespace Agresso.Meta
         public bool HasMessages() => false;
         public IEnumerable<RowBase> GetRowsWithMessages() => new RowBase[0];
         public int Count => GetRows().Count();
+
+        /// <summary>A new detached row of the table as T.</summary>
+        public T CreateEntity<T>(bool withDefaults) where T : EntityBase
+        {
+            var row = DataCarrier.Of(Table).NewRow(Table.TableName, null);
+            return (T)Activator.CreateInstance(typeof(T), (IRow)new RowBase(row));
+        }
     }
 
-    public class DataCarrier : IDisposable
+    public interface IEntityCollection<T> : IList<T> { }
+
+    public class EntityCollection<T> : List<T>, IEntityCollection<T> { }
+
+    /// <summary>A data carrier as the callers pass it around.</summary>
+    public interface IDataCarrier
+    {
+        bool Contains(string table);
+    }
+
+    public class DataCarrier : IDataCarrier, IDisposable
     {
         private const string CarrierKey = "carrier";
         private static int _nextRowId;
@@ -114,6 +131,16 @@ namespace Agresso.Meta
         /// <summary>A new detached row of T with the column defaults.</summary>
         public T CreateDefault<T>() where T : EntityBase => (T)Activator.CreateInstance(typeof(T), (IRow)new RowBase(NewRow(typeof(T), null)));
 
+        public object CreateDefault(Type entityType) => Activator.CreateInstance(entityType, (IRow)new RowBase(NewRow(entityType, null)));
+
+        /// <summary>A new row of the entity type added to its table.</summary>
+        public EntityBase Create(Type entityType)
+        {
+            var row = NewRow(entityType, null);
+            row.Table.Rows.Add(row);
+            return (EntityBase)Activator.CreateInstance(entityType, (IRow)new RowBase(row));
+        }
+
         /// <summary>A new row of T added to its table.</summary>
         public T Create<T>() where T : EntityBase
         {
@@ -133,10 +160,12 @@ namespace Agresso.Meta
 
         private T Wrap<T>(DataRow r) => (T)Activator.CreateInstance(typeof(T), (IRow)new RowBase(r));
 
-        public List<T> GetEntities<T>() where T : EntityBase
+        public EntityCollection<T> GetEntities<T>() where T : EntityBase
         {
             var name = EntityMeta.Of(typeof(T)).TableName;
-            return Contains(name) ? Live(Set.Tables[name]).Select(Wrap<T>).ToList() : new List<T>();
+            var result = new EntityCollection<T>();
+            if (Contains(name)) result.AddRange(Live(Set.Tables[name]).Select(Wrap<T>));
+            return result;
         }
 
         public IRow[] GetEntities(Type entityType, bool includeDeleted = false)
@@ -149,28 +178,53 @@ namespace Agresso.Meta
 
         public T Get<T>() where T : EntityBase => GetEntities<T>().FirstOrDefault();
 
-        public IEnumerable<IRow> GetRows(string table) =>
-            Contains(table) ? Live(Set.Tables[table]).Select(r => (IRow)new RowBase(r)).ToArray() : new IRow[0];
+        public List<IRow> GetRows(string table) =>
+            Contains(table) ? Live(Set.Tables[table]).Select(r => (IRow)new RowBase(r)).ToList() : new List<IRow>();
+
+        public int Count(string table) => Contains(table) ? Live(Set.Tables[table]).Count() : 0;
+
+        public bool ContainsColumn(string table, string column) => Contains(table) && Set.Tables[table].Columns.Contains(column);
+
+        public void AcceptChanges() => Set.AcceptChanges();
+
+        public void Clear()
+        {
+            foreach (DataTable t in Set.Tables) t.Rows.Clear();
+        }
+
+        /// <summary>Links the rows of a child table to the rows of a parent table with the same column value.</summary>
+        public void AddRelation(string parentTable, string parentColumn, string childTable, string childColumn)
+        {
+            if (!Contains(parentTable) || !Contains(childTable)) return;
+            foreach (var child in Live(Set.Tables[childTable]))
+            {
+                var parent = Live(Set.Tables[parentTable]).FirstOrDefault(r => Equals(r[parentColumn], child[childColumn]));
+                if (parent != null) child[RowBase.ParentColumn] = parent[IdColumn];
+            }
+        }
+
+        public IRow SelectOne(string table, string filter) => Select(table, filter).FirstOrDefault();
 
         public IRow[] Select(string table, string filter) =>
             Contains(table) ? Set.Tables[table].Select(filter).Select(r => (IRow)new RowBase(r)).ToArray() : new IRow[0];
 
-        public IEnumerable<T> SelectEntities<T>(TempTableQuery query) where T : EntityBase => SelectEntities<T>(query?.FilterExpression);
+        public IEnumerable<T> SelectEntities<T>(TempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectEntities<T>(query?.FilterExpression, throwOnEmptySet);
 
-        public IEnumerable<T> SelectEntities<T>(string filter) where T : EntityBase
+        public IEnumerable<T> SelectEntities<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
         {
             var name = EntityMeta.Of(typeof(T)).TableName;
             if (!Contains(name)) return new List<T>();
             return Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>).ToList();
         }
 
-        public T SelectOne<T>(TempTableQuery query, bool throwIfMany = false) where T : EntityBase => SelectOne<T>(query?.FilterExpression, throwIfMany);
+        public T SelectOne<T>(TempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectOne<T>(query?.FilterExpression, throwOnEmptySet);
 
-        public T SelectOne<T>(string filter, bool throwIfMany = false) where T : EntityBase
+        /// <summary>The first row matching the filter; none gives null, or an exception when asked for.</summary>
+        public T SelectOne<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
         {
-            var found = SelectEntities<T>(filter).ToList();
-            if (throwIfMany && found.Count > 1) throw new InvalidOperationException("More than one row matches " + filter);
-            return found.FirstOrDefault();
+            var found = SelectEntities<T>(filter).FirstOrDefault();
+            if (found == null && throwOnEmptySet) throw new InvalidOperationException("No row matches " + filter);
+            return found;
         }
 
         public void PrimaryKeyOff() { foreach (DataTable t in Set.Tables) _keysOff.Add(t.TableName); }
@@ -196,6 +250,8 @@ namespace Agresso.Meta
             if (other == null || ReferenceEquals(other, this)) return;
             foreach (DataTable t in other.Set.Tables) MergeTable(t, t.Rows.Cast<DataRow>());
         }
+
+        public void Merge(IDataCarrier other, string table) => Merge((DataCarrier)other, table);
 
         public void Merge(DataCarrier other, string table)
         {

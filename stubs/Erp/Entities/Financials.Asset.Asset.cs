@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,16 +12,50 @@ namespace Agresso.Interface.Financials.Asset.Asset
     public class AssetBookEntity : EntityBase
     {
         public AssetBookEntity(IRow row) : base(row) { }
+        public string AssetAttributeId { get => Get<string>(); set => Set(value); }
+        public string AssetId { get => Get<string>(); set => Set(value); }
+        public string Att1Id { get => Get<string>(); set => Set(value); }
+        public string Att2Id { get => Get<string>(); set => Set(value); }
+        public string Att3Id { get => Get<string>(); set => Set(value); }
+        public string Att4Id { get => Get<string>(); set => Set(value); }
+        public string Att5Id { get => Get<string>(); set => Set(value); }
+        public string Att6Id { get => Get<string>(); set => Set(value); }
+        public string Att7Id { get => Get<string>(); set => Set(value); }
+        public DateTime CapDateFrom { get => Get<DateTime>(); set => Set(value); }
+        public bool CapitaliseFlag { get => Get<bool>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public string DeprBookId { get => Get<string>(); set => Set(value); }
+        public string DeprMethod { get => Get<string>(); set => Set(value); }
+        public string DeprTableId { get => Get<string>(); set => Set(value); }
+        public string Frequency { get => Get<string>(); set => Set(value); }
+        public int LifeTime { get => Get<int>(); set => Set(value); }
     }
 
     public class AssetEntity : EntityBase
     {
         public AssetEntity(IRow row) : base(row) { }
+        public string AssetAttributeId { get => Get<string>(); set => Set(value); }
+        public string AssetGroup { get => Get<string>(); set => Set(value); }
+        public string AssetId { get => Get<string>(); set => Set(value); }
+        public DateTime CapDateFrom { get => Get<DateTime>(); set => Set(value); }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
     }
 
     public class AssetRelvalueEntity : EntityBase
     {
         public AssetRelvalueEntity(IRow row) : base(row) { }
+        public string AssetId { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
+        public string RelAttrId { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
+        public double Value1 { get => Get<double>(); set => Set(value); }
     }
 
     public interface IAsset : IUseCase

@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,6 +12,9 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class CustomerEntityBase : EntityBase
     {
         public CustomerEntityBase(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string CustomerID { get => Get<string>(); set => Set(value); }
+        public string HeadOffice { get => Get<string>(); set => Set(value); }
     }
 
     public class CustomerEntity : CustomerEntityBase
@@ -21,11 +25,13 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class CustomerFactoringEntity : EntityBase
     {
         public CustomerFactoringEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
     }
 
     public class CustomerGroupEntity : EntityBase
     {
         public CustomerGroupEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
     }
 
     public interface ICustomer : IUseCase
@@ -77,6 +83,7 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     {
         public SupplierEntityBase(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
+        public string RealClient { get => Get<string>(); set => Set(value); }
         [Column("apar_id")] public string SupplierID { get => Get<string>(); set => Set(value); }
         [Column("apar_name")] [Mandatory] public string SupplierName { get => Get<string>(); set => Set(value); }
         public string ShortName { get => Get<string>(); set => Set(value); }
@@ -90,9 +97,16 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class SupplierEntity : SupplierEntityBase
     {
         public SupplierEntity(IRow row) : base(row) { }
+        public const string EntityTable_apar_id = "apar_id";
     }
 
-    public class SupplierFactoringEntity : EntityBase
+    public class SupplierFactoringEntityBase : EntityBase
+    {
+        public SupplierFactoringEntityBase(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+    }
+
+    public class SupplierFactoringEntity : SupplierFactoringEntityBase
     {
         public SupplierFactoringEntity(IRow row) : base(row) { }
     }
@@ -109,5 +123,6 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class SupplierGroupEntity : EntityBase
     {
         public SupplierGroupEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
     }
 }

@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -26,6 +27,12 @@ namespace Agresso.Interface.Fundamentals.Attributes
     public class AttributeValueMasterFileEntity : EntityBase
     {
         public AttributeValueMasterFileEntity(IRow row) : base(row) { }
+        public int PeriodTo { get => Get<int>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public int PeriodFrom { get => Get<int>(); set => Set(value); }
+        public string Status { get => Get<string>(); set => Set(value); }
+        public double Value1 { get => Get<double>(); set => Set(value); }
     }
 
     public interface IAddress : IUseCase
@@ -57,11 +64,14 @@ namespace Agresso.Interface.Fundamentals.Attributes
 
     public interface IRelationPerAttribute : IUseCase
     {
+        void SetAttribute(string attributeId);
     }
 
     internal sealed class RelationPerAttributeUseCase : EntityUseCase, IRelationPerAttribute
     {
         public RelationPerAttributeUseCase() : base(typeof(Agresso.Interface.Fundamentals.Attributes.RelValueEntity)) { }
+        private string _attributeId;
+        public void SetAttribute(string attributeId) => _attributeId = attributeId;
     }
 
     [Table("aagidheader", "client", "attribute_id", "no_series_id")]
@@ -71,6 +81,7 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public string Client { get => Get<string>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
         public string NoSeriesId { get => Get<string>(); set => Set(value); }
+        public const string EntityTable = "aagidheader";
     }
 
     [Table("aglrelvalue", "client", "rel_id")]

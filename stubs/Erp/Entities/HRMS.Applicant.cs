@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,6 +12,8 @@ namespace Agresso.Interface.HRMS.Applicant
     public class ApplicantEntity : EntityBase
     {
         public ApplicantEntity(IRow row) : base(row) { }
+        public string Applicant { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
     public interface IApplicant : IUseCase

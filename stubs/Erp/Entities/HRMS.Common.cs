@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -20,6 +21,23 @@ namespace Agresso.Interface.HRMS.Common
     public class ResGLAnalysisEntity : EntityBase
     {
         public ResGLAnalysisEntity(IRow row) : base(row) { }
+        public double Percentage { get => Get<double>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public string PostId { get => Get<string>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        public int SequenceRef { get => Get<int>(); set => Set(value); }
+    }
+
+    public class VirtualResGLAnalysisEntity : EntityBase
+    {
+        public VirtualResGLAnalysisEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string PostId { get => Get<string>(); set => Set(value); }
+        public int SequenceRef { get => Get<int>(); set => Set(value); }
+        public int PdCostDistrFlag { get => Get<int>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
     }
 
     public interface IResource

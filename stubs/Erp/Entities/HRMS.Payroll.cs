@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -29,19 +30,49 @@ namespace Agresso.Interface.HRMS.Payroll
     public class PDRegisterEntity : EntityBase
     {
         public PDRegisterEntity(IRow row) : base(row) { }
+        public string Pd { get => Get<string>(); set => Set(value); }
+        public static class ColumnNames
+        {
+            public const string Account = "account";
+            public const string Client = "client";
+            public const string Pd = "pd";
+            public const string PdType = "pd_type";
+        }
     }
 
     public class PDRegisterLimitEntity : EntityBase
     {
         public PDRegisterLimitEntity(IRow row) : base(row) { }
+        public string Pd { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
     public class PayScaleHeaderEntity : EntityBase
     {
         public PayScaleHeaderEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
     }
 
-    public class PdrelEntity : EntityBase
+    public class PdrelEntityBase : EntityBase
+    {
+        public PdrelEntityBase(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
+        public string Pd { get => Get<string>(); set => Set(value); }
+        public string PdRel { get => Get<string>(); set => Set(value); }
+        public string UserId { get => Get<string>(); set => Set(value); }
+        public static class ColumnNames
+        {
+            public const string Client = "client";
+            public const string LastUpdate = "last_update";
+            public const string Pd = "pd";
+            public const string PdRel = "pd_rel";
+            public const string UserId = "user_id";
+        }
+    }
+
+    public class PdrelEntity : PdrelEntityBase
     {
         public PdrelEntity(IRow row) : base(row) { }
     }
@@ -49,5 +80,9 @@ namespace Agresso.Interface.HRMS.Payroll
     public class WageRuleEntity : EntityBase
     {
         public WageRuleEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public int PeriodNo { get => Get<int>(); set => Set(value); }
+        public int Variant { get => Get<int>(); set => Set(value); }
+        public string WageRule { get => Get<string>(); set => Set(value); }
     }
 }

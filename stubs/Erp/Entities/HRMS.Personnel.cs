@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,11 +12,34 @@ namespace Agresso.Interface.HRMS.Personnel
     public class EmploymentEntity : EntityBase
     {
         public EmploymentEntity(IRow row) : base(row) { }
+        public double ParttimePct { get => Get<double>(); set => Set(value); }
+        public bool BflagExclude { get => Get<bool>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
     }
 
     public class EmploymentRelValueEntity : EntityBase
     {
         public EmploymentRelValueEntity(IRow row) : base(row) { }
+        public bool BFlag1 { get => Get<bool>(); set => Set(value); }
+        public bool BFlag2 { get => Get<bool>(); set => Set(value); }
+        public bool BFlag3 { get => Get<bool>(); set => Set(value); }
+        public bool BFlag4 { get => Get<bool>(); set => Set(value); }
+        public int Bflag { get => Get<int>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public bool DefaultRelation { get => Get<bool>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
+        public string PostId { get => Get<string>(); set => Set(value); }
+        public string RelAttrId { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public int SequenceRef { get => Get<int>(); set => Set(value); }
+        public double Value1 { get => Get<double>(); set => Set(value); }
+        /// <summary>Copies the column values of another row.</summary>
+        public void Copy(EntityBase other) { foreach (var c in other.Columns) if (Columns.Contains(c)) SetValue(c, other.GetValue(c)); }
     }
 
     public interface IEmployment : IUseCase
@@ -38,11 +62,14 @@ namespace Agresso.Interface.HRMS.Personnel
 
     public interface IPersonnel : IUseCase
     {
+        void SyncParttimePctFromEmployments(PersonnelEntity personnel, DateTime date);
     }
 
     internal sealed class PersonnelUseCase : EntityUseCase, IPersonnel
     {
         public PersonnelUseCase() : base(typeof(Agresso.Interface.HRMS.Personnel.PersonnelEntity)) { }
+        /// <summary>The part-time percentage follows the employment valid at the date.</summary>
+        public void SyncParttimePctFromEmployments(PersonnelEntity personnel, DateTime date) { var e = personnel.GetDataCarrier().GetEntities<EmploymentEntity>().FirstOrDefault(x => x.ResourceId == personnel.ResourceId && x.DateFrom <= date && date <= x.DateTo); if (e != null) personnel.ParttimePct = e.ParttimePct; }
     }
 
     public interface IRelatives : IUseCase
@@ -54,53 +81,110 @@ namespace Agresso.Interface.HRMS.Personnel
         public RelativesUseCase() : base(typeof(Agresso.Interface.HRMS.Personnel.RelativesEntity)) { }
     }
 
+    public class PDRuleEntity : EntityBase
+    {
+        public PDRuleEntity(IRow row) : base(row) { }
+    }
+
     public class PaytransferEntity : EntityBase
     {
         public PaytransferEntity(IRow row) : base(row) { }
+        public static class ColumnNames
+        {
+            public const string Client = "client";
+            public const string ResourceId = "resource_id";
+            public const string SequenceNo = "sequence_no";
+        }
     }
 
     public class PersonnelEntityBase : EntityBase
     {
         public PersonnelEntityBase(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        [Mandatory] public string Name { get => Get<string>(); set => Set(value); }
+        public string FirstName { get => Get<string>(); set => Set(value); }
+        public string Surname { get => Get<string>(); set => Set(value); }
+        public string MainResId { get => Get<string>(); set => Set(value); }
+        [Column("apar_id")] public string SupplierId { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public double ParttimePct { get => Get<double>(); set => Set(value); }
     }
 
     [Table("ahsresources", "client", "resource_id")]
     public class PersonnelEntity : PersonnelEntityBase
     {
         public PersonnelEntity(IRow row) : base(row) { }
+        public const string EntityTable = "ahsresources";
+        public const string EntityTable_resource_id = "resource_id";
+        public const string EntityTable_date_from = "date_from";
     }
 
     public class RelativesEntity : EntityBase
     {
         public RelativesEntity(IRow row) : base(row) { }
+        public int Bflag { get => Get<int>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
+        public bool IsBeneficiary { get => Get<bool>(); set => Set(value); }
+        public bool IsEmergencyContact { get => Get<bool>(); set => Set(value); }
+        public bool IsRelative { get => Get<bool>(); set => Set(value); }
+        public string Name { get => Get<string>(); set => Set(value); }
+        public string ResContact { get => Get<string>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        /// <summary>Sets bflag from the three check boxes (relative 1, emergency contact 2, beneficiary 4).</summary>
+        public void SetBFlagFromCheckBoxes() => Bflag = (IsRelative ? 1 : 0) | (IsEmergencyContact ? 2 : 0) | (IsBeneficiary ? 4 : 0);
     }
 
     public class ResourceRelValueEntity : EntityBase
     {
         public ResourceRelValueEntity(IRow row) : base(row) { }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public string RelAttrId { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
     }
 
     public interface IPersonnelDefaulter
     {
+        void DefaultNameField(string client, string column, EntityBase entity);
     }
 
     internal sealed class ErpPersonnelDefaulter : IPersonnelDefaulter
     {
+        /// <summary>An empty name is made from the first name and surname.</summary>
+        public void DefaultNameField(string client, string column, EntityBase entity) { if (!string.IsNullOrEmpty(entity.GetString(column))) return; var name = (entity.GetString("first_name") + " " + entity.GetString("surname")).Trim(); if (name.Length > 0) entity.SetString(column, name); }
     }
 
     public interface IPersonnelSupplierHandler
     {
+        void AddSupplierToDataCarrier(PersonnelEntity personnel);
     }
 
     internal sealed class ErpPersonnelSupplierHandler : IPersonnelSupplierHandler
     {
+        /// <summary>Adds the personnel's supplier row (key: the personnel's supplier id) to its carrier.</summary>
+        public void AddSupplierToDataCarrier(PersonnelEntity personnel) { var supplier = personnel.GetDataCarrier().Create<Agresso.Interface.Financials.CustomerSupplier.SupplierEntity>(); supplier.Client = personnel.Client; supplier.RealClient = personnel.Client; supplier.SupplierID = personnel.SupplierId; }
     }
 
     public interface IEmploymentRelValueHandler
     {
+        void ApplyDefaultRelations(EmploymentEntity employment);
     }
 
     internal sealed class ErpEmploymentRelValueHandler : IEmploymentRelValueHandler
     {
+        /// <summary>Default relations come from the set-up; the stand-in has none.</summary>
+        public void ApplyDefaultRelations(EmploymentEntity employment) { }
+    }
+
+    public interface IPDRule
+    {
+        DataCarrier Select(ClientContext client, EntityQuery query, string table);
+    }
+
+    internal sealed class ErpPDRule : IPDRule
+    {
+        public DataCarrier Select(ClientContext client, EntityQuery query, string table) { var dc = new DataCarrier(); EntityStore.Load(dc, query); return dc; }
     }
 }

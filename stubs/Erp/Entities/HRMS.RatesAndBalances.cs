@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,6 +12,11 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
     public class BalanceEntity : EntityBase
     {
         public BalanceEntity(IRow row) : base(row) { }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string ValueId { get => Get<string>(); set => Set(value); }
     }
 
     public interface IBalance : IUseCase
@@ -43,10 +49,17 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
     public class RateEntity : EntityBase
     {
         public RateEntity(IRow row) : base(row) { }
+        public string ValueId { get => Get<string>(); set => Set(value); }
+        public string DimValue2 { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string AttributeId2 { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string Status { get => Get<string>(); set => Set(value); }
     }
 
     public class ValuedefEntity : EntityBase
     {
         public ValuedefEntity(IRow row) : base(row) { }
+        public int ValueType { get => Get<int>(); set => Set(value); }
     }
 }

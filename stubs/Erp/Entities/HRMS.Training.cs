@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,31 +12,56 @@ namespace Agresso.Interface.HRMS.Training
     public class CourseCompetenceEntity : EntityBase
     {
         public CourseCompetenceEntity(IRow row) : base(row) { }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string RelAttrId { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
     }
 
     public class CourseEntity : EntityBase
     {
         public CourseEntity(IRow row) : base(row) { }
+        public string Course { get => Get<string>(); set => Set(value); }
     }
 
     public class CourseEventEntity : EntityBase
     {
         public CourseEventEntity(IRow row) : base(row) { }
+        public string Course { get => Get<string>(); set => Set(value); }
+        public string CourseId { get => Get<string>(); set => Set(value); }
+        public int TimeFrom { get => Get<int>(); set => Set(value); }
+        public int TimeTo { get => Get<int>(); set => Set(value); }
     }
 
     public class CourseParticipantEntity : EntityBase
     {
         public CourseParticipantEntity(IRow row) : base(row) { }
+        public string AparType { get => Get<string>(); set => Set(value); }
+        public int ChangeType { get => Get<int>(); set => Set(value); }
+        public string Course { get => Get<string>(); set => Set(value); }
+        public string CourseId { get => Get<string>(); set => Set(value); }
+        public string Participant { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
     public class CourseScheduleEntity : EntityBase
     {
         public CourseScheduleEntity(IRow row) : base(row) { }
+        public string CourseId { get => Get<string>(); set => Set(value); }
+        public DateTime Date1 { get => Get<DateTime>(); set => Set(value); }
+        public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public int TimeFrom { get => Get<int>(); set => Set(value); }
+        public int TimeTo { get => Get<int>(); set => Set(value); }
     }
 
     public class EquipmentEntity : EntityBase
     {
         public EquipmentEntity(IRow row) : base(row) { }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public void SetBFlagsFromCheckBox() { }
     }
 
     public interface ICourse : IUseCase
@@ -59,6 +85,10 @@ namespace Agresso.Interface.HRMS.Training
     public class OutlineInfoEntity : EntityBase
     {
         public OutlineInfoEntity(IRow row) : base(row) { }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public string Type { get => Get<string>(); set => Set(value); }
     }
 
     public class TrainingReqEntity : EntityBase
@@ -79,5 +109,12 @@ namespace Agresso.Interface.HRMS.Training
     public class RelatedCourseEntity : EntityBase
     {
         public RelatedCourseEntity(IRow row) : base(row) { }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public int Bflag { get => Get<int>(); set => Set(value); }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string Comments { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string RelCourse { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 }

@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -20,11 +21,22 @@ namespace Agresso.Interface.HRMS.WorkSchedule
     public class WorkScheduleEntity : EntityBase
     {
         public WorkScheduleEntity(IRow row) : base(row) { }
+        public int DayNo { get => Get<int>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public double PartTimePercentage { get => Get<double>(); set => Set(value); }
+        public string Status { get => Get<string>(); set => Set(value); }
+        public int WeekNo { get => Get<int>(); set => Set(value); }
+        public string WorkSchedule { get => Get<string>(); set => Set(value); }
     }
 
     public class WorkScheduleHeaderEntity : EntityBase
     {
         public WorkScheduleHeaderEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public double PartTimePercentage { get => Get<double>(); set => Set(value); }
+        public string Status { get => Get<string>(); set => Set(value); }
+        public string WorkSchedule { get => Get<string>(); set => Set(value); }
     }
 
     public interface IResSchedule : IUseCase
@@ -39,5 +51,13 @@ namespace Agresso.Interface.HRMS.WorkSchedule
     public class ResScheduleEntity : EntityBase
     {
         public ResScheduleEntity(IRow row) : base(row) { }
+        public int TimeFrom { get => Get<int>(); set => Set(value); }
+        public int TimeTo { get => Get<int>(); set => Set(value); }
+        public void SetBFlagsFromCheckBox() { }
+    }
+
+    public class ResScheduleHeaderVirtualEntity : EntityBase
+    {
+        public ResScheduleHeaderVirtualEntity(IRow row) : base(row) { }
     }
 }

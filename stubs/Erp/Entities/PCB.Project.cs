@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -11,16 +12,32 @@ namespace Agresso.Interface.PCB.Project
     public class ActivityEntity : EntityBase
     {
         public ActivityEntity(IRow row) : base(row) { }
+        public string Activity { get => Get<string>(); set => Set(value); }
+        public string Project { get => Get<string>(); set => Set(value); }
     }
 
     public class ConnectEntity : EntityBase
     {
         public ConnectEntity(IRow row) : base(row) { }
+        public string Activity { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string Project { get => Get<string>(); set => Set(value); }
+        public string WorkOrder { get => Get<string>(); set => Set(value); }
     }
 
     public class CostRatesEntity : EntityBase
     {
         public CostRatesEntity(IRow row) : base(row) { }
+        public static class ColumnNames
+        {
+            public const string Client = "client";
+            public const string Costcategory = "costcategory";
+            public const string PeriodFrom = "period_from";
+            public const string PriceElemnt = "price_elemnt";
+            public const string ResourceTyp = "resource_typ";
+            public const string UnitId = "unit_id";
+        }
     }
 
     public interface ICostRates : IUseCase
@@ -53,20 +70,31 @@ namespace Agresso.Interface.PCB.Project
     public class InvinfoEntity : EntityBase
     {
         public InvinfoEntity(IRow row) : base(row) { }
+        public string DimValue { get => Get<string>(); set => Set(value); }
     }
 
     public class MilestoneEntity : EntityBase
     {
         public MilestoneEntity(IRow row) : base(row) { }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+        public string Milestone { get => Get<string>(); set => Set(value); }
     }
 
     public class ProjectEntity : EntityBase
     {
         public ProjectEntity(IRow row) : base(row) { }
+        public string HeadProject { get => Get<string>(); set => Set(value); }
+        public string InvStatus { get => Get<string>(); set => Set(value); }
+        public string InvoiceCode { get => Get<string>(); set => Set(value); }
+        public string Project { get => Get<string>(); set => Set(value); }
     }
 
     public class WorkOrderEntity : EntityBase
     {
         public WorkOrderEntity(IRow row) : base(row) { }
+        public bool InvFlag { get => Get<bool>(); set => Set(value); }
+        public string Project { get => Get<string>(); set => Set(value); }
+        public string WorkOrder { get => Get<string>(); set => Set(value); }
     }
 }

@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -20,6 +21,9 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     public class POTransDetailViewEntity : EntityBase
     {
         public POTransDetailViewEntity(IRow row) : base(row) { }
+        public double Amount { get => Get<double>(); set => Set(value); }
+        public string OrderId { get => Get<string>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
     }
 
     public class PurchaseOrderHeaderEntity : EntityBase
@@ -27,11 +31,17 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public PurchaseOrderHeaderEntity(IRow row) : base(row) { }
     }
 
-    public interface IPOCommitmentController
+    public class PurchaseOrderDetailEntity : EntityBase
+    {
+        public PurchaseOrderDetailEntity(IRow row) : base(row) { }
+    }
+
+    public interface IPOCommitmentController : Agresso.Interface.CommitmentAccounting.ICommitmentController
     {
     }
 
     internal sealed class ErpPOCommitmentController : IPOCommitmentController
     {
+        public string ElementType => "PO";
     }
 }

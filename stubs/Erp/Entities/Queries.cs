@@ -19,7 +19,12 @@ namespace Agresso.Meta
     }
 
     /// <summary>Builds a filter expression over data carrier columns (DataTable.Select syntax).</summary>
-    public class TempTableQuery
+    public interface ITempTableQuery
+    {
+        string FilterExpression { get; }
+    }
+
+    public class TempTableQuery : ITempTableQuery
     {
         private readonly StringBuilder _expression = new StringBuilder();
 
@@ -30,6 +35,8 @@ namespace Agresso.Meta
             _expression.Append('[').Append(column).Append("] ").Append(OperatorText(op)).Append(' ').Append(Literal(value));
             return this;
         }
+
+        public TempTableQuery AppendExpression(string column, object value) => AppendExpression(column, TempTableOperator.Equal, value);
 
         public TempTableQuery And()
         {

@@ -58,6 +58,10 @@ namespace Agresso.Meta
 
         public DataCarrier GetDataCarrier() => DataCarrier.Of(Row.Table);
 
+        public bool Contains(string column) => Row.Table.Columns.Contains(column);
+
+        public bool HasErrors => Row.HasErrors;
+
         public object GetValue(string column)
         {
             if (!Row.Table.Columns.Contains(column)) return null;
@@ -195,6 +199,11 @@ namespace Agresso.Meta
             return (EntityBase)Activator.CreateInstance(entityType, (IRow)row);
         }
 
-        public object Parent => GetDataCarrier()?.ParentRow(this);
+        /// <summary>The row this entity was created under, as T.</summary>
+        public T Parent<T>() where T : EntityBase
+        {
+            var parent = GetDataCarrier()?.ParentRow(this);
+            return parent == null ? null : (T)Activator.CreateInstance(typeof(T), (IRow)parent);
+        }
     }
 }

@@ -250,3 +250,23 @@ namespace Agresso.Interface.ApplicationServices.DocArchiveServices
         }
     }
 }
+
+namespace Agresso.Foundation.Queries
+{
+    /// <summary>Sets or clears one bit of a bflag value.</summary>
+    public static class BFlagConverter
+    {
+        public static int SetBit(int flags, int bit, bool on) => on ? flags | bit : flags & ~bit;
+    }
+}
+
+namespace Agresso.Interface.Fundamentals.Constants
+{
+    /// <summary>Names of system parameters.</summary>
+    public static class SysParameter
+    {
+        public const string HS_EQUAL_ID = "HS_EQUAL_ID";
+        public const string DEF_PERIOD_FROM = "DEF_PERIOD_FROM";
+        public const string DEF_PERIOD_TO = "DEF_PERIOD_TO";
+    }
+}

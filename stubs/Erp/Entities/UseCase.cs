@@ -31,6 +31,7 @@ namespace Agresso.Foundation
         bool Save(ClientContext client, DataCarrier dataCarrier);
         IRow AddRow(ClientContext client, DataCarrier dataCarrier, string table, IRow parent = null);
         bool ValidateField(IRow row, string propertyName);
+        bool ValidateField(ClientContext client, IRow row, string propertyName);
         void SetDefaultValues(IRow row, bool newRow);
     }
 
@@ -109,7 +110,33 @@ namespace Agresso.Foundation
             return true;
         }
 
+        public bool ValidateField(ClientContext client, IRow row, string propertyName) => ValidateField(row, propertyName);
+
         public virtual void SetDefaultValues(IRow row, bool newRow) { }
+    }
+
+    /// <summary>Turns an entity query into its SQL select.</summary>
+    public class EntityQueryAdapter
+    {
+        private readonly EntityQuery _query;
+        public EntityQueryAdapter(EntityQuery query) { _query = query; }
+        public ISql CreateQuery() => EntityStore.BuildSelect(_query);
+    }
+
+    public static class DatabaseCarrierExtensions
+    {
+        /// <summary>Reads the select's rows into the carrier's table of that name.</summary>
+        public static int Read(this IDatabase database, ISql sql, DataCarrier dataCarrier, string table)
+        {
+            var before = dataCarrier.Count(table);
+            EntityStore.LoadTable(dataCarrier, table, sql);
+            return dataCarrier.Count(table) - before;
+        }
+    }
+
+    public class AgressoException : Exception
+    {
+        public AgressoException(string message) : base(message) { }
     }
 
     /// <summary>Reads and writes data carrier tables in the ERP database (the current database context).</summary>
@@ -117,8 +144,13 @@ namespace Agresso.Foundation
     {
         public static void Load(DataCarrier dc, EntityQuery query)
         {
+            LoadTable(dc, EntityMeta.Of(query.EntityType).TableName, BuildSelect(query), query.EntityType);
+        }
+
+        /// <summary>The select of the query's entity table with its filters as parameters.</summary>
+        public static Sql BuildSelect(EntityQuery query)
+        {
             var meta = EntityMeta.Of(query.EntityType);
-            var table = dc.EnsureTable(meta.TableName, meta);
             var sql = new Sql("SELECT * FROM " + meta.TableName);
             int n = 0;
             foreach (var f in query.Filters)
@@ -143,11 +175,11 @@ namespace Agresso.Foundation
                     default: sql.Append(f.Column + " = " + p); break;
                 }
             }
-            LoadTable(dc, meta.TableName, sql, query.EntityType);
+            return sql;
         }
 
         /// <summary>Reads the rows the select returns into the carrier's table, as stored rows.</summary>
-        public static void LoadTable(DataCarrier dc, string tableName, Sql sql, Type entityType = null)
+        public static void LoadTable(DataCarrier dc, string tableName, ISql sql, Type entityType = null)
         {
             var meta = entityType != null ? EntityMeta.Of(entityType) : EntityMeta.OfTable(tableName);
             var table = dc.EnsureTable(tableName, meta);

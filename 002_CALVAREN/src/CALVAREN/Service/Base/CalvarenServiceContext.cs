@@ -1,15 +1,13 @@
+using AppContext = Agresso.Foundation.AppContext;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
-using Agresso.Data;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Action = System.Action;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Enumerations.Enumerations;
-using CALVAREN.Service.Base.Enumerations;
 using CALVAREN.Service.Base.Types;
 using CALVAREN.Service.Base.Exceptions.Interface;
 

@@ -1,3 +1,4 @@
+using AppContext = Agresso.Foundation.AppContext;
 using System;
 using System.Linq;
 

@@ -1,3 +1,4 @@
+using Agresso.Interface.Fundamentals.Constants;
 using Agresso.Interface.CoreServices;
 using System;
 using Agresso.Foundation;

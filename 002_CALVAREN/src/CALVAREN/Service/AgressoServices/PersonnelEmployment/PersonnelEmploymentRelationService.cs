@@ -1,3 +1,4 @@
+using Agresso.Foundation.Queries;
 using System;
 using Agresso.Meta;
 using Agresso.Interface.HRMS.Personnel;

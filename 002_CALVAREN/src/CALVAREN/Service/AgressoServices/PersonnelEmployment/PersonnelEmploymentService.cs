@@ -1,3 +1,4 @@
+using Agresso.Foundation.Queries;
 using System;
 using System.Linq;
 using Agresso.Foundation;
