@@ -77,6 +77,14 @@ namespace Agresso.Interface.Fundamentals.Users
     {
         public UsersecEntity(IRow row) : base(row) { }
         public string UserId { get => Get<string>(); set => Set(value); }
+        public bool PasswordNeverExpires { get => Get<bool>(); set => Set(value); }
+        public string IdentityServicesInfo { get => Get<string>(); set => Set(value); }
+        public bool ForcePasswordChange { get => Get<bool>(); set => Set(value); }
+        public string DomainInfo { get => Get<string>(); set => Set(value); }
+        public string ConfirmABWPassword { get => Get<string>(); set => Set(value); }
+        [Column("abw_password")] public string ABWPassword { get => Get<string>(); set => Set(value); }
+        public int Variant { get => Get<int>(); set => Set(value); }
+        public string UserStamp { get => Get<string>(); set => Set(value); }
     }
 
     public class UserLinkEntity : EntityBase

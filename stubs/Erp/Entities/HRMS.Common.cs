@@ -32,10 +32,10 @@ namespace Agresso.Interface.HRMS.Common
     public class VirtualResGLAnalysisEntity : EntityBase
     {
         public VirtualResGLAnalysisEntity(IRow row) : base(row) { }
+        public bool PdCostDistrFlag { get => Get<bool>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public string PostId { get => Get<string>(); set => Set(value); }
         public int SequenceRef { get => Get<int>(); set => Set(value); }
-        public int PdCostDistrFlag { get => Get<int>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
     }

@@ -20,7 +20,7 @@ namespace Agresso.Interface.ProcurementAndSales.Product
     public class ArticleRelValueEntity : EntityBase
     {
         public ArticleRelValueEntity(IRow row) : base(row) { }
-        public string ArticleId { get => Get<string>(); set => Set(value); }
+        public TCounter ArticleId { get => Get<TCounter>(); set => Set(value); }
         public string RelAttrId { get => Get<string>(); set => Set(value); }
         public string RelValue { get => Get<string>(); set => Set(value); }
     }
@@ -56,8 +56,8 @@ namespace Agresso.Interface.ProcurementAndSales.Product
     public class ProductEntity : EntityBase
     {
         public ProductEntity(IRow row) : base(row) { }
+        public TCounter ArticleId { get => Get<TCounter>(); set => Set(value); }
         public string Article { get => Get<string>(); set => Set(value); }
-        public string ArticleId { get => Get<string>(); set => Set(value); }
     }
 
     public class PurchasePriceEntity : EntityBase

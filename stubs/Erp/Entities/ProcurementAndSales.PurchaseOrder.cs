@@ -21,8 +21,8 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     public class POTransDetailViewEntity : EntityBase
     {
         public POTransDetailViewEntity(IRow row) : base(row) { }
+        public TCounter OrderId { get => Get<TCounter>(); set => Set(value); }
         public double Amount { get => Get<double>(); set => Set(value); }
-        public string OrderId { get => Get<string>(); set => Set(value); }
         public double Percentage { get => Get<double>(); set => Set(value); }
     }
 

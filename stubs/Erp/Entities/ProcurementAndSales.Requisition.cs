@@ -18,6 +18,20 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public RequisitionUseCase() : base(typeof(Agresso.Interface.ProcurementAndSales.Requisition.ReqHeaderEntity)) { }
     }
 
+    public class RequisitionEntity : EntityBase
+    {
+        public RequisitionEntity(IRow row) : base(row) { }
+        public new static class Columns
+        {
+            public const string STATUS = "status";
+        }
+        public static class StatusCode
+        {
+            public const string NEW = "N";
+            public const string APPROVED = "A";
+        }
+    }
+
     public class ReqHeaderEntity : EntityBase
     {
         public ReqHeaderEntity(IRow row) : base(row) { }
@@ -46,6 +60,8 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
     public class ReqdetailEntity : EntityBase
     {
         public ReqdetailEntity(IRow row) : base(row) { }
+        public int OrderId { get => Get<int>(); set => Set(value); }
+        public int LineNo { get => Get<int>(); set => Set(value); }
         public string AparId { get => Get<string>(); set => Set(value); }
         public string Article { get => Get<string>(); set => Set(value); }
         public string Currency { get => Get<string>(); set => Set(value); }
@@ -54,8 +70,25 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public string Status { get => Get<string>(); set => Set(value); }
         public string UnitCode { get => Get<string>(); set => Set(value); }
         public double UnitPrice { get => Get<double>(); set => Set(value); }
-        public int LineNo { get => Get<int>(); set => Set(value); }
-        public string OrderId { get => Get<string>(); set => Set(value); }
+        public const string APAR_ID = "AparId";
+        public const string ARTICLE = "Article";
+        public const string CURRENCY = "Currency";
+        public const string DISC_PERCENT = "DiscPercent";
+        public const string REV_VAL = "RevVal";
+        public const string STATUS = "Status";
+        public const string UNIT_CODE = "UnitCode";
+        public const string UNIT_PRICE = "UnitPrice";
+        public new static class Columns
+        {
+            public const string APAR_ID = "apar_id";
+            public const string ARTICLE = "article";
+            public const string CLIENT = "client";
+            public const string CURRENCY = "currency";
+            public const string DISC_PERCENT = "disc_percent";
+            public const string REV_VAL = "rev_val";
+            public const string UNIT_CODE = "unit_code";
+            public const string UNIT_PRICE = "unit_price";
+        }
     }
 
     public interface IRequisitionCommitmentController : Agresso.Interface.CommitmentAccounting.ICommitmentController
