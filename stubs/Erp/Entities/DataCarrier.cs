@@ -208,7 +208,7 @@ namespace Agresso.Meta
         public IRow[] Select(string table, string filter) =>
             Contains(table) ? Set.Tables[table].Select(filter).Select(r => (IRow)new RowBase(r)).ToArray() : new IRow[0];
 
-        public IEnumerable<T> SelectEntities<T>(TempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectEntities<T>(query?.FilterExpression, throwOnEmptySet);
+        public IEnumerable<T> SelectEntities<T>(ITempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectEntities<T>(query?.FilterExpression, throwOnEmptySet);
 
         public IEnumerable<T> SelectEntities<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
         {
@@ -217,7 +217,7 @@ namespace Agresso.Meta
             return Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>).ToList();
         }
 
-        public T SelectOne<T>(TempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectOne<T>(query?.FilterExpression, throwOnEmptySet);
+        public T SelectOne<T>(ITempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectOne<T>(query?.FilterExpression, throwOnEmptySet);
 
         /// <summary>The first row matching the filter; none gives null, or an exception when asked for.</summary>
         public T SelectOne<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
@@ -324,5 +324,30 @@ namespace Agresso.Meta
         }
 
         public void Dispose() => Set.Dispose();
+    }
+}
+
+namespace Agresso.Meta
+{
+    /// <summary>The error texts a data carrier's rows hold, one line per row or column error.</summary>
+    public class DataCarrierErrorHelper
+    {
+        private readonly DataCarrier _dataCarrier;
+        public DataCarrierErrorHelper(DataCarrier dataCarrier) { _dataCarrier = dataCarrier; }
+
+        public string ErrorText
+        {
+            get
+            {
+                var lines = new List<string>();
+                foreach (DataTable table in _dataCarrier.Set.Tables)
+                foreach (var row in table.GetErrors())
+                {
+                    if (!string.IsNullOrEmpty(row.RowError)) lines.Add(row.RowError);
+                    lines.AddRange(row.GetColumnsInError().Select(c => row.GetColumnError(c)));
+                }
+                return string.Join(Environment.NewLine, lines);
+            }
+        }
     }
 }

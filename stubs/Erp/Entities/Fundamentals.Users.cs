@@ -20,7 +20,7 @@ namespace Agresso.Interface.Fundamentals.Users
 
     public interface IUser : IUseCase
     {
-        void AddUserDetailRow(DataCarrier dataCarrier, string client, string roleId, bool status, string userId);
+        void AddUserDetailRow(DataCarrier dataCarrier, string client, string roleId, bool status, string userId, string notification = null);
         void AddDefaultSecurityRow(DataCarrier dataCarrier, string userId);
         void UpdateDimValueOnUserLink(DataCarrier dataCarrier, string client, string userId, string dimValue);
     }
@@ -29,7 +29,7 @@ namespace Agresso.Interface.Fundamentals.Users
     {
         public UserUseCase() : base(typeof(Agresso.Interface.Fundamentals.Users.UserEntity)) { }
         /// <summary>Adds a role-and-client row for the user.</summary>
-        public void AddUserDetailRow(DataCarrier dataCarrier, string client, string roleId, bool status, string userId) { var d = dataCarrier.Create<UserDetailEntity>(); d.Client = client; d.RoleId = roleId; d.UserId = userId; }
+        public void AddUserDetailRow(DataCarrier dataCarrier, string client, string roleId, bool status, string userId, string notification = null) { var d = dataCarrier.Create<UserDetailEntity>(); d.Client = client; d.RoleId = roleId; d.UserId = userId; }
         public void AddDefaultSecurityRow(DataCarrier dataCarrier, string userId) { var s = dataCarrier.Create<UsersecEntity>(); s.UserId = userId; }
         public void UpdateDimValueOnUserLink(DataCarrier dataCarrier, string client, string userId, string dimValue) { foreach (var l in dataCarrier.GetEntities<UserLinkEntity>().Where(x => x.UserId == userId && x.Client == client)) l.DimValue = dimValue; }
     }

@@ -84,6 +84,7 @@ namespace Agresso.Interface.HRMS.Personnel
     public class PDRuleEntity : EntityBase
     {
         public PDRuleEntity(IRow row) : base(row) { }
+        [Column("pd_cost_distr")] public bool PDCostDistribution { get => Get<bool>(); set => Set(value); }
     }
 
     public class PaytransferEntity : EntityBase

@@ -49,6 +49,8 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
     public class RateEntity : EntityBase
     {
         public RateEntity(IRow row) : base(row) { }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public string ValueId { get => Get<string>(); set => Set(value); }
         public string DimValue2 { get => Get<string>(); set => Set(value); }
         public string DimValue { get => Get<string>(); set => Set(value); }

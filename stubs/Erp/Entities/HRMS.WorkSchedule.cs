@@ -21,9 +21,9 @@ namespace Agresso.Interface.HRMS.WorkSchedule
     public class WorkScheduleEntity : EntityBase
     {
         public WorkScheduleEntity(IRow row) : base(row) { }
+        public bool PartTimePercentage { get => Get<bool>(); set => Set(value); }
         public int DayNo { get => Get<int>(); set => Set(value); }
         public string Description { get => Get<string>(); set => Set(value); }
-        public double PartTimePercentage { get => Get<double>(); set => Set(value); }
         public string Status { get => Get<string>(); set => Set(value); }
         public int WeekNo { get => Get<int>(); set => Set(value); }
         public string WorkSchedule { get => Get<string>(); set => Set(value); }
@@ -32,9 +32,9 @@ namespace Agresso.Interface.HRMS.WorkSchedule
     public class WorkScheduleHeaderEntity : EntityBase
     {
         public WorkScheduleHeaderEntity(IRow row) : base(row) { }
+        public bool PartTimePercentage { get => Get<bool>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public string Description { get => Get<string>(); set => Set(value); }
-        public double PartTimePercentage { get => Get<double>(); set => Set(value); }
         public string Status { get => Get<string>(); set => Set(value); }
         public string WorkSchedule { get => Get<string>(); set => Set(value); }
     }

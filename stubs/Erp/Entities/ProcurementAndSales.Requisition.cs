@@ -51,9 +51,9 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
     public class ReqTransDetailEntity : EntityBase
     {
         public ReqTransDetailEntity(IRow row) : base(row) { }
+        public int OrderId { get => Get<int>(); set => Set(value); }
         public double Amount { get => Get<double>(); set => Set(value); }
         public int LineNo { get => Get<int>(); set => Set(value); }
-        public string OrderId { get => Get<string>(); set => Set(value); }
         public double Percentage { get => Get<double>(); set => Set(value); }
     }
 

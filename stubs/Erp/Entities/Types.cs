@@ -17,7 +17,7 @@ namespace Agresso.Types
     /// <summary>A counter value (sequence numbers); stored as a long.</summary>
     public class TCounter
     {
-        public static readonly TCounter ZeroCounter = new TCounter(0L);
+        public static TCounter ZeroCounter() => new TCounter(0L);
         public long Value { get; }
 
         public TCounter(object value) => Value = value == null || value is DBNull ? 0L : Convert.ToInt64(value);
@@ -53,7 +53,7 @@ namespace Agresso.Types
         Detached = 5
     }
 
-    public static class ValueUtil
+    public static partial class ValueUtil
     {
         public static bool IsNull(object value) => value == null || value is DBNull;
     }

@@ -59,6 +59,8 @@ namespace CALVAREN.Service.Base
             }
         }
 
+        public bool TryRemove(T item) => Remove(item);
+
         /// <summary>
         /// Enumerates a snapshot, so the set may change while it is read.
         /// </summary>

@@ -1,3 +1,4 @@
+using CALVAREN.Common.Helpers;
 using AppContext = Agresso.Foundation.AppContext;
 using System;
 using System.Linq;

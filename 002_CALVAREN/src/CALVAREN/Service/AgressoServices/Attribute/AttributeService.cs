@@ -1,3 +1,5 @@
+using CALVAREN.Definition.Interfaces;
+using CALVAREN.Utility;
 using System;
 using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
