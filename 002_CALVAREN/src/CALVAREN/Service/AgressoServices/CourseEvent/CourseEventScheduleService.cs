@@ -1,7 +1,6 @@
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.Training;
 using Agresso.Meta;
-using CALVAREN.Definition.Helpers;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using System;
@@ -12,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 	/// <seealso cref="CALVAREN.Service.AgressoServices.Base.BaseMultipleRelationService{Agresso.Interface.HRMS.Training.ICourseEvent, Agresso.Interface.HRMS.Training.CourseScheduleEntity}" />
 	internal sealed class CourseEventScheduleService : BaseMultipleRelationService<ICourseEvent, CourseScheduleEntity>
 	{
+		internal CourseEventScheduleService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 		protected override string RelatedMasterFileName => "Schedule";
 
 		protected override TempTableQuery GetFilterQuery(IRelatedMasterFile relatedMasterFile)

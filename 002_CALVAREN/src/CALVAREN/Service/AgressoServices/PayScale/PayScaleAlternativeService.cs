@@ -2,7 +2,6 @@ using Agresso.Foundation;
 using Agresso.Interface.HRMS.Payroll;
 using Agresso.Interface.HRMS.Position;
 using Agresso.Meta;
-using Agresso.Meta.Util;
 using Agresso.Types;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
@@ -13,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.PayScale
 {
     internal sealed class PayScaleAlternativeService : BaseMultipleRelationService<IPayScale, WageRuleEntity>
     {
+        internal PayScaleAlternativeService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Alternative"; }

@@ -3,7 +3,6 @@ using System.Linq;
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.RatesAndBalances;
 using Agresso.Meta;
-using CALVAREN.Common.Extensions;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 
@@ -11,6 +10,8 @@ namespace CALVAREN.Service.AgressoServices.PersonnelRate
 {
   internal sealed class PersonnelRateService : BaseMasterFileService<IRate, RateEntity>
   {
+      internal PersonnelRateService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
     /// <summary>
     /// Rate keys come from the import file and are not generated.
     /// </summary>

@@ -1,8 +1,7 @@
+using Agresso.Interface.AccountingStructure.Transactions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Agresso.ActScript;
-using Agresso.Interface.AccountingStructure.Transactions;
 using Agresso.Interface.ProcurementAndSales.Requisition;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
@@ -15,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Requisition
     /// </summary>
     internal sealed class RequisitionDetailService : BaseMultipleRelationService<IRequisition, ReqdetailEntity>
     {
+        internal RequisitionDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Requisition_Details";
 
         /// <summary>
