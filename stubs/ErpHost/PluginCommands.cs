@@ -14,6 +14,7 @@ using Agresso.Interface.Fundamentals.Reporting;
 using Agresso.Interface.TopGenExtension;
 using Agresso.Interface.TopGenExtension.UseCase;
 using Agresso.ServerExtension;
+using AppContext = Agresso.Foundation.AppContext;
 
 namespace ErpHost
 {

@@ -488,3 +488,37 @@ INSERT INTO aagsysvalues (name, sys_setup_code, sequence_no, description, number
 INSERT INTO asysmenu (menu_id, func_id, func_name, description) VALUES ('MFL04', 9004, 'CALVAREN04', 'Load master files');
 INSERT INTO asysmenu (menu_id, func_id, func_name, description) VALUES ('MFL05', 9005, 'CALVAREN05', 'Generate master file workbook');
 INSERT INTO aagvireportvariants (func_id, variant, description) VALUES (9004, 0, '<NONE>');
+
+-- Report orders and their parameters (recorded by a report order, run by the report server)
+CREATE TABLE acrrepord (
+    orderno         INT NOT NULL PRIMARY KEY,
+    report_name     VARCHAR(25) NOT NULL,
+    variant         INT NOT NULL DEFAULT 0,
+    client          VARCHAR(25) NOT NULL,
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    status          CHAR(1) NOT NULL DEFAULT 'N'
+);
+CREATE TABLE acrrepordpar (
+    orderno         INT NOT NULL,
+    param_name      VARCHAR(50) NOT NULL,
+    param_value     VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (orderno, param_name)
+);
+
+-- The object menu of the plug-in's master files and the users' rights on its entries (C=2, R=1, U=4, D=8)
+ALTER TABLE asysmenu ADD COLUMN module VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE asysmenu ADD COLUMN parent_menu_id VARCHAR(25) NOT NULL DEFAULT '';
+CREATE TABLE asysuseraccess (
+    user_id         VARCHAR(25) NOT NULL,
+    client          VARCHAR(25) NOT NULL,
+    tree_type       INT NOT NULL,
+    menu_id         VARCHAR(25) NOT NULL,
+    rights          INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (user_id, client, tree_type, menu_id)
+);
+INSERT INTO asysmenu (menu_id, func_id, func_name, description) VALUES ('MFL06', 9006, 'CALVAREN06', 'Install or delete a custom master-file definition');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description) VALUES ('MFL07', 9007, 'CALVAREN07', 'Setup check between clients');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, tree_type, module, parent_menu_id) VALUES ('CALVAREN1110', 9110, 'CALVAREN1110', 'Account', 1, 'CALVAREN', 'CALVAREN1100');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, tree_type, module, parent_menu_id) VALUES ('CALVAREN1480', 9480, 'CALVAREN1480', 'Supplier', 1, 'CALVAREN', 'CALVAREN1100');
+INSERT INTO asysuseraccess (user_id, client, tree_type, menu_id, rights) VALUES ('SYSEN', 'EN', 1, 'CALVAREN1110', 15);
+INSERT INTO asysuseraccess (user_id, client, tree_type, menu_id, rights) VALUES ('SYSEN', 'EN', 1, 'CALVAREN1480', 15);

@@ -21,6 +21,7 @@ namespace CALVAREN.ACT
         public void Initialize(IReport report)
         {
             this._report = report;
+            SettingsManager.SyncSettings();
         }
 
         public void Run()

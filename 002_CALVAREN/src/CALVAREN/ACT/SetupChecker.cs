@@ -50,6 +50,7 @@ namespace CALVAREN.ACT
         public void Initialize(IReport report)
         {
             this.report = report;
+            SettingsManager.SyncSettings();
         }
 
         /// <summary>
