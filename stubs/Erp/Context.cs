@@ -13,7 +13,6 @@ namespace Agresso.Foundation
     {
         string Client { get; }
         string UserId { get; }
-        string Language { get; }
         string GetProperty(string name);
         void SetProperty(string name, string value);
         void RemoveProperty(string name);
@@ -23,7 +22,6 @@ namespace Agresso.Foundation
     public interface IRequestCache
     {
         void Set(string key, object value);
-        object Get(string key);
     }
 
     public interface IRequest
@@ -37,7 +35,6 @@ namespace Agresso.Foundation
     public interface IApplicationSettings
     {
         void Set(string name, string value);
-        string Get(string name);
     }
 
     public class ApplicationMessage
@@ -78,7 +75,7 @@ namespace Agresso.Foundation
     {
         private readonly Dictionary<string, string> _properties = new Dictionary<string, string>();
         private readonly Dictionary<string, object> _data = new Dictionary<string, object>();
-        private string _client, _userId, _language;
+        private string _client, _userId;
 
         public string Client
         {
@@ -90,12 +87,6 @@ namespace Agresso.Foundation
         {
             get => _userId ?? ErpSettings.Get(ErpSettings.User);
             set => _userId = value;
-        }
-
-        public string Language
-        {
-            get => _language ?? ErpSettings.Get(ErpSettings.Language, "EN");
-            set => _language = value;
         }
 
         public string GetProperty(string name) => _properties.TryGetValue(name, out var value) ? value : string.Empty;
@@ -113,7 +104,6 @@ namespace Agresso.Foundation
         {
             private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
             public void Set(string key, object value) => _items[key] = value;
-            public object Get(string key) => _items.TryGetValue(key, out var value) ? value : null;
         }
 
         public Request(string client, string menuId, bool inRequest)
@@ -133,7 +123,6 @@ namespace Agresso.Foundation
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
         public void Set(string name, string value) => _values[name] = value;
-        public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
     }
 
     internal sealed class MessageQueue : IMessage
@@ -155,14 +144,13 @@ namespace Agresso.Foundation
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    /// <summary>Titles (the ERP's translated texts) from asystitles, in the session's language.</summary>
+    /// <summary>Titles (the ERP's texts by number) from asystitlesen; a missing title gives the default.</summary>
     internal sealed class Titles : ITitles
     {
         public string GetTitle(int titleNo, string defaultTitle)
         {
-            var sql = new Sql("SELECT title FROM asystitles WHERE title_no = @title_no AND language = @language");
+            var sql = new Sql("SELECT title FROM asystitlesen WHERE title_no = @title_no");
             sql["title_no"] = titleNo;
-            sql["language"] = AppContext.Session.Language;
             string title = null;
             return DatabaseContext.Current.ReadValue(sql, ref title) ? title : defaultTitle;
         }

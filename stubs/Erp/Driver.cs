@@ -176,8 +176,32 @@ namespace Agresso.Driver.Database
 
         private int NonQuery(string sql, IDictionary<string, object> parameters)
         {
+            if (SqlRewriter.TrySplitSelectInto(sql, out var table, out var select))
+                return SelectInto(table, select, parameters);
             using var command = Command(sql, parameters);
             return command.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// SELECT ... INTO: creates the table with the columns (and declared types) of the select, then
+        /// fills it, so reads of the new table give the same types as reads of its sources.
+        /// </summary>
+        private int SelectInto(string table, string select, IDictionary<string, object> parameters)
+        {
+            var columns = new List<string>();
+            using (var command = Command(select, parameters))
+            using (var reader = command.ExecuteReader(CommandBehavior.SchemaOnly))
+            {
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    var type = reader.GetDataTypeName(i);
+                    columns.Add("\"" + reader.GetName(i) + "\"" + (string.IsNullOrEmpty(type) ? string.Empty : " " + type));
+                }
+            }
+            using (var create = Command("CREATE TABLE " + table + " (" + string.Join(", ", columns) + ")", null))
+                create.ExecuteNonQuery();
+            using var insert = Command("INSERT INTO " + table + " " + select, parameters);
+            return insert.ExecuteNonQuery();
         }
 
         private static object ToDb(object value)
@@ -209,20 +233,22 @@ namespace Agresso.Driver.Database
 
     /// <summary>
     /// Rewrites the SQL Server / ODBC forms the plug-in writes into forms SQLite reads, as a driver would:
-    /// ODBC <c>{fn MOD(a, b)}</c> escapes and <c>SELECT ... INTO table FROM</c>.
+    /// ODBC <c>{fn MOD(a, b)}</c> escapes; <c>SELECT ... INTO table FROM</c> is run by SqliteDatabase.
     /// </summary>
     internal static class SqlRewriter
     {
         private static readonly Regex SelectInto = new Regex(@"^\s*SELECT\s+(?<cols>.*?)\s+INTO\s+(?<table>[A-Za-z_#][A-Za-z0-9_#]*)\s+FROM\b",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-        public static string Rewrite(string sql)
+        public static string Rewrite(string sql) => RewriteFunctions(sql);
+
+        /// <summary>Splits <c>SELECT cols INTO table FROM ...</c> into the table and the plain select.</summary>
+        public static bool TrySplitSelectInto(string sql, out string table, out string select)
         {
-            sql = RewriteFunctions(sql);
             var match = SelectInto.Match(sql);
-            if (match.Success)
-                sql = "CREATE TABLE " + match.Groups["table"].Value + " AS SELECT " + match.Groups["cols"].Value + " FROM" + sql.Substring(match.Length);
-            return sql;
+            table = match.Success ? match.Groups["table"].Value : null;
+            select = match.Success ? "SELECT " + match.Groups["cols"].Value + " FROM" + sql.Substring(match.Length) : null;
+            return match.Success;
         }
 
         private static string RewriteFunctions(string sql)

@@ -22,6 +22,12 @@ namespace ErpStandIn
             SqliteConnection.CreateFile(path);
             using var connection = new SqliteConnection("Data Source=" + path + ";Version=3");
             connection.Open();
+            // Write-ahead logging lets a nested connection read while another connection writes.
+            using (var wal = connection.CreateCommand())
+            {
+                wal.CommandText = "PRAGMA journal_mode = WAL";
+                wal.ExecuteNonQuery();
+            }
             var assembly = typeof(ErpDatabase).Assembly;
             // The ERP's own schema first, then the product's tables in name order.
             var scripts = assembly.GetManifestResourceNames()

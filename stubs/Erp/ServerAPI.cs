@@ -4,8 +4,8 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using System.Threading;
 using Agresso.Foundation;
-using Agresso.Interface.CommonExtension;
 
 namespace Agresso.ServerExtension
 {
@@ -55,8 +55,20 @@ namespace Agresso.ServerExtension
 
     internal sealed class ServerDatabaseAPI : IServerDatabaseAPI
     {
-        /// <summary>Temp tables are real tables named from the TEMPTABLE counter.</summary>
-        public string GetNextTempTableName() => "tmp_" + CurrentContext.Services.GetCounter().Get("TEMPTABLE", "*");
+        private static int _lastTempTable;
+
+        /// <summary>Temp tables are real tables; the next name is the next number no table has yet.</summary>
+        public string GetNextTempTableName()
+        {
+            while (true)
+            {
+                var name = "tmp_" + Interlocked.Increment(ref _lastTempTable);
+                var sql = new Sql("SELECT COUNT(*) FROM sqlite_master WHERE type = 'table' AND name = @name");
+                sql["name"] = name;
+                if (DatabaseContext.Current.ReadValue(sql).GetInt() == 0)
+                    return name;
+            }
+        }
 
         public void CreateHelpTable(string tableName, DataTable structure)
         {

@@ -11,7 +11,6 @@ namespace Agresso.Foundation
         public const string Database = "ERP_DATABASE";
         public const string Client = "ERP_CLIENT";
         public const string User = "ERP_USER";
-        public const string Language = "ERP_LANGUAGE";
 
         public static string Get(string name, string fallback = null)
         {

@@ -30,7 +30,8 @@ namespace CALVAREN.Tests
         {
             DatabaseContext.Current.Dispose();
             Environment.SetEnvironmentVariable(ErpDatabase.Setting, null);
-            File.Delete(Path);
+            foreach (var file in new[] { Path, Path + "-wal", Path + "-shm" })
+                File.Delete(file);
         }
     }
 
@@ -102,7 +103,8 @@ namespace CALVAREN.Tests
             }
             finally
             {
-                File.Delete(other);
+                foreach (var file in new[] { other, other + "-wal", other + "-shm" })
+                    File.Delete(file);
             }
         }
 
