@@ -35,6 +35,7 @@ namespace Agresso.Foundation
     public interface IApplicationSettings
     {
         void Set(string name, string value);
+        string Get(string name);
     }
 
     public class ApplicationMessage
@@ -123,6 +124,7 @@ namespace Agresso.Foundation
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
         public void Set(string name, string value) => _values[name] = value;
+        public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
     }
 
     internal sealed class MessageQueue : IMessage
