@@ -4,6 +4,7 @@ using Agresso.Server.Foundation;
 using Agresso.Foundation;
 using CALVAREN.Service.Base.Types;
 using System.Management;
+using System.Linq;
 
 
 namespace CALVAREN.Common
@@ -32,13 +33,22 @@ namespace CALVAREN.Common
         {
             var license = ObjectFactory.CreateInstance<IApplicationInfoService>().GetActiveLicense();
             var hardwareId = string.Empty;
-            var cpu = new ManagementClass("win32_processor");
+            ManagementClass cpu = null;
+            try
+            {
+                cpu = new ManagementClass("win32_processor");
+            }
+            catch (System.NotImplementedException)
+            {
+                // A platform without WMI has no processor id to report; like any missing value it
+                // stays empty.
+            }
 
             using (cpu)
             {
                 // When several processors report an id, the last non-empty one wins; if none
                 // reports one, the id stays empty.
-                foreach (var o in cpu.GetInstances())
+                foreach (var o in cpu == null ? new ManagementObject[0] : cpu.GetInstances().Cast<ManagementObject>())
                 {
                     if (!string.IsNullOrEmpty(o.Properties["processorID"].Value?.ToString()))
                     {
