@@ -233,14 +233,25 @@ namespace Agresso.Driver.Database
 
     /// <summary>
     /// Rewrites the SQL Server / ODBC forms the plug-in writes into forms SQLite reads, as a driver would:
-    /// ODBC <c>{fn MOD(a, b)}</c> escapes; <c>SELECT ... INTO table FROM</c> is run by SqliteDatabase.
+    /// ODBC <c>{fn MOD(a, b)}</c> escapes and date literals; <c>SELECT ... INTO table FROM</c> is run by SqliteDatabase.
     /// </summary>
     internal static class SqlRewriter
     {
         private static readonly Regex SelectInto = new Regex(@"^\s*SELECT\s+(?<cols>.*?)\s+INTO\s+(?<table>[A-Za-z_#][A-Za-z0-9_#]*)\s+FROM\b",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
-        public static string Rewrite(string sql) => RewriteFunctions(sql);
+        // Date literals as the plug-in writes them: SQL Server's typed literal Date 'yyyy-MM-dd' and the
+        // British dd/MM/yyyy text SQL Server converts when it meets a datetime column. Both become the
+        // text the stand-in stores dates as (yyyy-MM-dd HH:mm:ss).
+        private static readonly Regex TypedDate = new Regex(@"\bDATE\s+'(\d{4}-\d{2}-\d{2})'", RegexOptions.IgnoreCase);
+        private static readonly Regex BritishDate = new Regex(@"'(\d{2})/(\d{2})/(\d{4})'");
+
+        public static string Rewrite(string sql)
+        {
+            sql = RewriteFunctions(sql);
+            sql = TypedDate.Replace(sql, "'$1 00:00:00'");
+            return BritishDate.Replace(sql, "'$3-$2-$1 00:00:00'");
+        }
 
         /// <summary>Splits <c>SELECT cols INTO table FROM ...</c> into the table and the plain select.</summary>
         public static bool TrySplitSelectInto(string sql, out string table, out string select)
@@ -341,25 +352,26 @@ namespace Agresso.Driver.Database
         public IDatabase CreateDatabase() => Factory.CreateDatabase();
     }
 
-    /// <summary>Routes DatabaseContext.Current to the given database while the scope lives.</summary>
+    /// <summary>Routes DatabaseContext.Current (on the thread that opened it) to the given database while the scope lives.</summary>
     public sealed class ManagedConnectionBehaviourScope : IDisposable
     {
-        [ThreadStatic] private static Stack<IDatabase> _scopes;
-        private bool _disposed;
+        [ThreadStatic] private static List<IDatabase> _scopes;
+        private readonly List<IDatabase> _owner;
+        private readonly IDatabase _database;
 
         public ManagedConnectionBehaviourScope(IDatabase database, ManagedConnectionBehaviour behaviour)
         {
-            (_scopes ??= new Stack<IDatabase>()).Push(database);
+            _owner = _scopes ??= new List<IDatabase>();
+            _database = database;
+            _owner.Add(database);
         }
 
-        internal static IDatabase Active => _scopes != null && _scopes.Count > 0 ? _scopes.Peek() : null;
+        internal static IDatabase Active => _scopes != null && _scopes.Count > 0 ? _scopes[_scopes.Count - 1] : null;
 
         public void Dispose()
         {
-            if (_disposed)
-                return;
-            _disposed = true;
-            _scopes.Pop();
+            lock (_owner)
+                _owner.Remove(_database);
         }
     }
 }
