@@ -165,8 +165,8 @@ namespace Agresso.Foundation
         public abstract IApplicationSession Session { get; }
     }
 
-    /// <summary>The stand-in ERP's own context: one per thread, its database from ERP_DATABASE.</summary>
-    internal sealed class ErpApplicationContext : DefaultApplicationContext, IDatabaseFactory, IApplicationContextFactory
+    /// <summary>The stand-in ERP's own context: session, request, settings and messages of one thread.</summary>
+    internal sealed class ErpApplicationContext : DefaultApplicationContext, IDatabaseFactory
     {
         private readonly Session _session = new Session();
         private readonly ApplicationSettings _config = new ApplicationSettings();
@@ -178,40 +178,37 @@ namespace Agresso.Foundation
         public override IMessage Message => _message;
         public override IApplicationSession Session => _session;
 
-        public IApplicationContext CreateApplicationContext() => new ErpApplicationContext();
-
         public IDatabase CreateDatabase() => new SqliteDatabaseFactory(null).CreateDatabase();
+    }
+
+    /// <summary>The ERP's own factory: each thread (request) has its context.</summary>
+    internal sealed class ErpApplicationContextFactory : IApplicationContextFactory
+    {
+        [ThreadStatic] private static ErpApplicationContext _context;
+
+        public IApplicationContext CreateApplicationContext() => _context ??= new ErpApplicationContext();
     }
 
     public static class AppContext
     {
-        private static IApplicationContextFactory _factory = new ErpApplicationContext();
+        private static IApplicationContextFactory _factory = new ErpApplicationContextFactory();
         [ThreadStatic] private static IApplicationContext _current;
-        [ThreadStatic] private static IApplicationContextFactory _currentFrom;
 
-        /// <summary>Setting a factory makes the next read of Current ask it for the context.</summary>
+        /// <summary>Setting a factory makes the following reads of Current ask it for the context.</summary>
         public static IApplicationContextFactory ApplicationContextFactory
         {
             get => _factory;
-            set => _factory = value;
+            set
+            {
+                _factory = value;
+                _current = null;
+            }
         }
 
         public static IApplicationContext Current
         {
-            get
-            {
-                if (_current == null || _currentFrom != _factory)
-                {
-                    _current = _factory.CreateApplicationContext();
-                    _currentFrom = _factory;
-                }
-                return _current;
-            }
-            set
-            {
-                _current = value;
-                _currentFrom = _factory;
-            }
+            get => _current ?? _factory.CreateApplicationContext();
+            set => _current = value;
         }
 
         public static IApplicationSession Session => Current.Session;

@@ -87,6 +87,24 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void CalvarenContextFacadeGivesRequestsForItsMenuUntilDisposed()
+        {
+            var before = AppContext.Current;
+            AppContext.Session.SetProperty("DCSuper", "1");
+
+            using (new CalvarenContextFacade("DC01"))
+            {
+                Assert.Equal("DC01", AppContext.Request.MenuId);
+                Assert.Equal("EN", AppContext.Request.Client);
+                Assert.Equal("1", AppContext.Session.GetProperty("DCSuper"));
+            }
+
+            Assert.Same(before, AppContext.Current);
+            Assert.Null(AppContext.Request.MenuId);
+            AppContext.Session.RemoveProperty("DCSuper");
+        }
+
+        [Fact]
         public void CalvarenDatabaseFacadeWorksOnTheChosenDataSourceUntilDisposed()
         {
             var other = Path.Combine(Path.GetTempPath(), "erp-" + Guid.NewGuid().ToString("N") + ".sqlite");
