@@ -22,14 +22,20 @@ namespace CALVAREN.Tests
     {
         public ModelLayerTests(ErpDatabaseFixture database)
         {
-            Factory.CreateObject<IContextHandler>().RefreshContext();
+            // As the loader does: the settings first, then the context.
             SettingsManager.SyncSettings();
+            Factory.CreateObject<IContextHandler>().RefreshContext();
         }
 
-        private static IUiMasterFile SupplierUi()
+        private static IUiMasterFile SupplierUi(IMasterFile definition)
         {
-            var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Supplier");
+            var uiDefinition = Factory.CreateObject<IUiDefinition>();
+            var ui = uiDefinition.GetUiDefinition("Supplier");
+            uiDefinition.LoadRelationAndFlexiFields(ui, definition);
             ui.Fields.ForEach(f => f.IsSelected = true);
+            var address = ui.RelatedMasterFiles.Single(r => r.MasterFileName == "Address");
+            address.IsSelected = true;
+            address.Fields.ForEach(f => f.IsSelected = true);
             return ui;
         }
 
@@ -45,16 +51,20 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
-        public void AWorkbookFromTheTemplateWriterReadsBackAsUpdateAndInsertsAndFlagsAnInsertWithoutItsMandatoryName()
+        public void AWorkbookFromTheTemplateWriterReadsBackAsAnUpdateAndInsertsWithAddressesAndFlagsAnInsertWithoutItsMandatoryName()
         {
             var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");
             byte[] workbook;
-            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(), definition, null, false, false, null))
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(definition), definition, null, false, false, null))
             {
                 var sheet = package.Workbook.Worksheets[definition.DisplayName];
                 SetRow(sheet, 5, new Dictionary<string, string> { ["SupplierID"] = "10001", ["ShortName"] = "FIRST2" });
                 SetRow(sheet, 6, new Dictionary<string, string> { ["SupplierID"] = "20001", ["SupplierName"] = "New supplier", ["SupplierGroupID"] = "S1" });
                 SetRow(sheet, 7, new Dictionary<string, string> { ["SupplierID"] = "20002", ["SupplierGroupID"] = "S1" });
+                // A new supplier needs a general address (address type 1).
+                var addresses = package.Workbook.Worksheets["Address"];
+                SetRow(addresses, 5, new Dictionary<string, string> { ["RelatedId"] = "20001", ["AddressType"] = "1", ["SequenceNo"] = "1", ["Address"] = "Main street 1" });
+                SetRow(addresses, 6, new Dictionary<string, string> { ["RelatedId"] = "20002", ["AddressType"] = "1", ["SequenceNo"] = "1", ["Address"] = "Main street 2" });
                 workbook = package.GetAsByteArray();
             }
 
@@ -68,7 +78,9 @@ namespace CALVAREN.Tests
             Assert.Equal("FIRST2", masterFiles["10001"].GetFieldValue("ShortName"));
             Assert.Equal(Operation.Insert, masterFiles["20001"].Operation);
             Assert.False(masterFiles["20001"].HasError);
+            Assert.Equal("Main street 1", Assert.Single(masterFiles["20001"].RelatedMasterFiles).GetFieldValue("Address"));
             Assert.True(masterFiles["20002"].HasError);
+            Assert.True(masterFiles["20002"].FieldHasError("SupplierName"));
         }
 
         [Fact]

@@ -84,9 +84,11 @@ namespace CALVAREN.Internal.Implementation.Base
 
         public string GetFieldValue(string fieldName)
         {
+            // A missing field gives null, as the validators that sort and compare by optional
+            // fields (LineNo, SequenceNo, RelAttr) expect.
             return Fields
                 .FirstOrDefault(x => x.FieldName == fieldName)
-                .GetStringValue();
+                ?.GetStringValue();
         }
 
         public T GetFieldValue<T>(string fieldName)
