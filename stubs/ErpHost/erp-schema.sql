@@ -488,3 +488,42 @@ INSERT INTO aagsysvalues (name, sys_setup_code, sequence_no, description, number
 INSERT INTO asysmenu (menu_id, func_id, func_name, description) VALUES ('MFL04', 9004, 'CALVAREN04', 'Load master files');
 INSERT INTO asysmenu (menu_id, func_id, func_name, description) VALUES ('MFL05', 9005, 'CALVAREN05', 'Generate master file workbook');
 INSERT INTO aagvireportvariants (func_id, variant, description) VALUES (9004, 0, '<NONE>');
+
+-- Lookups of the CALVAREN service (system values, parameters, setup, asset groups, document archive,
+-- flexi-fields, account rules, matrices, employments) and their seed data
+CREATE TABLE asyssetup (
+    name            VARCHAR(25) NOT NULL PRIMARY KEY,
+    number3         INT NOT NULL DEFAULT 0,
+    text3           VARCHAR(255) NOT NULL DEFAULT ''
+);
+INSERT INTO asyssetup (name, number3, text3) VALUES ('BASE_VERSION', 3, '700 SP3');
+INSERT INTO asystitlesen (title_no, title) VALUES (1, 'Yes');
+INSERT INTO asystitlesen (title_no, title) VALUES (2, 'No');
+INSERT INTO asysvaluelist (name, description1, title_no, sequence_no) VALUES ('YESNO', '1', 1, 1);
+INSERT INTO asysvaluelist (name, description1, title_no, sequence_no) VALUES ('YESNO', '0', 2, 2);
+INSERT INTO asysparameter (name, sys_setup_code, value, on_flag) VALUES ('DECIMALS', '', '2', 1);
+INSERT INTO asysparameter (name, sys_setup_code, value, on_flag) VALUES ('USE_PROJECT', '', NULL, 0);
+INSERT INTO aagparameter (name, sys_setup_code, client, value, on_flag) VALUES ('USE_PROJECT', 'EN', 'EN', 'Y', 1);
+INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id)
+VALUES ('EN', 'F1', 'ASSET', 'Asset', 'N', '', 'A', 25, '');
+INSERT INTO aatassetgroup (client, asset_group, at_attr_id, status) VALUES ('EN', 'MACH', 'F1', 'N');
+INSERT INTO adsdoctypehead (doc_library, doc_type, doc_key_id) VALUES ('EN', 'INV', 'B0');
+INSERT INTO adsdoctypedet (doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
+VALUES ('INV', 'C1', 1, '', 25, 1, 0, 3);
+INSERT INTO adsdoctypedet (doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
+VALUES ('INV', 'B0', 2, '', 25, 0, 0, 0);
+INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('PRJINFO', 'Project information', 'afxprjinfo', 0, 'N');
+INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
+VALUES ('PRJINFO', 'remark', 1, 'Remark', 'A', 50, '', 'dim_value', 1);
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, status) VALUES ('EN', 'B0', 'PRJINFO', 1, 1, 'N');
+INSERT INTO aglaccounts (client, account, description, account_type, account_rule, period_from, period_to, status)
+VALUES ('EN', '3000', 'Sales', 'P', 1, 0, 209999, 'N');
+INSERT INTO aglrules (client, account_rule, description, status, att_1_id, dim_1_flag, att_2_id, dim_2_flag, matrix_id_2, rel_2_id,
+    dim_3_flag, dim_4_flag, dim_5_flag, dim_6_flag, dim_7_flag)
+VALUES ('EN', 1, 'Cost centre required', 'N', 'C1', 'M', 'B0', 'O', 1, 'C1', 'N', 'N', 'N', 'N', 'N');
+INSERT INTO agldefmatrix (client, matrix_id, attribute_id, att_1_id) VALUES ('EN', 1, 'B0', 'C1');
+INSERT INTO agldefmatdet (client, matrix_id, dim_value, status, att_val_from_1, att_val_to_1) VALUES ('EN', 1, 'P1', 'N', '100', '199');
+INSERT INTO aprresourcepost (client, resource_id, post_id, sequence_ref, date_from, date_to)
+VALUES ('EN', 'R1', 'POST1', 1, '2020-01-01 00:00:00', '2099-12-31 00:00:00');
+INSERT INTO aprposrelvalue (client, post_id, resource_id, sequence_ref, sequence_no, rel_attr_id, rel_value, date_from, date_to)
+VALUES ('EN', 'POST1', 'R1', 1, 1, 'C1', '100', '2020-01-01 00:00:00', '2099-12-31 00:00:00');
