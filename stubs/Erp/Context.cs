@@ -243,8 +243,12 @@ namespace Agresso.Foundation
                 var scoped = ManagedConnectionBehaviourScope.Active;
                 if (scoped != null)
                     return scoped;
-                if (_current is SqliteDatabase open && (open.IsDisposed || (_factory == null && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                // A connection closed, or opened on the database the setting named before it changed, is replaced.
+                if (_current is SqliteDatabase open && (open.IsDisposed || (open.FollowsSetting && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                {
+                    open.Dispose();
                     _current = null;
+                }
                 return _current ??= Factory.CreateDatabase();
             }
             set => _current = value;

@@ -64,9 +64,10 @@ namespace Agresso.Driver.Database
         private SqliteTransaction _transaction;
         private int _transactionDepth;
 
-        public SqliteDatabase(string path)
+        public SqliteDatabase(string path, bool followsSetting)
         {
             Path = path;
+            FollowsSetting = followsSetting;
             Info = new DatabaseInfo(path);
             _connection = new SqliteConnection("Data Source=" + path + ";Version=3;FailIfMissing=True;Default Timeout=30");
             _connection.Open();
@@ -76,6 +77,9 @@ namespace Agresso.Driver.Database
         }
 
         public string Path { get; }
+
+        /// <summary>Opened on the ERP's own database as the setting named it (not on a chosen data source).</summary>
+        public bool FollowsSetting { get; }
 
         public DatabaseInfo Info { get; }
 
@@ -328,13 +332,20 @@ namespace Agresso.Driver.Database
 
         public SqliteDatabaseFactory(string dataSource) { _dataSource = dataSource; }
 
-        public IDatabase CreateDatabase() => new SqliteDatabase(ResolvePath(_dataSource));
+        public IDatabase CreateDatabase() => new SqliteDatabase(ResolvePath(_dataSource), _dataSource == null);
 
-        /// <summary>A data source named in the settings (ERP_DATABASE_name) maps to its file; otherwise the name is the file.</summary>
+        /// <summary>
+        /// No data source is the ERP's own database (ERP_DATABASE), which is also known by its file name
+        /// without extension; another data source named in the settings (ERP_DATABASE_name) maps to its
+        /// file; otherwise the name is the file.
+        /// </summary>
         internal static string ResolvePath(string dataSource)
         {
+            var own = ErpSettings.Get(ErpSettings.Database);
             if (string.IsNullOrEmpty(dataSource))
-                return ErpSettings.Get(ErpSettings.Database) ?? throw new InvalidOperationException("No ERP database: set " + ErpSettings.Database);
+                return own ?? throw new InvalidOperationException("No ERP database: set " + ErpSettings.Database);
+            if (own != null && dataSource == System.IO.Path.GetFileNameWithoutExtension(own))
+                return own;
             return ErpSettings.Get(ErpSettings.Database + "_" + dataSource, dataSource);
         }
     }
