@@ -30,7 +30,8 @@ namespace CALVAREN.Tests
         {
             DatabaseContext.Current.Dispose();
             Environment.SetEnvironmentVariable(ErpDatabase.Setting, null);
-            File.Delete(Path);
+            foreach (var file in new[] { Path, Path + "-wal", Path + "-shm" })
+                File.Delete(file);
         }
     }
 
@@ -86,6 +87,24 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void CalvarenContextFacadeGivesRequestsForItsMenuUntilDisposed()
+        {
+            var before = AppContext.Current;
+            AppContext.Session.SetProperty("DCSuper", "1");
+
+            using (new CalvarenContextFacade("DC01"))
+            {
+                Assert.Equal("DC01", AppContext.Request.MenuId);
+                Assert.Equal("EN", AppContext.Request.Client);
+                Assert.Equal("1", AppContext.Session.GetProperty("DCSuper"));
+            }
+
+            Assert.Same(before, AppContext.Current);
+            Assert.Null(AppContext.Request.MenuId);
+            AppContext.Session.RemoveProperty("DCSuper");
+        }
+
+        [Fact]
         public void CalvarenDatabaseFacadeWorksOnTheChosenDataSourceUntilDisposed()
         {
             var other = Path.Combine(Path.GetTempPath(), "erp-" + Guid.NewGuid().ToString("N") + ".sqlite");
@@ -102,7 +121,8 @@ namespace CALVAREN.Tests
             }
             finally
             {
-                File.Delete(other);
+                foreach (var file in new[] { other, other + "-wal", other + "-shm" })
+                    File.Delete(file);
             }
         }
 
