@@ -2,6 +2,7 @@
 // plug-in's save services call, as thin declarations over the generic entity layer.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
@@ -12,6 +13,12 @@ namespace Agresso.Interface.AccountingStructure.Accounting
     public class AccountEntity : EntityBase
     {
         public AccountEntity(IRow row) : base(row) { }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string Account { get => Get<string>(); set => Set(value); }
+        public int PeriodFrom { get => Get<int>(); set => Set(value); }
+        public int PeriodTo { get => Get<int>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string AccountType { get => Get<string>(); set => Set(value); }
     }
 
     public interface IAccount : IUseCase

@@ -1,3 +1,4 @@
+using AppContext = Agresso.Foundation.AppContext;
 using System;
 using System.Linq;
 using Agresso.Foundation;
@@ -6,19 +7,19 @@ using Agresso.Interface.Financials.CustomerSupplier;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Common;
-using CALVAREN.Definition.Exceptions;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.CourseEvent;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Service.AgressoServices.Validation;
 using CALVAREN.Service.Base;
 
 namespace CALVAREN.Service.AgressoServices.Customer
 {
     internal sealed class CustomerService : BaseMasterFileService<ICustomer, CustomerEntity>
     {
+        internal CustomerService(CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
         private bool? _autoNumberManualAllowed;
         private string _headOffice;

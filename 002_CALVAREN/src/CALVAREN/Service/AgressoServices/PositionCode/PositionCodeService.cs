@@ -1,9 +1,9 @@
+using Agresso.Interface.Fundamentals.WorkFlow;
 using System;
 using System.Linq;
 using Agresso.Foundation;
 using Agresso.Interface.DocArchive;
 using Agresso.Interface.Fundamentals.Attributes;
-using Agresso.Interface.Fundamentals.WorkFlow;
 using Agresso.Interface.HRMS.Position;
 using Agresso.Meta;
 using Agresso.Types;
@@ -22,6 +22,8 @@ namespace CALVAREN.Service.AgressoServices.PositionCode
     /// </summary>
     internal sealed class PositionCodeService : BaseMasterFileService<IPositionCode, PositionCodeEntity>
     {
+        internal PositionCodeService(CalvarenServiceContext ctx) : base(ctx) { }
+
         protected override string AutoNumberEntityTable => "aprposcode";
 
         protected override string AutoNumberField => "post_code";

@@ -1,8 +1,6 @@
-using Agresso.Interface.ProcurementAndSales.Logistics;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.Base.Extensions;
 using CALVAREN.Service.AgressoServices.Base;
 
 namespace CALVAREN.Service.AgressoServices.Product
@@ -12,6 +10,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductChargeService : BaseMultipleRelationService<IProductMasterfile, ProductChargesEntity>
     {
+        internal ProductChargeService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,ProductChargesEntity>
 
         protected override string RelatedMasterFileName { get { return "Charges"; } }

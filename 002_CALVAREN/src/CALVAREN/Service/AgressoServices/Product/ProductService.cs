@@ -5,7 +5,6 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Exceptions;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.Shared;
@@ -21,6 +20,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductService : BaseMasterFileService<IProductMasterfile, ProductEntity>
     {
+        internal ProductService(CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// These statics are shared with the relation services and are overwritten for each
         /// product. They only hold the right values while one product is handled at a time.

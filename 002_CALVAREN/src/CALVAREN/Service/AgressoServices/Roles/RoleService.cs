@@ -4,10 +4,7 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Log;
-using CALVAREN.Parser;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.AgressoServices.Roles.Custom;
 using System;
 using System.Linq;
 
@@ -18,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.Roles
     /// </summary>
     internal sealed class RoleService : BaseMasterFileService<ICustomRoles, RoleHeaderEntity>
     {
+        internal RoleService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Bit values in Bflag: 1, 4, 16 and 32. Each present field sets or clears its own bit and
         /// leaves the others as they were; e.g. Bflag 5 with WorkFlow false becomes 1.
