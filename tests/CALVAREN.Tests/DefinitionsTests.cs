@@ -1,0 +1,74 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Xml;
+using CALVAREN.Common;
+using CALVAREN.Common.Interface;
+using CALVAREN.Definition;
+using Xunit;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>
+    /// The master-file definitions shipped with 002 (Definitions/*.xml, embedded as
+    /// CALVAREN.ACT.Properties.Resources) as the load and generate jobs read them.
+    /// </summary>
+    [Collection("ErpDatabase")]
+    public class DefinitionsTests
+    {
+        public DefinitionsTests(ErpDatabaseFixture database)
+        {
+            Factory.CreateObject<IContextHandler>().RefreshContext();
+        }
+
+        [Fact]
+        public void EveryMasterFileOfTheIndexLoadsWithItsKeyFieldAndRelatedFilesAndEveryDispatchCaseIsIndexed()
+        {
+            var index = ReportResources.LoadEmbeddedTemplate("Masterfiles");
+            var definitions = Factory.CreateObject<IDefinition>();
+            var failures = new List<string>();
+
+            foreach (XmlNode node in index.SelectNodes("MasterFiles/MasterFile"))
+            {
+                var name = node["Value"].InnerText;
+                try
+                {
+                    // Attribute and Asset take the attribute chosen when the workbook is generated.
+                    var attribute = node["AttributeId"]?.InnerText == "" ? "PROJECT" : null;
+                    var definition = definitions.GetMasterFileDefinition(name, attribute);
+
+                    if (definition == null || definition.MasterFileName != name)
+                        failures.Add(name + ": not loaded");
+                    else if (!definition.Fields.Any(f => f.IsRelatedIdOrMainIdField()))
+                        failures.Add(name + ": no key field among its key columns");
+
+                    foreach (XmlNode related in node.SelectNodes("RelatedMasterFile"))
+                    {
+                        var relatedFile = definition?.RelatedMasterFiles.SingleOrDefault(r => r.MasterFileName == related["Value"].InnerText);
+                        if (relatedFile == null || !relatedFile.Fields.Any(f => f.IsRelatedIdOrMainIdField()))
+                            failures.Add(name + ": related file " + related["Value"].InnerText + " without its RelatedId key");
+                    }
+                }
+                catch (Exception exception)
+                {
+                    failures.Add(name + ": " + exception.Message);
+                }
+            }
+
+            Assert.Empty(failures);
+
+            // The master-file names CALVARENService.CallAgressoServiceSaveUpdate dispatches on.
+            var dispatched = new[]
+            {
+                "Supplier", "Customer", "Asset", "Product", "Account", "Project", "CourseEvent", "ExchangeRate", "Balance",
+                "BalanceValueReference", "RateValueReference", "Rate", "Personnel", "PersonnelEmployment", "PersonnelWorkSchedule",
+                "Role", "User", "Requisition", "HourlyCost", "CustomerFactor", "SupplierFactor", "PersonnelCostDistribution",
+                "CustomerGroup", "SupplierGroup", "PositionCode", "TrainingNeed", "Position", "PurchaseOrder", "GoodsReceived",
+                "SalesOrder", "PaymentDispatch", "WorkOrder", "PostingAr", "PostingAp", "PostingGl", "PaymentAndDeduction",
+                "Attribute", "PurchaseOrderAmendment", "PayScale", "WorkSchedule", "Course", "TransactionDocumentArchive",
+                "PersonnelRate", "Applicant", "StockEntry", "StockWithdrawal",
+            };
+            Assert.Empty(dispatched.Where(name => !definitions.MasterFileExists(name)));
+        }
+    }
+}
