@@ -561,3 +561,61 @@ INSERT INTO aprresourcepost (client, resource_id, post_id, sequence_ref, date_fr
 VALUES ('EN', 'R1', 'POST1', 1, '2020-01-01 00:00:00', '2099-12-31 00:00:00');
 INSERT INTO aprposrelvalue (client, post_id, resource_id, sequence_ref, sequence_no, rel_attr_id, rel_value, date_from, date_to)
 VALUES ('EN', 'POST1', 'R1', 1, 1, 'C1', '100', '2020-01-01 00:00:00', '2099-12-31 00:00:00');
+
+-- Tables and columns read by the master-file definitions (002_CALVAREN/Definitions: their select queries
+-- and the DB names of their fields) that the statements above do not create. Added with the definitions;
+-- when one of these columns is added to its CREATE TABLE above, drop its ALTER line here.
+ALTER TABLE agldimvalue ADD COLUMN value_1     DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE atscostrates ADD COLUMN unit_id     VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE atscostrates ADD COLUMN price_elemnt   VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE atscostrates ADD COLUMN costcategory   VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE atscostrates ADD COLUMN resource_typ   VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE atscostrates ADD COLUMN period_from    INT NOT NULL DEFAULT 0;
+ALTER TABLE ahsrelvalue ADD COLUMN value_1     DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE aprresourcepost ADD COLUMN bflag_exclude   INT NOT NULL DEFAULT 0;
+ALTER TABLE aprposrelvalue ADD COLUMN default_relation  INT NOT NULL DEFAULT 0;
+ALTER TABLE aprposrelvalue ADD COLUMN bflag_1     INT NOT NULL DEFAULT 0;
+ALTER TABLE aprposrelvalue ADD COLUMN bflag_2     INT NOT NULL DEFAULT 0;
+ALTER TABLE aprposrelvalue ADD COLUMN bflag_3     INT NOT NULL DEFAULT 0;
+ALTER TABLE aprposrelvalue ADD COLUMN bflag_4     INT NOT NULL DEFAULT 0;
+ALTER TABLE aprposrelvalue ADD COLUMN value_1     DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE aagrole ADD COLUMN menu_access    INT NOT NULL DEFAULT 0;
+ALTER TABLE aagrole ADD COLUMN work_flow    INT NOT NULL DEFAULT 0;
+ALTER TABLE aagrole ADD COLUMN position    INT NOT NULL DEFAULT 0;
+ALTER TABLE aagrole ADD COLUMN share_tasks    INT NOT NULL DEFAULT 0;
+ALTER TABLE aaguser ADD COLUMN def_client    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE aaguser ADD COLUMN date_from    DATETIME;
+ALTER TABLE aaguser ADD COLUMN date_to     DATETIME;
+ALTER TABLE aaguser ADD COLUMN time_from    VARCHAR(5) NOT NULL DEFAULT '';
+ALTER TABLE aaguser ADD COLUMN time_to     VARCHAR(5) NOT NULL DEFAULT '';
+ALTER TABLE aaguser ADD COLUMN password    VARCHAR(50) NOT NULL DEFAULT '';
+ALTER TABLE aaguser ADD COLUMN force_password_change INT NOT NULL DEFAULT 0;
+ALTER TABLE aaguser ADD COLUMN password_never_expires INT NOT NULL DEFAULT 0;
+ALTER TABLE aaguser ADD COLUMN domain_info    VARCHAR(255) NOT NULL DEFAULT '';
+ALTER TABLE aaguser ADD COLUMN unit4_id    VARCHAR(255) NOT NULL DEFAULT '';
+ALTER TABLE algarticle ADD COLUMN art_descr    VARCHAR(255) NOT NULL DEFAULT '';
+ALTER TABLE algarticle ADD COLUMN unit_code    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE algrelvalue ADD COLUMN value_1     DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE aatrelvalue ADD COLUMN value_1     DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN order_type    VARCHAR(2) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN apar_id     VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN main_apar_id   VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN contract_id    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN period     INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN apar_d_type    VARCHAR(4) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN apar_d_id    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN apar_ref_type   VARCHAR(4) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN apar_ref_id    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN delivery_flag   INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN warehouse    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN control_qty_delivered INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN control_amt_ordered  INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN control_amt_delivered INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN header_text    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN footer_text    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN trans_id    VARCHAR(10) NOT NULL DEFAULT '';
+ALTER TABLE apoheader ADD COLUMN voucher_type   VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE aporeqheader ADD COLUMN apar_id     VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE aporeqheader ADD COLUMN contract_id    VARCHAR(25) NOT NULL DEFAULT '';
+ALTER TABLE aporeqheader ADD COLUMN trans_id    VARCHAR(10) NOT NULL DEFAULT '';
+-- Attributes the master-file index (Masterfiles.xml, AttributeId) names.
