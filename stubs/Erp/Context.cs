@@ -34,6 +34,7 @@ namespace Agresso.Foundation
 
     public interface IApplicationSettings
     {
+        string Get(string name);
         void Set(string name, string value);
     }
 
@@ -122,6 +123,7 @@ namespace Agresso.Foundation
     internal sealed class ApplicationSettings : IApplicationSettings
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
+        public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
         public void Set(string name, string value) => _values[name] = value;
     }
 
