@@ -34,6 +34,7 @@ namespace Agresso.Foundation
 
     public interface IApplicationSettings
     {
+        string Get(string name);
         void Set(string name, string value);
         string Get(string name);
     }
@@ -123,6 +124,7 @@ namespace Agresso.Foundation
     internal sealed class ApplicationSettings : IApplicationSettings
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
+        public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
         public void Set(string name, string value) => _values[name] = value;
         public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
     }
