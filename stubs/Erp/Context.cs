@@ -34,8 +34,8 @@ namespace Agresso.Foundation
 
     public interface IApplicationSettings
     {
-        void Set(string name, string value);
         string Get(string name);
+        void Set(string name, string value);
     }
 
     public class ApplicationMessage
@@ -123,8 +123,8 @@ namespace Agresso.Foundation
     internal sealed class ApplicationSettings : IApplicationSettings
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
-        public void Set(string name, string value) => _values[name] = value;
         public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
+        public void Set(string name, string value) => _values[name] = value;
     }
 
     internal sealed class MessageQueue : IMessage
@@ -245,8 +245,12 @@ namespace Agresso.Foundation
                 var scoped = ManagedConnectionBehaviourScope.Active;
                 if (scoped != null)
                     return scoped;
-                if (_current is SqliteDatabase open && (open.IsDisposed || (_factory == null && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                // A connection closed, or opened on the database the setting named before it changed, is replaced.
+                if (_current is SqliteDatabase open && (open.IsDisposed || (open.FollowsSetting && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                {
+                    open.Dispose();
                     _current = null;
+                }
                 return _current ??= Factory.CreateDatabase();
             }
             set => _current = value;
