@@ -18,14 +18,21 @@ namespace CALVAREN.Tests
     /// holds supplier 10001 (attribute A5, SUPPLIER) and no other supplier.
     /// </summary>
     [Collection("ErpDatabase")]
-    public class ModelLayerTests
+    public class ModelLayerTests : System.IDisposable
     {
         public ModelLayerTests(ErpDatabaseFixture database)
         {
-            // As the loader does: the settings first, then the context.
-            SettingsManager.SyncSettings();
+            // As the loader does with its load_type and continue_on_error parameters: every
+            // operation is allowed and rows with errors are kept.
+            SettingsManager.GetSettings().CalvarenOperation = (int)CalvarenOperation.InsertUpdate;
+            SettingsManager.GetSettings().ContinueOnError = false;
             Factory.CreateObject<IContextHandler>().RefreshContext();
         }
+
+        /// <summary>
+        /// As the loader does at its end: the context is cleaned, which closes the temp tables.
+        /// </summary>
+        public void Dispose() => Factory.CreateObject<IContextHandler>().CleanContext();
 
         private static IUiMasterFile SupplierUi(IMasterFile definition)
         {
