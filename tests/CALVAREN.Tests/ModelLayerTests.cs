@@ -91,6 +91,43 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void TheIdsASaveGaveToNewSuppliersAreWrittenBackIntoTheirRowsAndAddresses()
+        {
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");
+            CALVAREN.Common.Context.CalvarenContext.AttributeDefinitions["SUPPLIER"].HasAutonumbering = true;
+            byte[] workbook;
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(definition), definition, null, false, false, null))
+            {
+                SetRow(package.Workbook.Worksheets[definition.DisplayName], 5, new Dictionary<string, string> { ["SupplierID"] = "NEW1", ["SupplierName"] = "New supplier" });
+                SetRow(package.Workbook.Worksheets["Address"], 5, new Dictionary<string, string> { ["RelatedId"] = "NEW1", ["AddressType"] = "1" });
+                workbook = package.GetAsByteArray();
+            }
+            var saved = new SaveUpdateResult();
+            saved.MasterFilesIds.MasterFileKeys.Add(new MasterFileKeys { KeyFieldName = "SupplierID", KeyFieldOldValue = "NEW1", KeyFieldNewValue = "30001" });
+
+            var updated = Factory.CreateObject<IExcelUpdater>().UpdateMasterFileIds(workbook, definition, new List<SaveUpdateResult> { saved });
+
+            using (var package = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(updated)))
+            {
+                Assert.Equal("30001", CellOf(package.Workbook.Worksheets[definition.DisplayName], 5, "SupplierID"));
+                Assert.Equal("30001", CellOf(package.Workbook.Worksheets["Address"], 5, "RelatedId"));
+                Assert.Equal("New supplier", CellOf(package.Workbook.Worksheets[definition.DisplayName], 5, "SupplierName"));
+            }
+        }
+
+        private static string CellOf(OfficeOpenXml.ExcelWorksheet sheet, int row, string fieldName)
+        {
+            for (var column = 2; column <= sheet.Dimension.End.Column; column++)
+            {
+                if (sheet.Cells[3, column].Value as string == fieldName)
+                {
+                    return sheet.Cells[row, column].Value?.ToString();
+                }
+            }
+            return null;
+        }
+
+        [Fact]
         public void ACsvSetAttachesAddressesToTheirSupplierAndFlagsAnInsertWithoutItsMandatoryName()
         {
             var files = new[]
