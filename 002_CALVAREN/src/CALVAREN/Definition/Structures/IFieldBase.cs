@@ -19,7 +19,6 @@ namespace CALVAREN.Definition.Structures
         bool AcceptDefault { get; set; }
         bool DisplayAllDecimals { get; set; }
         bool HasError { get; set; }
-        bool ForceEmpty { get; set; }
         Restriction.IRestrictionBase Restriction { get; set; }
         string DisplayName { get; set; }
         int Length { get; set; }
@@ -28,7 +27,6 @@ namespace CALVAREN.Definition.Structures
         System.Type FieldType { get; set; }
         Mandatory Mandatory { get; set; }
         IMasterFileBase OwnerMasterFile { get; set; }
-        string SheetName { get; }
         string Id { get; }
         bool AutoNumberingKeyField { get; set; }
 
