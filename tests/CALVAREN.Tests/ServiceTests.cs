@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Implementation;
+using CALVAREN.DataRetriever;
+using CALVAREN.Definition;
 using CALVAREN.Service;
 using CALVAREN.Service.Retrieve;
 using Xunit;
@@ -87,6 +90,29 @@ namespace CALVAREN.Tests
             Assert.Equal("P2", project["dim_value"]);
             var relation = Assert.Single(project.GetChildRows("Project_Project_Relation"));
             Assert.Equal("200", relation["rel_value"]);
+        }
+
+        [Fact]
+        public void RetrieveOfAnAttributeMasterFileReadsTheAttributesValuesThatMatchTheFilter()
+        {
+            var context = new ContextHandler();
+            context.RefreshContext();
+            try
+            {
+                var projects = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Attribute");
+                projects.Attribute = "PROJECT";
+                var filter = new Filter { MasterFileName = "Attribute", FieldName = "Description", Operator = SqlOperator.Like, Value = "Second*" };
+
+                var masterFiles = Factory.CreateObject<IDataRetriever>().RetrieveData(projects, new[] { filter }, "PROJECT").ToList();
+
+                var project = Assert.Single(masterFiles);
+                Assert.Equal("P2", project.GetFieldValue("DimValue"));
+                Assert.Equal("B0", project.GetFieldValue("Attribute"));
+            }
+            finally
+            {
+                context.CleanContext();
+            }
         }
 
         [Fact]
