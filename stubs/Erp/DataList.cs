@@ -1,7 +1,9 @@
 // Stand-in for the ERP SDK (see README): list services, which give the allowed values (value and
-// description) of a field for a company, as the plug-in's data-list restrictions call them.
+// description) of a field for a company, as the plug-in's data-list restrictions call them; the ERP's
+// system-value list service reads the value list named by the field (asysvaluelist with its titles).
 using System;
 using System.Collections.Generic;
+using System.Data;
 using System.Linq;
 using System.Reflection;
 using Agresso.Foundation;
@@ -78,6 +80,26 @@ namespace Agresso.Data
                 return (IListService)(type.GetConstructor(new[] { typeof(string) }) != null
                     ? Activator.CreateInstance(type, _arguments)
                     : Activator.CreateInstance(type));
+            }
+        }
+    }
+
+    /// <summary>The values of the system value list named by the field, in their order, with their titles.</summary>
+    public sealed class SystemValueListService : IListService
+    {
+        public DataList GetList(DataListContext context, BatchOffset offset)
+        {
+            var sql = new Sql(@"SELECT v.description1 AS value, t.title AS description
+                                FROM asysvaluelist v INNER JOIN asystitlesen t ON t.title_no = v.title_no
+                                WHERE v.name = @name ORDER BY v.sequence_no");
+            sql["name"] = context.FieldName;
+            using (var table = new DataTable())
+            {
+                DatabaseContext.Current.Read(sql, table);
+                var list = new DataList();
+                list.AddRange(table.Rows.Cast<DataRow>().Skip(offset.First).Take(offset.Count)
+                    .Select(row => new DataListItem { Value = row["value"], Description = row["description"].ToString() }));
+                return list;
             }
         }
     }

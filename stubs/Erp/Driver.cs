@@ -230,6 +230,13 @@ namespace Agresso.Driver.Database
             if (result == null || result is DBNull)
                 return false;
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            // SDK value types (TCounter, ...) are read through their implicit conversion from the stored value.
+            var implicitFrom = type.GetMethod("op_Implicit", new[] { result.GetType() });
+            if (implicitFrom != null && implicitFrom.ReturnType == type)
+            {
+                value = (T)implicitFrom.Invoke(null, new[] { result });
+                return true;
+            }
             value = type == typeof(object) ? (T)result : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
             return true;
         }

@@ -124,6 +124,8 @@ namespace CALVAREN.Tests
             {
                 Assert.Equal("EN", CalvarenContext.SystemSetupCode);
                 Assert.Equal(new[] { "100", "200" }, AttributeHelper.GetActiveAttributeValues("COSTC").Select(v => v.Value).OrderBy(v => v));
+                Assert.True(AttributeHelper.ActiveValueExists("COSTC", "200"));
+                Assert.False(AttributeHelper.ActiveValueExists("COSTC", "900"));
                 var error = Assert.Throws<Exception>(() => AttributeHelper.GetActiveAttributeValues("NOSUCH").ToList());
                 Assert.Contains("NOSUCH", error.Message);
             }
