@@ -36,6 +36,10 @@ namespace Agresso.Meta
 
     public interface IEntityCollection<T> : IList<T> { }
 
+    public interface IRowCollection : IList<IRow> { }
+
+    public class RowCollection : List<IRow>, IRowCollection { }
+
     public class EntityCollection<T> : List<T>, IEntityCollection<T> { }
 
     /// <summary>A data carrier as the callers pass it around.</summary>
@@ -178,8 +182,12 @@ namespace Agresso.Meta
 
         public T Get<T>() where T : EntityBase => GetEntities<T>().FirstOrDefault();
 
-        public List<IRow> GetRows(string table) =>
-            Contains(table) ? Live(Set.Tables[table]).Select(r => (IRow)new RowBase(r)).ToList() : new List<IRow>();
+        public RowCollection GetRows(string table)
+        {
+            var rows = new RowCollection();
+            if (Contains(table)) rows.AddRange(Live(Set.Tables[table]).Select(r => (IRow)new RowBase(r)));
+            return rows;
+        }
 
         public int Count(string table) => Contains(table) ? Live(Set.Tables[table]).Count() : 0;
 
@@ -252,6 +260,17 @@ namespace Agresso.Meta
         }
 
         public void Merge(IDataCarrier other, string table) => Merge((DataCarrier)other, table);
+
+        public void Merge(IDataCarrier other) => Merge((DataCarrier)other);
+
+        /// <summary>Takes the table out of the carrier.</summary>
+        public void Delete(string table)
+        {
+            if (Contains(table)) Set.Tables.Remove(table);
+        }
+
+        /// <summary>The first row of the table, or null.</summary>
+        public IRow Get(string table) => GetRows(table).FirstOrDefault();
 
         public void Merge(DataCarrier other, string table)
         {

@@ -24,6 +24,11 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public string ZipCode { get => Get<string>(); set => Set(value); }
     }
 
+    public class AttributeEntity : EntityBase
+    {
+        public AttributeEntity(IRow row) : base(row) { }
+    }
+
     public class AttributeValueMasterFileEntity : EntityBase
     {
         public AttributeValueMasterFileEntity(IRow row) : base(row) { }

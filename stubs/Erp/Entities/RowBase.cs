@@ -34,6 +34,9 @@ namespace Agresso.Meta
             set => SetValue(column, value);
         }
 
+        /// <summary>The value of the column at that position.</summary>
+        public object this[int column] => GetValue(Row.Table.Columns[column].ColumnName);
+
         public IEnumerable<string> Columns =>
             Row.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => !c.StartsWith("__")).ToArray();
 

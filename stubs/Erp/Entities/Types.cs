@@ -62,6 +62,7 @@ namespace Agresso.Types
     public interface IRow
     {
         object this[string column] { get; set; }
+        object this[int column] { get; }
         IEnumerable<string> Columns { get; }
         RowStateType RowState { get; }
         object GetValue(string column);

@@ -13,13 +13,16 @@ using Agresso.Driver.Database;
 
 namespace Agresso.Foundation
 {
-    /// <summary>A client id as the use cases take it.</summary>
-    public struct ClientContext
+    /// <summary>A client id as the use cases take it, with the menu it is called from.</summary>
+    public class ClientContext
     {
-        public string Client { get; }
+        public string Client { get; set; }
+        public string MenuArgument { get; set; }
+        public string MenuModule { get; set; }
+        public ClientContext() { }
         public ClientContext(string client) { Client = client; }
         public static implicit operator ClientContext(string client) => new ClientContext(client);
-        public static explicit operator string(ClientContext c) => c.Client;
+        public static explicit operator string(ClientContext c) => c?.Client;
         public override string ToString() => Client;
     }
 
@@ -132,6 +135,9 @@ namespace Agresso.Foundation
             EntityStore.LoadTable(dataCarrier, table, sql);
             return dataCarrier.Count(table) - before;
         }
+
+        public static int Read(this IDatabase database, string sql, DataCarrier dataCarrier, string table) =>
+            database.Read(new Sql(sql), dataCarrier, table);
     }
 
     public class AgressoException : Exception

@@ -5,7 +5,6 @@ using Agresso.Foundation;
 using Agresso.Foundation.Caching;
 using Agresso.Interface.CoreServices;
 using Agresso.Meta;
-using CALVAREN.Definition.Enums;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.Base.Exceptions;
 

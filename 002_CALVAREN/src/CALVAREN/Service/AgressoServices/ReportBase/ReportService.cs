@@ -1,3 +1,5 @@
+using CALVAREN.Service.AgressoServices.ReportBase.Custom;
+using Agresso.Interface.Fundamentals.Attributes;
 using System;
 using Agresso.Foundation;
 using Agresso.Interface.CoreServices;
@@ -9,7 +11,6 @@ using CALVAREN.Service.AgressoServices.ReportBase.Variant;
 using CALVAREN.Service.Base;
 using CALVAREN.Service.Base.Exceptions;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.ReportBase.Custom;
 
 namespace CALVAREN.Service.AgressoServices.ReportBase
 {

@@ -1,10 +1,11 @@
+using CALVAREN.Service.AgressoServices.ReportBase.Custom;
+using Agresso.Interface.CoreServices;
 using System;
 using System.Reflection;
 using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Reporting;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.ReportBase.Custom;
 using CALVAREN.Service.Base.Exceptions;
 
 namespace CALVAREN.Service.AgressoServices.ReportBase.Variant
