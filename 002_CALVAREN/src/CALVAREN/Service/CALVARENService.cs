@@ -21,160 +21,18 @@ using System.Linq;
 
 namespace CALVAREN.Service
 {
-    public class CALVARENService
+    public partial class CALVARENService
     {
         private readonly Lazy<AttributeCatalog> _queryService;
-        private readonly Lazy<CalvarenRetrieveService> _retrieveService;
+        private readonly Lazy<RetrieveService> _retrieveService;
 
         public CALVARENService()
         {
             _queryService = new Lazy<AttributeCatalog>(() => new AttributeCatalog());
-            _retrieveService = new Lazy<CalvarenRetrieveService>(() => new CalvarenRetrieveService());
-        }
-        private void CallAgressoServiceSaveUpdate(CalvarenServiceContext ctx)
-        {
-            var masterfileName = ctx.MasterFiles.First().MasterFileName;
-            switch (masterfileName)
-            {
-                case "Supplier":
-                    new SupplierParser(ctx).SaveUpdate();
-                    break;
-                case "Customer":
-                    new CustomerImportHandler(ctx).SaveUpdate();
-                    break;
-                case "Asset":
-                    new AssetMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "Product":
-                    new ProductArticleImporter(ctx).SaveUpdate();
-                    break;
-                case "Account":
-                    new AccountSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "Project":
-                    new ProjectSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "CourseEvent":
-                    new CourseEventMasterFile(ctx).SaveUpdate();
-                    break;
-                case "ExchangeRate":
-                    new ExchangeRateImport(ctx).SaveUpdate();
-                    break;
-                case "Balance":
-                    new BalanceMasterFileMapper(ctx).SaveUpdate();
-                    break;
-                case "BalanceValueReference":
-                case "RateValueReference":
-                    new RateValueReferenceHandler(ctx).SaveUpdate();
-                    break;
-                case "Rate":
-                    new RateEntityMapper(ctx).SaveUpdate();
-                    break;
-                case "Personnel":
-                    new PersonnelMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PersonnelEmployment":
-                    new EmploymentSyncMapper(ctx).SaveUpdate();
-                    break;
-                case "PersonnelWorkSchedule":
-                    new ResScheduleMapper(ctx).SaveUpdate();
-                    break;
-                case "Role":
-                    new CustomRoleService(ctx).SaveUpdate();
-                    break;
-                case "User":
-                    new UserMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "Requisition":
-                    new RequisitionSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "HourlyCost":
-                    new HourlyCostMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "CustomerFactor":
-                    new CustomerFactoringMaster(ctx).SaveUpdate();
-                    break;
-                case "SupplierFactor":
-                    new SupplierFactorSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "PersonnelCostDistribution":
-                    new PersonnelCostDistributionSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "CustomerGroup":
-                    new CustomerGroupHandler(ctx).SaveUpdate();
-                    break;
-                case "SupplierGroup":
-                    new SupplierGroupMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PositionCode":
-                    new PositionCodeMapping(ctx).SaveUpdate();
-                    break;
-                case "TrainingNeed":
-                    new TrainingReqMapping(ctx).SaveUpdate();
-                    break;
-                case "Position":
-                    new PositionMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PurchaseOrder":
-                    new PurchaseOrderBatchImport(ctx).SaveUpdate();
-                    break;
-                case "GoodsReceived":
-                    new BatchInputService(ctx).SaveUpdate();
-                    break;
-                case "SalesOrder":
-                    new SalesOrderImport(ctx).SaveUpdate();
-                    break;
-                case "PaymentDispatch":
-                    new PaytransferSync(ctx).SaveUpdate();
-                    break;
-                case "WorkOrder":
-                    new CustomWorkOrderHandler(ctx).SaveUpdate();
-                    break;
-                case "PostingAr":
-                case "PostingAp":
-                case "PostingGl":
-                    new AcrBatchInputService(ctx).SaveUpdate();
-                    break;
-                case "PaymentAndDeduction":
-                    new PdRegisterService(ctx).SaveUpdate();
-                    break;
-                case "Attribute":
-                    new AttributeSaveUpdater(ctx).SaveUpdate();
-                    break;
-                case "PurchaseOrderAmendment":
-                    new PurchaseOrderHeaderHandler(ctx).SaveUpdate();
-                    break;
-                case "PayScale":
-                    new PayScaleHeaderRelations(ctx).SaveUpdate();
-                    break;
-                case "WorkSchedule":
-                    new WorkScheduleHeaderParser(ctx).SaveUpdate();
-                    break;
-                case "Course":
-                    new CourseMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "TransactionDocumentArchive":
-                    new TransactionDocumentArchiveMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "PersonnelRate":
-                    new RateMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "Applicant":
-                    new ApplicantMasterFileHandler(ctx).SaveUpdate();
-                    break;
-                case "StockEntry":
-                    new AlgBatchInputProcessor(ctx).SaveUpdate();
-                    break;
-                case "StockWithdrawal":
-                    new BatchInputService2(ctx).SaveUpdate();
-                    break;
-                default:
-                    ctx.AddError(new Exception("Invalid MasterFile"));
-                    break;
-            }
+            _retrieveService = new Lazy<RetrieveService>(() => new RetrieveService());
         }
         internal AttributeCatalog QueryService => _queryService.Value;
-        internal CalvarenRetrieveService RetrieveService => _retrieveService.Value;
+        internal RetrieveService RetrieveService => _retrieveService.Value;
 
         private IAccessRights _accessRights;
         private IAccessRights AccessRights
@@ -190,12 +48,12 @@ namespace CALVAREN.Service
         }
         public DataSet GetDataSet(string sql)
         {
-            return QueryService.ExecuteDataSet(sql);
+            return QueryService.RunQuery(sql);
         }
 
         public Dictionary<string, List<ValueDescriptionStructure>> GetSystemListValues()
         {
-            return QueryService.GetSystemListValues();
+            return QueryService.GetValueLists();
         }
 
         public IDictionary<string, AssetAttributeStructure> GetAssetAttributeIds(string client)
@@ -213,7 +71,7 @@ namespace CALVAREN.Service
         }
         public DocArchiveValueStructure GetDocArchiveDefinition(string client, string docType)
         {
-            return QueryService.GetDocArchiveDefinition(client, docType);
+            return QueryService.GetDocArchiveValues(client, docType);
         }
 
         public string GetSystemSetupCode(string client)
@@ -245,7 +103,7 @@ namespace CALVAREN.Service
         public List<PersonnelEmploymentStructure> GetPersonnelEmploymentValues(string client,
             string resourceId, string sequenceRef)
         {
-            return QueryService.GetResourceEmploymentValues(client, resourceId, sequenceRef);
+            return QueryService.GetPersonnelEmployments(client, resourceId, sequenceRef);
         }
 
         public AlternativeClientsDefinition GetAlternativeClientsTable(string client)
@@ -274,7 +132,7 @@ namespace CALVAREN.Service
 
         public IDictionary<string, AttributeStructure> GetAttributeDefinitions(string client)
         {
-            return QueryService.GetAttributeDefinitions(client.ToUpper());
+            return QueryService.GetAttributes(client.ToUpper());
         }
 
         public SettingStructure GetSetting()
@@ -289,7 +147,7 @@ namespace CALVAREN.Service
 
         public DataSet RetrieveData(MainSelect mainSelect, List<ChildSelect> childSelects)
         {
-            return RetrieveService.BuildDataSet(mainSelect, childSelects);
+            return RetrieveService.RetrieveFilteredDataSet(mainSelect, childSelects);
         }
 
         public List<ValueDescriptionStructure> GetDataListValues(string assembly, string type, string arguments,
@@ -315,17 +173,6 @@ namespace CALVAREN.Service
                 InstalledAgressoVersion = Helper.GetInstalledAgressoVersion(),
                 DataBaseProvider = (int)DatabaseContext.Current.Info.Provider
             };
-        }
-        public SaveUpdateResult SaveUpdate(List<IMasterFile> masterfiles)
-        {
-            return CallMasterFileService(masterfiles);
-        }
-
-        private SaveUpdateResult CallMasterFileService(List<IMasterFile> masterfiles)
-        {
-            return (SaveUpdateResult)AgrExec.Inst.CallService(
-                GetType(),
-                AgrResources.Method_SaveUpdateBusinessObject, new object[] { this, masterfiles });
         }
 
     }
