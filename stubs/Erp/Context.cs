@@ -13,7 +13,6 @@ namespace Agresso.Foundation
     {
         string Client { get; }
         string UserId { get; }
-        string Language { get; }
         string GetProperty(string name);
         void SetProperty(string name, string value);
         void RemoveProperty(string name);
@@ -23,7 +22,6 @@ namespace Agresso.Foundation
     public interface IRequestCache
     {
         void Set(string key, object value);
-        object Get(string key);
     }
 
     public interface IRequest
@@ -36,8 +34,8 @@ namespace Agresso.Foundation
 
     public interface IApplicationSettings
     {
-        void Set(string name, string value);
         string Get(string name);
+        void Set(string name, string value);
     }
 
     public class ApplicationMessage
@@ -78,7 +76,7 @@ namespace Agresso.Foundation
     {
         private readonly Dictionary<string, string> _properties = new Dictionary<string, string>();
         private readonly Dictionary<string, object> _data = new Dictionary<string, object>();
-        private string _client, _userId, _language;
+        private string _client, _userId;
 
         public string Client
         {
@@ -90,12 +88,6 @@ namespace Agresso.Foundation
         {
             get => _userId ?? ErpSettings.Get(ErpSettings.User);
             set => _userId = value;
-        }
-
-        public string Language
-        {
-            get => _language ?? ErpSettings.Get(ErpSettings.Language, "EN");
-            set => _language = value;
         }
 
         public string GetProperty(string name) => _properties.TryGetValue(name, out var value) ? value : string.Empty;
@@ -113,7 +105,6 @@ namespace Agresso.Foundation
         {
             private readonly Dictionary<string, object> _items = new Dictionary<string, object>();
             public void Set(string key, object value) => _items[key] = value;
-            public object Get(string key) => _items.TryGetValue(key, out var value) ? value : null;
         }
 
         public Request(string client, string menuId, bool inRequest)
@@ -132,8 +123,8 @@ namespace Agresso.Foundation
     internal sealed class ApplicationSettings : IApplicationSettings
     {
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
-        public void Set(string name, string value) => _values[name] = value;
         public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
+        public void Set(string name, string value) => _values[name] = value;
     }
 
     internal sealed class MessageQueue : IMessage
@@ -155,14 +146,13 @@ namespace Agresso.Foundation
         IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
     }
 
-    /// <summary>Titles (the ERP's translated texts) from asystitles, in the session's language.</summary>
+    /// <summary>Titles (the ERP's texts by number) from asystitlesen; a missing title gives the default.</summary>
     internal sealed class Titles : ITitles
     {
         public string GetTitle(int titleNo, string defaultTitle)
         {
-            var sql = new Sql("SELECT title FROM asystitles WHERE title_no = @title_no AND language = @language");
+            var sql = new Sql("SELECT title FROM asystitlesen WHERE title_no = @title_no");
             sql["title_no"] = titleNo;
-            sql["language"] = AppContext.Session.Language;
             string title = null;
             return DatabaseContext.Current.ReadValue(sql, ref title) ? title : defaultTitle;
         }
@@ -177,8 +167,8 @@ namespace Agresso.Foundation
         public abstract IApplicationSession Session { get; }
     }
 
-    /// <summary>The stand-in ERP's own context: one per thread, its database from ERP_DATABASE.</summary>
-    internal sealed class ErpApplicationContext : DefaultApplicationContext, IDatabaseFactory, IApplicationContextFactory
+    /// <summary>The stand-in ERP's own context: session, request, settings and messages of one thread.</summary>
+    internal sealed class ErpApplicationContext : DefaultApplicationContext, IDatabaseFactory
     {
         private readonly Session _session = new Session();
         private readonly ApplicationSettings _config = new ApplicationSettings();
@@ -190,40 +180,37 @@ namespace Agresso.Foundation
         public override IMessage Message => _message;
         public override IApplicationSession Session => _session;
 
-        public IApplicationContext CreateApplicationContext() => new ErpApplicationContext();
-
         public IDatabase CreateDatabase() => new SqliteDatabaseFactory(null).CreateDatabase();
+    }
+
+    /// <summary>The ERP's own factory: each thread (request) has its context.</summary>
+    internal sealed class ErpApplicationContextFactory : IApplicationContextFactory
+    {
+        [ThreadStatic] private static ErpApplicationContext _context;
+
+        public IApplicationContext CreateApplicationContext() => _context ??= new ErpApplicationContext();
     }
 
     public static class AppContext
     {
-        private static IApplicationContextFactory _factory = new ErpApplicationContext();
+        private static IApplicationContextFactory _factory = new ErpApplicationContextFactory();
         [ThreadStatic] private static IApplicationContext _current;
-        [ThreadStatic] private static IApplicationContextFactory _currentFrom;
 
-        /// <summary>Setting a factory makes the next read of Current ask it for the context.</summary>
+        /// <summary>Setting a factory makes the following reads of Current ask it for the context.</summary>
         public static IApplicationContextFactory ApplicationContextFactory
         {
             get => _factory;
-            set => _factory = value;
+            set
+            {
+                _factory = value;
+                _current = null;
+            }
         }
 
         public static IApplicationContext Current
         {
-            get
-            {
-                if (_current == null || _currentFrom != _factory)
-                {
-                    _current = _factory.CreateApplicationContext();
-                    _currentFrom = _factory;
-                }
-                return _current;
-            }
-            set
-            {
-                _current = value;
-                _currentFrom = _factory;
-            }
+            get => _current ?? _factory.CreateApplicationContext();
+            set => _current = value;
         }
 
         public static IApplicationSession Session => Current.Session;
@@ -258,8 +245,12 @@ namespace Agresso.Foundation
                 var scoped = ManagedConnectionBehaviourScope.Active;
                 if (scoped != null)
                     return scoped;
-                if (_current is SqliteDatabase open && (open.IsDisposed || (_factory == null && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                // A connection closed, or opened on the database the setting named before it changed, is replaced.
+                if (_current is SqliteDatabase open && (open.IsDisposed || (open.FollowsSetting && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                {
+                    open.Dispose();
                     _current = null;
+                }
                 return _current ??= Factory.CreateDatabase();
             }
             set => _current = value;

@@ -64,9 +64,10 @@ namespace Agresso.Driver.Database
         private SqliteTransaction _transaction;
         private int _transactionDepth;
 
-        public SqliteDatabase(string path)
+        public SqliteDatabase(string path, bool followsSetting)
         {
             Path = path;
+            FollowsSetting = followsSetting;
             Info = new DatabaseInfo(path);
             _connection = new SqliteConnection("Data Source=" + path + ";Version=3;FailIfMissing=True;Default Timeout=30");
             _connection.Open();
@@ -76,6 +77,9 @@ namespace Agresso.Driver.Database
         }
 
         public string Path { get; }
+
+        /// <summary>Opened on the ERP's own database as the setting named it (not on a chosen data source).</summary>
+        public bool FollowsSetting { get; }
 
         public DatabaseInfo Info { get; }
 
@@ -176,8 +180,32 @@ namespace Agresso.Driver.Database
 
         private int NonQuery(string sql, IDictionary<string, object> parameters)
         {
+            if (SqlRewriter.TrySplitSelectInto(sql, out var table, out var select))
+                return SelectInto(table, select, parameters);
             using var command = Command(sql, parameters);
             return command.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// SELECT ... INTO: creates the table with the columns (and declared types) of the select, then
+        /// fills it, so reads of the new table give the same types as reads of its sources.
+        /// </summary>
+        private int SelectInto(string table, string select, IDictionary<string, object> parameters)
+        {
+            var columns = new List<string>();
+            using (var command = Command(select, parameters))
+            using (var reader = command.ExecuteReader(CommandBehavior.SchemaOnly))
+            {
+                for (int i = 0; i < reader.FieldCount; i++)
+                {
+                    var type = reader.GetDataTypeName(i);
+                    columns.Add("\"" + reader.GetName(i) + "\"" + (string.IsNullOrEmpty(type) ? string.Empty : " " + type));
+                }
+            }
+            using (var create = Command("CREATE TABLE " + table + " (" + string.Join(", ", columns) + ")", null))
+                create.ExecuteNonQuery();
+            using var insert = Command("INSERT INTO " + table + " " + select, parameters);
+            return insert.ExecuteNonQuery();
         }
 
         private static object ToDb(object value)
@@ -209,20 +237,33 @@ namespace Agresso.Driver.Database
 
     /// <summary>
     /// Rewrites the SQL Server / ODBC forms the plug-in writes into forms SQLite reads, as a driver would:
-    /// ODBC <c>{fn MOD(a, b)}</c> escapes and <c>SELECT ... INTO table FROM</c>.
+    /// ODBC <c>{fn MOD(a, b)}</c> escapes and date literals; <c>SELECT ... INTO table FROM</c> is run by SqliteDatabase.
     /// </summary>
     internal static class SqlRewriter
     {
         private static readonly Regex SelectInto = new Regex(@"^\s*SELECT\s+(?<cols>.*?)\s+INTO\s+(?<table>[A-Za-z_#][A-Za-z0-9_#]*)\s+FROM\b",
             RegexOptions.IgnoreCase | RegexOptions.Singleline);
 
+        // Date literals as the plug-in writes them: SQL Server's typed literal Date 'yyyy-MM-dd' and the
+        // British dd/MM/yyyy text SQL Server converts when it meets a datetime column. Both become the
+        // text the stand-in stores dates as (yyyy-MM-dd HH:mm:ss).
+        private static readonly Regex TypedDate = new Regex(@"\bDATE\s+'(\d{4}-\d{2}-\d{2})'", RegexOptions.IgnoreCase);
+        private static readonly Regex BritishDate = new Regex(@"'(\d{2})/(\d{2})/(\d{4})'");
+
         public static string Rewrite(string sql)
         {
             sql = RewriteFunctions(sql);
+            sql = TypedDate.Replace(sql, "'$1 00:00:00'");
+            return BritishDate.Replace(sql, "'$3-$2-$1 00:00:00'");
+        }
+
+        /// <summary>Splits <c>SELECT cols INTO table FROM ...</c> into the table and the plain select.</summary>
+        public static bool TrySplitSelectInto(string sql, out string table, out string select)
+        {
             var match = SelectInto.Match(sql);
-            if (match.Success)
-                sql = "CREATE TABLE " + match.Groups["table"].Value + " AS SELECT " + match.Groups["cols"].Value + " FROM" + sql.Substring(match.Length);
-            return sql;
+            table = match.Success ? match.Groups["table"].Value : null;
+            select = match.Success ? "SELECT " + match.Groups["cols"].Value + " FROM" + sql.Substring(match.Length) : null;
+            return match.Success;
         }
 
         private static string RewriteFunctions(string sql)
@@ -291,13 +332,20 @@ namespace Agresso.Driver.Database
 
         public SqliteDatabaseFactory(string dataSource) { _dataSource = dataSource; }
 
-        public IDatabase CreateDatabase() => new SqliteDatabase(ResolvePath(_dataSource));
+        public IDatabase CreateDatabase() => new SqliteDatabase(ResolvePath(_dataSource), _dataSource == null);
 
-        /// <summary>A data source named in the settings (ERP_DATABASE_name) maps to its file; otherwise the name is the file.</summary>
+        /// <summary>
+        /// No data source is the ERP's own database (ERP_DATABASE), which is also known by its file name
+        /// without extension; another data source named in the settings (ERP_DATABASE_name) maps to its
+        /// file; otherwise the name is the file.
+        /// </summary>
         internal static string ResolvePath(string dataSource)
         {
+            var own = ErpSettings.Get(ErpSettings.Database);
             if (string.IsNullOrEmpty(dataSource))
-                return ErpSettings.Get(ErpSettings.Database) ?? throw new InvalidOperationException("No ERP database: set " + ErpSettings.Database);
+                return own ?? throw new InvalidOperationException("No ERP database: set " + ErpSettings.Database);
+            if (own != null && dataSource == System.IO.Path.GetFileNameWithoutExtension(own))
+                return own;
             return ErpSettings.Get(ErpSettings.Database + "_" + dataSource, dataSource);
         }
     }
@@ -315,25 +363,26 @@ namespace Agresso.Driver.Database
         public IDatabase CreateDatabase() => Factory.CreateDatabase();
     }
 
-    /// <summary>Routes DatabaseContext.Current to the given database while the scope lives.</summary>
+    /// <summary>Routes DatabaseContext.Current (on the thread that opened it) to the given database while the scope lives.</summary>
     public sealed class ManagedConnectionBehaviourScope : IDisposable
     {
-        [ThreadStatic] private static Stack<IDatabase> _scopes;
-        private bool _disposed;
+        [ThreadStatic] private static List<IDatabase> _scopes;
+        private readonly List<IDatabase> _owner;
+        private readonly IDatabase _database;
 
         public ManagedConnectionBehaviourScope(IDatabase database, ManagedConnectionBehaviour behaviour)
         {
-            (_scopes ??= new Stack<IDatabase>()).Push(database);
+            _owner = _scopes ??= new List<IDatabase>();
+            _database = database;
+            _owner.Add(database);
         }
 
-        internal static IDatabase Active => _scopes != null && _scopes.Count > 0 ? _scopes.Peek() : null;
+        internal static IDatabase Active => _scopes != null && _scopes.Count > 0 ? _scopes[_scopes.Count - 1] : null;
 
         public void Dispose()
         {
-            if (_disposed)
-                return;
-            _disposed = true;
-            _scopes.Pop();
+            lock (_owner)
+                _owner.Remove(_database);
         }
     }
 }
