@@ -492,6 +492,737 @@ INSERT INTO aagvireportvariants (func_id, variant, description) VALUES (9004, 0,
 -- Tables and columns read by the master-file definitions (002_CALVAREN/Definitions: their select queries
 -- and the DB names of their fields) that the statements above do not create. Added with the definitions;
 -- when one of these columns is added to its CREATE TABLE above, drop its ALTER line here.
+CREATE TABLE acuheader (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    apar_name               VARCHAR(255) NOT NULL DEFAULT '',
+    short_name              VARCHAR(10) NOT NULL DEFAULT '',
+    apar_gr_id              VARCHAR(2) NOT NULL DEFAULT '',
+    main_apar_id            VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE acugrparid (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    apar_gr_id              VARCHAR(2) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE asugrparid (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    apar_gr_id              VARCHAR(2) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE acufactor (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    factor_short            VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE asufactor (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    factor_short            VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE acrexchrates (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    cur_type                VARCHAR(25) NOT NULL DEFAULT '',
+    currency                VARCHAR(25) NOT NULL DEFAULT '',
+    date_from               DATETIME,
+    reg_rate                DECIMAL(28,8) NOT NULL DEFAULT 0,
+    rate_exp                INT NOT NULL DEFAULT 0
+);
+CREATE TABLE ahsbalance (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    value_id                VARCHAR(25) NOT NULL DEFAULT '',
+    date_from               DATETIME,
+    date_to                 DATETIME,
+    attribute_id2           VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value2              VARCHAR(25) NOT NULL DEFAULT '',
+    value_1                 DECIMAL(28,8) NOT NULL DEFAULT 0
+);
+CREATE TABLE ahsvaluedef (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    value_type              INT NOT NULL DEFAULT 0,
+    value_id                VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    reg_unit                VARCHAR(3) NOT NULL DEFAULT '',
+    formula_id              VARCHAR(25) NOT NULL DEFAULT '',
+    is_virtual_rate         INT NOT NULL DEFAULT 0,
+    complete_in_ts          INT NOT NULL DEFAULT 0,
+    complete_in_absence     INT NOT NULL DEFAULT 0,
+    show_absence            INT NOT NULL DEFAULT 0,
+    show_tse                INT NOT NULL DEFAULT 0
+);
+CREATE TABLE apsapplicant (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    applicant               VARCHAR(25) NOT NULL DEFAULT '',
+    name                    VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprwagerule (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    wage_rule               VARCHAR(25) NOT NULL DEFAULT '',
+    variant                 INT NOT NULL DEFAULT 0,
+    period_no               INT NOT NULL DEFAULT 0
+);
+CREATE TABLE aprpdregister (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    pd                      VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    pd_type                 VARCHAR(2) NOT NULL DEFAULT '',
+    account                 VARCHAR(25) NOT NULL DEFAULT '',
+    dim_1_flag              INT NOT NULL DEFAULT 0,
+    dim_1                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_1_flag2             INT NOT NULL DEFAULT 0,
+    dim_12                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_2_flag              INT NOT NULL DEFAULT 0,
+    dim_2                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_2_flag2             INT NOT NULL DEFAULT 0,
+    dim_22                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_3_flag              INT NOT NULL DEFAULT 0,
+    dim_3                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_3_flag2             INT NOT NULL DEFAULT 0,
+    dim_32                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_4_flag              INT NOT NULL DEFAULT 0,
+    dim_4                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_4_flag2             INT NOT NULL DEFAULT 0,
+    dim_42                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_5_flag              INT NOT NULL DEFAULT 0,
+    dim_5                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_5_flag2             INT NOT NULL DEFAULT 0,
+    dim_52                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_6_flag              INT NOT NULL DEFAULT 0,
+    dim_6                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_6_flag2             INT NOT NULL DEFAULT 0,
+    dim_62                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_7_flag              INT NOT NULL DEFAULT 0,
+    dim_7                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_7_flag2             INT NOT NULL DEFAULT 0,
+    dim_72                  VARCHAR(25) NOT NULL DEFAULT '',
+    tax_code                VARCHAR(25) NOT NULL DEFAULT '',
+    tax_system              VARCHAR(25) NOT NULL DEFAULT '',
+    supplier_id             VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprpdlimit (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    pd                      VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    balance_id              VARCHAR(25) NOT NULL DEFAULT '',
+    limit_field             VARCHAR(25) NOT NULL DEFAULT '',
+    alt_pd_value_ref        VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprpdrel (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    pd_rel                  VARCHAR(25) NOT NULL DEFAULT '',
+    pd                      VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprpaytransfer (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    resource_id             VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0
+);
+CREATE TABLE ahsresources (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    resource_id             VARCHAR(25) NOT NULL DEFAULT '',
+    name                    VARCHAR(255) NOT NULL DEFAULT '',
+    short_name              VARCHAR(10) NOT NULL DEFAULT '',
+    date_from               DATETIME,
+    date_to                 DATETIME,
+    parttime_pct            DECIMAL(28,8) NOT NULL DEFAULT 0,
+    supplier_id             VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE ahsrelatives (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    resource_id             VARCHAR(25) NOT NULL DEFAULT '',
+    name                    VARCHAR(255) NOT NULL DEFAULT '',
+    is_relative             INT NOT NULL DEFAULT 0,
+    is_emergency_contact    INT NOT NULL DEFAULT 0,
+    is_beneficiary          INT NOT NULL DEFAULT 0
+);
+CREATE TABLE ahsrates (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    value_id                VARCHAR(25) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id2           VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value2              VARCHAR(25) NOT NULL DEFAULT '',
+    date_from               DATETIME,
+    date_to                 DATETIME
+);
+CREATE TABLE ahsresschedule (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    resource_id             VARCHAR(25) NOT NULL DEFAULT '',
+    post_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    trans_date              DATETIME,
+    work_schedule           VARCHAR(25) NOT NULL DEFAULT '',
+    time_from               VARCHAR(5) NOT NULL DEFAULT '',
+    time_to                 VARCHAR(5) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprresglanalysis (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    resource_id             VARCHAR(25) NOT NULL DEFAULT '',
+    post_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    date_from               DATETIME,
+    date_to                 DATETIME,
+    sequence_ref            INT NOT NULL DEFAULT 0
+);
+CREATE TABLE ahstrainingreq (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    resource_id             VARCHAR(25) NOT NULL DEFAULT '',
+    rel_attr_id             VARCHAR(4) NOT NULL DEFAULT '',
+    rel_value               VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprpost (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    post_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    wage_rule               VARCHAR(25) NOT NULL DEFAULT '',
+    variant                 INT NOT NULL DEFAULT 0,
+    scale_id                VARCHAR(25) NOT NULL DEFAULT '',
+    date_from               DATETIME,
+    date_to                 DATETIME
+);
+CREATE TABLE aagroleattr (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    role_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprposcode (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    post_code               VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    wage_rule               VARCHAR(25) NOT NULL DEFAULT '',
+    variant                 INT NOT NULL DEFAULT 0,
+    date_from               DATETIME,
+    date_to                 DATETIME
+);
+CREATE TABLE aagroledetail (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    role_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aaguserdetail (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    user_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    role_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE acruserlink (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    user_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE awfsubstruledetail (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    user_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    include_user            VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atsproject (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    project                 VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    head_project            VARCHAR(25) NOT NULL DEFAULT '',
+    unit_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    customer_id             VARCHAR(25) NOT NULL DEFAULT '',
+    currency                VARCHAR(25) NOT NULL DEFAULT '',
+    cur_type                VARCHAR(25) NOT NULL DEFAULT '',
+    inv_flag                INT NOT NULL DEFAULT 0,
+    inv_attr_id             VARCHAR(4) NOT NULL DEFAULT '',
+    invoice_code            VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atsactivity (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    project                 VARCHAR(25) NOT NULL DEFAULT '',
+    activity                VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atsconnect (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    project                 VARCHAR(25) NOT NULL DEFAULT '',
+    activity                VARCHAR(25) NOT NULL DEFAULT '',
+    work_order              VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atsinvinfo (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    invoice_code            VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atsmilestone (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    milestone               VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atsworkorder (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    project                 VARCHAR(25) NOT NULL DEFAULT '',
+    work_order              VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    inv_flag                INT NOT NULL DEFAULT 0,
+    department              VARCHAR(25) NOT NULL DEFAULT '',
+    dim1                    VARCHAR(25) NOT NULL DEFAULT '',
+    dim2                    VARCHAR(25) NOT NULL DEFAULT '',
+    dim3                    VARCHAR(25) NOT NULL DEFAULT '',
+    dim4                    VARCHAR(25) NOT NULL DEFAULT '',
+    customer_id             VARCHAR(25) NOT NULL DEFAULT '',
+    inv_attr_id             VARCHAR(4) NOT NULL DEFAULT '',
+    invoice_code            VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE ahsworkschedule (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    work_schedule           VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    status                  VARCHAR(1) NOT NULL DEFAULT '',
+    part_time_percentage    INT NOT NULL DEFAULT 0,
+    week_no                 INT NOT NULL DEFAULT 0,
+    day_no                  INT NOT NULL DEFAULT 0
+);
+CREATE TABLE algartcharges (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    article_id              INT NOT NULL DEFAULT 0,
+    charge_code             VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE algeancodes (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    article_id              INT NOT NULL DEFAULT 0,
+    ean                     VARCHAR(25) NOT NULL DEFAULT '',
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE algartdescr (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    article_id              INT NOT NULL DEFAULT 0,
+    language                VARCHAR(2) NOT NULL DEFAULT '',
+    text_type               VARCHAR(25) NOT NULL DEFAULT '',
+    line_no                 INT NOT NULL DEFAULT 0,
+    description             VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE asoprice (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    article_id              INT NOT NULL DEFAULT 0,
+    date_from               DATETIME,
+    unit_code               VARCHAR(25) NOT NULL DEFAULT '',
+    apar_gr_id              VARCHAR(2) NOT NULL DEFAULT '',
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE apoprice (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    article_id              INT NOT NULL DEFAULT 0,
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    sort_order              INT NOT NULL DEFAULT 0,
+    date_from               DATETIME
+);
+CREATE TABLE algunits (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    article_id              INT NOT NULL DEFAULT 0,
+    unit_code               VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atacourse (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    course                  VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE atacompetence (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    rel_attr_id             VARCHAR(4) NOT NULL DEFAULT '',
+    rel_value               VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE ataequipment (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    rel_value               VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE ataoutlineinfo (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    type                    VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT ''
+);
+CREATE TABLE atarelcourse (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    dim_value               VARCHAR(25) NOT NULL DEFAULT '',
+    rel_course              VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE atacalendar (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    course_id               VARCHAR(25) NOT NULL DEFAULT '',
+    course                  VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    time_from               VARCHAR(5) NOT NULL DEFAULT '',
+    time_to                 VARCHAR(5) NOT NULL DEFAULT ''
+);
+CREATE TABLE ataparticipant (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    course_id               VARCHAR(25) NOT NULL DEFAULT '',
+    participant             VARCHAR(25) NOT NULL DEFAULT '',
+    apar_type               VARCHAR(4) NOT NULL DEFAULT ''
+);
+CREATE TABLE ataschedule (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    course_id               VARCHAR(25) NOT NULL DEFAULT '',
+    date_1                  DATETIME,
+    time_from               VARCHAR(5) NOT NULL DEFAULT '',
+    time_to                 VARCHAR(5) NOT NULL DEFAULT ''
+);
+CREATE TABLE atawaitlist (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    course_id               VARCHAR(25) NOT NULL DEFAULT '',
+    participant             VARCHAR(25) NOT NULL DEFAULT '',
+    apar_type               VARCHAR(4) NOT NULL DEFAULT ''
+);
+CREATE TABLE aatasset (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    asset_id                VARCHAR(25) NOT NULL DEFAULT '',
+    master_att_id           VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    asset_group             VARCHAR(25) NOT NULL DEFAULT '',
+    cap_date_from           DATETIME,
+    date_from               DATETIME,
+    date_to                 DATETIME,
+    dim_1                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_1_fixed             INT NOT NULL DEFAULT 0,
+    dim_2                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_2_fixed             INT NOT NULL DEFAULT 0,
+    dim_3                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_3_fixed             INT NOT NULL DEFAULT 0,
+    dim_4                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_4_fixed             INT NOT NULL DEFAULT 0,
+    dim_5                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_5_fixed             INT NOT NULL DEFAULT 0,
+    dim_6                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_6_fixed             INT NOT NULL DEFAULT 0,
+    dim_7                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_7_fixed             INT NOT NULL DEFAULT 0
+);
+CREATE TABLE aatassetbook (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    asset_id                VARCHAR(25) NOT NULL DEFAULT '',
+    depr_book_id            VARCHAR(25) NOT NULL DEFAULT '',
+    post_setup_id           VARCHAR(25) NOT NULL DEFAULT '',
+    currency                VARCHAR(25) NOT NULL DEFAULT '',
+    base_amount             DECIMAL(28,8) NOT NULL DEFAULT 0,
+    lifetime                INT NOT NULL DEFAULT 0,
+    cap_date_from           DATETIME,
+    date_from               DATETIME,
+    date_to                 DATETIME,
+    depr_method             VARCHAR(25) NOT NULL DEFAULT '',
+    frequency               VARCHAR(25) NOT NULL DEFAULT '',
+    depr_table_id           VARCHAR(25) NOT NULL DEFAULT '',
+    capitalise_flag         INT NOT NULL DEFAULT 0
+);
+CREATE TABLE agltransact (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    voucher_no              BIGINT NOT NULL DEFAULT 0,
+    sequence_no             INT NOT NULL DEFAULT 0
+);
+CREATE TABLE algbatchinput (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    batch_id                VARCHAR(25) NOT NULL DEFAULT '',
+    period                  INT NOT NULL DEFAULT 0,
+    keep_orderid            INT NOT NULL DEFAULT 0,
+    stop_on_err             INT NOT NULL DEFAULT 0,
+    voucher_type            VARCHAR(255) NOT NULL DEFAULT '',
+    test_yn                 INT NOT NULL DEFAULT 0,
+    workflow_yn             INT NOT NULL DEFAULT 0,
+    query                   VARCHAR(255) NOT NULL DEFAULT '',
+    query_param1            VARCHAR(255) NOT NULL DEFAULT '',
+    query_param2            VARCHAR(255) NOT NULL DEFAULT '',
+    query_param3            VARCHAR(255) NOT NULL DEFAULT '',
+    asqlflag                INT NOT NULL DEFAULT 0,
+    report_file             VARCHAR(255) NOT NULL DEFAULT '',
+    relation                VARCHAR(255) NOT NULL DEFAULT '',
+    variant                 INT NOT NULL DEFAULT 0,
+    server_queue            VARCHAR(25) NOT NULL DEFAULT '',
+    copies                  INT NOT NULL DEFAULT 0,
+    priority                INT NOT NULL DEFAULT 0,
+    printer                 VARCHAR(25) NOT NULL DEFAULT '',
+    e_mail_conf             INT NOT NULL DEFAULT 0,
+    status                  VARCHAR(1) NOT NULL DEFAULT '',
+    address                 VARCHAR(255) NOT NULL DEFAULT '',
+    apar_id                 VARCHAR(255) NOT NULL DEFAULT '',
+    apar_id_ref             VARCHAR(255) NOT NULL DEFAULT '',
+    apar_name               VARCHAR(255) NOT NULL DEFAULT '',
+    bank_account            VARCHAR(255) NOT NULL DEFAULT '',
+    client_ref              VARCHAR(255) NOT NULL DEFAULT '',
+    contract_id             VARCHAR(255) NOT NULL DEFAULT '',
+    control                 VARCHAR(255) NOT NULL DEFAULT '',
+    currency                VARCHAR(255) NOT NULL DEFAULT '',
+    del_met_descr           VARCHAR(255) NOT NULL DEFAULT '',
+    del_term_descr          VARCHAR(255) NOT NULL DEFAULT '',
+    deliv_addr              VARCHAR(255) NOT NULL DEFAULT '',
+    deliv_attention         VARCHAR(255) NOT NULL DEFAULT '',
+    deliv_countr            VARCHAR(255) NOT NULL DEFAULT '',
+    deliv_method            VARCHAR(255) NOT NULL DEFAULT '',
+    deliv_terms             VARCHAR(255) NOT NULL DEFAULT '',
+    exch_rate               DECIMAL(28,8) NOT NULL DEFAULT 0,
+    ext_ord_ref             VARCHAR(255) NOT NULL DEFAULT '',
+    ext_order_id            VARCHAR(255) NOT NULL DEFAULT '',
+    intrule_id              VARCHAR(255) NOT NULL DEFAULT '',
+    main_apar_id            VARCHAR(255) NOT NULL DEFAULT '',
+    mark_attention          VARCHAR(255) NOT NULL DEFAULT '',
+    mark_ctry_cd            VARCHAR(255) NOT NULL DEFAULT '',
+    markings                VARCHAR(255) NOT NULL DEFAULT '',
+    order_date              DATETIME,
+    order_id                BIGINT NOT NULL DEFAULT 0,
+    order_type              VARCHAR(255) NOT NULL DEFAULT '',
+    pay_method              VARCHAR(255) NOT NULL DEFAULT '',
+    pay_temp                VARCHAR(255) NOT NULL DEFAULT '',
+    place                   VARCHAR(255) NOT NULL DEFAULT '',
+    province                VARCHAR(255) NOT NULL DEFAULT '',
+    responsible             VARCHAR(255) NOT NULL DEFAULT '',
+    responsible2            VARCHAR(255) NOT NULL DEFAULT '',
+    template_id             INT NOT NULL DEFAULT 0,
+    terms_id                VARCHAR(255) NOT NULL DEFAULT '',
+    Text1                   VARCHAR(255) NOT NULL DEFAULT '',
+    text2                   VARCHAR(255) NOT NULL DEFAULT '',
+    text3                   VARCHAR(255) NOT NULL DEFAULT '',
+    text4                   VARCHAR(255) NOT NULL DEFAULT '',
+    voucher_ref             BIGINT NOT NULL DEFAULT 0,
+    zip_code                VARCHAR(255) NOT NULL DEFAULT '',
+    account                 VARCHAR(255) NOT NULL DEFAULT '',
+    accountable             VARCHAR(255) NOT NULL DEFAULT '',
+    allocation_key          INT NOT NULL DEFAULT 0,
+    amount                  DECIMAL(28,8) NOT NULL DEFAULT 0,
+    amount_set              INT NOT NULL DEFAULT 0,
+    art_descr               VARCHAR(255) NOT NULL DEFAULT '',
+    article                 VARCHAR(255) NOT NULL DEFAULT '',
+    att_1_id                VARCHAR(255) NOT NULL DEFAULT '',
+    att_2_id                VARCHAR(255) NOT NULL DEFAULT '',
+    att_3_id                VARCHAR(255) NOT NULL DEFAULT '',
+    att_4_id                VARCHAR(255) NOT NULL DEFAULT '',
+    att_5_id                VARCHAR(255) NOT NULL DEFAULT '',
+    att_6_id                VARCHAR(255) NOT NULL DEFAULT '',
+    att_7_id                VARCHAR(255) NOT NULL DEFAULT '',
+    confirm_date            DATETIME,
+    cur_amount              DECIMAL(28,8) NOT NULL DEFAULT 0,
+    deliv_date              DATETIME,
+    dim_1                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_2                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_3                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_4                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_5                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_6                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_7                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_1             VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_2             VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_3             VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_4             VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_5             VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_6             VARCHAR(255) NOT NULL DEFAULT '',
+    dim_value_7             VARCHAR(255) NOT NULL DEFAULT '',
+    ean                     VARCHAR(255) NOT NULL DEFAULT '',
+    line_no                 INT NOT NULL DEFAULT 0,
+    location                VARCHAR(255) NOT NULL DEFAULT '',
+    lot                     VARCHAR(255) NOT NULL DEFAULT '',
+    obs_date                DATETIME,
+    rel_value               VARCHAR(255) NOT NULL DEFAULT '',
+    sequence_ref            INT NOT NULL DEFAULT 0,
+    serial_no               VARCHAR(255) NOT NULL DEFAULT '',
+    sup_article             VARCHAR(255) NOT NULL DEFAULT '',
+    tax_code                VARCHAR(255) NOT NULL DEFAULT '',
+    tax_system              VARCHAR(255) NOT NULL DEFAULT '',
+    unit_code               VARCHAR(255) NOT NULL DEFAULT '',
+    unit_descr              VARCHAR(255) NOT NULL DEFAULT '',
+    warehouse               VARCHAR(255) NOT NULL DEFAULT '',
+    value_1                 DECIMAL(28,8) NOT NULL DEFAULT 0,
+    long_info1              VARCHAR(255) NOT NULL DEFAULT '',
+    long_info2              VARCHAR(255) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    short_info              VARCHAR(255) NOT NULL DEFAULT '',
+    pay_temp_id             VARCHAR(255) NOT NULL DEFAULT '',
+    trans_type              VARCHAR(255) NOT NULL DEFAULT '',
+    unit_price              DECIMAL(28,8) NOT NULL DEFAULT 0
+);
+CREATE TABLE acrbatchinput (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    batch_id                VARCHAR(25) NOT NULL DEFAULT '',
+    period                  INT NOT NULL DEFAULT 0,
+    interface               VARCHAR(25) NOT NULL DEFAULT '',
+    vouch_flag              INT NOT NULL DEFAULT 0,
+    zip_code                VARCHAR(15) NOT NULL DEFAULT '',
+    file_name               VARCHAR(255) NOT NULL DEFAULT '',
+    post                    INT NOT NULL DEFAULT 0,
+    trig_stop               INT NOT NULL DEFAULT 0,
+    compute_tax             INT NOT NULL DEFAULT 0,
+    format                  VARCHAR(255) NOT NULL DEFAULT '',
+    agg_trans               INT NOT NULL DEFAULT 0,
+    keep_batch              INT NOT NULL DEFAULT 0,
+    agg_apar                INT NOT NULL DEFAULT 0,
+    max_errors              INT NOT NULL DEFAULT 0,
+    err_acc                 VARCHAR(255) NOT NULL DEFAULT '',
+    trig_chk                INT NOT NULL DEFAULT 0,
+    query                   VARCHAR(255) NOT NULL DEFAULT '',
+    query_param1            VARCHAR(255) NOT NULL DEFAULT '',
+    query_param2            VARCHAR(255) NOT NULL DEFAULT '',
+    query_param3            VARCHAR(255) NOT NULL DEFAULT '',
+    recalc_v2               INT NOT NULL DEFAULT 0,
+    recalc_v3               INT NOT NULL DEFAULT 0,
+    recalc_amt              INT NOT NULL DEFAULT 0,
+    company                 VARCHAR(255) NOT NULL DEFAULT '',
+    only_errors             INT NOT NULL DEFAULT 0,
+    start_tps               INT NOT NULL DEFAULT 0,
+    registration            INT NOT NULL DEFAULT 0,
+    asqlflag                INT NOT NULL DEFAULT 0,
+    report_file             VARCHAR(255) NOT NULL DEFAULT '',
+    max_inv_diff            INT NOT NULL DEFAULT 0,
+    seq_no_flag             INT NOT NULL DEFAULT 0,
+    init_ag16               INT NOT NULL DEFAULT 0,
+    chk_vou_date            VARCHAR(255) NOT NULL DEFAULT '',
+    report_file2            VARCHAR(255) NOT NULL DEFAULT '',
+    mult_vou_dat            INT NOT NULL DEFAULT 0,
+    orphan_tax              INT NOT NULL DEFAULT 0,
+    variant                 INT NOT NULL DEFAULT 0,
+    server_queue            VARCHAR(25) NOT NULL DEFAULT '',
+    copies                  INT NOT NULL DEFAULT 0,
+    priority                INT NOT NULL DEFAULT 0,
+    printer                 VARCHAR(25) NOT NULL DEFAULT '',
+    e_mail_conf             INT NOT NULL DEFAULT 0,
+    status                  VARCHAR(1) NOT NULL DEFAULT '',
+    dc_flag                 INT NOT NULL DEFAULT 0,
+    trans_type              VARCHAR(255) NOT NULL DEFAULT '',
+    voucher_type            VARCHAR(255) NOT NULL DEFAULT '',
+    account                 VARCHAR(255) NOT NULL DEFAULT '',
+    dim_1                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_2                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_3                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_4                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_5                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_6                   VARCHAR(255) NOT NULL DEFAULT '',
+    dim_7                   VARCHAR(255) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    trans_date              DATETIME,
+    currency                VARCHAR(255) NOT NULL DEFAULT '',
+    tax_code                VARCHAR(255) NOT NULL DEFAULT '',
+    tax_system              VARCHAR(255) NOT NULL DEFAULT '',
+    value_1                 DECIMAL(28,8) NOT NULL DEFAULT 0,
+    value_2                 DECIMAL(28,8) NOT NULL DEFAULT 0,
+    value_3                 DECIMAL(28,8) NOT NULL DEFAULT 0,
+    amount                  DECIMAL(28,8) NOT NULL DEFAULT 0,
+    cur_amount              DECIMAL(28,8) NOT NULL DEFAULT 0,
+    voucher_date            DATETIME,
+    ext_ref                 VARCHAR(255) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    account2                VARCHAR(255) NOT NULL DEFAULT '',
+    address                 VARCHAR(255) NOT NULL DEFAULT '',
+    allocation_key          INT NOT NULL DEFAULT 0,
+    apar_id                 VARCHAR(255) NOT NULL DEFAULT '',
+    apar_name               VARCHAR(255) NOT NULL DEFAULT '',
+    apar_type               VARCHAR(255) NOT NULL DEFAULT '',
+    arrival_date            DATETIME,
+    arrive_id               BIGINT NOT NULL DEFAULT 0,
+    bank_acc_type           VARCHAR(255) NOT NULL DEFAULT '',
+    bank_account            VARCHAR(255) NOT NULL DEFAULT '',
+    base_amount             DECIMAL(28,8) NOT NULL DEFAULT 0,
+    base_curr               DECIMAL(28,8) NOT NULL DEFAULT 0,
+    clearing_code           VARCHAR(255) NOT NULL DEFAULT '',
+    commitment              VARCHAR(255) NOT NULL DEFAULT '',
+    compl_delay             DATETIME,
+    complaint               VARCHAR(255) NOT NULL DEFAULT '',
+    curr_licence            VARCHAR(255) NOT NULL DEFAULT '',
+    disc_date               DATETIME,
+    discount                DECIMAL(28,8) NOT NULL DEFAULT 0,
+    due_date                DATETIME,
+    ext_inv_ref             VARCHAR(255) NOT NULL DEFAULT '',
+    factor_short            VARCHAR(255) NOT NULL DEFAULT '',
+    intrule_id              VARCHAR(255) NOT NULL DEFAULT '',
+    kid                     VARCHAR(255) NOT NULL DEFAULT '',
+    number_1                DECIMAL(28,8) NOT NULL DEFAULT 0,
+    order_id                BIGINT NOT NULL DEFAULT 0,
+    orig_reference          BIGINT NOT NULL DEFAULT 0,
+    pay_currency            VARCHAR(255) NOT NULL DEFAULT '',
+    pay_flag                INT NOT NULL DEFAULT 0,
+    pay_method              VARCHAR(255) NOT NULL DEFAULT '',
+    pay_temp_id             VARCHAR(255) NOT NULL DEFAULT '',
+    pay_transfer            VARCHAR(255) NOT NULL DEFAULT '',
+    period_no               INT NOT NULL DEFAULT 0,
+    place                   VARCHAR(255) NOT NULL DEFAULT '',
+    province                VARCHAR(255) NOT NULL DEFAULT '',
+    responsible             VARCHAR(255) NOT NULL DEFAULT '',
+    sequence_ref            INT NOT NULL DEFAULT 0,
+    swift                   VARCHAR(255) NOT NULL DEFAULT '',
+    tax_id                  INT NOT NULL DEFAULT 0,
+    vat_reg_no              VARCHAR(255) NOT NULL DEFAULT '',
+    voucher_no              BIGINT NOT NULL DEFAULT 0,
+    voucher_ref             BIGINT NOT NULL DEFAULT 0
+);
+CREATE TABLE apodetail (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    order_id                BIGINT NOT NULL DEFAULT 0,
+    line_no                 INT NOT NULL DEFAULT 0,
+    sequence_no             INT NOT NULL DEFAULT 0,
+    article                 VARCHAR(25) NOT NULL DEFAULT '',
+    art_descr               VARCHAR(255) NOT NULL DEFAULT '',
+    sup_article             VARCHAR(25) NOT NULL DEFAULT '',
+    unit_code               VARCHAR(25) NOT NULL DEFAULT '',
+    rev_val                 DECIMAL(28,8) NOT NULL DEFAULT 0,
+    rev_price               DECIMAL(28,8) NOT NULL DEFAULT 0,
+    disc_percent            DECIMAL(28,8) NOT NULL DEFAULT 0,
+    rev_del_date            DATETIME,
+    template_id             INT NOT NULL DEFAULT 0,
+    warehouse               VARCHAR(25) NOT NULL DEFAULT '',
+    location                VARCHAR(25) NOT NULL DEFAULT '',
+    product_text            VARCHAR(255) NOT NULL DEFAULT '',
+    period                  INT NOT NULL DEFAULT 0,
+    status                  VARCHAR(1) NOT NULL DEFAULT '',
+    account                 VARCHAR(25) NOT NULL DEFAULT '',
+    dim_1                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_2                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_3                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_4                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_5                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_6                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_7                   VARCHAR(25) NOT NULL DEFAULT '',
+    tax_code                VARCHAR(25) NOT NULL DEFAULT '',
+    tax_system              VARCHAR(25) NOT NULL DEFAULT '',
+    percentage              DECIMAL(28,8) NOT NULL DEFAULT 0,
+    amount                  DECIMAL(28,8) NOT NULL DEFAULT 0
+);
+CREATE TABLE aporeqdetail (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    order_id                BIGINT NOT NULL DEFAULT 0,
+    line_no                 INT NOT NULL DEFAULT 0,
+    sequence_no             INT NOT NULL DEFAULT 0,
+    article                 VARCHAR(25) NOT NULL DEFAULT '',
+    art_descr               VARCHAR(255) NOT NULL DEFAULT '',
+    sup_article             VARCHAR(25) NOT NULL DEFAULT '',
+    unit_code               VARCHAR(25) NOT NULL DEFAULT '',
+    rev_val                 DECIMAL(28,8) NOT NULL DEFAULT 0,
+    rev_price               DECIMAL(28,8) NOT NULL DEFAULT 0,
+    disc_percent            DECIMAL(28,8) NOT NULL DEFAULT 0,
+    rev_del_date            DATETIME,
+    template_id             INT NOT NULL DEFAULT 0,
+    warehouse               VARCHAR(25) NOT NULL DEFAULT '',
+    location                VARCHAR(25) NOT NULL DEFAULT '',
+    product_text            VARCHAR(255) NOT NULL DEFAULT '',
+    period                  INT NOT NULL DEFAULT 0,
+    status                  VARCHAR(1) NOT NULL DEFAULT '',
+    account                 VARCHAR(25) NOT NULL DEFAULT '',
+    dim_1                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_2                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_3                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_4                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_5                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_6                   VARCHAR(25) NOT NULL DEFAULT '',
+    dim_7                   VARCHAR(25) NOT NULL DEFAULT '',
+    tax_code                VARCHAR(25) NOT NULL DEFAULT '',
+    tax_system              VARCHAR(25) NOT NULL DEFAULT '',
+    percentage              DECIMAL(28,8) NOT NULL DEFAULT 0,
+    amount                  DECIMAL(28,8) NOT NULL DEFAULT 0,
+    apar_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    currency                VARCHAR(25) NOT NULL DEFAULT '',
+    unit_price              DECIMAL(28,8) NOT NULL DEFAULT 0,
+    deliv_date              DATETIME,
+    responsible             VARCHAR(25) NOT NULL DEFAULT '',
+    contract_id             VARCHAR(25) NOT NULL DEFAULT ''
+);
 ALTER TABLE agldimvalue ADD COLUMN value_1     DECIMAL(28,8) NOT NULL DEFAULT 0;
 ALTER TABLE atscostrates ADD COLUMN unit_id     VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE atscostrates ADD COLUMN price_elemnt   VARCHAR(25) NOT NULL DEFAULT '';
@@ -546,3 +1277,20 @@ ALTER TABLE aporeqheader ADD COLUMN apar_id     VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE aporeqheader ADD COLUMN contract_id    VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE aporeqheader ADD COLUMN trans_id    VARCHAR(10) NOT NULL DEFAULT '';
 -- Attributes the master-file index (Masterfiles.xml, AttributeId) names.
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'A2', 'CURRENCY', 'Currency', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'A4', 'CUSTOMER', 'Customer', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'AJ', 'CUSTGROUP', 'Customer group', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'A18', 'CUSTFACTOR', 'Customer factoring company', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'AV', 'PAYCODE', 'Payment and deduction', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'GJ', 'SUPPFACTOR', 'Supplier factoring company', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C0', 'RESOURCE', 'Resource', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C20', 'PAYSCALE', 'Pay scale', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'CG', 'POSITION', 'Position', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C14', 'POSTCODE', 'Position code', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C5', 'WORKSCHED', 'Work schedule', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'A11', 'ROLE', 'Role', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'GN', 'USER', 'User', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'D0', 'ARTICLE', 'Product', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IA', 'COURSE', 'Course', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IG', 'COURSEEVENT', 'Course event', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
