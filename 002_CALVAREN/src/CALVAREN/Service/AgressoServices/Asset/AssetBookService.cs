@@ -2,11 +2,8 @@ using System;
 using Agresso.Interface.CommonExtension;
 using Agresso.Interface.Financials.Asset.Asset;
 using Agresso.Meta;
-using Agresso.Server.Application.FundamentalBase;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.Exceptions;
-using CALVAREN.Service.Helpers;
 using DateTime = System.DateTime;
 
 namespace CALVAREN.Service.AgressoServices.Asset
@@ -16,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.Asset
   /// </summary>
   internal sealed class AssetBookService : BaseMultipleRelationService<IAsset, AssetBookEntity>
   {
+      internal AssetBookService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
     protected override string RelatedMasterFileName => "Book";
     
 

@@ -5,7 +5,6 @@ using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.Helpers;
 
 namespace CALVAREN.Service.AgressoServices.Asset
 {
@@ -14,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.Asset
   /// </summary>
   internal class AssetRelationService : BaseMultipleRelationService<IAsset, AssetRelvalueEntity>
   {
+      internal AssetRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
     protected override string RelatedMasterFileName => "_Relation";
 
     protected override void BeforeEntityAction(AssetRelvalueEntity aRelationEntity)

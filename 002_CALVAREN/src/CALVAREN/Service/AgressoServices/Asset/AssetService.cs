@@ -1,14 +1,13 @@
+using CALVAREN.Common.Helpers;
+using AppContext = Agresso.Foundation.AppContext;
 using System;
 using System.Linq;
 
-using Agresso.Business;
 using Agresso.Foundation;
 using Agresso.Interface.DocArchive;
 using Agresso.Interface.Financials.Asset.Asset;
 using Agresso.Meta;
 using CALVAREN.Common;
-using CALVAREN.Common.Helpers;
-using CALVAREN.Definition.Attributes;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
@@ -21,6 +20,8 @@ namespace CALVAREN.Service.AgressoServices.Asset
     /// </summary>
     internal sealed class AssetService : BaseMasterFileService<IAssetMasterFile, AssetEntity>
     {
+        internal AssetService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         private AssetBookService AssetBookService => new AssetBookService(Ctx, CalvarenDataCarrier);
         private IAssetRelationValue assetRelationValue => Agresso.Foundation.ObjectFactory.CreateInstance<IAssetRelationValue>();
 

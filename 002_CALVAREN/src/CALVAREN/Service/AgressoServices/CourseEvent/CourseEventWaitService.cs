@@ -6,7 +6,6 @@ using Agresso.Meta;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Service.AgressoServices.Validation;
 
 namespace CALVAREN.Service.AgressoServices.CourseEvent
 {
@@ -15,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
     /// </summary>
     internal sealed class CourseEventWaitService : BaseMultipleRelationService<ICourseEvent, CourseParticipantEntity>
     {
+        internal CourseEventWaitService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override void BeforeEntityAction(CourseParticipantEntity courseParticipant)
         {
         }

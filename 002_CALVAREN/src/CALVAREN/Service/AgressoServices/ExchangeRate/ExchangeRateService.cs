@@ -4,8 +4,6 @@ using Agresso.Foundation;
 using Agresso.Interface.AccountingStructure.Currency;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.AgressoServices.ExchangeRate.Custom;
-using CALVAREN.Service.AgressoServices.Shared.DataAdapters;
 using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Service.Base;
@@ -62,6 +60,8 @@ namespace CALVAREN.Service.AgressoServices.ExchangeRate
     #endregion
     internal sealed class ExchangeRateService : BaseMasterFileService<ICustomExchangeRateService, ExchangeRateEntity>
     {
+        internal ExchangeRateService(CalvarenServiceContext ctx) : base(ctx) { }
+
         #region Agresso Definition
         /// <summary>
         /// Set in BeforeStartParsing from the exchange-rate client; queries and mappings rely on it

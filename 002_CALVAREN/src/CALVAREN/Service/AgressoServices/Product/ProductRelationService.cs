@@ -2,7 +2,6 @@ using System.Linq;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.Base.Extensions;
 using CALVAREN.Service.AgressoServices.Base;
 
 namespace CALVAREN.Service.AgressoServices.Product
@@ -12,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductRelationService : BaseMultipleRelationService<IProductMasterfile, ArticleRelValueEntity>
     {
+        internal ProductRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,ArticleRelValueEntity>
 
         protected override string RelatedMasterFileName { get { return "_Relation"; } }

@@ -1,7 +1,5 @@
 using Agresso.Interface.PCB.Project;
 using Agresso.Meta;
-using CALVAREN.Definition.Enum;
-using CALVAREN.Definition.Interface;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 
@@ -13,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectInvoiceService : BaseSingleRelationService<IProject, InvinfoEntity>
     {
+        internal ProjectInvoiceService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Invoice";
 
         protected override TempTableQuery GetFilterQuery(IRelatedMasterFile dummyRelatedMasterFile)

@@ -1,7 +1,5 @@
 using Agresso.Interface.PCB.Project;
 using Agresso.Meta;
-using CALVAREN.Definition.Enum;
-using CALVAREN.Definition.Interface;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 
@@ -9,6 +7,8 @@ namespace CALVAREN.Service.AgressoServices.Project
 {
     internal class ProjectMilestoneService : BaseMultipleRelationService<IProject, MilestoneEntity>
     {
+        internal ProjectMilestoneService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Milestone";
 
         /// <summary>

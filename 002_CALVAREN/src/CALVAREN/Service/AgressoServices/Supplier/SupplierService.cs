@@ -7,7 +7,6 @@ using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Interface.Financial;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.Shared;
@@ -17,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Supplier
 {
     internal sealed class SupplierService : BaseMasterFileService<ISupplier, SupplierEntity>
     {
+        internal SupplierService(CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
         private string _autoId;
 
