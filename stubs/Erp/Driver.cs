@@ -81,19 +81,19 @@ namespace Agresso.Driver.Database
 
         public bool IsDisposed { get; private set; }
 
-        public int Read(ISql sql, DataTable table) => Fill(sql.GetSqlString(), sql.Parameters, table);
+        public int Read(ISql sql, DataTable table) => Fill(((Sql)sql).Text, sql.Parameters, table);
 
         public int Read(string sql, DataTable table) => Fill(sql, null, table);
 
-        public bool ReadValue<T>(ISql sql, ref T value) => ToValue(Scalar(sql.GetSqlString(), sql.Parameters), ref value);
+        public bool ReadValue<T>(ISql sql, ref T value) => ToValue(Scalar(((Sql)sql).Text, sql.Parameters), ref value);
 
         public bool ReadValue<T>(string sql, ref T value) => ToValue(Scalar(sql, null), ref value);
 
-        public ValueHolder ReadValue(ISql sql) => new ValueHolder(Scalar(sql.GetSqlString(), sql.Parameters));
+        public ValueHolder ReadValue(ISql sql) => new ValueHolder(Scalar(((Sql)sql).Text, sql.Parameters));
 
         public ValueHolder ReadValue(string sql) => new ValueHolder(Scalar(sql, null));
 
-        public int Execute(ISql sql) => NonQuery(sql.GetSqlString(), sql.Parameters);
+        public int Execute(ISql sql) => NonQuery(((Sql)sql).Text, sql.Parameters);
 
         public int Execute(string sql) => NonQuery(sql, null);
 

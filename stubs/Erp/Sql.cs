@@ -61,7 +61,57 @@ namespace Agresso.Foundation
 
         public void SetParameter(string name, object value) => Parameters[name] = value;
 
-        public string GetSqlString() => _text.ToString();
+        /// <summary>The statement as text, its parameters written in as literals (as the ERP renders it).</summary>
+        public string GetSqlString()
+        {
+            var text = _text.ToString();
+            var rendered = new StringBuilder();
+            var quoted = false;
+            for (var i = 0; i < text.Length; i++)
+            {
+                var c = text[i];
+                if (c == '\'')
+                    quoted = !quoted;
+                if (c == '@' && !quoted)
+                {
+                    var end = i + 1;
+                    while (end < text.Length && (char.IsLetterOrDigit(text[end]) || text[end] == '_'))
+                        end++;
+                    var name = text.Substring(i + 1, end - i - 1);
+                    if (name.Length > 0 && Parameters.TryGetValue(name, out var value))
+                    {
+                        rendered.Append(Literal(value));
+                        i = end - 1;
+                        continue;
+                    }
+                }
+                rendered.Append(c);
+            }
+            return rendered.ToString();
+        }
+
+        /// <summary>The statement's text with its @name parameters, as the driver runs it.</summary>
+        internal string Text => _text.ToString();
+
+        private static string Literal(object value)
+        {
+            switch (value)
+            {
+                case null:
+                case DBNull _:
+                    return "NULL";
+                case string s:
+                    return "'" + s.Replace("'", "''") + "'";
+                case bool b:
+                    return b ? "1" : "0";
+                case DateTime d:
+                    return "'" + d.ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture) + "'";
+                case IFormattable f when !(value is Enum):
+                    return f.ToString(null, CultureInfo.InvariantCulture);
+                default:
+                    return "'" + value.ToString().Replace("'", "''") + "'";
+            }
+        }
 
         internal void Clear() => _text.Clear();
 
