@@ -36,7 +36,6 @@ namespace Agresso.Foundation
     {
         string Get(string name);
         void Set(string name, string value);
-        string Get(string name);
     }
 
     public class ApplicationMessage
@@ -126,7 +125,6 @@ namespace Agresso.Foundation
         private readonly Dictionary<string, string> _values = new Dictionary<string, string>();
         public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
         public void Set(string name, string value) => _values[name] = value;
-        public string Get(string name) => _values.TryGetValue(name, out var value) ? value : ErpSettings.Get(name);
     }
 
     internal sealed class MessageQueue : IMessage
