@@ -85,19 +85,19 @@ namespace Agresso.Driver.Database
 
         public bool IsDisposed { get; private set; }
 
-        public int Read(ISql sql, DataTable table) => Fill(sql.GetSqlString(), sql.Parameters, table);
+        public int Read(ISql sql, DataTable table) => Fill(((Sql)sql).Text, sql.Parameters, table);
 
         public int Read(string sql, DataTable table) => Fill(sql, null, table);
 
-        public bool ReadValue<T>(ISql sql, ref T value) => ToValue(Scalar(sql.GetSqlString(), sql.Parameters), ref value);
+        public bool ReadValue<T>(ISql sql, ref T value) => ToValue(Scalar(((Sql)sql).Text, sql.Parameters), ref value);
 
         public bool ReadValue<T>(string sql, ref T value) => ToValue(Scalar(sql, null), ref value);
 
-        public ValueHolder ReadValue(ISql sql) => new ValueHolder(Scalar(sql.GetSqlString(), sql.Parameters));
+        public ValueHolder ReadValue(ISql sql) => new ValueHolder(Scalar(((Sql)sql).Text, sql.Parameters));
 
         public ValueHolder ReadValue(string sql) => new ValueHolder(Scalar(sql, null));
 
-        public int Execute(ISql sql) => NonQuery(sql.GetSqlString(), sql.Parameters);
+        public int Execute(ISql sql) => NonQuery(((Sql)sql).Text, sql.Parameters);
 
         public int Execute(string sql) => NonQuery(sql, null);
 
@@ -230,6 +230,13 @@ namespace Agresso.Driver.Database
             if (result == null || result is DBNull)
                 return false;
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            // SDK value types (TCounter, ...) are read through their implicit conversion from the stored value.
+            var implicitFrom = type.GetMethod("op_Implicit", new[] { result.GetType() });
+            if (implicitFrom != null && implicitFrom.ReturnType == type)
+            {
+                value = (T)implicitFrom.Invoke(null, new[] { result });
+                return true;
+            }
             value = type == typeof(object) ? (T)result : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
             return true;
         }
