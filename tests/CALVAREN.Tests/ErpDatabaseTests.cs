@@ -1,7 +1,9 @@
 using System;
 using System.IO;
+using System.Data;
 using System.Linq;
 using Agresso.Foundation;
+using CALVAREN.Common;
 using CALVAREN.Common.Settings;
 using CALVAREN.Core.AgressoServices.Base;
 using CALVAREN.Galnelin.Common;
@@ -84,6 +86,27 @@ namespace CALVAREN.Tests
             using (new DataControlScope()) { }
             Assert.Equal("1", AppContext.Session.GetProperty("DCSuper"));
             AppContext.Session.RemoveProperty("DCSuper");
+        }
+
+        [Fact]
+        public void TempTableContextFillsRealTablesFromSelectsAndDropsThemOnDispose()
+        {
+            string plain, placeholder;
+            using (var context = new TempTableContext())
+            {
+                plain = context.CreateTempTable("SELECT dim_value, description FROM agldimvalue WHERE client = 'EN' AND attribute_id = 'C1'");
+                placeholder = context.CreateTempTable("SELECT att_value, rel_value INTO ##TEMPTABLE## FROM aglrelvalue WHERE attribute_id = 'B0'");
+
+                var values = new DataTable();
+                DatabaseContext.Current.Read("SELECT * FROM " + plain + " ORDER BY dim_value", values);
+                Assert.Equal(new[] { "100", "200", "900" }, values.Rows.Cast<DataRow>().Select(r => (string)r["dim_value"]));
+                Assert.Equal(2, DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM " + placeholder).GetInt());
+            }
+
+            var left = new Sql("SELECT COUNT(*) FROM sqlite_master WHERE name IN (@plain, @placeholder)");
+            left["plain"] = plain;
+            left["placeholder"] = placeholder;
+            Assert.Equal(0, DatabaseContext.Current.ReadValue(left).GetInt());
         }
 
         [Fact]
