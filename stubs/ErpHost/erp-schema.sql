@@ -48,12 +48,6 @@ CREATE TABLE asysvaluelist (
     sequence_no     INT NOT NULL,
     PRIMARY KEY (name, description1)
 );
-CREATE TABLE asyssetup (
-    name            VARCHAR(50) NOT NULL PRIMARY KEY,
-    description     VARCHAR(255) NOT NULL DEFAULT '',
-    number3         INT NOT NULL DEFAULT 0,
-    text3           VARCHAR(255) NOT NULL DEFAULT ''
-);
 CREATE TABLE aagsysvalues (
     name            VARCHAR(50) NOT NULL,
     sys_setup_code  VARCHAR(25) NOT NULL,
@@ -488,7 +482,6 @@ INSERT INTO aglrelvalue (client, attribute_id, att_value, rel_attr_id, rel_value
 VALUES ('EN', 'B0', 'P2', 'C1', '200', 100, '1900-01-01 00:00:00', '2099-12-31 00:00:00');
 
 INSERT INTO asystitlesen (title_no, title) VALUES (44922, '[NEW]');
-INSERT INTO asyssetup (name, description, number3, text3) VALUES ('BASE_VERSION', 'Installed version', 0, '7300');
 INSERT INTO aagsysvalues (name, sys_setup_code, sequence_no, description, number1, text1) VALUES ('STATUS', 'EN', 1, 'Active', 0, 'N');
 INSERT INTO aagsysvalues (name, sys_setup_code, sequence_no, description, number1, text1) VALUES ('STATUS', 'EN', 2, 'Closed', 0, 'C');
 
