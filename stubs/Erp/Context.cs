@@ -50,7 +50,6 @@ namespace Agresso.Foundation
     {
         int Count { get; }
         ApplicationMessage GetNextMessage();
-        void Add(string message);
     }
 
     public interface ITitles
@@ -135,7 +134,8 @@ namespace Agresso.Foundation
 
         public ApplicationMessage GetNextMessage() => _messages.Dequeue();
 
-        public void Add(string message) => _messages.Enqueue(new ApplicationMessage(message));
+        /// <summary>Raised by the stand-in's own services.</summary>
+        internal void Add(string message) => _messages.Enqueue(new ApplicationMessage(message));
 
         public IEnumerator<ApplicationMessage> GetEnumerator()
         {

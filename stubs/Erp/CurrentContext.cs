@@ -17,7 +17,6 @@ namespace Agresso.Interface.CommonExtension
         object this[string name] { get; set; }
         void Assign(string text);
         void Append(string text);
-        string GetSqlString();
     }
 
     public interface IDatabaseInfo
@@ -37,7 +36,6 @@ namespace Agresso.Interface.CommonExtension
         int Execute(string sql);
         void BeginTransaction();
         void CommitTransaction();
-        void AbortTransaction();
         void UpdateBlob(string table, string column, string where, byte[] data);
         byte[] GetBlob(string table, string column, string where);
     }
@@ -84,8 +82,6 @@ namespace Agresso.Interface.CommonExtension
         }
 
         public void Append(string text) => Sql.Append(text);
-
-        public string GetSqlString() => Sql.GetSqlString();
     }
 
     /// <summary>Works on DatabaseContext.Current, the same connection the Foundation API uses.</summary>
@@ -112,8 +108,6 @@ namespace Agresso.Interface.CommonExtension
         public void BeginTransaction() => DatabaseContext.Current.BeginTransaction();
 
         public void CommitTransaction() => DatabaseContext.Current.CommitTransaction();
-
-        public void AbortTransaction() => DatabaseContext.Current.AbortTransaction();
 
         public void UpdateBlob(string table, string column, string where, byte[] data) => DatabaseContext.Current.UpdateBlob(table, column, where, data);
 

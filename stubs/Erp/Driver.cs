@@ -27,11 +27,7 @@ namespace Agresso.Driver.Database
 
     public sealed class DatabaseInfo
     {
-        internal DatabaseInfo(string dataSource) { DataSource = dataSource; }
-
         public DatabaseProviderType Provider => DatabaseProviderType.SqlServer;
-
-        public string DataSource { get; }
     }
 
     public interface IDatabaseFactory
@@ -68,7 +64,7 @@ namespace Agresso.Driver.Database
         {
             Path = path;
             FollowsSetting = followsSetting;
-            Info = new DatabaseInfo(path);
+            Info = new DatabaseInfo();
             _connection = new SqliteConnection("Data Source=" + path + ";Version=3;FailIfMissing=True;Default Timeout=30");
             _connection.Open();
             using var pragma = _connection.CreateCommand();

@@ -12,7 +12,8 @@ namespace Agresso.Foundation
     {
         private static readonly ConcurrentDictionary<Type, Type> Implementations = new ConcurrentDictionary<Type, Type>();
 
-        public static void Register<TInterface, TImplementation>() where TImplementation : TInterface
+        /// <summary>For the stand-in's own services: names the implementation of an interface.</summary>
+        internal static void Register<TInterface, TImplementation>() where TImplementation : TInterface
             => Implementations[typeof(TInterface)] = typeof(TImplementation);
 
         public static T CreateInstance<T>(params object[] args)
