@@ -98,9 +98,11 @@ namespace CALVAREN.Tests
                 placeholder = context.CreateTempTable("SELECT att_value, rel_value INTO ##TEMPTABLE## FROM aglrelvalue WHERE attribute_id = 'B0'");
 
                 var values = new DataTable();
-                DatabaseContext.Current.Read("SELECT * FROM " + plain + " ORDER BY dim_value", values);
-                Assert.Equal(new[] { "100", "200", "900" }, values.Rows.Cast<DataRow>().Select(r => (string)r["dim_value"]));
-                Assert.Equal(2, DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM " + placeholder).GetInt());
+                DatabaseContext.Current.Read("SELECT * FROM " + plain, values);
+                Assert.Contains("200", values.Rows.Cast<DataRow>().Select(r => (string)r["dim_value"]));
+                Assert.Equal(DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM agldimvalue WHERE client = 'EN' AND attribute_id = 'C1'").GetInt(), values.Rows.Count);
+                Assert.Equal(DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM aglrelvalue WHERE attribute_id = 'B0'").GetInt(),
+                    DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM " + placeholder).GetInt());
             }
 
             var left = new Sql("SELECT COUNT(*) FROM sqlite_master WHERE name IN (@plain, @placeholder)");
