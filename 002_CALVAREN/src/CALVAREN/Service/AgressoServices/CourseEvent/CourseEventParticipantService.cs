@@ -2,7 +2,6 @@ using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.HRMS.Training;
 using Agresso.Meta;
-using CALVAREN.Definition.Helpers;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using System;
@@ -14,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 	/// <seealso cref="CALVAREN.Service.AgressoServices.Base.BaseMultipleRelationService{Agresso.Interface.HRMS.Training.ICourseEvent, Agresso.Interface.HRMS.Training.CourseParticipantEntity}" />
 	internal sealed class CourseEventParticipantService : BaseMultipleRelationService<ICourseEvent, CourseParticipantEntity>
 	{
+		internal CourseEventParticipantService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
 		protected override void BeforeEntityAction(CourseParticipantEntity entity)
 		{
 		}

@@ -1,3 +1,4 @@
+using Meta = Agresso.Meta;
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.Common;
 using Agresso.Interface.HRMS.WorkSchedule;
@@ -12,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.PersonnelWorkSchedule
     /// </summary>
     internal class PersonnelWorkScheduleService : BaseMasterFileService<IResSchedule, ResScheduleEntity>
     {
+        internal PersonnelWorkScheduleService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Performs actions before saving the work schedule entity.
         /// </summary>

@@ -1,4 +1,3 @@
-using Agresso.Interface.ProcurementAndSales.Logistics;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
@@ -12,6 +11,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductSupplierService : BaseMultipleRelationService<IProductMasterfile, PurchasePriceEntity>
     {
+        internal ProductSupplierService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Supplier"; }

@@ -1,7 +1,5 @@
 using Agresso.Interface.PCB.Project;
 using Agresso.Meta;
-using CALVAREN.Definition.Enum;
-using CALVAREN.Definition.Interface;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using System.Linq;
@@ -14,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.Project
     /// </summary>
     internal sealed class ProjectConnectionService : BaseMultipleRelationService<IProject, ConnectEntity>
     {
+        internal ProjectConnectionService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Connection";
         protected override TempTableQuery GetFilterQuery(IRelatedMasterFile dummyRelatedMasterFile)
         {

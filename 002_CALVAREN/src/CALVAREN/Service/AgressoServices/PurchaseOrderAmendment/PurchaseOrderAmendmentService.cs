@@ -1,10 +1,9 @@
-using System;
-using System.Linq;
-using Agresso.AccountingStructure.Transactions.PublicInterface;
-using Agresso.CommitmentAccounting.FundsChecking.PublicInterface;
-using Agresso.Foundation;
+using Agresso.Interface.AccountingStructure.Transactions;
 using Agresso.Interface.CommitmentAccounting;
 using Agresso.Interface.Fundamentals.WorkFlow;
+using System;
+using System.Linq;
+using Agresso.Foundation;
 using Agresso.Interface.ProcurementAndSales.PurchaseOrder;
 using Agresso.Meta;
 using Agresso.Types;
@@ -17,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.PurchaseOrderAmendment;
 
 internal sealed class PurchaseOrderAmendmentService : BaseMasterFileService<IPurchaseOrderRegistration, PurchaseOrderHeaderEntity>
 {
+    internal PurchaseOrderAmendmentService(CalvarenServiceContext ctx) : base(ctx) { }
+
     internal const string ProductsAmountSet = "ProductsAmountSet";
     private static readonly IVoucherNumberGenerator _voucherNumberGenerator = ObjectFactory.CreateInstance<IVoucherNumberGenerator>();
 

@@ -5,7 +5,6 @@ using Agresso.Meta;
 
 namespace CALVAREN.Service.AgressoServices.PurchaseOrderAmendment
 {
-    using Agresso.Interface.Core.SOAP.UseCase;
     using CALVAREN.Definition.Structures;
     using global::CALVAREN.Service.AgressoServices.Base;
 
@@ -15,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.PurchaseOrderAmendment
     /// </summary>
     internal sealed class PurchaseOrderAmendmentTransDetailService : BaseMultipleRelationService<IPurchaseOrderRegistration, POTransDetailViewEntity>
     {
+        internal PurchaseOrderAmendmentTransDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "PurchaseOrderAmendment_Details"; }

@@ -1,16 +1,9 @@
-using Agresso.Foundation.Logging;
-using Agresso.Interface.AccountingStructure.Base;
 using Agresso.Interface.AccountingStructure.Transactions;
-using Agresso.Interface.Financials.Common;
-using Agresso.Interface.ProcurementAndSales.Common;
 using Agresso.Interface.ProcurementAndSales.Requisition;
-using Agresso.Interface.ProcurementAndSales.Requisition.Authorization;
 using Agresso.Meta;
 using Agresso.Types;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Log;
-using CALVAREN.Parser;
 using CALVAREN.Service.AgressoServices.Base;
 using System;
 using System.Linq;
@@ -23,6 +16,8 @@ namespace CALVAREN.Service.AgressoServices.Requisition
     /// </summary>
     internal sealed class RequisitionTransDetailService : BaseMultipleRelationService<IRequisition, ReqTransDetailEntity>
     {
+        internal RequisitionTransDetailService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "Requisition_Details";
 
         /// <summary>

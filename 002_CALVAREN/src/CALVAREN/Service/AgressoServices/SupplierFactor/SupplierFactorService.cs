@@ -3,7 +3,6 @@ using Agresso.Interface.Fundamentals;
 using Agresso.Interface.Financials.CustomerSupplier;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Interface.Financial;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
 using CALVAREN.Service.Base;
@@ -13,6 +12,8 @@ namespace CALVAREN.Service.AgressoServices.SupplierFactor
 {
     internal sealed class SupplierFactorService : BaseMasterFileService<ISupplierFactoring, SupplierFactoringEntity>
     {
+        internal SupplierFactorService(CalvarenServiceContext ctx) : base(ctx) { }
+
         private string _client;
         protected internal override FlexiFieldService<ISupplierFactoring, SupplierFactoringEntity> FlexiFieldService => new FlexiFieldService<ISupplierFactoring, SupplierFactoringEntity>(Ctx, CalvarenDataCarrier);
 

@@ -1,3 +1,4 @@
+using Meta = Agresso.Meta;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,7 +8,6 @@ using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.PCB.Project;
 using CALVAREN.Common;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.WorkOrder.Custom;
 
 using WorkOrderEntity = Agresso.Interface.PCB.Project.WorkOrderEntity;
 
@@ -15,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.WorkOrder
 {
     internal sealed class WorkOrderService : Base.BaseMasterFileService<ICustomWorkOrder, WorkOrderEntity>
     {
+        internal WorkOrderService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         private WorkOrderInvoiceService WorkOrderInvoiceService => new WorkOrderInvoiceService(Ctx, CalvarenDataCarrier);
         protected internal override Shared.FlexiFieldService<ICustomWorkOrder, WorkOrderEntity> FlexiFieldService => new Shared.FlexiFieldService<ICustomWorkOrder, WorkOrderEntity>(Ctx, CalvarenDataCarrier);
         protected internal override Base.Interface.IRelationService RelationService => new Shared.RelationService(Ctx, CalvarenDataCarrier);
