@@ -23,7 +23,7 @@ internal sealed class SettingsManager
         {
             // The first load starts from an empty structure, so it holds only whatever the cache
             // already has.
-            _settings = GetInstance().GetMergedSettings(new SettingStructure());  
+            _settings = GetInstance().GetMergedSettings(new SettingStructure { BatchSizes = new System.Collections.Generic.Dictionary<string, BatchSizeSettingStructure>() });  
         }
         return _settings;
     }

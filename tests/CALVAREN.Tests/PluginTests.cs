@@ -45,7 +45,6 @@ namespace CALVAREN.Tests
             foreach (var p in parameters)
                 server.Parameters[p.Key] = p.Value;
             ServerAPI.Current = server;
-            SettingsManager.SyncSettings();
             return new StandInReport(name, "EN", null);
         }
 

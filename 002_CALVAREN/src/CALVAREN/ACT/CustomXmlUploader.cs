@@ -21,7 +21,6 @@ namespace CALVAREN.ACT
         public void Initialize(IReport report)
         {
             this._report = report;
-            SettingsManager.SyncSettings();
         }
 
         public void Run()

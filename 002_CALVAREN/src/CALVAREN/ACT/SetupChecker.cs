@@ -50,7 +50,6 @@ namespace CALVAREN.ACT
         public void Initialize(IReport report)
         {
             this.report = report;
-            SettingsManager.SyncSettings();
         }
 
         /// <summary>
