@@ -45,7 +45,15 @@ namespace ErpHost
             foreach (var action in args.Skip(2))
             {
                 Console.WriteLine("> " + action);
-                Perform(form, action);
+                try
+                {
+                    Perform(form, action);
+                }
+                catch (Exception e)
+                {
+                    // The ERP shows an error the screen's code did not handle and keeps the screen open.
+                    Console.WriteLine("  error: " + (e is TargetInvocationException ? e.InnerException : e).Message);
+                }
             }
             Print(form);
             return 0;
