@@ -10,12 +10,18 @@ using Agresso.Interface.TopGenExtension;
 using Agresso.Interface.TopGenExtension.UseCase;
 using Agresso.ServerExtension;
 using CALVAREN.ACT;
+using CALVAREN.ACT.Screen.Generate;
 using CALVAREN.ACT.Screen.Load;
 using CALVAREN.ACT.Screen.Settings;
 using CALVAREN.Common;
 using CALVAREN.Common.Log;
+using CALVAREN.Definition;
 using CALVAREN.Definition.Structures.UI;
 using CALVAREN.Writer;
+using OfficeOpenXml;
+using System.IO.Compression;
+using System.Web;
+using System.Web.Hosting;
 using Xunit;
 
 namespace CALVAREN.Tests
@@ -50,6 +56,55 @@ namespace CALVAREN.Tests
 
         private static object Call(object target, string method, params object[] args) =>
             target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+
+        private static StandInForm OpenGenerate(string masterFile)
+        {
+            var form = Open("TMFL02", new GenerateUseCase(), new GenerateUiController());
+            form.SetValue("header_table", "masterfile", 0, masterFile);
+            return form;
+        }
+
+        private static string DialogText(StandInForm form, string dialog)
+        {
+            var section = (StandInSection)form.GetSection(dialog);
+            return section.IsOpen ? section.Sections.First().Title : null;
+        }
+
+        private static int Count(string sql)
+        {
+            var count = -1;
+            DatabaseContext.Current.ReadValue(sql, ref count);
+            return count;
+        }
+
+        /// <summary>Clicks the download dialog's link as the browser does and returns the file the screen sends.</summary>
+        private static byte[] Download(StandInForm form)
+        {
+            var link = ((StandInSection)form.GetSection("DownloadTree")).TreeNodes.Single();
+            var request = new DownloadRequest();
+            HttpContext.Current = new HttpContext(request);
+            try { form.ClickTree(link.Command); }
+            finally { HttpContext.Current = null; }
+            return request.Body.ToArray();
+        }
+
+        private sealed class DownloadRequest : SimpleWorkerRequest
+        {
+            public readonly MemoryStream Body = new MemoryStream();
+            public DownloadRequest() : base("/", Path.GetTempPath(), "download", string.Empty, new StringWriter()) { }
+            public override bool IsClientConnected() => true;
+            public override void SendResponseFromMemory(byte[] data, int length) => Body.Write(data, 0, length);
+        }
+
+        /// <summary>A workbook for the master file as the generator writes it.</summary>
+        private static byte[] Workbook(string masterFile)
+        {
+            var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition(masterFile);
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition(masterFile);
+            using (var writer = Factory.CreateObject<IExcelWriter>())
+            using (var package = writer.Write(ui, definition, new Definition.Structures.IMasterFile[0], false, false, string.Empty))
+                return package.GetAsByteArray();
+        }
 
         [Fact]
         public void SettingsScreenShowsTheSavedSettingsWhenReopened()
@@ -231,6 +286,129 @@ namespace CALVAREN.Tests
             Assert.StartsWith("%PDF", Encoding.ASCII.GetString(few, 0, 8));
             Assert.Equal(1, Pages(few));
             Assert.True(Pages(many) >= 3);
+        }
+
+        [Fact]
+        public void GenerateCsvSendsAZipWithTheHeaderLineOfEachSheet()
+        {
+            var form = OpenGenerate("Supplier");
+
+            form.CallAction("GenerateCsv");
+
+            using (var zip = new ZipArchive(new MemoryStream(Download(form))))
+            {
+                var main = zip.Entries.Single(e => e.Name == "Supplier_A5.csv");
+                var header = new StreamReader(main.Open()).ReadToEnd();
+                Assert.StartsWith("SupplierID,SupplierName", header);
+                Assert.Contains(zip.Entries, e => e.Name == "Supplier_Address.csv");
+            }
+        }
+
+        [Fact]
+        public void GeneratePdfSendsThePdfOfTheChosenFields()
+        {
+            var form = OpenGenerate("Supplier");
+
+            form.CallAction("GeneratePdf");
+
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(Download(form), 0, 4));
+        }
+
+        [Fact]
+        public void GenerateExcelStoresTheRequestAndOrdersCalvaren05()
+        {
+            var form = OpenGenerate("Supplier");
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "SupplierName");
+            form.SetValue("filter_table", "operator", 0, "Like");
+            form.SetValue("filter_table", "value", 0, "First%");
+            var orders = Count("SELECT COUNT(*) FROM acrrepord WHERE report_name = 'CALVAREN05'");
+
+            form.CallAction("GenerateExcel");
+
+            Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
+            Assert.Equal(orders + 1, Count("SELECT COUNT(*) FROM acrrepord WHERE report_name = 'CALVAREN05'"));
+            string id = null;
+            DatabaseContext.Current.ReadValue("SELECT param_value FROM acrrepordpar WHERE param_name = 'generate_id' ORDER BY orderno DESC", ref id);
+            var request = Encoding.UTF8.GetString(DatabaseContext.Current.GetBlob("amflgenerate", "blob", "id = '" + id + "'"));
+            Assert.Contains("\"MasterFileName\":\"Supplier\"", request);
+            Assert.Contains("\"Value\":\"First%\"", request);
+        }
+
+        [Fact]
+        public void GenerateExcelWithAListFilterWithoutSeparatorOrdersNothing()
+        {
+            var form = OpenGenerate("Supplier");
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "SupplierID");
+            form.SetValue("filter_table", "operator", 0, "InList");
+            form.SetValue("filter_table", "value", 0, "10001");
+            var orders = Count("SELECT COUNT(*) FROM acrrepord");
+
+            form.CallAction("GenerateExcel");
+
+            Assert.StartsWith("Invalid filter value 10001 for field Supplier id", DialogText(form, "Simple"));
+            Assert.Equal(orders, Count("SELECT COUNT(*) FROM acrrepord"));
+        }
+
+        [Fact]
+        public void AFieldsTemplateReappliesTheSelectionAndFilters()
+        {
+            var form = OpenGenerate("Supplier");
+            var shortName = form.Data.Tables["tab_fields_Supplier"].Select("fieldName = 'ShortName'")[0];
+            form.MarkRow("tab_fields_Supplier", form.Data.Tables["tab_fields_Supplier"].Rows.IndexOf(shortName), true);
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "ShortName");
+            form.SetValue("filter_table", "operator", 0, "Like");
+            form.SetValue("filter_table", "value", 0, "FIR%");
+            form.CallAction("GenerateFieldsTemplate");
+            var template = Download(form);
+
+            var other = OpenGenerate("Account");
+            other.UploadFile("TemplateUploadSection", "template.xml", template);
+
+            Assert.Equal("Supplier", other.Data.Tables["header_table"].Rows[0]["masterfile"]);
+            Assert.Equal(true, other.Data.Tables["tab_fields_Supplier"].Select("fieldName = 'ShortName'")[0]["_mark_row_column"]);
+            Assert.Equal(false, other.Data.Tables["tab_fields_Supplier"].Select("fieldName = 'HeadOffice'")[0]["_mark_row_column"]);
+            var filter = other.Data.Tables["filter_table"].Rows.Cast<DataRow>().Single();
+            Assert.Equal("ShortName", filter["field"]);
+            Assert.Equal("FIR%", filter["value"]);
+        }
+
+        [Fact]
+        public void LoadScreenStoresTheWorkbookAndOrdersCalvaren04()
+        {
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+            var blobs = Count("SELECT COUNT(*) FROM amflblob");
+
+            form.UploadFile("Header", "Supplier.xlsx", Workbook("Supplier"));
+            Assert.Null(DialogText(form, "YesNoDialog"));
+            form.CallAction("Load");
+
+            Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
+            Assert.Equal(blobs + 1, Count("SELECT COUNT(*) FROM amflblob"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM acrrepordpar p INNER JOIN amflblob b ON b.id = p.param_value WHERE p.param_name = 'blob_id' AND b.file_name = 'Supplier.xlsx'"));
+        }
+
+        [Fact]
+        public void LoadScreenWarnsAboutAWorkbookOfAnotherVersion()
+        {
+            byte[] workbook;
+            using (var package = new ExcelPackage(new MemoryStream(Workbook("Supplier"))))
+            {
+                package.Workbook.Worksheets["_mflcontrol"].Cells[5, 2].Value = "7.0.1.24000";
+                workbook = package.GetAsByteArray();
+            }
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+            var orders = Count("SELECT COUNT(*) FROM acrrepord");
+
+            form.UploadFile("Header", "Supplier.xlsx", workbook);
+
+            Assert.StartsWith("This excel was made in a different version of the CALVAREN.", DialogText(form, "YesNoDialog"));
+            Assert.Equal(orders, Count("SELECT COUNT(*) FROM acrrepord"));
         }
     }
 }

@@ -22,7 +22,11 @@ namespace CALVAREN.Writer.Excel.Handlers
             var defaultCell = writer.Cells[1, index + 2];
             // A custom validation with an empty-string formula, on a locked red cell, is meant to
             // stop a default value from being entered there.
-            defaultCell.DataValidation.AddCustomDataValidation().Formula.ExcelFormula = "\"\"";
+            var noDefault = defaultCell.DataValidation.AddCustomDataValidation();
+            noDefault.Formula.ExcelFormula = "\"\"";
+            // A custom rule has no operator of its own; EPPlus refuses to save one left at its
+            // default (between) without a second formula.
+            noDefault.Operator = OfficeOpenXml.DataValidation.ExcelDataValidationOperator.equal;
             defaultCell.Style.Locked = true;
             defaultCell.Style.Fill.PatternType = ExcelFillStyle.Solid;
             defaultCell.Style.Fill.BackgroundColor.SetColor(Color.Red);
