@@ -410,5 +410,38 @@ namespace CALVAREN.Tests
             Assert.StartsWith("This excel was made in a different version of the CALVAREN.", DialogText(form, "YesNoDialog"));
             Assert.Equal(orders, Count("SELECT COUNT(*) FROM acrrepord"));
         }
+
+        [Fact]
+        public void SetupCheckerReportsTheRelationSettingsThatDifferBetweenClients()
+        {
+            foreach (var sql in new[]
+            {
+                "INSERT INTO acrclient (client, client_name, sys_setup_code) VALUES ('E2', 'Second company', 'EN')",
+                "INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id) SELECT 'E2', attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id FROM agldimension WHERE client = 'EN' AND attribute_id IN ('B0', 'C1')",
+                "INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order) VALUES ('E2', 'B0', 'C1', 'Project cost centre', 'N', 'O', '', 0, 0, '', 'N', 1)"
+            })
+                DatabaseContext.Current.Execute(sql);
+            try
+            {
+                var report = StartReport("CALVAREN07", new Dictionary<string, string>());
+                Logger.Instance.Initialize(report);
+                var checker = new SetupChecker();
+                typeof(SetupChecker).GetField("sourceClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, "EN");
+                typeof(SetupChecker).GetField("attributeId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, "B0");
+                var source = new CALVAREN.Service.CALVARENService().GetAttributeDefinitions("EN");
+
+                Call(checker, "CheckRelations", "E2", source.Values.Single(a => a.AttributeId == "B0"), source);
+
+                Assert.Contains("Relations defined in client \"EN\" and \"E2\" that have differences:", report.Log.ToString());
+                Assert.Contains("C1 (", report.Log.ToString());
+                Assert.Contains("): required", report.Log.ToString());
+            }
+            finally
+            {
+                DatabaseContext.Current.Execute("DELETE FROM aglrelation WHERE client = 'E2'");
+                DatabaseContext.Current.Execute("DELETE FROM agldimension WHERE client = 'E2'");
+                DatabaseContext.Current.Execute("DELETE FROM acrclient WHERE client = 'E2'");
+            }
+        }
     }
 }
