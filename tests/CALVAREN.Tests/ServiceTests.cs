@@ -2,10 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
+using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Implementation;
+using CALVAREN.DataRetriever;
+using CALVAREN.Definition;
 using CALVAREN.Service;
 using CALVAREN.Service.Retrieve;
 using Xunit;
@@ -90,6 +93,29 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void RetrieveOfAnAttributeMasterFileReadsTheAttributesValuesThatMatchTheFilter()
+        {
+            var context = new ContextHandler();
+            context.RefreshContext();
+            try
+            {
+                var projects = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Attribute");
+                projects.Attribute = "PROJECT";
+                var filter = new Filter { MasterFileName = "Attribute", FieldName = "Description", Operator = SqlOperator.Like, Value = "Second*" };
+
+                var masterFiles = Factory.CreateObject<IDataRetriever>().RetrieveData(projects, new[] { filter }, "PROJECT").ToList();
+
+                var project = Assert.Single(masterFiles);
+                Assert.Equal("P2", project.GetFieldValue("DimValue"));
+                Assert.Equal("B0", project.GetFieldValue("Attribute"));
+            }
+            finally
+            {
+                context.CleanContext();
+            }
+        }
+
+        [Fact]
         public void ContextFilledFromTheLookupsGivesActiveValuesAndRefusesAnUnknownAttribute()
         {
             var context = new ContextHandler();
@@ -98,6 +124,8 @@ namespace CALVAREN.Tests
             {
                 Assert.Equal("EN", CalvarenContext.SystemSetupCode);
                 Assert.Equal(new[] { "100", "200" }, AttributeHelper.GetActiveAttributeValues("COSTC").Select(v => v.Value).OrderBy(v => v));
+                Assert.True(AttributeHelper.ActiveValueExists("COSTC", "200"));
+                Assert.False(AttributeHelper.ActiveValueExists("COSTC", "900"));
                 var error = Assert.Throws<Exception>(() => AttributeHelper.GetActiveAttributeValues("NOSUCH").ToList());
                 Assert.Contains("NOSUCH", error.Message);
             }
