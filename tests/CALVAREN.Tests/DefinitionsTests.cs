@@ -3,8 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Xml;
 using CALVAREN.Common;
-using CALVAREN.Common.Interface;
+using CALVAREN.Common.Context;
 using CALVAREN.Definition;
+using CALVAREN.Service;
 using Xunit;
 
 namespace CALVAREN.Tests
@@ -18,7 +19,12 @@ namespace CALVAREN.Tests
     {
         public DefinitionsTests(ErpDatabaseFixture database)
         {
-            Factory.CreateObject<IContextHandler>().RefreshContext();
+            // The parts of the session context the definitions read: the client's attributes with
+            // their relations, its flexi-field groups and the database provider of the select queries.
+            var service = new CALVARENService();
+            CalvarenContext.DataBaseProvider = DbProvider.MsSqlServer;
+            CalvarenContext.AttributeDefinitions = service.GetAttributeDefinitions("EN");
+            CalvarenContext.FlexiFields = service.GetFlexiFieldDefinitions("EN");
         }
 
         [Fact]
@@ -68,7 +74,7 @@ namespace CALVAREN.Tests
                 "Attribute", "PurchaseOrderAmendment", "PayScale", "WorkSchedule", "Course", "TransactionDocumentArchive",
                 "PersonnelRate", "Applicant", "StockEntry", "StockWithdrawal",
             };
-            Assert.Empty(dispatched.Where(name => !definitions.MasterFileExists(name)));
+            Assert.All(dispatched, name => Assert.True(definitions.MasterFileExists(name), name + " is not in the index"));
         }
     }
 }
