@@ -1,0 +1,447 @@
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Text;
+using Agresso.Foundation;
+using Agresso.Interface.TopGenExtension;
+using Agresso.Interface.TopGenExtension.UseCase;
+using Agresso.ServerExtension;
+using CALVAREN.ACT;
+using CALVAREN.ACT.Screen.Generate;
+using CALVAREN.ACT.Screen.Load;
+using CALVAREN.ACT.Screen.Settings;
+using CALVAREN.Common;
+using CALVAREN.Common.Log;
+using CALVAREN.Definition;
+using CALVAREN.Definition.Structures.UI;
+using CALVAREN.Writer;
+using OfficeOpenXml;
+using System.IO.Compression;
+using System.Web;
+using System.Web.Hosting;
+using Xunit;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>The plug-in as the ERP hosts it: its screens (TMFL01-03) and server programs (CALVAREN04-07).</summary>
+    [Collection("ErpDatabase")]
+    public class PluginTests
+    {
+        private readonly ErpDatabaseFixture _database;
+
+        public PluginTests(ErpDatabaseFixture database)
+        {
+            _database = database;
+            // Each test starts as a freshly started ERP process: no settings cached yet.
+            typeof(SettingsManager).GetField("_settings", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+        }
+
+        private static StandInForm Open(string screenId, IProjectUseCase useCase, IProjectTopGen controller) =>
+            TopGenScreen.Open(screenId, useCase, controller, "EN");
+
+        private static StandInForm OpenSettings() => Open("TMFL01", new SettingsUseCase(), new SettingsUiController());
+
+        private static StandInReport StartReport(string name, Dictionary<string, string> parameters)
+        {
+            var server = new ServerAPI { ReportOutput = new StringWriter() };
+            server.Parameters["client"] = "EN";
+            foreach (var p in parameters)
+                server.Parameters[p.Key] = p.Value;
+            ServerAPI.Current = server;
+            return new StandInReport(name, "EN", null);
+        }
+
+        private static object Call(object target, string method, params object[] args) =>
+            target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, args);
+
+        private static StandInForm OpenGenerate(string masterFile)
+        {
+            var form = Open("TMFL02", new GenerateUseCase(), new GenerateUiController());
+            form.SetValue("header_table", "masterfile", 0, masterFile);
+            return form;
+        }
+
+        private static string DialogText(StandInForm form, string dialog)
+        {
+            var section = (StandInSection)form.GetSection(dialog);
+            return section.IsOpen ? section.Sections.First().Title : null;
+        }
+
+        private static int Count(string sql)
+        {
+            var count = -1;
+            DatabaseContext.Current.ReadValue(sql, ref count);
+            return count;
+        }
+
+        /// <summary>Clicks the download dialog's link as the browser does and returns the file the screen sends.</summary>
+        private static byte[] Download(StandInForm form)
+        {
+            var link = ((StandInSection)form.GetSection("DownloadTree")).TreeNodes.Single();
+            var request = new DownloadRequest();
+            HttpContext.Current = new HttpContext(request);
+            try { form.ClickTree(link.Command); }
+            finally { HttpContext.Current = null; }
+            return request.Body.ToArray();
+        }
+
+        private sealed class DownloadRequest : SimpleWorkerRequest
+        {
+            public readonly MemoryStream Body = new MemoryStream();
+            public DownloadRequest() : base("/", Path.GetTempPath(), "download", string.Empty, new StringWriter()) { }
+            public override bool IsClientConnected() => true;
+            public override void SendResponseFromMemory(byte[] data, int length) => Body.Write(data, 0, length);
+        }
+
+        /// <summary>A workbook for the master file as the generator writes it.</summary>
+        private static byte[] Workbook(string masterFile)
+        {
+            var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition(masterFile);
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition(masterFile);
+            using (var writer = Factory.CreateObject<IExcelWriter>())
+            using (var package = writer.Write(ui, definition, new Definition.Structures.IMasterFile[0], false, false, string.Empty))
+                return package.GetAsByteArray();
+        }
+
+        [Fact]
+        public void SettingsScreenShowsTheSavedSettingsWhenReopened()
+        {
+            var form = OpenSettings();
+            var header = form.Data.Tables["dtlHeader"];
+            var stored = header.Rows[0]["max_hlptab_items"].ToString();
+            var changed = stored == "321" ? "322" : "321";
+
+            form.SetValue("dtlHeader", "date_format", 0, 1);
+            form.SetValue("dtlHeader", "max_hlptab_items", 0, changed);
+            form.Save();
+
+            var reopened = OpenSettings().Data.Tables["dtlHeader"].Rows[0];
+            Assert.Equal(1, reopened["date_format"]);
+            Assert.Equal(changed, reopened["max_hlptab_items"]);
+            Assert.Equal("CALVAREN 7.0.2.25070", OpenSettings().Data.Tables["dtlLicense"].Rows[0]["version"]);
+        }
+
+        [Fact]
+        public void SkippingAttributeValidationSkipsAndLocksAccountRuleValidation()
+        {
+            var form = OpenSettings();
+            form.SetValue("dtlHeader", "skip_acc_rule_val", 0, "0");
+
+            form.SetValue("dtlHeader", "skip_attr_val", 0, "1");
+
+            Assert.Equal("1", form.Data.Tables["dtlHeader"].Rows[0]["skip_acc_rule_val"]);
+            Assert.True(form.GetField("Header", "skip_acc_rule_val").IsReadOnly);
+            form.SetValue("dtlHeader", "skip_attr_val", 0, "0");
+            Assert.False(form.GetField("Header", "skip_acc_rule_val").IsReadOnly);
+        }
+
+        [Fact]
+        public void SettingsWithANonNumberForMaxHelpTabItemsAreNotSavedAndTheErrorIsShown()
+        {
+            var form = OpenSettings();
+            var stored = form.Data.Tables["dtlHeader"].Rows[0]["max_hlptab_items"];
+
+            form.SetValue("dtlHeader", "max_hlptab_items", 0, "many");
+            form.Save();
+
+            var dialog = (StandInSection)form.GetSection("ExceptionDialog");
+            Assert.True(dialog.IsOpen);
+            Assert.Contains("FormatException", dialog.Sections.First().Title);
+            Assert.Equal(stored, form.Data.Tables["dtlHeader"].Rows[0]["max_hlptab_items"]);
+        }
+
+        [Fact]
+        public void LoadScreenRefusesAWorkbookThatIsNotXlsxAndStoresNothing()
+        {
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+
+            form.UploadFile("Header", "masterfiles.xls", new byte[] { 1, 2, 3 });
+            form.CallAction("Load");
+
+            var dialog = (StandInSection)form.GetSection("ExceptionDialog");
+            Assert.True(dialog.IsOpen);
+            Assert.Equal("Only .xlsx extension files are supported", dialog.Sections.First().Title);
+            var blobs = -1;
+            DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM amflblob", ref blobs);
+            Assert.Equal(0, blobs);
+        }
+
+        [Fact]
+        public void TheLicenceCheckRefusesAnUnreadableStoredLicenceAndLogsIt()
+        {
+            DatabaseContext.Current.Execute("INSERT INTO amfllicence (licence) VALUES ('not a licence')");
+            try
+            {
+                var report = StartReport("CALVAREN07", new Dictionary<string, string>());
+                Logger.Instance.Initialize(report);
+
+                var (valid, demo) = LicenseValidator.ValidateLicense(report.DbAPI, "EN");
+
+                Assert.False(valid);
+                Assert.False(demo);
+                Assert.Contains("Cannot parse the license found in table: not a licence", report.Log.ToString());
+                Assert.Contains("against LANLERIO server", report.Log.ToString());
+            }
+            finally
+            {
+                DatabaseContext.Current.Execute("DELETE FROM amfllicence");
+            }
+        }
+
+        [Fact]
+        public void CustomXmlUploaderStopsAtTheLicenceRefusalAndInstallsNothing()
+        {
+            var import = Path.Combine(Path.GetTempPath(), "import-" + Guid.NewGuid().ToString("N")) + Path.DirectorySeparatorChar;
+            Directory.CreateDirectory(import);
+            File.WriteAllText(import + "Supplier.xml", "<MasterFile />");
+            Environment.SetEnvironmentVariable("AGRESSO_IMPORT", import);
+            try
+            {
+                var report = StartReport("CALVAREN06", new Dictionary<string, string> { ["file_name"] = "Supplier.xml" });
+                var program = new CustomXmlUploader();
+
+                program.Initialize(report);
+                program.Run();
+                program.End();
+
+                var installed = -1;
+                DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM amfltemplate WHERE name = 'Supplier'", ref installed);
+                Assert.Equal(0, installed);
+                Assert.Contains("license", ((StringWriter)ServerAPI.Current.ReportOutput).ToString());
+                Assert.DoesNotContain("Uploaded 'Supplier' customization", report.Log.ToString());
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("AGRESSO_IMPORT", null);
+                Directory.Delete(import, true);
+            }
+        }
+
+        [Fact]
+        public void MasterFileGeneratorStoresTheWorkbookAsAReportResultFileOfItsOrder()
+        {
+            StartReport("CALVAREN05", new Dictionary<string, string> { ["orderno"] = "7005" });
+            // Without its writer and retriever: only the storing of the finished workbook is tested.
+            var generator = (MasterFileGenerator)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MasterFileGenerator));
+            typeof(MasterFileGenerator).GetField("_fileName", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(generator, "Supplier.xlsx");
+            var workbook = Encoding.ASCII.GetBytes("workbook bytes");
+
+            Call(generator, "StoreFile", workbook);
+            Call(generator, "StoreFile", workbook);
+
+            var files = ReportResultFiles.Get("CALVAREN05", 7005);
+            Assert.Equal(2, files.Count);
+            Assert.All(files, f => Assert.Equal("Supplier.xlsx", f.Description));
+            Assert.Equal(workbook, files[1].Content);
+        }
+
+        [Fact]
+        public void SetupCheckerReportsClientsThatDoNotExistAndTheSourceClientItself()
+        {
+            var report = StartReport("CALVAREN07", new Dictionary<string, string>());
+            Logger.Instance.Initialize(report);
+            var checker = new SetupChecker();
+            var fields = typeof(SetupChecker);
+            fields.GetField("sourceClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, "EN");
+
+            fields.GetField("clients", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, new List<string> { "ZZ", "EN" });
+            Assert.False((bool)Call(checker, "CheckClients"));
+            fields.GetField("clients", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, new List<string> { "ZZ", "YY" });
+            Assert.False((bool)Call(checker, "CheckClients"));
+
+            Assert.Contains("You cannot compare source client \"EN\" against itself", report.Log.ToString());
+            Assert.Contains("Invalid clients: ZZ, YY", report.Log.ToString());
+        }
+
+        [Fact]
+        public void PdfWriterDocumentsTheChosenFieldsPageByPage()
+        {
+            IUiMasterFile MasterFile(int selected)
+            {
+                var ui = Factory.CreateObject<IUiMasterFile>();
+                ui.MasterFileName = "Supplier";
+                ui.DisplayName = "Supplier";
+                ui.Fields = Enumerable.Range(0, 150).Select(i =>
+                {
+                    var field = Factory.CreateObject<IUiField>();
+                    field.FieldName = "Field" + i;
+                    field.DisplayName = "Field " + i;
+                    field.Type = "String";
+                    field.Mandatory = Mandatory.Never;
+                    field.IsSelected = i < selected;
+                    return field;
+                }).ToList();
+                return ui;
+            }
+
+            int Pages(byte[] pdf) => Encoding.ASCII.GetString(pdf).Split(new[] { "/Type/Page" }, StringSplitOptions.None).Length - 1 - 1;
+
+            var writer = Factory.CreateObject<IPdfWriter>();
+            var few = writer.GeneratePdf(MasterFile(3));
+            var many = writer.GeneratePdf(MasterFile(150));
+
+            Assert.StartsWith("%PDF", Encoding.ASCII.GetString(few, 0, 8));
+            Assert.Equal(1, Pages(few));
+            Assert.True(Pages(many) >= 3);
+        }
+
+        [Fact]
+        public void GenerateCsvSendsAZipWithTheHeaderLineOfEachSheet()
+        {
+            var form = OpenGenerate("Supplier");
+
+            form.CallAction("GenerateCsv");
+
+            using (var zip = new ZipArchive(new MemoryStream(Download(form))))
+            {
+                var main = zip.Entries.Single(e => e.Name == "Supplier_A5.csv");
+                var header = new StreamReader(main.Open()).ReadToEnd();
+                Assert.StartsWith("SupplierID,SupplierName", header);
+                Assert.Contains(zip.Entries, e => e.Name == "Supplier_Address.csv");
+            }
+        }
+
+        [Fact]
+        public void GeneratePdfSendsThePdfOfTheChosenFields()
+        {
+            var form = OpenGenerate("Supplier");
+
+            form.CallAction("GeneratePdf");
+
+            Assert.Equal("%PDF", Encoding.ASCII.GetString(Download(form), 0, 4));
+        }
+
+        [Fact]
+        public void GenerateExcelStoresTheRequestAndOrdersCalvaren05()
+        {
+            var form = OpenGenerate("Supplier");
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "SupplierName");
+            form.SetValue("filter_table", "operator", 0, "Like");
+            form.SetValue("filter_table", "value", 0, "First%");
+            var orders = Count("SELECT COUNT(*) FROM acrrepord WHERE report_name = 'CALVAREN05'");
+
+            form.CallAction("GenerateExcel");
+
+            Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
+            Assert.Equal(orders + 1, Count("SELECT COUNT(*) FROM acrrepord WHERE report_name = 'CALVAREN05'"));
+            string id = null;
+            DatabaseContext.Current.ReadValue("SELECT param_value FROM acrrepordpar WHERE param_name = 'generate_id' ORDER BY orderno DESC", ref id);
+            var request = Encoding.UTF8.GetString(DatabaseContext.Current.GetBlob("amflgenerate", "blob", "id = '" + id + "'"));
+            Assert.Contains("\"MasterFileName\":\"Supplier\"", request);
+            Assert.Contains("\"Value\":\"First%\"", request);
+        }
+
+        [Fact]
+        public void GenerateExcelWithAListFilterWithoutSeparatorOrdersNothing()
+        {
+            var form = OpenGenerate("Supplier");
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "SupplierID");
+            form.SetValue("filter_table", "operator", 0, "InList");
+            form.SetValue("filter_table", "value", 0, "10001");
+            var orders = Count("SELECT COUNT(*) FROM acrrepord");
+
+            form.CallAction("GenerateExcel");
+
+            Assert.StartsWith("Invalid filter value 10001 for field Supplier id", DialogText(form, "Simple"));
+            Assert.Equal(orders, Count("SELECT COUNT(*) FROM acrrepord"));
+        }
+
+        [Fact]
+        public void AFieldsTemplateReappliesTheSelectionAndFilters()
+        {
+            var form = OpenGenerate("Supplier");
+            var shortName = form.Data.Tables["tab_fields_Supplier"].Select("fieldName = 'ShortName'")[0];
+            form.MarkRow("tab_fields_Supplier", form.Data.Tables["tab_fields_Supplier"].Rows.IndexOf(shortName), true);
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "ShortName");
+            form.SetValue("filter_table", "operator", 0, "Like");
+            form.SetValue("filter_table", "value", 0, "FIR%");
+            form.CallAction("GenerateFieldsTemplate");
+            var template = Download(form);
+
+            var other = OpenGenerate("Account");
+            other.UploadFile("TemplateUploadSection", "template.xml", template);
+
+            Assert.Equal("Supplier", other.Data.Tables["header_table"].Rows[0]["masterfile"]);
+            Assert.Equal(true, other.Data.Tables["tab_fields_Supplier"].Select("fieldName = 'ShortName'")[0]["_mark_row_column"]);
+            Assert.Equal(false, other.Data.Tables["tab_fields_Supplier"].Select("fieldName = 'HeadOffice'")[0]["_mark_row_column"]);
+            var filter = other.Data.Tables["filter_table"].Rows.Cast<DataRow>().Single();
+            Assert.Equal("ShortName", filter["field"]);
+            Assert.Equal("FIR%", filter["value"]);
+        }
+
+        [Fact]
+        public void LoadScreenStoresTheWorkbookAndOrdersCalvaren04()
+        {
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+            var blobs = Count("SELECT COUNT(*) FROM amflblob");
+
+            form.UploadFile("Header", "Supplier.xlsx", Workbook("Supplier"));
+            Assert.Null(DialogText(form, "YesNoDialog"));
+            form.CallAction("Load");
+
+            Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
+            Assert.Equal(blobs + 1, Count("SELECT COUNT(*) FROM amflblob"));
+            Assert.Equal(1, Count("SELECT COUNT(*) FROM acrrepordpar p INNER JOIN amflblob b ON b.id = p.param_value WHERE p.param_name = 'blob_id' AND b.file_name = 'Supplier.xlsx'"));
+        }
+
+        [Fact]
+        public void LoadScreenWarnsAboutAWorkbookOfAnotherVersion()
+        {
+            byte[] workbook;
+            using (var package = new ExcelPackage(new MemoryStream(Workbook("Supplier"))))
+            {
+                package.Workbook.Worksheets["_mflcontrol"].Cells[5, 2].Value = "7.0.1.24000";
+                workbook = package.GetAsByteArray();
+            }
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+            var orders = Count("SELECT COUNT(*) FROM acrrepord");
+
+            form.UploadFile("Header", "Supplier.xlsx", workbook);
+
+            Assert.StartsWith("This excel was made in a different version of the CALVAREN.", DialogText(form, "YesNoDialog"));
+            Assert.Equal(orders, Count("SELECT COUNT(*) FROM acrrepord"));
+        }
+
+        [Fact]
+        public void SetupCheckerReportsTheRelationSettingsThatDifferBetweenClients()
+        {
+            foreach (var sql in new[]
+            {
+                "INSERT INTO acrclient (client, client_name, sys_setup_code) VALUES ('E2', 'Second company', 'EN')",
+                "INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id) SELECT 'E2', attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id FROM agldimension WHERE client = 'EN' AND attribute_id IN ('B0', 'C1')",
+                "INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order) VALUES ('E2', 'B0', 'C1', 'Project cost centre', 'N', 'O', '', 0, 0, '', 'N', 1)"
+            })
+                DatabaseContext.Current.Execute(sql);
+            try
+            {
+                var report = StartReport("CALVAREN07", new Dictionary<string, string>());
+                Logger.Instance.Initialize(report);
+                var checker = new SetupChecker();
+                typeof(SetupChecker).GetField("sourceClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, "EN");
+                typeof(SetupChecker).GetField("attributeId", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(checker, "B0");
+                var source = new CALVAREN.Service.CALVARENService().GetAttributeDefinitions("EN");
+
+                Call(checker, "CheckRelations", "E2", source.Values.Single(a => a.AttributeId == "B0"), source);
+
+                Assert.Contains("Relations defined in client \"EN\" and \"E2\" that have differences:", report.Log.ToString());
+                Assert.Contains("C1 (", report.Log.ToString());
+                Assert.Contains("): required", report.Log.ToString());
+            }
+            finally
+            {
+                DatabaseContext.Current.Execute("DELETE FROM aglrelation WHERE client = 'E2'");
+                DatabaseContext.Current.Execute("DELETE FROM agldimension WHERE client = 'E2'");
+                DatabaseContext.Current.Execute("DELETE FROM acrclient WHERE client = 'E2'");
+            }
+        }
+    }
+}
