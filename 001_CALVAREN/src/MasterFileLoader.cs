@@ -1,3 +1,4 @@
+using MessageDialog = global::DialogService;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

@@ -1,3 +1,4 @@
+using MessageDialog = global::DialogService;
 using System;
 using System.Threading.Tasks;
 using CALVAREN.Common.Interface.Structures;

@@ -1,4 +1,4 @@
-using Common.Constants;
+using CALVAREN.Common.Structures;
 using System;
 using System.Collections.Generic;
 using System.Linq;

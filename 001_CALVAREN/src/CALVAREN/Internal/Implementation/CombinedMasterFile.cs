@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Interface.Structures;
 
 namespace CALVAREN.Internal.Implementation
@@ -14,7 +15,7 @@ namespace CALVAREN.Internal.Implementation
 
         public IEnumerable<Version> CompatibleVersions { get; set; } = new List<Version>();
 
-        public Dictionary<string, List<LinkStructure>> Links { get; set; } = new Dictionary<string, List<LinkStructure>>();
+        public Dictionary<string, List<MasterFileLink>> Links { get; set; } = new Dictionary<string, List<MasterFileLink>>();
 
         public string CombinedMasterFileName { get; set; }
 
@@ -30,7 +31,7 @@ namespace CALVAREN.Internal.Implementation
             {
                 foreach (var link in Links[parentMasterFile])
                 {
-                    var masterFile = MasterFiles.FirstOrDefault(m => m.MasterFileName == link.GetChildMasterFileName());
+                    var masterFile = MasterFiles.FirstOrDefault(m => m.MasterFileName == link.ChildMasterFileName);
                     if (masterFile != null)
                         yield return masterFile;
                 }
@@ -40,10 +41,10 @@ namespace CALVAREN.Internal.Implementation
         /// <summary>
         /// Returns null when the parent has no links or none point to that child.
         /// </summary>
-        public LinkStructure GetLinkedStructure(string parentMasterFileName, string childMasterFileName)
+        public MasterFileLink GetLinkedStructure(string parentMasterFileName, string childMasterFileName)
         {
             if (Links.ContainsKey(parentMasterFileName))
-                return Links[parentMasterFileName].FirstOrDefault(l => l.GetChildMasterFileName() == childMasterFileName);
+                return Links[parentMasterFileName].FirstOrDefault(l => l.ChildMasterFileName == childMasterFileName);
             return null;
         }
     }

@@ -1,3 +1,4 @@
+using MessageDialog = global::DialogService;
 using CALVAREN.Common.Context.Structure;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface;

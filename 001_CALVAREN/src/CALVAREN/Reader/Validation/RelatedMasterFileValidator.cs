@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;
-using CALVAREN.MasterFile.Helper;
 using CALVAREN.Common.Exceptions;
-using CALVAREN.MasterFile.Helper.Extension;
 using System.Windows;
 
 namespace CALVAREN.Reader.Validation

@@ -1,4 +1,7 @@
+using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Interface;
+using OfficeOpenXml;
+using DocumentContext = OfficeOpenXml.ExcelWorksheet;
 using CALVAREN.Common.Interface.Structures;
 using System;
 using System.Collections.Generic;
@@ -152,12 +155,12 @@ namespace CALVAREN.Writer.Implementation
             SetMasterFilesId(keyField.FieldName, masterFileSheet, keyPairs);
         }
 
-        private void UpdateLinkedMasterFileSheets(LinkStructure linkStruct, IMasterFile childDefinition, IEnumerable<KeyResult> result, ExcelPackage package)
+        private void UpdateLinkedMasterFileSheets(MasterFileLink linkStruct, IMasterFile childDefinition, IEnumerable<KeyResult> result, ExcelPackage package)
         {
             var masterFilesKeyFieldsValues = result.Where(r => !r.HasErrors()).SelectMany(m => m.GetKeyFieldValues()).SelectMany(m => m.KeyFieldValue).ToArray();
             var masterFileSheet = GetMasterFileSheet(package, childDefinition.DisplayName);
 
-            SetMasterFilesId(linkStruct.ChildKey, masterFileSheet, masterFilesKeyFieldsValues);
+            SetMasterFilesId(linkStruct.ChildField, masterFileSheet, masterFilesKeyFieldsValues);
         }
 
         private static DocumentContext GetMasterFileSheet(ExcelPackage package, string masterFileDisplayName)

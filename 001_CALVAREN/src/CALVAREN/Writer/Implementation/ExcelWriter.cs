@@ -1,4 +1,8 @@
 using CALVAREN.Common.Helpers;
+using OfficeOpenXml;
+using DocumentContext = OfficeOpenXml.ExcelWorksheet;
+using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
+using CellRange = OfficeOpenXml.ExcelRange;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Interface.Structures.Helpers;

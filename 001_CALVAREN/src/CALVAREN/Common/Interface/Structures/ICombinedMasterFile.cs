@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using CALVAREN.Common.CommonStructures;
 
 namespace CALVAREN.Common.Interface.Structures
 {

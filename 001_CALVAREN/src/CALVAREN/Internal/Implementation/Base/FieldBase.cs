@@ -17,6 +17,10 @@ namespace CALVAREN.Internal.Implementation.Base
         public abstract string SheetName { get; }
         public abstract string Id { get; }
 
+        public abstract IField ShallowClone();
+
+        public abstract bool IsRelatedIdOrMainIdField();
+
         protected FieldBase()
         {
 

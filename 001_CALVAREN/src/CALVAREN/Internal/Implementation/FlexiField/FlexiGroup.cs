@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CALVAREN.Common.Constants.Types;
 using CALVAREN.Common.Context.Structure;
+using CALVAREN.Common.Exceptions;
 using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures;

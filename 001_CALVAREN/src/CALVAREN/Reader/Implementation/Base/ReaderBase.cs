@@ -1,3 +1,4 @@
+using MessageDialog = global::DialogService;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;

@@ -1,4 +1,9 @@
 using CALVAREN.Common.Interface.Structures;
+using OfficeOpenXml;
+using Mandatory = global::MandatoryMode;
+using DocumentContext = OfficeOpenXml.ExcelWorksheet;
+using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
+using CellRange = OfficeOpenXml.ExcelRange;
 using CALVAREN.Reader.Exceptions;
 using CALVAREN.Reader.Validation;
 using System;
