@@ -56,9 +56,16 @@ namespace CALVAREN.Desktop
             {
                 // CommandLine Mode
                 // Allocate a console for this app
-                if (!AttachConsole(-1))
+                try
                 {
-                    AllocConsole();
+                    if (!AttachConsole(-1))
+                    {
+                        AllocConsole();
+                    }
+                }
+                catch (EntryPointNotFoundException)
+                {
+                    // Outside Windows (Mono) there is no console API; the process already has its console.
                 }
 
                 // Run processing task
