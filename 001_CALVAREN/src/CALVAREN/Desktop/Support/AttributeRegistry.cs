@@ -26,7 +26,7 @@ public static class AttributeRegistry
     private static readonly Dictionary<string, object> matrices = new Dictionary<string, object>();
     private static readonly Dictionary<string, bool> idChecks = new Dictionary<string, bool>();
     private static readonly Dictionary<string, DocArchiveValueStructure> docArchives = new Dictionary<string, DocArchiveValueStructure>();
-    private static readonly Dictionary<string, List<PersonnelEmploymentStructure>> personnelEmployments = new Dictionary<string, List<PersonnelEmploymentStructure>>();
+    private static readonly PersonnelEmploymentDictionary personnelEmployments = new PersonnelEmploymentDictionary();
 
     private static Version agressoVersion = new Version();
     private static Version serviceVersion = new Version();
@@ -104,7 +104,9 @@ public static class AttributeRegistry
 
     public static Dictionary<string, DocArchiveValueStructure> GetDocArchives() => docArchives;
 
-    public static Dictionary<string, List<PersonnelEmploymentStructure>> GetPersonnelEmployments() => personnelEmployments;
+    public static PersonnelEmploymentDictionary GetPersonnelEmployments() => personnelEmployments;
+
+    public static PersonnelEmploymentDictionary jsg() => personnelEmployments;
 
     public static void SetSystemValues(IDictionary<string, List<ValueDescriptionStructure>> values) => CopyInto(systemValues, values);
 

@@ -160,6 +160,9 @@ public static class CollectionHelper
 
     public static bool IsNotEmpty<T>(IEnumerable<T> items) => items != null && items.Any();
 
+    /// <summary>The same test as HasItems, as the query filters call it.</summary>
+    public static bool FillsNeeds<T>(this IEnumerable<T> items) => HasItems(items);
+
     public static T FirstOrNull<T>(System.Collections.IEnumerable items) where T : class => items?.OfType<T>().FirstOrDefault();
 }
 
@@ -383,4 +386,33 @@ public sealed class KeyPair
     public string Key { get; set; }
 
     public string Value { get; set; }
+}
+
+/// <summary>An employment that overlaps another of the same resource and position.</summary>
+public sealed class ErrorRecord
+{
+    public ErrorRecord(string id, string resource, string position, bool overlapsInFile)
+    {
+        this.Id = id;
+        this.Resource = resource;
+        this.Position = position;
+        this.OverlapsInFile = overlapsInFile;
+    }
+
+    public string Id { get; }
+
+    public string Resource { get; }
+
+    public string Position { get; }
+
+    /// <summary>True when it overlaps a record of the same file, false when one in the ERP.</summary>
+    public bool OverlapsInFile { get; }
+
+    public override string ToString() => string.Join(", ", "#ErrorRecord", this.Id, this.Resource, this.Position, this.OverlapsInFile);
+}
+
+public static class AttributeStructureExtensions
+{
+    /// <summary>Whether the card-info attribute is set up (has active values) for the reservation system.</summary>
+    public static bool IsTravelFusion(this CALVAREN.Common.Context.Structure.AttributeStructure attribute) => attribute.ActiveValuesCount > 0;
 }

@@ -200,7 +200,7 @@ namespace CALVAREN.Common.Resources
 
     public static class MessageHelper
     {
-        public static string GetWarningMessage(string warningType) => warningType;
+        public static string GetWarningMessage(string warningType, params object[] values) => warningType + ": " + string.Join(", ", values);
     }
 }
 

@@ -12,7 +12,7 @@ namespace CALVAREN.Common.Interface.Structures
         /// <summary>
         /// Raw value; SetValue and GetStringValue convert to and from text.
         /// </summary>
-        object Value { get; set; }
+        dynamic Value { get; set; }
         bool KeyField { get; set; }
         bool AcceptDefault { get; set; }
         bool DisplayAllDecimals { get; set; }

@@ -54,7 +54,7 @@ namespace CALVAREN.Internal.Implementation.Base
 
         public string DefaultValue { get; set; }
 
-        public object Value { get; set; }
+        public dynamic Value { get; set; }
 
         public int? Max { get; set; }
 

@@ -147,7 +147,7 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
             // once adds the same values again.
             foreach(AcceptedField field in AcceptedFields)
             {
-                if(field.MasterFileName == masterFile.MasterFileName)
+                if(field.MasterFile == masterFile.MasterFileName)
                 {
                     string value = masterFile.GetFieldValue(field.FieldName);
                     AddSingleAdditionalValue(value);
@@ -157,7 +157,7 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
                     var relatedMasterFile = masterFile as RelatedMasterFile;
                     if(relatedMasterFile != null)
                     {
-                        if(field.MasterFileName == relatedMasterFile.ParentMasterFile.MasterFileName)
+                        if(field.MasterFile == relatedMasterFile.ParentMasterFile.MasterFileName)
                         {
                             string value = relatedMasterFile.ParentMasterFile.GetFieldValue(field.FieldName);
                             AddSingleAdditionalValue(value);
@@ -165,7 +165,7 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
                         else
                         {
                             relatedMasterFile.ParentMasterFile.RelatedMasterFiles
-                                .Where(mf => mf.MasterFileName == field.MasterFileName)
+                                .Where(mf => mf.MasterFileName == field.MasterFile)
                                 .Select(mf => mf.GetFieldValue(field.FieldName))
                                 .ToList()
                                 .ForEach(AddSingleAdditionalValue);
