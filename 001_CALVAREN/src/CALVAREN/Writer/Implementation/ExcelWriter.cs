@@ -3,6 +3,7 @@ using OfficeOpenXml;
 using DocumentContext = OfficeOpenXml.ExcelWorksheet;
 using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
 using CellRange = OfficeOpenXml.ExcelRange;
+using SheetVisibility = OfficeOpenXml.eWorkSheetHidden;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Interface.Structures.Helpers;
@@ -80,7 +81,7 @@ namespace CALVAREN.Writer.Implementation
                 Workbook = package.Workbook;
 
                 var numberOfMasterFiles = combinedMasterFile.MasterFiles.Count;
-                var colorProvider = new TabColorPalette(numberOfMasterFiles);
+                var colorProvider = new CALVAREN.Writer.Helper.ColorHelper(numberOfMasterFiles);
                 // Progress is reported before each type is written, so it runs from 0 up to just
                 // below 100 and never reaches 100 here.
                 for (int i = 0; i < numberOfMasterFiles; i++)
@@ -95,7 +96,7 @@ namespace CALVAREN.Writer.Implementation
                     try
                     {
                         //colours for masterfiles and all linked sheets under
-                        var currentcolor = colorProvider.GetColor();
+                        var currentcolor = colorProvider.GetNextColor();
 
                         CreateSheet(masterFile.DisplayName, uiMasterFile.Fields.ToList(), currentcolor);
 
