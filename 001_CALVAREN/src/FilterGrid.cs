@@ -1,3 +1,4 @@
+using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures.UI;

@@ -51,25 +51,3 @@ namespace CALVAREN.Common.CommonStructures
         public void aszs(string value) => this.MenuId = value;
     }
 }
-
-namespace CALVAREN.Common.Context.Structure
-{
-    /// <summary>How an attribute relates to another (as the attribute definitions list it).</summary>
-    [Serializable]
-    public sealed class RelationStructure
-    {
-        public string Attribute { get; set; }
-
-        public bool Mandatory { get; set; }
-
-        public bool AllowWildcard { get; set; }
-
-        public bool AllowPercentage { get; set; }
-
-        public bool AllowDuplicates { get; set; }
-
-        public string PeriodId { get; set; }
-
-        public bool AllowValue { get; set; }
-    }
-}

@@ -34,41 +34,6 @@ public abstract class ValueException : Exception
     public override string Message => base.Message.Replace("{type}", this.GetType().Name);
 }
 
-public sealed class InactiveValueException : ValueException
-{
-    public InactiveValueException(params object[] values) : base(values)
-    {
-    }
-}
-
-public sealed class InvalidFieldValueException : ValueException
-{
-    public InvalidFieldValueException(params object[] values) : base(values)
-    {
-    }
-}
-
-public sealed class InvalidPercentageException : ValueException
-{
-    public InvalidPercentageException(params object[] values) : base(values)
-    {
-    }
-}
-
-public sealed class MandatoryRelationException : ValueException
-{
-    public MandatoryRelationException(params object[] values) : base(values)
-    {
-    }
-}
-
-public sealed class RelationValueNotAllowedException : ValueException
-{
-    public RelationValueNotAllowedException(params object[] values) : base(values)
-    {
-    }
-}
-
 public sealed class MissingRelatedAttributeException : ValueException
 {
     public MissingRelatedAttributeException(params object[] values) : base(values)
@@ -99,58 +64,9 @@ public sealed class OperationCancelledException : ValueException
 
 namespace CALVAREN.Common.Exceptions.Types
 {
-    public sealed class InvalidValueException : ValueException
-    {
-        public InvalidValueException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class InvalidNumberFormatException : ValueException
-    {
-        public InvalidNumberFormatException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MaxValueException : ValueException
-    {
-        public MaxValueException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MinValueException : ValueException
-    {
-        public MinValueException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MissingValueException : ValueException
-    {
-        public MissingValueException(params object[] values) : base(values)
-        {
-        }
-    }
-
     public sealed class ValueFormatException : ValueException
     {
         public ValueFormatException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class ValueLengthException : ValueException
-    {
-        public ValueLengthException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MissingOwnerValueException : ValueException
-    {
-        public MissingOwnerValueException(params object[] values) : base(values)
         {
         }
     }
@@ -201,27 +117,6 @@ namespace CALVAREN.Common.Parser
     public sealed class MasterFileValidationException : ValueException
     {
         public MasterFileValidationException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MissingDirectRelationException : ValueException
-    {
-        public MissingDirectRelationException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MissingFlexiFieldException : ValueException
-    {
-        public MissingFlexiFieldException(params object[] values) : base(values)
-        {
-        }
-    }
-
-    public sealed class MissingGeneralAddressException : ValueException
-    {
-        public MissingGeneralAddressException(params object[] values) : base(values)
         {
         }
     }

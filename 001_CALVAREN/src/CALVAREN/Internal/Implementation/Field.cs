@@ -10,6 +10,7 @@ namespace CALVAREN.Internal.Implementation
     using Common.Context.Structure;
     using Common.Helpers;
     using Common.Interface.Structures;
+    using Common.Exceptions.Types;
     using Common.Resources;
 
     using Internal.Implementation.Base;
@@ -130,7 +131,7 @@ namespace CALVAREN.Internal.Implementation
 
                 if (selectedAssetGroup.BaseAttribute != OwnerMasterFile.Attribute)
                 {
-                    throw new InvalidFieldValueException(
+                    throw new InvalidAssetGroupException(
                         Id,
                         OwnerMasterFile.DisplayName,
                         value,
@@ -182,7 +183,7 @@ namespace CALVAREN.Internal.Implementation
                                double.Parse(value, CultureInfo.InvariantCulture) < 0;
                     if (isOutOfRange)
                     {
-                        throw new InvalidPercentageException(Id, SheetName, relatedAttribute);
+                        throw new InvalidRelPercentageException(Id, SheetName, relatedAttribute);
                     }
                 }
                 catch (Exception ex)
@@ -213,7 +214,7 @@ namespace CALVAREN.Internal.Implementation
                             .GetRelationDefinition(relatedAttribute).AllowValue;
                         if (!allow)
                         {
-                            throw new RelationValueNotAllowedException(Id, SheetName, relatedAttribute, DisplayName);
+                            throw new InvalidRelFieldException(Id, SheetName, relatedAttribute, DisplayName);
                         }
                     }
                 }
@@ -242,7 +243,7 @@ namespace CALVAREN.Internal.Implementation
                         // mandatory.
                         if (AttributeRegistry.GetMasterFileStructures()[OwnerMasterFile.Attribute].GetRelationDefinition(relatedAttribute).Mandatory)
                         {
-                            throw new MandatoryRelationException(Id, relatedAttribute);
+                            throw new MandatoryRelValueException(Id, relatedAttribute);
                         }
                     }
                     else
@@ -260,7 +261,7 @@ namespace CALVAREN.Internal.Implementation
                             !AppSettings.GetInstance().IsFirstTimeLoad() &&
                             !AttributeHelper.ActiveValueExists(relatedAttribute, value))
                         {
-                            throw new InactiveValueException(Id, SheetName, value, relatedAttribute);
+                            throw new InvalidRelValueException(Id, SheetName, value, relatedAttribute);
                         }
                     }
                 }

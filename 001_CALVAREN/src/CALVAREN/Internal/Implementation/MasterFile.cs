@@ -8,6 +8,7 @@ using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Parser;
 using CALVAREN.Internal.Implementation.Base;
+using CALVAREN.Common.Exceptions.Types;
 // ReSharper disable PossibleMultipleEnumeration
 
 #endregion
@@ -156,7 +157,7 @@ namespace CALVAREN.Internal.Implementation
                         !RelatedMasterFiles.Any(
                             r => r.MasterFileName == MasterfileNames.ProjectAddress && r.GetFieldValue("SecAddType") == "General"))
                     {
-                        throw new MissingGeneralAddressException(Id);
+                        throw new MandatoryGeneralAddressException(Id);
                     }
                 }
             }
@@ -234,7 +235,7 @@ namespace CALVAREN.Internal.Implementation
                 {
                     if (!FieldExists("MatterID"))
                     {
-                        throw new MissingDirectRelationException(Id, relationAttribute);
+                        throw new DirectMandatoryRelationException(Id, relationAttribute);
                     }
                 }
             }
@@ -279,7 +280,7 @@ namespace CALVAREN.Internal.Implementation
 
                 if (!ffValueExists)
                 {
-                    throw new MissingFlexiFieldException(
+                    throw new MandatoryFlexiFieldException(
                         Id, mandatoryFf.FieldName, flexiGroupName ?? mandatoryFf.ParentFlexiGroup.Name);
                 }
             }

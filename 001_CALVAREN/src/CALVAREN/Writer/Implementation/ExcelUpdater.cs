@@ -11,6 +11,8 @@ using System.Threading.Tasks;
 
 namespace CALVAREN.Writer.Implementation
 {
+    using IExcelUpdater = CALVAREN.Common.Interface.IExcelUpdater;
+
     /// <summary>
     /// Writes identifiers assigned by a load back into the workbook the data came from, replacing
     /// the values the user entered in the key columns.

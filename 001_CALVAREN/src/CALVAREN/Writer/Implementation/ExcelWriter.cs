@@ -17,6 +17,8 @@ using System.Threading.Tasks;
 
 namespace CALVAREN.Writer.Implementation
 {
+    using IExcelWriter = CALVAREN.Common.Interface.IExcelWriter;
+
     /// <summary>
     /// Builds a new template workbook: one sheet per record type, with default values in row 1,
     /// mandatory markers in row 2, field names in row 3 and display names in row 4, all starting at

@@ -141,7 +141,7 @@ namespace CALVAREN.Internal.Implementation.Base
                         if (OwnerMasterFile.Operation == OperationType.Insert && Mandatory.IsMandatory() ||
                             OwnerMasterFile.Operation == OperationType.Delete && KeyField)
                         {
-                            throw new MissingValueException(Id, SheetName, DisplayName);
+                            throw new MandatoryException(Id, SheetName, DisplayName);
                         }
                     }
 
@@ -159,7 +159,7 @@ namespace CALVAREN.Internal.Implementation.Base
                     if (OwnerMasterFile.Operation == OperationType.Insert && Mandatory.IsMandatory() || 
                         OwnerMasterFile.Operation == OperationType.Delete && KeyField)
                     {
-                        throw new MissingValueException(Id, SheetName, DisplayName);
+                        throw new MandatoryException(Id, SheetName, DisplayName);
                     }
                 }
 
@@ -329,7 +329,7 @@ namespace CALVAREN.Internal.Implementation.Base
                 {
                     if (value.Contains(",") || value.Count(f => f == '.') > 1)
                     {
-                        throw new InvalidNumberFormatException(Id, SheetName, DisplayName, value);
+                        throw new InvalidDecimalFormatException(Id, SheetName, DisplayName, value);
                     }
                 }
 
@@ -439,10 +439,10 @@ namespace CALVAREN.Internal.Implementation.Base
                     // error.
                     if (IsRelatedIdOrMainIdField() && string.IsNullOrEmpty(Id))
                     {
-                        throw new ValueLengthException(value, SheetName, DisplayName, value.GetEncoding(), Length);
+                        throw new InvalidLengthException(value, SheetName, DisplayName, value.GetEncoding(), Length);
                     }
 
-                    throw new ValueLengthException(Id, SheetName, DisplayName, value.GetEncoding(), Length);
+                    throw new InvalidLengthException(Id, SheetName, DisplayName, value.GetEncoding(), Length);
                 }
             }
             catch (Exception e)
@@ -475,7 +475,7 @@ namespace CALVAREN.Internal.Implementation.Base
                     (int.TryParse(value, out int valueParsed)) &&
                     (valueParsed > Max))
                 {
-                    throw new MaxValueException(Id, SheetName, DisplayName, valueParsed, (int)Max);
+                    throw new ValueOutOfMaxLimitException(Id, SheetName, DisplayName, valueParsed, (int)Max);
                 }
             }
             catch (Exception e)
@@ -495,7 +495,7 @@ namespace CALVAREN.Internal.Implementation.Base
                     (int.TryParse(value, out int valueParsed)) &&
                     (valueParsed < Min))
                 {
-                    throw new MinValueException(Id, SheetName, DisplayName, valueParsed, (int)Min);
+                    throw new ValueOutOfMinLimitException(Id, SheetName, DisplayName, valueParsed, (int)Min);
                 }
             }
             catch (Exception e)

@@ -270,7 +270,7 @@ namespace CALVAREN.Internal.Implementation.FlexiField
                             // before any relation lookup takes place.
                             if (string.IsNullOrEmpty(ownerFlexiField?.GetStringValue()))
                             {
-                                throw new MissingOwnerValueException(Id, DisplayName, relatedFlexiField.DisplayName, ffDefinition.Owner);
+                                throw new EmptyOwnerFlexiFieldRelationException(Id, DisplayName, relatedFlexiField.DisplayName, ffDefinition.Owner);
                             }
                         }
 
