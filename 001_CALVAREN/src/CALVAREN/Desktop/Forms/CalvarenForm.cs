@@ -8,7 +8,7 @@ namespace CALVAREN.Desktop.Forms
 {
     /// <summary>
     /// The main window: connects (refreshes the context through the connection) and opens the
-    /// client's screens: load, settings, licence information and the log.
+    /// client's screens: generate, load, settings, licence information and the log.
     /// </summary>
     public sealed class CalvarenForm : Form
     {
@@ -27,6 +27,13 @@ namespace CALVAREN.Desktop.Forms
                 context.ProgressEvt -= this.OnProgress;
                 context.ProgressEvt += this.OnProgress;
                 await context.RefreshContext();
+            });
+            this.AddButton("Generate", () =>
+            {
+                using (var form = new ExportForm())
+                {
+                    form.ShowDialog(this);
+                }
             });
             this.AddButton("Load", async () =>
             {

@@ -261,3 +261,9 @@ public static class VersionRequirements
 {
     public static readonly System.Version MinimumVersion = new System.Version(1, 0);
 }
+
+/// <summary>The master file of flexi attribute structures.</summary>
+public static class FlexiAttributeStructure
+{
+    public static readonly string FlexiStructureType = "#FlexiAttributeStructure.FlexiStructureType";
+}
