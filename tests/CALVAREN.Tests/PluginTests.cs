@@ -443,5 +443,24 @@ namespace CALVAREN.Tests
                 DatabaseContext.Current.Execute("DELETE FROM acrclient WHERE client = 'E2'");
             }
         }
+
+        [Fact]
+        public void MasterFileLoaderPrintsItsReportLogThroughAHelpTable()
+        {
+            var report = StartReport("CALVAREN04", new Dictionary<string, string>());
+            Logger.Instance.Initialize(report);
+            Logger.Instance.LogToReport("first line");
+            Logger.Instance.LogToReportError("second line");
+            var loader = (MasterFileLoader)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(MasterFileLoader));
+            typeof(MasterFileLoader).GetField("_report", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(loader, report);
+
+            var helpTable = loader.BuildErrorTable();
+            loader.InsertLogRows(helpTable);
+            loader.RunHelpReport("CALVAREN04", "helptab01", helpTable);
+
+            var printed = ((StringWriter)ServerAPI.Current.ReportOutput).ToString();
+            Assert.Contains("first line" + Environment.NewLine + "CALVAREN ERROR: second line", printed);
+            Assert.Equal(2, Count("SELECT COUNT(*) FROM " + helpTable));
+        }
     }
 }
