@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using CALVAREN.Common.Constants.Types;
 using CALVAREN.Common.Context.Structure;
+using CALVAREN.Common.Exceptions;
 using CALVAREN.Common.Exceptions.Types;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures;
@@ -270,7 +270,7 @@ namespace CALVAREN.Internal.Implementation.FlexiField
                             // before any relation lookup takes place.
                             if (string.IsNullOrEmpty(ownerFlexiField?.GetStringValue()))
                             {
-                                throw new MissingOwnerValueException(Id, DisplayName, relatedFlexiField.DisplayName, ffDefinition.Owner);
+                                throw new EmptyOwnerFlexiFieldRelationException(Id, DisplayName, relatedFlexiField.DisplayName, ffDefinition.Owner);
                             }
                         }
 
