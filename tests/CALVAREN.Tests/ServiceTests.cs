@@ -116,6 +116,27 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void SaveUpdateReachesTheDispatchWhichRefusesAMasterFileItHasNoServiceFor()
+        {
+            var context = new ContextHandler();
+            context.RefreshContext();
+            try
+            {
+                var masterFile = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Account");
+                masterFile.MasterFileName = "NoSuchMasterFile";
+
+                var result = new CALVARENService().SaveUpdate(new List<Definition.Structures.IMasterFile> { masterFile });
+
+                Assert.True(result.HasError);
+                Assert.Contains(result.Errors, e => e.Contains("Invalid MasterFile"));
+            }
+            finally
+            {
+                context.CleanContext();
+            }
+        }
+
+        [Fact]
         public void ContextFilledFromTheLookupsGivesActiveValuesAndRefusesAnUnknownAttribute()
         {
             var context = new ContextHandler();
