@@ -954,7 +954,7 @@ CREATE TABLE aatassetbook (
 );
 CREATE TABLE agltransact (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
-    voucher_no              BIGINT NOT NULL DEFAULT 0,
+    voucher_no              INT NOT NULL DEFAULT 0,
     sequence_no             INT NOT NULL DEFAULT 0
 );
 CREATE TABLE algbatchinput (
@@ -1005,7 +1005,7 @@ CREATE TABLE algbatchinput (
     mark_ctry_cd            VARCHAR(255) NOT NULL DEFAULT '',
     markings                VARCHAR(255) NOT NULL DEFAULT '',
     order_date              DATETIME,
-    order_id                BIGINT NOT NULL DEFAULT 0,
+    order_id                INT NOT NULL DEFAULT 0,
     order_type              VARCHAR(255) NOT NULL DEFAULT '',
     pay_method              VARCHAR(255) NOT NULL DEFAULT '',
     pay_temp                VARCHAR(255) NOT NULL DEFAULT '',
@@ -1019,7 +1019,7 @@ CREATE TABLE algbatchinput (
     text2                   VARCHAR(255) NOT NULL DEFAULT '',
     text3                   VARCHAR(255) NOT NULL DEFAULT '',
     text4                   VARCHAR(255) NOT NULL DEFAULT '',
-    voucher_ref             BIGINT NOT NULL DEFAULT 0,
+    voucher_ref             INT NOT NULL DEFAULT 0,
     zip_code                VARCHAR(255) NOT NULL DEFAULT '',
     account                 VARCHAR(255) NOT NULL DEFAULT '',
     accountable             VARCHAR(255) NOT NULL DEFAULT '',
@@ -1151,7 +1151,7 @@ CREATE TABLE acrbatchinput (
     apar_name               VARCHAR(255) NOT NULL DEFAULT '',
     apar_type               VARCHAR(255) NOT NULL DEFAULT '',
     arrival_date            DATETIME,
-    arrive_id               BIGINT NOT NULL DEFAULT 0,
+    arrive_id               INT NOT NULL DEFAULT 0,
     bank_acc_type           VARCHAR(255) NOT NULL DEFAULT '',
     bank_account            VARCHAR(255) NOT NULL DEFAULT '',
     base_amount             DECIMAL(28,8) NOT NULL DEFAULT 0,
@@ -1169,8 +1169,8 @@ CREATE TABLE acrbatchinput (
     intrule_id              VARCHAR(255) NOT NULL DEFAULT '',
     kid                     VARCHAR(255) NOT NULL DEFAULT '',
     number_1                DECIMAL(28,8) NOT NULL DEFAULT 0,
-    order_id                BIGINT NOT NULL DEFAULT 0,
-    orig_reference          BIGINT NOT NULL DEFAULT 0,
+    order_id                INT NOT NULL DEFAULT 0,
+    orig_reference          INT NOT NULL DEFAULT 0,
     pay_currency            VARCHAR(255) NOT NULL DEFAULT '',
     pay_flag                INT NOT NULL DEFAULT 0,
     pay_method              VARCHAR(255) NOT NULL DEFAULT '',
@@ -1184,12 +1184,12 @@ CREATE TABLE acrbatchinput (
     swift                   VARCHAR(255) NOT NULL DEFAULT '',
     tax_id                  INT NOT NULL DEFAULT 0,
     vat_reg_no              VARCHAR(255) NOT NULL DEFAULT '',
-    voucher_no              BIGINT NOT NULL DEFAULT 0,
-    voucher_ref             BIGINT NOT NULL DEFAULT 0
+    voucher_no              INT NOT NULL DEFAULT 0,
+    voucher_ref             INT NOT NULL DEFAULT 0
 );
 CREATE TABLE apodetail (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
-    order_id                BIGINT NOT NULL DEFAULT 0,
+    order_id                INT NOT NULL DEFAULT 0,
     line_no                 INT NOT NULL DEFAULT 0,
     sequence_no             INT NOT NULL DEFAULT 0,
     article                 VARCHAR(25) NOT NULL DEFAULT '',
@@ -1221,7 +1221,7 @@ CREATE TABLE apodetail (
 );
 CREATE TABLE aporeqdetail (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
-    order_id                BIGINT NOT NULL DEFAULT 0,
+    order_id                INT NOT NULL DEFAULT 0,
     line_no                 INT NOT NULL DEFAULT 0,
     sequence_no             INT NOT NULL DEFAULT 0,
     article                 VARCHAR(25) NOT NULL DEFAULT '',
