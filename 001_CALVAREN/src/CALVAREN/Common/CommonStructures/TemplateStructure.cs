@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using CALVAREN.Common.Structure;
 
 namespace CALVAREN.Common.CommonStructures
 {

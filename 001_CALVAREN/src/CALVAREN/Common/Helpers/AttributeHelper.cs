@@ -12,28 +12,32 @@ namespace CALVAREN.Common.Helpers
     /// </summary>
     public static class AttributeHelper
     {
-        /// <summary>The values of each attribute the client has read, by attribute.</summary>
-        public static Dictionary<string, List<AttributeValueStructure>> Values { get; } = new Dictionary<string, List<AttributeValueStructure>>();
-
         /// <summary>Attributes with more values than the limit are looked up value by value.</summary>
         public static bool AttributeValueListShouldBeUsed(string attribute)
         {
             return AttributeRegistry.GetAttributes().TryGetValue(attribute, out var definition) && definition.ValuesCount > AppSettings.Instance.ValueLimit;
         }
 
+        /// <summary>All values of the attribute, whatever their status.</summary>
         public static IEnumerable<AttributeValueStructure> GetStatusIndependentAttributeValues(string attribute)
         {
-            return Values.TryGetValue(attribute, out var values) ? values : new List<AttributeValueStructure>();
+            return AttributeRegistry.GetAttributeValues()[new AttributeValueKey(attribute, null)];
         }
 
         public static AttributeValueStructure GetStatusIndependentAttributeValue(string attribute, string value)
         {
-            return GetStatusIndependentAttributeValues(attribute).FirstOrDefault(v => v.Code == value);
+            return AttributeRegistry.GetAttributeValues()[new AttributeValueKey(attribute, value)].FirstOrDefault(v => v.Code == value);
+        }
+
+        public static AttributeValueStructure GetActiveAttributeValue(string attribute, string value)
+        {
+            var found = GetStatusIndependentAttributeValue(attribute, value);
+            return found != null && found.Status == ActiveStatus ? found : null;
         }
 
         public static IEnumerable<ValueDescriptionStructure> GetActiveAttributeValues(string attribute)
         {
-            return GetStatusIndependentAttributeValues(attribute).Where(v => v.Status == "N");
+            return GetStatusIndependentAttributeValues(attribute).Where(v => v.Status == ActiveStatus);
         }
 
         public static AttributeValueStructure GetAttributeValueById(string attribute, string value)
@@ -43,8 +47,11 @@ namespace CALVAREN.Common.Helpers
 
         public static bool ActiveValueExists(string attribute, string value)
         {
-            return GetActiveAttributeValues(attribute).Any(v => v.Code == value);
+            return GetActiveAttributeValue(attribute, value) != null;
         }
+
+        /// <summary>The status the ERP gives an active value.</summary>
+        private const string ActiveStatus = "N";
 
         public static bool AttributeIsAsset(string attribute)
         {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using CALVAREN.Common.CommonStructures;
+using CALVAREN.Common.Context.Matrix;
 using CALVAREN.Common.Context.Structure;
 
 /// <summary>
@@ -23,9 +24,10 @@ public static class AttributeRegistry
     private static readonly List<UserAccessStructure> userAccess = new List<UserAccessStructure>();
     private static readonly Dictionary<string, string> tableReferences = new Dictionary<string, string>();
     private static readonly Dictionary<string, string> itemIds = new Dictionary<string, string>();
-    private static readonly Dictionary<string, object> matrices = new Dictionary<string, object>();
+    private static readonly MatrixValueDictionary matrices = new MatrixValueDictionary();
     private static readonly Dictionary<string, bool> idChecks = new Dictionary<string, bool>();
-    private static readonly Dictionary<string, DocArchiveValueStructure> docArchives = new Dictionary<string, DocArchiveValueStructure>();
+    private static readonly DocArchiveDefinitionDictionary docArchives = new DocArchiveDefinitionDictionary();
+    private static readonly AttributeValueDictionary attributeValues = new AttributeValueDictionary();
     private static readonly PersonnelEmploymentDictionary personnelEmployments = new PersonnelEmploymentDictionary();
 
     private static Version agressoVersion = new Version();
@@ -98,11 +100,14 @@ public static class AttributeRegistry
 
     public static Dictionary<string, string> GetItemIds() => itemIds;
 
-    public static Dictionary<string, object> GetMatrices() => matrices;
+    public static MatrixValueDictionary GetMatrices() => matrices;
 
     public static Dictionary<string, bool> GetIdChecks() => idChecks;
 
-    public static Dictionary<string, DocArchiveValueStructure> GetDocArchives() => docArchives;
+    public static DocArchiveDefinitionDictionary GetDocArchives() => docArchives;
+
+    /// <summary>The attribute values read so far, by attribute and value (all values with a null value).</summary>
+    public static AttributeValueDictionary GetAttributeValues() => attributeValues;
 
     public static PersonnelEmploymentDictionary GetPersonnelEmployments() => personnelEmployments;
 

@@ -255,7 +255,8 @@ public sealed class AppSettings
 
     public int AllowablesById { get; set; }
 
-    public OperationType MainOperation { get; set; } = OperationType.Add;
+    /// <summary>0 rejects updates, 1 rejects creates, 2 takes both.</summary>
+    public int MainOperation { get; set; } = 2;
 
     public bool Compress { get; set; } = true;
 
@@ -339,7 +340,7 @@ public sealed class AppSettings
 
     public int GetAllowablesById() => this.AllowablesById;
 
-    public OperationType GetCalvarenMainOperation() => this.MainOperation;
+    public int GetCalvarenMainOperation() => this.MainOperation;
 
     public bool HandleHasErrorInCalvarenMainOperation() => this.ContinueOnErrors;
 

@@ -155,8 +155,8 @@ namespace CALVAREN.Reader.Validation
                   if (masterFiles.FirstOrDefault().Value?.MasterFileName == ResourceStrings.Get(-994890592))
                   {
                         // Both employment checks get the full batch, each as its own array copy.
-                        PersonnelEmploymentValidator.ValidateBankBranchDetails(masterFiles.Values.ToArray());
-                        PersonnelEmploymentValidator.ValidateAssignTypeDescription(masterFiles.Values.ToArray());
+                        PersonnelEmploymentValidator.ValidateGroupedFiles(masterFiles.Values.ToArray());
+                        PersonnelEmploymentValidator.LogFlaggedRelatedFiles(masterFiles.Values.ToArray());
                   }
             }
             private static void DoTransactionValidations(IDictionary<IEnumerable<string>, CALVAREN.Common.Interface.Structures.IMasterFile> masterFiles, CALVAREN.Common.Interface.Structures.IMasterFile definition)

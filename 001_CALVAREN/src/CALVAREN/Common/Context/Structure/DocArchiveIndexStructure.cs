@@ -1,5 +1,4 @@
 using System;
-using CALVAREN.Common.Structure;
 
 namespace CALVAREN.Common.Context.Structure
 {
