@@ -1,6 +1,11 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
+using OfficeOpenXml.FormulaParsing.ExpressionGraph;
+using Argument = OfficeOpenXml.FormulaParsing.Excel.Functions.FunctionArgument;
+using EvaluationContext = OfficeOpenXml.FormulaParsing.ParsingContext;
+using FunctionResult = OfficeOpenXml.FormulaParsing.ExpressionGraph.CompileResult;
+using ScalarFunction = OfficeOpenXml.FormulaParsing.Excel.Functions.ExcelFunction;
 
 /// <summary>
 /// Function that returns its second argument when more than one argument is given,
@@ -18,16 +23,16 @@ public sealed class FirstOrSecondArgument : ScalarFunction
    /// <param name="context">Evaluation context.</param>
    public override FunctionResult Execute( IEnumerable <Argument> arguments, EvaluationContext context )
    {
-      // At least one argument is required; GetArgument(arguments, 0) below relies on it.
-      ValidateArgumentCount(arguments, 1);
+      // At least one argument is required; ArgToString(arguments, 0) below relies on it.
+      ValidateArguments(arguments, 1);
 
       // Any count above one selects index 1; arguments past the second are ignored.
       if ( Enumerable.Count( arguments ) > 1 )
       {
-         return CreateResult(GetArgument(arguments, 1), DataType.String );
+         return CreateResult(ArgToString(arguments, 1), DataType.String );
       }
 
       // Exactly one argument reaches here, so the first is returned as text.
-      return CreateResult(GetArgument(arguments, 0), DataType.String);
+      return CreateResult(ArgToString(arguments, 0), DataType.String);
    }
 }

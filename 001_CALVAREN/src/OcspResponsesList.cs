@@ -2,6 +2,10 @@ using System;
 using System.Collections;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Esf;
+using Asn1Node = Org.BouncyCastle.Asn1.Asn1Object;
+using Asn1SequenceBuilder = Org.BouncyCastle.Asn1.Asn1EncodableVector;
+using CollectionChecks = Org.BouncyCastle.Utilities.Collections.CollectionUtilities;
+using DerSequenceWrapper = Org.BouncyCastle.Asn1.DerSequence;
 
 /// <summary>
 /// A sequence of OCSP response identifiers.
@@ -20,9 +24,9 @@ public sealed class OcspResponsesList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(seq));
     }
-    if (seq.GetCount() != 1)
+    if (seq.Count != 1)
     {
-      throw new ArgumentException("Unexpected sequence size: " + seq.GetCount(), nameof(seq));
+      throw new ArgumentException("Unexpected sequence size: " + seq.Count, nameof(seq));
     }
     responses = (Asn1Sequence)seq[0].ToAsn1Object();
     foreach (Asn1Encodable element in responses)
@@ -46,7 +50,7 @@ public sealed class OcspResponsesList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(ocspResponses));
     }
-    if (!CollectionChecks.AllOfType(ocspResponses, typeof(OcspResponsesID)))
+    if (!CollectionChecks.CheckElementsAreOfType(ocspResponses, typeof(OcspResponsesID)))
     {
       throw new ArgumentException("All elements must be OcspResponsesID objects.", nameof(ocspResponses));
     }
@@ -74,8 +78,8 @@ public sealed class OcspResponsesList : Asn1Encodable
   /// </summary>
   public OcspResponsesID[] ToArray()
   {
-    OcspResponsesID[] result = new OcspResponsesID[responses.GetCount()];
-    for (int i = 0; i < responses.GetCount(); i++)
+    OcspResponsesID[] result = new OcspResponsesID[responses.Count];
+    for (int i = 0; i < responses.Count; i++)
     {
       result[i] = OcspResponsesID.GetInstance(responses[i].ToAsn1Object());
     }

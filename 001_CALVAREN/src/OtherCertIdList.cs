@@ -2,6 +2,10 @@ using System;
 using System.Collections;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Esf;
+using Asn1Node = Org.BouncyCastle.Asn1.Asn1Object;
+using Asn1SequenceBuilder = Org.BouncyCastle.Asn1.Asn1EncodableVector;
+using CollectionChecks = Org.BouncyCastle.Utilities.Collections.CollectionUtilities;
+using DerSequenceWrapper = Org.BouncyCastle.Asn1.DerSequence;
 
 /// <summary>
 /// A sequence of other certificate identifiers.
@@ -42,7 +46,7 @@ public sealed class OtherCertIdList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(certIds));
     }
-    if (!CollectionChecks.AllOfType(certIds, typeof(OtherCertID)))
+    if (!CollectionChecks.CheckElementsAreOfType(certIds, typeof(OtherCertID)))
     {
       throw new ArgumentException("All elements must be OtherCertID objects.", nameof(certIds));
     }
@@ -70,8 +74,8 @@ public sealed class OtherCertIdList : Asn1Encodable
   /// </summary>
   public OtherCertID[] ToArray()
   {
-    OtherCertID[] result = new OtherCertID[content.GetCount()];
-    for (int i = 0; i < content.GetCount(); i++)
+    OtherCertID[] result = new OtherCertID[content.Count];
+    for (int i = 0; i < content.Count; i++)
     {
       result[i] = OtherCertID.GetInstance(content[i].ToAsn1Object());
     }

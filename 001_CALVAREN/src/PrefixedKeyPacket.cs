@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using Org.BouncyCastle.Bcpg;
+using PayloadFormat = Org.BouncyCastle.Bcpg.Attr.ImageAttrib.Format;
+using SubpacketBase = Org.BouncyCastle.Bcpg.UserAttributeSubpacket;
 
 /// <summary>
 /// Packet whose data starts with a header holding its length, two flags and a format byte.
@@ -18,7 +21,7 @@ public sealed partial class PrefixedKeyPacket : SubpacketBase
   private byte[] payload;
 
   public PrefixedKeyPacket(byte[] data)
-    : base(SubpacketTag.Image, data)
+    : base(UserAttributeSubpacketTag.ImageAttribute, data)
   {
     if (data.Length < 4)
     {

@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using Org.BouncyCastle.Utilities.Collections;
+using ReadOnlySetBase = Org.BouncyCastle.Utilities.Collections.UnmodifiableSet;
 
 /// <summary>
 /// Read-only view on a set.

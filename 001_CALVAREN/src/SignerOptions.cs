@@ -1,4 +1,6 @@
 using System;
+using CipherParameters = Org.BouncyCastle.Crypto.ICipherParameters;
+using RequestContext = Org.BouncyCastle.Security.SecureRandom;
 
 /// <summary>
 /// The constructor rejects nulls, so neither getter ever returns null.

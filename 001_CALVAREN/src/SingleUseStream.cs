@@ -1,5 +1,8 @@
 using System;
 using System.IO;
+using DerivedKey = Org.BouncyCastle.Cms.CmsReadable;
+using SigningTarget = Org.BouncyCastle.Cms.CmsProcessable;
+using StreamUtilities = Org.BouncyCastle.Utilities.IO.Streams;
 
 /// <summary>
 /// Wraps a stream that may be handed out or copied only once.
@@ -15,16 +18,16 @@ public sealed class SingleUseStream : SigningTarget, DerivedKey
   }
 
   /// <summary>
-  /// GetStream and SetStream share one use, so after either of them the next call to both throws
+  /// GetInputStream and Write share one use, so after either of them the next call to both throws
   /// InvalidOperationException.
   /// </summary>
-  public Stream GetStream()
+  public Stream GetInputStream()
   {
     CheckSingleUsage();
     return stream;
   }
 
-  public void SetStream(Stream output)
+  public void Write(Stream output)
   {
     CheckSingleUsage();
     // Copies all remaining data into the output and closes the wrapped stream. The output stays
@@ -34,9 +37,9 @@ public sealed class SingleUseStream : SigningTarget, DerivedKey
   }
 
   [Obsolete]
-  public object GetStreamObject()
+  public object GetContent()
   {
-    return GetStream();
+    return GetInputStream();
   }
 
   private void CheckSingleUsage()

@@ -1,4 +1,5 @@
 using System.IO;
+using InputStreamBase = Org.BouncyCastle.Utilities.IO.BaseInputStream;
 
 /// <summary>
 /// Reads from one stream and copies everything read into a second stream.
