@@ -2,6 +2,7 @@ namespace CALVAREN.Galnelin.Common
 {
     using System;
     using Agresso.Foundation;
+    using AppContext = Agresso.Foundation.AppContext;
 
 	/// <summary>
 	/// Raises the session's DCSuper property to "1" for the life of the scope and puts it back on
@@ -19,6 +20,19 @@ namespace CALVAREN.Galnelin.Common
             {
                 AppContext.Session.SetProperty("DCSuper", "1");
             }
+        }
+
+        /// <summary>
+        /// Called by the server programs with the report's database before they work on it. The
+        /// process works on the one database of its context, so there is nothing to switch.
+        /// </summary>
+        public static void RefreshContext(string database)
+        {
+        }
+
+        /// <summary>Called by the generator with the report's database before it retrieves data; see RefreshContext.</summary>
+        public static void SetActiveRealm(string database)
+        {
         }
 
         public void Dispose()

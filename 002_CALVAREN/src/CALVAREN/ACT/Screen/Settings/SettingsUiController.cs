@@ -2,19 +2,9 @@ using System;
 using System.Data;
 using System.Linq;
 using ACT.Common.Data;
-using ACT.Common.Forms;
-using ACT.Common.Forms.FormController;
-using ACT.Common.Forms.FormExtension;
-using ACT.Common.Forms.FormExtension.FormDecoration;
-using ACT.Common.Forms.FormExtension.FormStatus;
-using ACT.Common.Forms.FormView.ViewData;
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
-using ACT.Common.Annotations;
 using Agresso.Interface.TopGenExtension;
-using Agresso.Interface.TopGenExtension.Data;
-using Agresso.Interface.TopGenExtension.ErrorHandling;
-using Agresso.Interface.TopGenExtension.Utils;
 
 namespace CALVAREN.ACT.Screen.Settings
 {
@@ -171,12 +161,12 @@ namespace CALVAREN.ACT.Screen.Settings
 
             if (!Form.Data.Tables.Contains(BatchSize_TableName))
             {
-                Form.Data.Tables.Add(BatchSizeTableDefinition.Create());
+                Form.Data.Tables.Add(BatchSizeTableDefinition.CreateDataTable());
             }
 
             if (!Form.Data.Tables.Contains(License_TableName))
             {
-                Form.Data.Tables.Add(LicenseTableDefinition.Create());
+                Form.Data.Tables.Add(Structures.SettingsLicense.GetAsDataTable());
             }
 
             // Clearing before filling keeps each section at one header row, one licence row and
