@@ -462,5 +462,20 @@ namespace CALVAREN.Tests
             Assert.Contains("first line" + Environment.NewLine + "CALVAREN ERROR: second line", printed);
             Assert.Equal(2, Count("SELECT COUNT(*) FROM " + helpTable));
         }
+
+        [Fact]
+        public void AMandatoryFieldCannotBeLeftOutOfTheWorkbook()
+        {
+            var form = OpenGenerate("Supplier");
+            var fields = form.Data.Tables["tab_fields_Supplier"];
+            var id = fields.Rows.IndexOf(fields.Select("fieldName = 'SupplierID'")[0]);
+            var shortName = fields.Rows.IndexOf(fields.Select("fieldName = 'ShortName'")[0]);
+
+            form.MarkRow("tab_fields_Supplier", id, false);
+            form.MarkRow("tab_fields_Supplier", shortName, true);
+
+            Assert.Equal(true, fields.Rows[id]["_mark_row_column"]);
+            Assert.Equal(true, fields.Rows[shortName]["_mark_row_column"]);
+        }
     }
 }
