@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Globalization;
+using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
 using Agresso.Foundation;
@@ -165,7 +166,27 @@ namespace Agresso.Driver.Database
         {
             using var command = Command(sql, parameters);
             using var adapter = new SqliteDataAdapter(command);
-            return adapter.Fill(table);
+            if (table.Columns.Count > 0)
+                return adapter.Fill(table);
+            // A computed column (COUNT(*), ...) has no declared type: SQLite gives its integers as 64-bit
+            // numbers, the ERP's database as int. Such a column is read as int when all its values fit.
+            var read = new DataTable();
+            var count = adapter.Fill(read);
+            var computed = new List<string>();
+            using (var reader = command.ExecuteReader(CommandBehavior.SchemaOnly))
+                for (int i = 0; i < reader.FieldCount; i++)
+                    if (string.IsNullOrEmpty(reader.GetDataTypeName(i)))
+                        computed.Add(reader.GetName(i));
+            var typed = read.Clone();
+            foreach (DataColumn column in read.Columns)
+                if (column.DataType == typeof(long) && computed.Contains(column.ColumnName) &&
+                    read.Rows.Cast<DataRow>().All(r => r.IsNull(column) || ((long)r[column] >= int.MinValue && (long)r[column] <= int.MaxValue)))
+                    typed.Columns[column.ColumnName].DataType = typeof(int);
+            foreach (DataRow row in read.Rows)
+                typed.Rows.Add(row.ItemArray);
+            typed.AcceptChanges();
+            table.Merge(typed);
+            return count;
         }
 
         private object Scalar(string sql, IDictionary<string, object> parameters)

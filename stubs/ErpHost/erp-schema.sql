@@ -1367,3 +1367,69 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IA', 'COURSE', 'Course', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IG', 'COURSEEVENT', 'Course event', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
+
+-- Batch input (LG04 logistics, GL07 postings): the columns the batch-input rows carry beyond the definitions'
+-- tables, what the order checks read (articles with amount set, deliveries, the over-delivery parameter),
+-- the report variants per function and module with their parameters, the server queues, and the report
+-- server's process rows (status 'T' once an order has run, message 'OK' unless it failed)
+ALTER TABLE algbatchinput ADD COLUMN disc_percent DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE algarticle ADD COLUMN amount_set INT NOT NULL DEFAULT 0;
+CREATE TABLE algdelivery (
+    client          VARCHAR(25) NOT NULL DEFAULT '',
+    order_id        INT NOT NULL DEFAULT 0,
+    line_no         INT NOT NULL DEFAULT 0,
+    vow_val         DECIMAL(28,8) NOT NULL DEFAULT 0
+);
+ALTER TABLE aagvireportvariants ADD COLUMN module VARCHAR(25) NOT NULL DEFAULT '';
+CREATE TABLE aagrepparam (
+    report_name     VARCHAR(25) NOT NULL,
+    variant         INT NOT NULL,
+    client          VARCHAR(25) NOT NULL DEFAULT '',
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    param_id        VARCHAR(50) NOT NULL,
+    sequence_no     INT NOT NULL DEFAULT 0,
+    param_def       VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (report_name, variant, param_id)
+);
+CREATE TABLE aagserverqueue (
+    server_queue    VARCHAR(25) NOT NULL PRIMARY KEY,
+    description     VARCHAR(255) NOT NULL DEFAULT '',
+    status          CHAR(1) NOT NULL DEFAULT 'N',
+    type            CHAR(1) NOT NULL DEFAULT 'P'
+);
+CREATE TABLE aagprocessinfo (
+    report_name     VARCHAR(25) NOT NULL,
+    sequence_no     INT NOT NULL,
+    client          VARCHAR(25) NOT NULL DEFAULT '',
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    status          CHAR(1) NOT NULL DEFAULT 'N',
+    message         VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (report_name, sequence_no)
+);
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('PO117', 117, 'LG04', 'Purchase order batch input', 'PO');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('PO320', 320, 'LG04', 'Goods received batch input', 'PO');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('SO103', 103, 'LG04', 'Sales order batch input', 'SO');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('ST48', 48, 'LG04', 'Stock batch input', 'ST');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('BI88', 88, 'GL07', 'Batch input of transactions', 'BI');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (117, 1, 'Standard', 'PO');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (320, 1, 'Standard', 'PO');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (103, 1, 'Standard', 'SO');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (48, 1, 'Standard', 'ST');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (88, 1, 'Standard', 'BI');
+INSERT INTO aagserverqueue (server_queue, description, status, type) VALUES ('DEFAULT', 'Default queue', 'N', 'P');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_0', 0, '1');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_1', 1, 'DEFAULT');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_2', 2, '5');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_3', 3, '');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_4', 4, '0');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_5', 5, 'N');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_8', 8, 'Auto-select');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'general_param_server_queue', 9, 'DEFAULT');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_0', 0, '1');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_1', 1, 'DEFAULT');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_2', 2, '5');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_3', 3, '');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_4', 4, '0');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_5', 5, 'N');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_8', 8, 'Auto-select');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'general_param_server_queue', 9, 'DEFAULT');

@@ -52,18 +52,22 @@ namespace Agresso.Interface.CoreServices
 
         public void SetProperties(ClientContext client) { }
 
-        /// <summary>The variant's parameters (aagrepparam) as rows of "reportdata".</summary>
+        /// <summary>The parameters of the report's variant (aagrepparam) as rows of "reportdata".</summary>
         public DataCarrier GetVariantData(ClientContext client, int variant, bool useRepCntMacro)
         {
             var dc = new DataCarrier();
             if (ErpTables.Exists("aagrepparam"))
-                EntityStore.LoadTable(dc, "reportdata", new Sql("SELECT * FROM aagrepparam WHERE variant = @variant") { ["variant"] = variant });
+                EntityStore.LoadTable(dc, "reportdata", new Sql("SELECT * FROM aagrepparam WHERE variant = @variant AND report_name = @report_name")
+                    { ["variant"] = variant, ["report_name"] = client.MenuArgument?.Split(';')[0] ?? string.Empty });
             return dc;
         }
 
+        /// <summary>The report's parameters as one "repparamdata" row, one column per variant parameter.</summary>
         public DataCarrier GetRepParamData(ClientContext client, DataCarrier dataCarrier)
         {
-            if (!dataCarrier.Contains("repparamdata")) dataCarrier.AddRow("repparamdata");
+            var row = dataCarrier.Get("repparamdata") ?? dataCarrier.AddRow("repparamdata");
+            foreach (var parameter in dataCarrier.GetRows("reportdata"))
+                row[parameter.GetString("param_id")] = parameter.GetString("param_def");
             return dataCarrier;
         }
 
@@ -81,7 +85,10 @@ namespace Agresso.Interface.CoreServices
                 foreach (var column in parameters.Columns)
                     order.SetParam(column, parameters.GetString(column));
             if (_serverQueue != null) order.SetParam("server_queue", _serverQueue);
-            return order.Order(ref orderNo);
+            if (!order.Order(ref orderNo)) return false;
+            // The order goes on the server queue, where the report server takes it.
+            Agresso.ServerExtension.ReportServer.Run(orderNo);
+            return true;
         }
     }
 }
