@@ -230,7 +230,9 @@ namespace Agresso.Driver.Database
             if (result == null || result is DBNull)
                 return false;
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            value = type == typeof(object) ? (T)result : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
+            value = type == typeof(object) ? (T)result
+                : type == typeof(Agresso.Types.TCounter) ? (T)(object)new Agresso.Types.TCounter(result)
+                : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
             return true;
         }
     }

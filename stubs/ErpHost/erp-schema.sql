@@ -1328,3 +1328,27 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IA', 'COURSE', 'Course', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IG', 'COURSEEVENT', 'Course event', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
+
+-- Tables the master-file save services write (save/update issue)
+CREATE TABLE adsdocument (
+    doc_guid        VARCHAR(36) NOT NULL PRIMARY KEY,
+    doc_library     VARCHAR(25) NOT NULL DEFAULT '',
+    doc_type        VARCHAR(25) NOT NULL DEFAULT '',
+    doc_system_id   VARCHAR(25) NOT NULL DEFAULT '',
+    title           VARCHAR(255) NOT NULL DEFAULT '',
+    description     VARCHAR(255) NOT NULL DEFAULT '',
+    free_text       VARCHAR(255) NOT NULL DEFAULT '',
+    total_pages     INT NOT NULL DEFAULT 1,
+    latest_revision INT NOT NULL DEFAULT 1,
+    file_content    BLOB
+);
+CREATE TABLE adsindexvalue (
+    doc_guid        VARCHAR(36) NOT NULL,
+    sequence_no     INT NOT NULL,
+    index_value     VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (doc_guid, sequence_no)
+);
+-- The counters' rows name their attribute (autonumber and contact numbering read them by it).
+ALTER TABLE aagiddetail ADD COLUMN attribute_id VARCHAR(4) NOT NULL DEFAULT '';
+INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order)
+VALUES ('EN', 'A0', 'C1', 'Account cost centre', 'N', '', '', 0, 0, '', 'N', 1);

@@ -101,7 +101,7 @@ namespace Agresso.Meta
 
         internal DataRow NewRow(Type entityType, RowBase parent)
         {
-            var row = EnsureTable(entityType).NewRow();
+            var row = NewIdentifiedRow(EnsureTable(entityType));
             row[IdColumn] = System.Threading.Interlocked.Increment(ref _nextRowId);
             if (parent != null) row[RowBase.ParentColumn] = parent.Row[IdColumn];
             return row;
@@ -110,9 +110,18 @@ namespace Agresso.Meta
         internal DataRow NewRow(string table, RowBase parent)
         {
             var meta = EntityMeta.OfTable(table);
-            var row = EnsureTable(table, meta).NewRow();
+            var row = NewIdentifiedRow(EnsureTable(table, meta));
             row[IdColumn] = System.Threading.Interlocked.Increment(ref _nextRowId);
             if (parent != null && parent.Row.Table.Columns.Contains(IdColumn)) row[RowBase.ParentColumn] = parent.Row[IdColumn];
+            return row;
+        }
+
+        /// <summary>A new row; a Guid column (a row id such as rel_id) gets a new value.</summary>
+        private static DataRow NewIdentifiedRow(DataTable table)
+        {
+            var row = table.NewRow();
+            foreach (DataColumn c in table.Columns)
+                if (c.DataType == typeof(Guid)) row[c] = Guid.NewGuid();
             return row;
         }
 

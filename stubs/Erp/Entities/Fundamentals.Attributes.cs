@@ -89,7 +89,7 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public const string EntityTable = "aagidheader";
     }
 
-    [Table("aglrelvalue", "client", "rel_id")]
+    [Table("aglrelvalue", "client", "attribute_id", "att_value", "rel_attr_id", "rel_value", "date_from")]
     public class RelValueEntity : EntityBase
     {
         public RelValueEntity(IRow row) : base(row) { }
@@ -102,7 +102,7 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public decimal Percentage { get => Get<decimal>(); set => Set(value); }
-        public decimal Value1 { get => Get<decimal>(); set => Set(value); }
+        [Column("value_1")] public decimal Value1 { get => Get<decimal>(); set => Set(value); }
         [Column("att_val_from")] public string AttValFrom { get => Get<string>(); set => Set(value); }
         [Column("att_val_to")] public string AttValTo { get => Get<string>(); set => Set(value); }
     }

@@ -107,7 +107,8 @@ namespace Agresso.Interface.HRMS.Personnel
         public string FirstName { get => Get<string>(); set => Set(value); }
         public string Surname { get => Get<string>(); set => Set(value); }
         public string MainResId { get => Get<string>(); set => Set(value); }
-        [Column("apar_id")] public string SupplierId { get => Get<string>(); set => Set(value); }
+        [Column("supplier_id")] public string SupplierId { get => Get<string>(); set => Set(value); }
+        public string ShortName { get => Get<string>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public double ParttimePct { get => Get<double>(); set => Set(value); }
@@ -137,13 +138,17 @@ namespace Agresso.Interface.HRMS.Personnel
         public void SetBFlagFromCheckBoxes() => Bflag = (IsRelative ? 1 : 0) | (IsEmergencyContact ? 2 : 0) | (IsBeneficiary ? 4 : 0);
     }
 
+    [Table("ahsrelvalue", "client", "resource_id", "rel_attr_id", "rel_value", "date_from")]
     public class ResourceRelValueEntity : EntityBase
     {
         public ResourceRelValueEntity(IRow row) : base(row) { }
-        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public string Client { get => Get<string>(); set => Set(value); }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
         public string RelAttrId { get => Get<string>(); set => Set(value); }
         public string RelValue { get => Get<string>(); set => Set(value); }
-        public string ResourceId { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
     }
 
     public interface IPersonnelDefaulter

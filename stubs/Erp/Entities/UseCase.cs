@@ -163,7 +163,7 @@ namespace Agresso.Foundation
             {
                 sql.Append(n == 0 ? " WHERE " : " AND ");
                 List<string> items;
-                if ((f.Operator == BinOpType.In || f.Operator == BinOpType.Equal) && EntityQuery.TryParseList(f.Value, out items))
+                if ((f.Operator == BinOpType.In || f.Operator == BinOpType.Equal || f.Operator == BinOpType.Like) && EntityQuery.TryParseList(f.Value, out items))
                 {
                     var names = items.Select(v => Param(sql, "p" + n++, v)).ToList();
                     sql.Append(names.Count == 0 ? "1 = 0" : f.Column + " IN (" + string.Join(", ", names) + ")");

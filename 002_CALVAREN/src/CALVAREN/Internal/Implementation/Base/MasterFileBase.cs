@@ -86,7 +86,7 @@ namespace CALVAREN.Internal.Implementation.Base
         {
             return Fields
                 .FirstOrDefault(x => x.FieldName == fieldName)
-                .GetStringValue();
+                ?.GetStringValue();
         }
 
         public T GetFieldValue<T>(string fieldName)

@@ -1,0 +1,101 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using CALVAREN.Common;
+using CALVAREN.Common.Context;
+using CALVAREN.Common.Helpers;
+using CALVAREN.Definition.Structures;
+using CALVAREN.Reader;
+using CALVAREN.Service;
+using Xunit;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>
+    /// Master files read from CSV as the loader reads them, saved through CALVARENService.SaveUpdate
+    /// into the ERP database and read back with a query.
+    /// </summary>
+    [Collection("ErpDatabase")]
+    public class SaveUpdateTests : System.IDisposable
+    {
+        private readonly CALVARENService _service = new CALVARENService();
+
+        public SaveUpdateTests(ErpDatabaseFixture database)
+        {
+            // The loader refreshes the context before it reads a file (ContextHandler.RefreshContext);
+            // reading and saving need the attributes and the attribute helper's temp tables.
+            AttributeHelper.Clear();
+            CalvarenContext.AttributeDefinitions = _service.GetAttributeDefinitions("EN");
+            AttributeHelper.Init();
+        }
+
+        public void Dispose() => AttributeHelper.Clear();
+
+        private static List<IMasterFile> Read(params (string name, string content)[] files) =>
+            Factory.CreateObject<ICsvReader>().Read(files.Select(f => new KeyValuePair<string, string>(f.name, f.content)).ToArray());
+
+        private DataTable Query(string sql) => _service.GetDataSet(sql).Tables[0];
+
+        [Fact]
+        public void SupplierWithAnAddressIsInsertedAndReadBack()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Supplier_A5.csv", "SupplierID,SupplierName,ShortName,SupplierGroupID\n20001,Second supplier,SECOND,S1"),
+                ("Supplier_Address.csv", "RelatedId,AddressType,SequenceNo,Address,Place,Province,ZipCode\n20001,1,1,Main street 1,Oslo,,0150")));
+
+            Assert.Empty(result.Errors);
+            var supplier = Query("SELECT apar_name, short_name FROM asuheader WHERE client = 'EN' AND apar_id = '20001'");
+            Assert.Equal("Second supplier", supplier.Rows.Cast<DataRow>().Single()["apar_name"]);
+            var address = Query("SELECT address, place FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '20001'");
+            Assert.Equal("Main street 1", address.Rows.Cast<DataRow>().Single()["address"]);
+        }
+
+        [Fact]
+        public void AnExistingSupplierIsUpdatedInPlace()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Supplier_A5.csv", "SupplierID,SupplierName,ShortName,SupplierGroupID\n10001,Renamed supplier,FIRST,S1")));
+
+            Assert.Empty(result.Errors);
+            var supplier = Query("SELECT apar_name FROM asuheader WHERE client = 'EN' AND apar_id = '10001'");
+            Assert.Equal("Renamed supplier", supplier.Rows.Cast<DataRow>().Single()["apar_name"]);
+        }
+
+        [Fact]
+        public void ASupplierWithoutANameIsRejectedWithTheErpMessage()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Supplier_A5.csv", "SupplierID,SupplierName,ShortName,SupplierGroupID\n20009,,NONAME,S1")));
+
+            Assert.Contains(result.Errors, e => e.Contains("apar_name"));
+            Assert.Equal(0, Query("SELECT apar_id FROM asuheader WHERE apar_id = '20009'").Rows.Count);
+        }
+
+        [Fact]
+        public void AccountWithARelationIsInsertedAndReadBack()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Account_A0.csv", "Account,PeriodFrom,PeriodTo,Description,AccountType\n2000,0,209999,Bank,B"),
+                ("Account_Relation.csv", "RelatedId,RelAttr,LineNo,RelValue\n2000,COSTC,0,100")));
+
+            Assert.Empty(result.Errors);
+            var account = Query("SELECT description, account_type FROM aglaccounts WHERE client = 'EN' AND account = '2000'");
+            Assert.Equal("Bank", account.Rows.Cast<DataRow>().Single()["description"]);
+            var relation = Query("SELECT rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'A0' AND att_value = '2000' AND rel_attr_id = 'C1'");
+            Assert.Equal("100", relation.Rows.Cast<DataRow>().Single()["rel_value"]);
+        }
+
+        [Fact]
+        public void PersonnelIsInsertedAndReadBack()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Personnel_C0.csv", "ResourceId,Name,ShortName\nR100,Ann Smith,ANN")));
+
+            Assert.Empty(result.Errors);
+            var resource = Query("SELECT name, short_name FROM ahsresources WHERE client = 'EN' AND resource_id = 'R100'");
+            var row = resource.Rows.Cast<DataRow>().Single();
+            Assert.Equal("Ann Smith", row["name"]);
+            Assert.Equal("ANN", row["short_name"]);
+        }
+    }
+}
