@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.AccountingStructure.Currency
 {
+    [Table("acrexchrates", "client", "cur_type", "currency", "date_from")]
     public class ExchangeRateEntity : EntityBase
     {
         public ExchangeRateEntity(IRow row) : base(row) { }

@@ -32,6 +32,7 @@ namespace Agresso.Interface.Financials.Asset.Asset
         public int LifeTime { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("aatasset", "client", "asset_id")]
     public class AssetEntity : EntityBase
     {
         public AssetEntity(IRow row) : base(row) { }

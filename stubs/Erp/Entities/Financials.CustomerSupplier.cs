@@ -17,17 +17,20 @@ namespace Agresso.Interface.Financials.CustomerSupplier
         public string HeadOffice { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("acuheader", "client", "apar_id")]
     public class CustomerEntity : CustomerEntityBase
     {
         public CustomerEntity(IRow row) : base(row) { }
     }
 
+    [Table("acufactor", "client", "factor_short")]
     public class CustomerFactoringEntity : EntityBase
     {
         public CustomerFactoringEntity(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("acugrparid", "client", "apar_gr_id")]
     public class CustomerGroupEntity : EntityBase
     {
         public CustomerGroupEntity(IRow row) : base(row) { }
@@ -106,6 +109,7 @@ namespace Agresso.Interface.Financials.CustomerSupplier
         public string Client { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("asufactor", "client", "factor_short")]
     public class SupplierFactoringEntity : SupplierFactoringEntityBase
     {
         public SupplierFactoringEntity(IRow row) : base(row) { }
@@ -120,6 +124,7 @@ namespace Agresso.Interface.Financials.CustomerSupplier
         public SupplierGroupUseCase() : base(typeof(Agresso.Interface.Financials.CustomerSupplier.SupplierGroupEntity)) { }
     }
 
+    [Table("asugrparid", "client", "apar_gr_id")]
     public class SupplierGroupEntity : EntityBase
     {
         public SupplierGroupEntity(IRow row) : base(row) { }

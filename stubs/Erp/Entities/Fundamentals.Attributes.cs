@@ -24,11 +24,13 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public string ZipCode { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("agldimension", "client", "attribute_id")]
     public class AttributeEntity : EntityBase
     {
         public AttributeEntity(IRow row) : base(row) { }
     }
 
+    [Table("agldimvalue", "client", "attribute_id", "dim_value")]
     public class AttributeValueMasterFileEntity : EntityBase
     {
         public AttributeValueMasterFileEntity(IRow row) : base(row) { }

@@ -41,6 +41,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public string RoleId { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aagrole", "role_id")]
     public class RoleHeaderEntity : EntityBase
     {
         public RoleHeaderEntity(IRow row) : base(row) { }
@@ -58,6 +59,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public string UserId { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aaguser", "user_id")]
     public class UserEntity : EntityBase
     {
         public UserEntity(IRow row) : base(row) { }

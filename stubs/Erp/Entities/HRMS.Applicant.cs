@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.HRMS.Applicant
 {
+    [Table("apsapplicant", "client", "applicant")]
     public class ApplicantEntity : EntityBase
     {
         public ApplicantEntity(IRow row) : base(row) { }

@@ -18,6 +18,7 @@ namespace Agresso.Interface.HRMS.Common
         public ResourceGLAnalysisUseCase() : base(typeof(Agresso.Interface.HRMS.Common.ResGLAnalysisEntity)) { }
     }
 
+    [Table("aprresglanalysis", "client", "resource_id", "post_id", "sequence_no", "date_from", "date_to")]
     public class ResGLAnalysisEntity : EntityBase
     {
         public ResGLAnalysisEntity(IRow row) : base(row) { }

@@ -27,6 +27,7 @@ namespace Agresso.Interface.HRMS.Payroll
         public PayScaleUseCase() : base(typeof(Agresso.Interface.HRMS.Payroll.PayScaleHeaderEntity)) { }
     }
 
+    [Table("aprpdregister", "client", "pd")]
     public class PDRegisterEntity : EntityBase
     {
         public PDRegisterEntity(IRow row) : base(row) { }
@@ -47,6 +48,7 @@ namespace Agresso.Interface.HRMS.Payroll
         public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("agldimvalue", "client", "attribute_id", "dim_value")]
     public class PayScaleHeaderEntity : EntityBase
     {
         public PayScaleHeaderEntity(IRow row) : base(row) { }

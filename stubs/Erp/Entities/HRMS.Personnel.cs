@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.HRMS.Personnel
 {
+    [Table("aprresourcepost", "client", "sequence_ref")]
     public class EmploymentEntity : EntityBase
     {
         public EmploymentEntity(IRow row) : base(row) { }
@@ -87,6 +88,7 @@ namespace Agresso.Interface.HRMS.Personnel
         [Column("pd_cost_distr")] public bool PDCostDistribution { get => Get<bool>(); set => Set(value); }
     }
 
+    [Table("aprpaytransfer", "client", "resource_id", "sequence_no")]
     public class PaytransferEntity : EntityBase
     {
         public PaytransferEntity(IRow row) : base(row) { }

@@ -40,6 +40,7 @@ namespace Agresso.Interface.HRMS.Position
         public DataCarrier GetTransferListRole(string client, string dimValue) { var dc = new DataCarrier(); EntityStore.Load(dc, new EntityQuery(typeof(PositionRoleEntity)).AddFilter("client", client).AddFilter("dim_value", dimValue)); return dc; }
     }
 
+    [Table("aprposcode", "client", "post_code")]
     public class PositionCodeEntity : EntityBase
     {
         public PositionCodeEntity(IRow row) : base(row) { }
@@ -48,6 +49,7 @@ namespace Agresso.Interface.HRMS.Position
         public string PostCode { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aprpost", "client", "post_id")]
     public class PositionEntity : EntityBase
     {
         public PositionEntity(IRow row) : base(row) { }

@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.HRMS.RatesAndBalances
 {
+    [Table("ahsbalance", "client", "dim_value", "value_id", "date_from", "attribute_id2", "dim_value2")]
     public class BalanceEntity : EntityBase
     {
         public BalanceEntity(IRow row) : base(row) { }
@@ -46,6 +47,7 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
         public ValuedefUseCase() : base(typeof(Agresso.Interface.HRMS.RatesAndBalances.ValuedefEntity)) { }
     }
 
+    [Table("ahsrates", "client", "value_id", "attribute_id", "dim_value", "attribute_id2", "dim_value2", "date_from")]
     public class RateEntity : EntityBase
     {
         public RateEntity(IRow row) : base(row) { }
@@ -59,6 +61,7 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
         public string Status { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("ahsvaluedef", "client", "value_id")]
     public class ValuedefEntity : EntityBase
     {
         public ValuedefEntity(IRow row) : base(row) { }

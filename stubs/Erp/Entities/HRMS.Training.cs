@@ -18,12 +18,14 @@ namespace Agresso.Interface.HRMS.Training
         public string RelValue { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atacourse", "client", "course")]
     public class CourseEntity : EntityBase
     {
         public CourseEntity(IRow row) : base(row) { }
         public string Course { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atacalendar", "client", "course_id")]
     public class CourseEventEntity : EntityBase
     {
         public CourseEventEntity(IRow row) : base(row) { }
@@ -91,6 +93,7 @@ namespace Agresso.Interface.HRMS.Training
         public string Type { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("ahstrainingreq", "client", "resource_id", "rel_attr_id", "rel_value")]
     public class TrainingReqEntity : EntityBase
     {
         public TrainingReqEntity(IRow row) : base(row) { }

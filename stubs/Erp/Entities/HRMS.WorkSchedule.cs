@@ -29,6 +29,7 @@ namespace Agresso.Interface.HRMS.WorkSchedule
         public string WorkSchedule { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("ahsworkschedule", "client", "work_schedule")]
     public class WorkScheduleHeaderEntity : EntityBase
     {
         public WorkScheduleHeaderEntity(IRow row) : base(row) { }
@@ -48,6 +49,7 @@ namespace Agresso.Interface.HRMS.WorkSchedule
         public ResScheduleUseCase() : base(typeof(Agresso.Interface.HRMS.WorkSchedule.ResScheduleEntity)) { }
     }
 
+    [Table("ahsresschedule", "client", "resource_id", "post_id", "trans_date", "work_schedule")]
     public class ResScheduleEntity : EntityBase
     {
         public ResScheduleEntity(IRow row) : base(row) { }

@@ -26,6 +26,7 @@ namespace Agresso.Interface.PCB.Project
         public string WorkOrder { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atscostrates", "client", "unit_id", "price_elemnt", "costcategory", "resource_typ", "period_from")]
     public class CostRatesEntity : EntityBase
     {
         public CostRatesEntity(IRow row) : base(row) { }
@@ -81,6 +82,7 @@ namespace Agresso.Interface.PCB.Project
         public string Milestone { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atsproject", "client", "project")]
     public class ProjectEntity : EntityBase
     {
         public ProjectEntity(IRow row) : base(row) { }
@@ -90,6 +92,7 @@ namespace Agresso.Interface.PCB.Project
         public string Project { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atsworkorder", "client", "work_order")]
     public class WorkOrderEntity : EntityBase
     {
         public WorkOrderEntity(IRow row) : base(row) { }

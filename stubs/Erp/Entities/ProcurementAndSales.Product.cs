@@ -53,6 +53,7 @@ namespace Agresso.Interface.ProcurementAndSales.Product
         public string ChargeCode { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("algarticle", "client", "article")]
     public class ProductEntity : EntityBase
     {
         public ProductEntity(IRow row) : base(row) { }

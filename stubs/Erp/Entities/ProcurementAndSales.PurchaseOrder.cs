@@ -29,6 +29,7 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public double Percentage { get => Get<double>(); set => Set(value); }
     }
 
+    [Table("apoheader", "client", "order_id")]
     public class PurchaseOrderHeaderEntity : EntityBase
     {
         public PurchaseOrderHeaderEntity(IRow row) : base(row) { }

@@ -32,6 +32,7 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         }
     }
 
+    [Table("aporeqheader", "client", "order_id")]
     public class ReqHeaderEntity : EntityBase
     {
         public ReqHeaderEntity(IRow row) : base(row) { }
