@@ -1352,3 +1352,19 @@ CREATE TABLE adsindexvalue (
 ALTER TABLE aagiddetail ADD COLUMN attribute_id VARCHAR(4) NOT NULL DEFAULT '';
 INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order)
 VALUES ('EN', 'A0', 'C1', 'Account cost centre', 'N', '', '', 0, 0, '', 'N', 1);
+CREATE TABLE aagusersec (
+    user_id                 VARCHAR(25) NOT NULL PRIMARY KEY,
+    abw_password            VARCHAR(255) NOT NULL DEFAULT '',
+    domain_info             VARCHAR(255) NOT NULL DEFAULT '',
+    identity_services_info  VARCHAR(255) NOT NULL DEFAULT '',
+    force_password_change   INT NOT NULL DEFAULT 0,
+    password_never_expires  INT NOT NULL DEFAULT 0,
+    variant                 INT NOT NULL DEFAULT 0,
+    user_stamp              VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprrules (
+    client                  VARCHAR(25) NOT NULL,
+    pd                      VARCHAR(25) NOT NULL,
+    pd_cost_distr           INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (client, pd)
+);

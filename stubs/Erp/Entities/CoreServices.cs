@@ -20,7 +20,7 @@ namespace Agresso.Interface.CoreServices
         /// <summary>A parameter is on when its value is 1 (table aagparameter).</summary>
         public bool Get(string name, string client, string setupCode, out string error) { error = null; return Value(name, client) == "1"; }
         public bool Get(string name, string client, out int value) { var v = Value(name, client); return int.TryParse(v, out value); }
-        private static string Value(string name, string client) { if (!ErpTables.Exists("aagparameter")) return null; var t = ErpTables.Read("SELECT param_value FROM aagparameter WHERE client = @client AND name = @name", "client", client, "name", name); return t.Rows.Count == 0 ? null : Convert.ToString(t.Rows[0][0]); }
+        private static string Value(string name, string client) { if (!ErpTables.Exists("aagparameter")) return null; var t = ErpTables.Read("SELECT value FROM aagparameter WHERE client = @client AND name = @name", "client", client, "name", name); return t.Rows.Count == 0 ? null : Convert.ToString(t.Rows[0][0]); }
     }
 
     public interface IClientUseCase

@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.Financials.Asset.Asset
 {
+    [Table("aatassetbook", "client", "asset_id", "depr_book_id")]
     public class AssetBookEntity : EntityBase
     {
         public AssetBookEntity(IRow row) : base(row) { }
@@ -46,6 +47,7 @@ namespace Agresso.Interface.Financials.Asset.Asset
         public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
     }
 
+    [Table("aatrelvalue", "client", "asset_id", "rel_attr_id", "rel_value", "date_from")]
     public class AssetRelvalueEntity : EntityBase
     {
         public AssetRelvalueEntity(IRow row) : base(row) { }

@@ -34,6 +34,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public void UpdateDimValueOnUserLink(DataCarrier dataCarrier, string client, string userId, string dimValue) { foreach (var l in dataCarrier.GetEntities<UserLinkEntity>().Where(x => x.UserId == userId && x.Client == client)) l.DimValue = dimValue; }
     }
 
+    [Table("aagroledetail", "client", "role_id")]
     public class RoleDetailEntity : EntityBase
     {
         public RoleDetailEntity(IRow row) : base(row) { }
@@ -51,6 +52,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public string RoleId { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aaguserdetail", "client", "user_id", "role_id")]
     public class UserDetailEntity : EntityBase
     {
         public UserDetailEntity(IRow row) : base(row) { }
@@ -75,6 +77,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public string WorkFlowFlag { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aagusersec", "user_id")]
     public class UsersecEntity : EntityBase
     {
         public UsersecEntity(IRow row) : base(row) { }
@@ -89,6 +92,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public string UserStamp { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("acruserlink", "client", "user_id")]
     public class UserLinkEntity : EntityBase
     {
         public UserLinkEntity(IRow row) : base(row) { }

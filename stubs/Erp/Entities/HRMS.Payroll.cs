@@ -41,6 +41,7 @@ namespace Agresso.Interface.HRMS.Payroll
         }
     }
 
+    [Table("aprpdlimit", "client", "pd", "sequence_no")]
     public class PDRegisterLimitEntity : EntityBase
     {
         public PDRegisterLimitEntity(IRow row) : base(row) { }
@@ -74,11 +75,13 @@ namespace Agresso.Interface.HRMS.Payroll
         }
     }
 
+    [Table("aprpdrel", "client", "pd", "pd_rel")]
     public class PdrelEntity : PdrelEntityBase
     {
         public PdrelEntity(IRow row) : base(row) { }
     }
 
+    [Table("aprwagerule", "client", "wage_rule", "variant", "period_no")]
     public class WageRuleEntity : EntityBase
     {
         public WageRuleEntity(IRow row) : base(row) { }

@@ -82,6 +82,7 @@ namespace Agresso.Interface.HRMS.Personnel
         public RelativesUseCase() : base(typeof(Agresso.Interface.HRMS.Personnel.RelativesEntity)) { }
     }
 
+    [Table("aprrules", "client", "pd")]
     public class PDRuleEntity : EntityBase
     {
         public PDRuleEntity(IRow row) : base(row) { }

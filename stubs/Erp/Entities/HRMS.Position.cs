@@ -57,6 +57,7 @@ namespace Agresso.Interface.HRMS.Position
         public string PostId { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aagroleattr", "client", "dim_value", "role_id")]
     public class PositionRoleEntity : EntityBase
     {
         public PositionRoleEntity(IRow row) : base(row) { }

@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.HRMS.Training
 {
+    [Table("atacompetence", "client", "dim_value", "rel_attr_id", "rel_value")]
     public class CourseCompetenceEntity : EntityBase
     {
         public CourseCompetenceEntity(IRow row) : base(row) { }
@@ -57,6 +58,7 @@ namespace Agresso.Interface.HRMS.Training
         public int TimeTo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("ataequipment", "client", "dim_value", "sequence_no")]
     public class EquipmentEntity : EntityBase
     {
         public EquipmentEntity(IRow row) : base(row) { }

@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.PCB.Project
 {
+    [Table("atsactivity", "client", "project", "activity")]
     public class ActivityEntity : EntityBase
     {
         public ActivityEntity(IRow row) : base(row) { }
@@ -16,6 +17,7 @@ namespace Agresso.Interface.PCB.Project
         public string Project { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atsconnect", "client", "project", "activity", "work_order", "attribute_id", "dim_value")]
     public class ConnectEntity : EntityBase
     {
         public ConnectEntity(IRow row) : base(row) { }
@@ -68,12 +70,14 @@ namespace Agresso.Interface.PCB.Project
         public ProjectUseCase() : base(typeof(Agresso.Interface.PCB.Project.ProjectEntity)) { }
     }
 
+    [Table("atsinvinfo", "client", "dim_value")]
     public class InvinfoEntity : EntityBase
     {
         public InvinfoEntity(IRow row) : base(row) { }
         public string DimValue { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atsmilestone", "client", "dim_value", "milestone")]
     public class MilestoneEntity : EntityBase
     {
         public MilestoneEntity(IRow row) : base(row) { }

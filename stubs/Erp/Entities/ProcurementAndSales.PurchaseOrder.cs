@@ -44,6 +44,7 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public string VoucherType { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("apodetail", "client", "order_id", "line_no")]
     public class PurchaseOrderDetailEntity : EntityBase
     {
         public PurchaseOrderDetailEntity(IRow row) : base(row) { }

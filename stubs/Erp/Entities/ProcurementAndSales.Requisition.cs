@@ -58,6 +58,7 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public double Percentage { get => Get<double>(); set => Set(value); }
     }
 
+    [Table("aporeqdetail", "client", "order_id", "line_no")]
     public class ReqdetailEntity : EntityBase
     {
         public ReqdetailEntity(IRow row) : base(row) { }
