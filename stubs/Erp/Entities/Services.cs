@@ -132,12 +132,18 @@ namespace Agresso.Interface.Fundamentals.FlexiFields
     {
         public void SetParentEntity(EntityDefinition parent) { }
 
-        public string GetFlexiTableName(string flexiGroup) => "afx" + (flexiGroup ?? "").ToLowerInvariant();
+        /// <summary>The group's value table (aagflexiheader.table_name).</summary>
+        public string GetFlexiTableName(string flexiGroup)
+        {
+            var t = ErpTables.Read("SELECT table_name FROM aagflexiheader WHERE flexi_gr_id = @flexi_gr_id", "flexi_gr_id", flexiGroup);
+            var name = t.Rows.Count == 0 ? null : Convert.ToString(t.Rows[0][0]);
+            return string.IsNullOrEmpty(name) ? "afx" + (flexiGroup ?? "").ToLowerInvariant() : name;
+        }
 
         public IEnumerable<string> GetFlexiGroups(string client, TAttId attributeId)
         {
-            if (!ErpTables.Exists("aagflexigroup")) return new string[0];
-            return ErpTables.Read("SELECT flexi_group FROM aagflexigroup WHERE client = @client AND attribute_id = @attribute_id",
+            // The groups connected to the attribute (acrflexiconnect).
+            return ErpTables.Read("SELECT flexi_gr_id FROM acrflexiconnect WHERE client = @client AND attribute_id = @attribute_id AND status = 'N'",
                     "client", client, "attribute_id", attributeId.AttributeId)
                 .Rows.Cast<DataRow>().Select(r => Convert.ToString(r[0])).ToArray();
         }
