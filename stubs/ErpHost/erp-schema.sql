@@ -1316,6 +1316,8 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'AJ', 'CUSTGROUP', 'Customer group', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'A18', 'CUSTFACTOR', 'Customer factoring company', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'AV', 'PAYCODE', 'Payment and deduction', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'GA', 'SUPPGROUP', 'Supplier group', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C7', 'APPLICANT', 'Applicant', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'GJ', 'SUPPFACTOR', 'Supplier factoring company', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C0', 'RESOURCE', 'Resource', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C20', 'PAYSCALE', 'Pay scale', 'N');
