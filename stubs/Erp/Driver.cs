@@ -27,11 +27,7 @@ namespace Agresso.Driver.Database
 
     public sealed class DatabaseInfo
     {
-        internal DatabaseInfo(string dataSource) { DataSource = dataSource; }
-
         public DatabaseProviderType Provider => DatabaseProviderType.SqlServer;
-
-        public string DataSource { get; }
     }
 
     public interface IDatabaseFactory
@@ -64,10 +60,11 @@ namespace Agresso.Driver.Database
         private SqliteTransaction _transaction;
         private int _transactionDepth;
 
-        public SqliteDatabase(string path)
+        public SqliteDatabase(string path, bool followsSetting)
         {
             Path = path;
-            Info = new DatabaseInfo(path);
+            FollowsSetting = followsSetting;
+            Info = new DatabaseInfo();
             _connection = new SqliteConnection("Data Source=" + path + ";Version=3;FailIfMissing=True;Default Timeout=30");
             _connection.Open();
             using var pragma = _connection.CreateCommand();
@@ -77,23 +74,26 @@ namespace Agresso.Driver.Database
 
         public string Path { get; }
 
+        /// <summary>Opened on the ERP's own database as the setting named it (not on a chosen data source).</summary>
+        public bool FollowsSetting { get; }
+
         public DatabaseInfo Info { get; }
 
         public bool IsDisposed { get; private set; }
 
-        public int Read(ISql sql, DataTable table) => Fill(sql.GetSqlString(), sql.Parameters, table);
+        public int Read(ISql sql, DataTable table) => Fill(((Sql)sql).Text, sql.Parameters, table);
 
         public int Read(string sql, DataTable table) => Fill(sql, null, table);
 
-        public bool ReadValue<T>(ISql sql, ref T value) => ToValue(Scalar(sql.GetSqlString(), sql.Parameters), ref value);
+        public bool ReadValue<T>(ISql sql, ref T value) => ToValue(Scalar(((Sql)sql).Text, sql.Parameters), ref value);
 
         public bool ReadValue<T>(string sql, ref T value) => ToValue(Scalar(sql, null), ref value);
 
-        public ValueHolder ReadValue(ISql sql) => new ValueHolder(Scalar(sql.GetSqlString(), sql.Parameters));
+        public ValueHolder ReadValue(ISql sql) => new ValueHolder(Scalar(((Sql)sql).Text, sql.Parameters));
 
         public ValueHolder ReadValue(string sql) => new ValueHolder(Scalar(sql, null));
 
-        public int Execute(ISql sql) => NonQuery(sql.GetSqlString(), sql.Parameters);
+        public int Execute(ISql sql) => NonQuery(((Sql)sql).Text, sql.Parameters);
 
         public int Execute(string sql) => NonQuery(sql, null);
 
@@ -226,6 +226,13 @@ namespace Agresso.Driver.Database
             if (result == null || result is DBNull)
                 return false;
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
+            // SDK value types (TCounter, ...) are read through their implicit conversion from the stored value.
+            var implicitFrom = type.GetMethod("op_Implicit", new[] { result.GetType() });
+            if (implicitFrom != null && implicitFrom.ReturnType == type)
+            {
+                value = (T)implicitFrom.Invoke(null, new[] { result });
+                return true;
+            }
             value = type == typeof(object) ? (T)result : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
             return true;
         }
@@ -328,13 +335,20 @@ namespace Agresso.Driver.Database
 
         public SqliteDatabaseFactory(string dataSource) { _dataSource = dataSource; }
 
-        public IDatabase CreateDatabase() => new SqliteDatabase(ResolvePath(_dataSource));
+        public IDatabase CreateDatabase() => new SqliteDatabase(ResolvePath(_dataSource), _dataSource == null);
 
-        /// <summary>A data source named in the settings (ERP_DATABASE_name) maps to its file; otherwise the name is the file.</summary>
+        /// <summary>
+        /// No data source is the ERP's own database (ERP_DATABASE), which is also known by its file name
+        /// without extension; another data source named in the settings (ERP_DATABASE_name) maps to its
+        /// file; otherwise the name is the file.
+        /// </summary>
         internal static string ResolvePath(string dataSource)
         {
+            var own = ErpSettings.Get(ErpSettings.Database);
             if (string.IsNullOrEmpty(dataSource))
-                return ErpSettings.Get(ErpSettings.Database) ?? throw new InvalidOperationException("No ERP database: set " + ErpSettings.Database);
+                return own ?? throw new InvalidOperationException("No ERP database: set " + ErpSettings.Database);
+            if (own != null && dataSource == System.IO.Path.GetFileNameWithoutExtension(own))
+                return own;
             return ErpSettings.Get(ErpSettings.Database + "_" + dataSource, dataSource);
         }
     }
