@@ -1369,3 +1369,4 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IA', 'COURSE', 'Course', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IG', 'COURSEEVENT', 'Course event', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
+-- End of the definition tables.
