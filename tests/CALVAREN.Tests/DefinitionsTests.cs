@@ -4,6 +4,7 @@ using System.Linq;
 using System.Xml;
 using CALVAREN.Common;
 using CALVAREN.Common.Context;
+using CALVAREN.Common.Context.Structure;
 using CALVAREN.Definition;
 using CALVAREN.Service;
 using Xunit;
@@ -15,7 +16,7 @@ namespace CALVAREN.Tests
     /// CALVAREN.ACT.Properties.Resources) as the load and generate jobs read them.
     /// </summary>
     [Collection("ErpDatabase")]
-    public class DefinitionsTests
+    public class DefinitionsTests : IDisposable
     {
         public DefinitionsTests(ErpDatabaseFixture database)
         {
@@ -25,7 +26,14 @@ namespace CALVAREN.Tests
             CalvarenContext.DataBaseProvider = DbProvider.MsSqlServer;
             CalvarenContext.AttributeDefinitions = service.GetAttributeDefinitions("EN");
             CalvarenContext.FlexiFields = service.GetFlexiFieldDefinitions("EN");
+            // Every attribute relates to the cost centre, so each master file that takes relations
+            // gets its relation file.
+            foreach (var attribute in CalvarenContext.AttributeDefinitions.Values.Where(a => a.Relations.Count == 0))
+                attribute.Relations.Add(new RelationStructure { Attribute = "COSTC" });
         }
+
+        // The added relations stay out of the context the other tests of the collection read.
+        public void Dispose() => CalvarenContext.AttributeDefinitions = new CALVARENService().GetAttributeDefinitions("EN");
 
         [Fact]
         public void EveryMasterFileOfTheIndexLoadsWithItsKeyFieldAndRelatedFilesAndEveryDispatchCaseIsIndexed()
@@ -48,11 +56,14 @@ namespace CALVAREN.Tests
                     else if (!definition.Fields.Any(f => f.IsRelatedIdOrMainIdField()))
                         failures.Add(name + ": no key field among its key columns");
 
-                    foreach (XmlNode related in node.SelectNodes("RelatedMasterFile"))
+                    var relatedNames = node.SelectNodes("RelatedMasterFile").Cast<XmlNode>().Select(related => related["Value"].InnerText).ToList();
+                    if (!string.IsNullOrEmpty(node["RelationTableName"]?.InnerText))
+                        relatedNames.Add(name + "_Relation");
+                    foreach (var relatedName in relatedNames)
                     {
-                        var relatedFile = definition?.RelatedMasterFiles.SingleOrDefault(r => r.MasterFileName == related["Value"].InnerText);
+                        var relatedFile = definition?.RelatedMasterFiles.SingleOrDefault(r => r.MasterFileName == relatedName);
                         if (relatedFile == null || !relatedFile.Fields.Any(f => f.IsRelatedIdOrMainIdField()))
-                            failures.Add(name + ": related file " + related["Value"].InnerText + " without its RelatedId key");
+                            failures.Add(name + ": related file " + relatedName + " without its RelatedId key");
                     }
                 }
                 catch (Exception exception)
