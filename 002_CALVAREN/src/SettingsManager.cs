@@ -74,7 +74,8 @@ internal sealed class SettingsManager
     /// </summary>
     private SettingStructure GetMergedSettings(SettingStructure targetSetting) 
     {
-        if (_settings != null)
+        // Settings read before the first sync have no batch sizes yet.
+        if (_settings?.BatchSizes != null)
         {
             foreach (var batchSetting in _settings.BatchSizes.Values)
             {

@@ -22,8 +22,9 @@ namespace CALVAREN.Tests
     {
         public ModelLayerTests(ErpDatabaseFixture database)
         {
-            // As the loader does with its load_type and continue_on_error parameters: every
-            // operation is allowed and rows with errors are kept.
+            // As the loader does: the stored settings, then its load_type and continue_on_error
+            // parameters (every operation allowed, rows with errors kept).
+            SettingsManager.SyncSettings();
             SettingsManager.GetSettings().CalvarenOperation = (int)CalvarenOperation.InsertUpdate;
             SettingsManager.GetSettings().ContinueOnError = false;
             Factory.CreateObject<IContextHandler>().RefreshContext();
