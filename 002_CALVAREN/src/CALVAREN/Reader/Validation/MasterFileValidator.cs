@@ -210,11 +210,10 @@ namespace CALVAREN.Reader.Validation
 				if (CollectionHelpers.ArrayHasItems(relatedMasterFiles))
 				{
 					new AccountRuleValidationHandler().ValidateTransactionAccountRules(relatedMasterFiles);
+					AmountValidationHandler.ValidateAmounts(relatedMasterFiles);
 					PeriodValidator.ValidatePeriods(relatedMasterFiles);
-					VoucherGroupValidator.ValidateVoucherGroups(relatedMasterFiles);
 					ExtInvRefValidator.ValidateExtInvRef(relatedMasterFiles);
 					AparValidator.ValidateApar(relatedMasterFiles);
-					AmountValidationHandler.ValidateAmounts(relatedMasterFiles);
 				}
 			}
 		}
@@ -244,8 +243,8 @@ namespace CALVAREN.Reader.Validation
 				documentArchiveInMasterFiles.SelectMany(x => x.RelatedMasterFiles.Where(r => r.MasterFileName == "DocumentArchive"))
 											.ToArray())
 			{
-				FileValidator.ValidateFiles(item);
 				CustomIndexesValidator.ValidateIndexes(item);
+				FileValidator.ValidateFiles(item);
 			}
 		}
 	}
