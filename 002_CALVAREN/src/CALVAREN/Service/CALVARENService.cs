@@ -21,7 +21,7 @@ using System.Linq;
 
 namespace CALVAREN.Service
 {
-    public partial class CALVARENService
+    public class CALVARENService
     {
         private readonly Lazy<AttributeCatalog> _queryService;
         private readonly Lazy<RetrieveService> _retrieveService;
@@ -30,6 +30,148 @@ namespace CALVAREN.Service
         {
             _queryService = new Lazy<AttributeCatalog>(() => new AttributeCatalog());
             _retrieveService = new Lazy<RetrieveService>(() => new RetrieveService());
+        }
+        private void CallAgressoServiceSaveUpdate(CalvarenServiceContext ctx)
+        {
+            var masterfileName = ctx.MasterFiles.First().MasterFileName;
+            switch (masterfileName)
+            {
+                case "Supplier":
+                    new AgressoServices.Supplier.SupplierService(ctx).SaveUpdate();
+                    break;
+                case "Customer":
+                    new AgressoServices.Customer.CustomerService(ctx).SaveUpdate();
+                    break;
+                case "Asset":
+                    new AgressoServices.Asset.AssetService(ctx).SaveUpdate();
+                    break;
+                case "Product":
+                    new AgressoServices.Product.ProductService(ctx).SaveUpdate();
+                    break;
+                case "Account":
+                    new AgressoServices.Account.AccountService(ctx).SaveUpdate();
+                    break;
+                case "Project":
+                    new AgressoServices.Project.ProjectService(ctx).SaveUpdate();
+                    break;
+                case "CourseEvent":
+                    new AgressoServices.CourseEvent.CourseEventService(ctx).SaveUpdate();
+                    break;
+                case "ExchangeRate":
+                    new AgressoServices.ExchangeRate.ExchangeRateService(ctx).SaveUpdate();
+                    break;
+                case "Balance":
+                    new AgressoServices.Balance.BalanceService(ctx).SaveUpdate();
+                    break;
+                case "BalanceValueReference":
+                case "RateValueReference":
+                    new AgressoServices.BalanceRateValue.BalanceRateValueService(ctx).SaveUpdate();
+                    break;
+                case "Rate":
+                    new AgressoServices.Rate.RateService(ctx).SaveUpdate();
+                    break;
+                case "Personnel":
+                    new AgressoServices.Personnel.PersonnelService(ctx).SaveUpdate();
+                    break;
+                case "PersonnelEmployment":
+                    new AgressoServices.PersonnelEmployment.PersonnelEmploymentService(ctx).SaveUpdate();
+                    break;
+                case "PersonnelWorkSchedule":
+                    new AgressoServices.PersonnelWorkSchedule.PersonnelWorkScheduleService(ctx).SaveUpdate();
+                    break;
+                case "Role":
+                    new AgressoServices.Roles.RoleService(ctx).SaveUpdate();
+                    break;
+                case "User":
+                    new AgressoServices.User.UserService(ctx).SaveUpdate();
+                    break;
+                case "Requisition":
+                    new AgressoServices.Requisition.RequisitionService(ctx).SaveUpdate();
+                    break;
+                case "HourlyCost":
+                    new AgressoServices.PaymentDispatch.HourlyCostService(ctx).SaveUpdate();
+                    break;
+                case "CustomerFactor":
+                    new AgressoServices.CustomerFactor.CustomerFactorService(ctx).SaveUpdate();
+                    break;
+                case "SupplierFactor":
+                    new AgressoServices.SupplierFactor.SupplierFactorService(ctx).SaveUpdate();
+                    break;
+                case "PersonnelCostDistribution":
+                    new AgressoServices.PersonnelCostDistribution.PersonnelCostDistributionService(ctx).SaveUpdate();
+                    break;
+                case "CustomerGroup":
+                    new AgressoServices.CustomerGroup.CustomerGroupService(ctx).SaveUpdate();
+                    break;
+                case "SupplierGroup":
+                    new AgressoServices.SupplierGroup.SupplierGroupService(ctx).SaveUpdate();
+                    break;
+                case "PositionCode":
+                    new AgressoServices.PositionCode.PositionCodeService(ctx).SaveUpdate();
+                    break;
+                case "TrainingNeed":
+                    new AgressoServices.TrainingNeed.TrainingNeedService(ctx).SaveUpdate();
+                    break;
+                case "Position":
+                    new AgressoServices.Position.PositionService(ctx).SaveUpdate();
+                    break;
+                case "PurchaseOrder":
+                    new AgressoServices.PurchaseOrder.PurchaseOrderService(ctx).SaveUpdate();
+                    break;
+                case "GoodsReceived":
+                    new AgressoServices.GoodsReceived.GoodsReceivedService(ctx).SaveUpdate();
+                    break;
+                case "SalesOrder":
+                    new AgressoServices.SalesOrder.SalesOrderService(ctx).SaveUpdate();
+                    break;
+                case "PaymentDispatch":
+                    new AgressoServices.PaymentDispatch.PaymentDispatchService(ctx).SaveUpdate();
+                    break;
+                case "WorkOrder":
+                    new AgressoServices.WorkOrder.WorkOrderService(ctx).SaveUpdate();
+                    break;
+                case "PostingAr":
+                case "PostingAp":
+                case "PostingGl":
+                    new AgressoServices.Posting.PostingService(ctx).SaveUpdate();
+                    break;
+                case "PaymentAndDeduction":
+                    new AgressoServices.PaymentAndDeduction.PaymentAndDeductionService(ctx).SaveUpdate();
+                    break;
+                case "Attribute":
+                    new AgressoServices.Attribute.AttributeService(ctx).SaveUpdate();
+                    break;
+                case "PurchaseOrderAmendment":
+                    new AgressoServices.PurchaseOrderAmendment.PurchaseOrderAmendmentService(ctx).SaveUpdate();
+                    break;
+                case "PayScale":
+                    new AgressoServices.PayScale.PayScaleService(ctx).SaveUpdate();
+                    break;
+                case "WorkSchedule":
+                    new AgressoServices.WorkSchedule.WorkScheduleService(ctx).SaveUpdate();
+                    break;
+                case "Course":
+                    new AgressoServices.Course.CourseService(ctx).SaveUpdate();
+                    break;
+                case "TransactionDocumentArchive":
+                    new AgressoServices.TransactionDocumentArchive.TransactionDocumentArchiveService(ctx).SaveUpdate();
+                    break;
+                case "PersonnelRate":
+                    new AgressoServices.PersonnelRate.PersonnelRateService(ctx).SaveUpdate();
+                    break;
+                case "Applicant":
+                    new AgressoServices.Applicant.ApplicantService(ctx).SaveUpdate();
+                    break;
+                case "StockEntry":
+                    new AgressoServices.StockEntry.StockEntryService(ctx).SaveUpdate();
+                    break;
+                case "StockWithdrawal":
+                    new AgressoServices.StockWithdrawal.StockWithdrawalService(ctx).SaveUpdate();
+                    break;
+                default:
+                    ctx.AddError(new Exception("Invalid MasterFile"));
+                    break;
+            }
         }
         internal AttributeCatalog QueryService => _queryService.Value;
         internal RetrieveService RetrieveService => _retrieveService.Value;
@@ -172,6 +314,31 @@ namespace CALVAREN.Service
             {
                 InstalledAgressoVersion = Helper.GetInstalledAgressoVersion(),
                 DataBaseProvider = (int)DatabaseContext.Current.Info.Provider
+            };
+        }
+        public SaveUpdateResult SaveUpdate(List<IMasterFile> masterfiles)
+        {
+            return CallMasterFileService(masterfiles);
+        }
+
+        private SaveUpdateResult CallMasterFileService(List<IMasterFile> masterfiles)
+        {
+            var ctx = new CalvarenServiceContext();
+            foreach (var masterfile in masterfiles)
+                ctx.MasterFiles.Add(masterfile);
+            try
+            {
+                CallAgressoServiceSaveUpdate(ctx);
+            }
+            catch (Exception e)
+            {
+                ctx.AddError(e);
+            }
+            return new SaveUpdateResult
+            {
+                Errors = ctx.GetErrors(),
+                Messages = ctx.GetMessages(),
+                MasterFilesIds = ctx.SavedInformation
             };
         }
 
