@@ -1,4 +1,5 @@
 using CALVAREN.Common;
+using ContextInfo = CALVAREN.Common.DateFormat;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures.UI;

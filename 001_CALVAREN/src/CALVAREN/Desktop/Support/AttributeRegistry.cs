@@ -88,7 +88,7 @@ public static class AttributeRegistry
 
     public static Dictionary<string, AssetAttributeStructure> GetAssetAttributes() => assetAttributes;
 
-    public static Dictionary<string, AssetAttributeStructure> jsm() => assetAttributes;
+    public static List<AssetGroupStructure> jsm() => assetGroups;
 
     public static List<AssetGroupStructure> GetAssetGroups() => assetGroups;
 

@@ -37,3 +37,29 @@ internal sealed class SequenceEqualityComparer<T> : IEqualityComparer<IEnumerabl
         }
     }
 }
+
+/// <summary>
+/// A child select with and without the filters applied (the server's RetrieveQuery holds the
+/// same pair, but takes the unfiltered query first).
+/// </summary>
+internal sealed class FilterableSql
+{
+    private readonly string withFilter;
+    private readonly string noFilter;
+
+    public FilterableSql(string withFilter, string noFilter)
+    {
+        this.withFilter = withFilter;
+        this.noFilter = noFilter;
+    }
+
+    public FilterableSql(Tuple<string, string> queries) : this(queries.Item1, queries.Item2)
+    {
+    }
+
+    public bool HasFilter() => !string.IsNullOrEmpty(this.withFilter) && this.withFilter != this.noFilter;
+
+    public string GetSqlWithFilter() => this.withFilter;
+
+    public string GetSqlNoFilter() => this.noFilter;
+}

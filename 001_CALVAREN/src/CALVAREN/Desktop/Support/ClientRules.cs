@@ -171,9 +171,11 @@ public static class MasterFileRules
 {
     public static readonly DateTime MinDate = DateTime.MinValue;
 
-    public static string jde() => "yyyy-MM-dd";
+    /// <summary>The date format of the workbooks, as the user chose it (the server's GetConfigurationDateFormat).</summary>
+    public static string jde() => AppSettings.GetInstance().DateFormat == CALVAREN.Common.DateFormat.MonthDayYear ? "MM'/'dd'/'yyyy" : "dd'/'MM'/'yyyy";
 
-    public static string jdf() => "yyyy-MM-dd";
+    /// <summary>The date format of the dates the service sends.</summary>
+    public static string jdf() => STATIC.LANGUAGE_CULTURE_DATE_FORMAT;
 
     public static string GetDateTimeFormat() => jde();
 
@@ -268,14 +270,6 @@ public enum DatabaseProvider
     Oracle,
     NL,
     EN
-}
-
-public enum DimFlag
-{
-    Fixed = 'F',
-    Mandatory = 'M',
-    NoCheck = 'N',
-    Optional = 'O'
 }
 
 public enum CalvarenFaultType

@@ -260,7 +260,7 @@ public sealed class AppSettings
 
     public bool Compress { get; set; } = true;
 
-    public ContextInfo DateFormat { get; set; }
+    public CALVAREN.Common.DateFormat DateFormat { get; set; }
 
     [JsonIgnore]
     public SettingStructure ServerSettings { get; private set; }
@@ -307,7 +307,7 @@ public sealed class AppSettings
 
     public bool atdh() => this.Compress;
 
-    public ContextInfo atbl() => this.DateFormat;
+    public CALVAREN.Common.DateFormat atbl() => this.DateFormat;
 
     public bool IsWebpart() => false;
 
@@ -351,14 +351,6 @@ public sealed class AppSettings
     public string GetCustomSqlJoinStatement() => string.Empty;
 
     public bool DisableParentChildValidation() => false;
-}
-
-/// <summary>The date formats a user can choose; the name is what messages show.</summary>
-public enum ContextInfo
-{
-    yyyyMMdd,
-    ddMMyyyy,
-    MMddyyyy
 }
 
 /// <summary>Names of the client's own folders.</summary>

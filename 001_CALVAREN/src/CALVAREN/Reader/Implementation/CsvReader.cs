@@ -12,6 +12,8 @@ using System.Linq;
 
 namespace CALVAREN.Reader.Implementation
 {
+    using ICsvReader = CALVAREN.Common.Interface.ICsvReader;
+
     /// <summary>
     /// Reads control values from the file name instead of a control sheet, so there is no version
     /// check.

@@ -14,6 +14,8 @@ using System.IO;
 
 namespace CALVAREN.Reader.Implementation
 {
+    using IExcelReader = CALVAREN.Common.Interface.IExcelReader;
+
     /// <summary>
     /// Reads control values from the "ControlSheet" worksheet of an .xlsx or .xls file.
     /// </summary>

@@ -10,6 +10,7 @@ using CALVAREN.Common.Exceptions.Types.Transaction;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Internal.Implementation;
+using DimFlag = CALVAREN.Common.Context.Account.DimFlag;
 
 // The checks the client's validators call under these names. Each does what its twin on the
 // server does (named in its summary), over the client's records and context; the errors are the

@@ -1,3 +1,5 @@
+using DimFlag = CALVAREN.Common.Context.Account.DimFlag;
+
 namespace CALVAREN.Common.Context.Structure
 {
     /// <summary>
