@@ -27,11 +27,7 @@ namespace Agresso.Driver.Database
 
     public sealed class DatabaseInfo
     {
-        internal DatabaseInfo(string dataSource) { DataSource = dataSource; }
-
         public DatabaseProviderType Provider => DatabaseProviderType.SqlServer;
-
-        public string DataSource { get; }
     }
 
     public interface IDatabaseFactory
@@ -68,7 +64,7 @@ namespace Agresso.Driver.Database
         {
             Path = path;
             FollowsSetting = followsSetting;
-            Info = new DatabaseInfo(path);
+            Info = new DatabaseInfo();
             _connection = new SqliteConnection("Data Source=" + path + ";Version=3;FailIfMissing=True;Default Timeout=30");
             _connection.Open();
             using var pragma = _connection.CreateCommand();
@@ -230,9 +226,14 @@ namespace Agresso.Driver.Database
             if (result == null || result is DBNull)
                 return false;
             var type = Nullable.GetUnderlyingType(typeof(T)) ?? typeof(T);
-            value = type == typeof(object) ? (T)result
-                : type == typeof(Agresso.Types.TCounter) ? (T)(object)new Agresso.Types.TCounter(result)
-                : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
+            // SDK value types (TCounter, ...) are read through their implicit conversion from the stored value.
+            var implicitFrom = type.GetMethod("op_Implicit", new[] { result.GetType() });
+            if (implicitFrom != null && implicitFrom.ReturnType == type)
+            {
+                value = (T)implicitFrom.Invoke(null, new[] { result });
+                return true;
+            }
+            value = type == typeof(object) ? (T)result : (T)Convert.ChangeType(result, type, CultureInfo.InvariantCulture);
             return true;
         }
     }

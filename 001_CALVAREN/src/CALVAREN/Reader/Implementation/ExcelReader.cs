@@ -1,3 +1,8 @@
+using MessageDialog = global::DialogService;
+using OfficeOpenXml;
+using DocumentContext = OfficeOpenXml.ExcelWorksheet;
+using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
+using CellRange = OfficeOpenXml.ExcelRange;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;
@@ -9,6 +14,8 @@ using System.IO;
 
 namespace CALVAREN.Reader.Implementation
 {
+    using IExcelReader = CALVAREN.Common.Interface.IExcelReader;
+
     /// <summary>
     /// Reads control values from the "ControlSheet" worksheet of an .xlsx or .xls file.
     /// </summary>

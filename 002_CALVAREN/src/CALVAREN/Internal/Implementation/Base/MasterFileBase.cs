@@ -84,6 +84,8 @@ namespace CALVAREN.Internal.Implementation.Base
 
         public string GetFieldValue(string fieldName)
         {
+            // A missing field gives null, as the validators that sort and compare by optional
+            // fields (LineNo, SequenceNo, RelAttr) expect.
             return Fields
                 .FirstOrDefault(x => x.FieldName == fieldName)
                 ?.GetStringValue();
