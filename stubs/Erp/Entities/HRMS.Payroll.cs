@@ -27,6 +27,7 @@ namespace Agresso.Interface.HRMS.Payroll
         public PayScaleUseCase() : base(typeof(Agresso.Interface.HRMS.Payroll.PayScaleHeaderEntity)) { }
     }
 
+    [Table("aprpdregister", "client", "pd")]
     public class PDRegisterEntity : EntityBase
     {
         public PDRegisterEntity(IRow row) : base(row) { }
@@ -40,6 +41,7 @@ namespace Agresso.Interface.HRMS.Payroll
         }
     }
 
+    [Table("aprpdlimit", "client", "pd", "sequence_no")]
     public class PDRegisterLimitEntity : EntityBase
     {
         public PDRegisterLimitEntity(IRow row) : base(row) { }
@@ -47,6 +49,7 @@ namespace Agresso.Interface.HRMS.Payroll
         public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("agldimvalue", "client", "attribute_id", "dim_value")]
     public class PayScaleHeaderEntity : EntityBase
     {
         public PayScaleHeaderEntity(IRow row) : base(row) { }
@@ -72,11 +75,13 @@ namespace Agresso.Interface.HRMS.Payroll
         }
     }
 
+    [Table("aprpdrel", "client", "pd", "pd_rel")]
     public class PdrelEntity : PdrelEntityBase
     {
         public PdrelEntity(IRow row) : base(row) { }
     }
 
+    [Table("aprwagerule", "client", "wage_rule", "variant", "period_no")]
     public class WageRuleEntity : EntityBase
     {
         public WageRuleEntity(IRow row) : base(row) { }

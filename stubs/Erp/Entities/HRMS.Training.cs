@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.HRMS.Training
 {
+    [Table("atacompetence", "client", "dim_value", "rel_attr_id", "rel_value")]
     public class CourseCompetenceEntity : EntityBase
     {
         public CourseCompetenceEntity(IRow row) : base(row) { }
@@ -18,12 +19,14 @@ namespace Agresso.Interface.HRMS.Training
         public string RelValue { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atacourse", "client", "course")]
     public class CourseEntity : EntityBase
     {
         public CourseEntity(IRow row) : base(row) { }
         public string Course { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("atacalendar", "client", "course_id")]
     public class CourseEventEntity : EntityBase
     {
         public CourseEventEntity(IRow row) : base(row) { }
@@ -55,6 +58,7 @@ namespace Agresso.Interface.HRMS.Training
         public int TimeTo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("ataequipment", "client", "dim_value", "sequence_no")]
     public class EquipmentEntity : EntityBase
     {
         public EquipmentEntity(IRow row) : base(row) { }
@@ -91,6 +95,7 @@ namespace Agresso.Interface.HRMS.Training
         public string Type { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("ahstrainingreq", "client", "resource_id", "rel_attr_id", "rel_value")]
     public class TrainingReqEntity : EntityBase
     {
         public TrainingReqEntity(IRow row) : base(row) { }
