@@ -6,6 +6,7 @@ using Agresso.ServerExtension;
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context;
+using CALVAREN.Common.Implementation;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Reader;
 using CALVAREN.Service;
@@ -19,14 +20,15 @@ namespace CALVAREN.Tests
     /// report ordered, and the order's log read once the stand-in report server has completed it.
     /// </summary>
     [Collection("ErpDatabase")]
-    public class BatchInputTests
+    public class BatchInputTests : IDisposable
     {
         private readonly CALVARENService _service = new CALVARENService();
+        private readonly ContextHandler _context = new ContextHandler();
 
-        public BatchInputTests(ErpDatabaseFixture database)
-        {
-            CalvarenContext.AttributeDefinitions = _service.GetAttributeDefinitions("EN");
-        }
+        // The loader refreshes the context before it reads a file and cleans it when it is done.
+        public BatchInputTests(ErpDatabaseFixture database) => _context.RefreshContext();
+
+        public void Dispose() => _context.CleanContext();
 
         /// <summary>The master file's CSV (as name_attribute.csv) and its lines' CSV, read and saved.</summary>
         private SaveUpdateResult Save(string name, string attributeId, string masterFile, string lines) =>
