@@ -1410,3 +1410,16 @@ CREATE TABLE aprrules (
     pd_cost_distr           INT NOT NULL DEFAULT 0,
     PRIMARY KEY (client, pd)
 );
+-- A flexi-field group on personnel, with its value table.
+CREATE TABLE afxresinfo (
+    client                  VARCHAR(25) NOT NULL,
+    attribute_id            VARCHAR(4) NOT NULL,
+    dim_value               VARCHAR(25) NOT NULL,
+    line_no                 INT NOT NULL DEFAULT 0,
+    badge_no                VARCHAR(25) NOT NULL DEFAULT '',
+    PRIMARY KEY (client, attribute_id, dim_value, line_no)
+);
+INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('RESINFO', 'Resource information', 'afxresinfo', 0, 'N');
+INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
+VALUES ('RESINFO', 'badge_no', 1, 'Badge number', 'A', 25, '', '', 0);
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, status) VALUES ('EN', 'C0', 'RESINFO', 0, 0, 'N');

@@ -26,6 +26,7 @@ namespace CALVAREN.Tests
             // reading and saving need the attributes and the attribute helper's temp tables.
             AttributeHelper.Clear();
             CalvarenContext.AttributeDefinitions = _service.GetAttributeDefinitions("EN");
+            CalvarenContext.FlexiFields = _service.GetFlexiFieldDefinitions("EN");
             AttributeHelper.Init();
         }
 
@@ -96,6 +97,23 @@ namespace CALVAREN.Tests
             var row = resource.Rows.Cast<DataRow>().Single();
             Assert.Equal("Ann Smith", row["name"]);
             Assert.Equal("ANN", row["short_name"]);
+        }
+    
+
+        [Fact]
+        public void PersonnelFlexiFieldsAreWrittenToTheGroupsTableAndUpdatedOnTheSameLine()
+        {
+            var first = _service.SaveUpdate(Read(
+                ("Personnel_C0.csv", "ResourceId,Name,ShortName\nR200,Bo Berg,BO"),
+                ("Personnel_RESINFO.csv", "@$$##RelatedId##$$@,badge_no\nR200,B-1")));
+            var second = _service.SaveUpdate(Read(
+                ("Personnel_C0.csv", "ResourceId,Name,ShortName\nR200,Bo Berg,BO"),
+                ("Personnel_RESINFO.csv", "@$$##RelatedId##$$@,badge_no\nR200,B-2")));
+
+            Assert.Empty(first.Errors);
+            Assert.Empty(second.Errors);
+            var badge = Query("SELECT badge_no FROM afxresinfo WHERE client = 'EN' AND attribute_id = 'C0' AND dim_value = 'R200'");
+            Assert.Equal("B-2", badge.Rows.Cast<DataRow>().Single()["badge_no"]);
         }
     }
 }

@@ -169,7 +169,8 @@ namespace Agresso.Interface.Fundamentals.FlexiFields
         {
             var dc = new DataCarrier();
             foreach (var group in GetFlexiGroups(attributeId.Client, attributeId))
-                dc.EnsureTable(GetFlexiTableName(group), null);
+                if (ErpTables.Exists(GetFlexiTableName(group)))
+                    EntityStore.AddDbColumns(dc, GetFlexiTableName(group));
             return dc;
         }
 

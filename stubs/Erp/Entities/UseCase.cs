@@ -232,11 +232,39 @@ namespace Agresso.Foundation
             return RowBase.ConvertTo(value, type);
         }
 
-        private static HashSet<string> DbColumns(IDatabase db, string table)
+        private static DataTable TableInfo(IDatabase db, string table)
         {
             var info = new DataTable();
             db.Read("PRAGMA table_info(" + table + ")", info);
-            return new HashSet<string>(info.Rows.Cast<DataRow>().Select(r => Convert.ToString(r["name"])), StringComparer.OrdinalIgnoreCase);
+            return info;
+        }
+
+        private static HashSet<string> DbColumns(IDatabase db, string table) =>
+            new HashSet<string>(TableInfo(db, table).Rows.Cast<DataRow>().Select(r => Convert.ToString(r["name"])), StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>The table's primary key columns in the database, in key order.</summary>
+        private static string[] DbKeys(IDatabase db, string table) =>
+            TableInfo(db, table).Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["pk"]) > 0)
+                .OrderBy(r => Convert.ToInt32(r["pk"])).Select(r => Convert.ToString(r["name"])).ToArray();
+
+        /// <summary>
+        /// Adds the database table's columns (with their types) to the carrier's table of that name,
+        /// for tables no entity declares (such as flexi-field tables).
+        /// </summary>
+        public static void AddDbColumns(DataCarrier dc, string table)
+        {
+            var target = dc.EnsureTable(table, EntityMeta.OfTable(table));
+            foreach (DataRow column in TableInfo(DatabaseContext.Current, table).Rows)
+            {
+                var name = Convert.ToString(column["name"]);
+                if (target.Columns.Contains(name)) continue;
+                var type = Convert.ToString(column["type"]).ToUpperInvariant();
+                var clr = type.StartsWith("INT") ? typeof(int)
+                    : type.StartsWith("DATE") ? typeof(DateTime)
+                    : type.StartsWith("FLOAT") || type.StartsWith("DECIMAL") || type.StartsWith("REAL") ? typeof(double)
+                    : typeof(string);
+                target.Columns.Add(name, clr).DefaultValue = EntityMeta.DefaultFor(clr);
+            }
         }
 
         /// <summary>
@@ -254,7 +282,7 @@ namespace Agresso.Foundation
                 {
                     var dbColumns = DbColumns(db, table.TableName);
                     if (dbColumns.Count == 0) continue;
-                    var keys = EntityMeta.OfTable(table.TableName)?.Keys ?? new string[0];
+                    var keys = EntityMeta.OfTable(table.TableName)?.Keys ?? DbKeys(db, table.TableName);
                     var columns = table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(dbColumns.Contains).ToList();
                     foreach (DataRow row in table.Rows)
                     {
