@@ -14,7 +14,7 @@ namespace Agresso.Foundation
 {
     internal static class ErpAssemblies
     {
-        private static readonly string[] Names = { "Agresso.Base", "Agresso.Module.Fundamentals" };
+        private static readonly string[] Names = { "Agresso.Base", "Agresso.Module.Fundamentals", "Agresso.Module.Fundamentals.Reporting" };
 
         [System.Runtime.CompilerServices.ModuleInitializer]
         internal static void Register()

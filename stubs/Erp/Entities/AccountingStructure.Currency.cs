@@ -20,14 +20,8 @@ namespace Agresso.Interface.AccountingStructure.Currency
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public int RateExp { get => Get<int>(); set => Set(value); }
         public double RegRate { get => Get<double>(); set => Set(value); }
+        public int CurUnit { get => Get<int>(); set => Set(value); }
+        public double ExchRate { get => Get<double>(); set => Set(value); }
     }
 
-    public interface ICustomExchangeRateService : IUseCase
-    {
-    }
-
-    internal sealed class CustomExchangeRateServiceUseCase : EntityUseCase, ICustomExchangeRateService
-    {
-        public CustomExchangeRateServiceUseCase() : base(typeof(Agresso.Interface.AccountingStructure.Currency.ExchangeRateEntity)) { }
-    }
 }

@@ -25,6 +25,7 @@ namespace Agresso.Meta
         public bool HasMessages() => false;
         public IEnumerable<RowBase> GetRowsWithMessages() => new RowBase[0];
         public int Count => GetRows().Count();
+        public TempColumn GetColumn(string column) => Table.Columns.Contains(column) ? new TempColumn(Table.Columns[column]) : null;
 
         /// <summary>A new detached row of the table as T.</summary>
         public T CreateEntity<T>(bool withDefaults) where T : EntityBase
@@ -32,6 +33,13 @@ namespace Agresso.Meta
             var row = DataCarrier.Of(Table).NewRow(Table.TableName, null);
             return (T)Activator.CreateInstance(typeof(T), (IRow)new RowBase(row));
         }
+    }
+
+    public class TempColumn
+    {
+        private readonly DataColumn _column;
+        internal TempColumn(DataColumn column) { _column = column; }
+        public void Delete() => _column.Table.Columns.Remove(_column);
     }
 
     public interface IEntityCollection<T> : IList<T> { }
@@ -173,11 +181,13 @@ namespace Agresso.Meta
 
         private T Wrap<T>(DataRow r) => (T)Activator.CreateInstance(typeof(T), (IRow)new RowBase(r));
 
-        public EntityCollection<T> GetEntities<T>() where T : EntityBase
+        public EntityCollection<T> GetEntities<T>() where T : EntityBase => GetEntities<T>(false);
+
+        public EntityCollection<T> GetEntities<T>(bool includeDeleted) where T : EntityBase
         {
             var name = EntityMeta.Of(typeof(T)).TableName;
             var result = new EntityCollection<T>();
-            if (Contains(name)) result.AddRange(Live(Set.Tables[name]).Select(Wrap<T>));
+            if (Contains(name)) result.AddRange((includeDeleted ? Set.Tables[name].Rows.Cast<DataRow>() : Live(Set.Tables[name])).Select(Wrap<T>));
             return result;
         }
 
@@ -225,13 +235,14 @@ namespace Agresso.Meta
         public IRow[] Select(string table, string filter) =>
             Contains(table) ? Set.Tables[table].Select(filter).Select(r => (IRow)new RowBase(r)).ToArray() : new IRow[0];
 
-        public IEnumerable<T> SelectEntities<T>(ITempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectEntities<T>(query?.FilterExpression, throwOnEmptySet);
+        public IEntityCollection<T> SelectEntities<T>(ITempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectEntities<T>(query?.FilterExpression, throwOnEmptySet);
 
-        public IEnumerable<T> SelectEntities<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
+        public IEntityCollection<T> SelectEntities<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
         {
             var name = EntityMeta.Of(typeof(T)).TableName;
-            if (!Contains(name)) return new List<T>();
-            return Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>).ToList();
+            var result = new EntityCollection<T>();
+            if (Contains(name)) result.AddRange(Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>));
+            return result;
         }
 
         public T SelectOne<T>(ITempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectOne<T>(query?.FilterExpression, throwOnEmptySet);

@@ -10,12 +10,18 @@ using Agresso.Types;
 namespace Agresso.Interface.Fundamentals.Attributes
 {
     [Table("agladdress", "client", "attribute_id", "dim_value", "address_type", "sequence_no")]
-    public class AddressEntity : EntityBase
+    /// <summary>The columns AddressEntity shares with the ERP's other views of the table.</summary>
+    public abstract class AddressEntityBase : EntityBase
+    {
+        protected AddressEntityBase(IRow row) : base(row) { }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+    }
+
+    public class AddressEntity : AddressEntityBase
     {
         public AddressEntity(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
-        public string DimValue { get => Get<string>(); set => Set(value); }
         public string AddressType { get => Get<string>(); set => Set(value); }
         public int SequenceNo { get => Get<int>(); set => Set(value); }
         public string Address { get => Get<string>(); set => Set(value); }
@@ -31,12 +37,18 @@ namespace Agresso.Interface.Fundamentals.Attributes
     }
 
     [Table("agldimvalue", "client", "attribute_id", "dim_value")]
-    public class AttributeValueMasterFileEntity : EntityBase
+    /// <summary>The columns AttributeValueMasterFileEntity shares with the ERP's other views of the table.</summary>
+    public abstract class AttributeValueEntityBase : EntityBase
+    {
+        protected AttributeValueEntityBase(IRow row) : base(row) { }
+        public string DimValue { get => Get<string>(); set => Set(value); }
+    }
+
+    public class AttributeValueMasterFileEntity : AttributeValueEntityBase
     {
         public AttributeValueMasterFileEntity(IRow row) : base(row) { }
         public int PeriodTo { get => Get<int>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
-        public string DimValue { get => Get<string>(); set => Set(value); }
         public int PeriodFrom { get => Get<int>(); set => Set(value); }
         public string Status { get => Get<string>(); set => Set(value); }
         public double Value1 { get => Get<double>(); set => Set(value); }
@@ -82,25 +94,37 @@ namespace Agresso.Interface.Fundamentals.Attributes
     }
 
     [Table("aagidheader", "client", "attribute_id", "no_series_id")]
-    public class IdHeaderEntity : EntityBase
+    /// <summary>The columns IdHeaderEntity shares with the ERP's other views of the table.</summary>
+    public abstract class IdHeaderEntityBase : EntityBase
+    {
+        protected IdHeaderEntityBase(IRow row) : base(row) { }
+        public string NoSeriesId { get => Get<string>(); set => Set(value); }
+    }
+
+    public class IdHeaderEntity : IdHeaderEntityBase
     {
         public IdHeaderEntity(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
-        public string NoSeriesId { get => Get<string>(); set => Set(value); }
         public const string EntityTable = "aagidheader";
     }
 
     [Table("aglrelvalue", "client", "attribute_id", "att_value", "rel_attr_id", "rel_value", "date_from")]
-    public class RelValueEntity : EntityBase
+    /// <summary>The columns RelValueEntity shares with the ERP's other views of the table.</summary>
+    public abstract class RelValueEntityBase : EntityBase
+    {
+        protected RelValueEntityBase(IRow row) : base(row) { }
+        public string AttValue { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
+    }
+
+    public class RelValueEntity : RelValueEntityBase
     {
         public RelValueEntity(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
         public Guid RelId { get => Get<Guid>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
-        public string AttValue { get => Get<string>(); set => Set(value); }
         public string RelAttrId { get => Get<string>(); set => Set(value); }
-        public string RelValue { get => Get<string>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public decimal Percentage { get => Get<decimal>(); set => Set(value); }

@@ -9,15 +9,6 @@ using Agresso.Types;
 
 namespace Agresso.Interface.Fundamentals.Users
 {
-    public interface ICustomRoles : IUseCase
-    {
-    }
-
-    internal sealed class CustomRolesUseCase : EntityUseCase, ICustomRoles
-    {
-        public CustomRolesUseCase() : base(typeof(Agresso.Interface.Fundamentals.Users.RoleHeaderEntity)) { }
-    }
-
     public interface IUser : IUseCase
     {
         void AddUserDetailRow(DataCarrier dataCarrier, string client, string roleId, bool status, string userId, string notification = null);
@@ -40,6 +31,7 @@ namespace Agresso.Interface.Fundamentals.Users
         public RoleDetailEntity(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
         public string RoleId { get => Get<string>(); set => Set(value); }
+        public string UserId { get => Get<string>(); set => Set(value); }
     }
 
     [Table("aagrole", "role_id")]
@@ -50,6 +42,11 @@ namespace Agresso.Interface.Fundamentals.Users
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public string RoleId { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string Status { get => Get<string>(); set => Set(value); }
+        public string UserId { get => Get<string>(); set => Set(value); }
+        public string Usertype { get => Get<string>(); set => Set(value); }
+        public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
     }
 
     [Table("aaguserdetail", "client", "user_id", "role_id")]

@@ -52,15 +52,6 @@ namespace Agresso.Interface.PCB.Project
         public CostRatesUseCase() : base(typeof(Agresso.Interface.PCB.Project.CostRatesEntity)) { }
     }
 
-    public interface ICustomWorkOrder : IUseCase
-    {
-    }
-
-    internal sealed class CustomWorkOrderUseCase : EntityUseCase, ICustomWorkOrder
-    {
-        public CustomWorkOrderUseCase() : base(typeof(Agresso.Interface.PCB.Project.WorkOrderEntity)) { }
-    }
-
     public interface IProject : IUseCase
     {
     }

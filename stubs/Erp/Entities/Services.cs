@@ -13,7 +13,7 @@ using Agresso.Types;
 namespace Agresso.Meta
 {
     /// <summary>What the services need to know of an entity class: its table.</summary>
-    public class EntityDefinition
+    public class EntityDefinition : Agresso.Foundation.IEntityDefinition
     {
         public Type EntityType { get; }
         public string TableName { get; }
@@ -64,11 +64,48 @@ namespace Agresso.Interface.Fundamentals.Attributes
         bool ManualAllowed(TAttId attributeId);
         void GetListServiceAndSetFirstItemAsDefaultSerie(TAttId attributeId, DataCarrier dataCarrier);
         string GetNewId(TAttId attributeId, IdHeaderEntity header, DataCarrier values);
+        void CreateStructure(DataCarrier dataCarrier);
+        void UpdateIdOnAllRows(TAttId attributeId, DataCarrier dataCarrier, Action<IRow, DataCarrier, string, string> updateKeyValue);
+    }
+
+    /// <summary>The number series each client holds while it numbers new values.</summary>
+    public static class SeriesLockHelper
+    {
+        private static readonly System.Collections.Concurrent.ConcurrentDictionary<string, string> Held = new System.Collections.Concurrent.ConcurrentDictionary<string, string>();
+
+        public static void LockSeries(string noSeriesId, string attributeId, string client) => Held[client] = attributeId + "/" + noSeriesId;
+
+        public static void UnlockSeries(string client) => Held.TryRemove(client, out _);
     }
 
     internal sealed class AutoNumberGenerator : IAutoNumberGenerator
     {
-        public void Init(string field, string table, string menuId) { }
+        private string _field;
+        private string _table;
+
+        public void Init(string field, string table, string menuId)
+        {
+            _field = field;
+            _table = table;
+        }
+
+        public void CreateStructure(DataCarrier dataCarrier) => dataCarrier.CreateTable<IdHeaderEntity>();
+
+        /// <summary>
+        /// Keeps the id each numbered row was entered with (its "newId" column) as "originalId" and
+        /// passes the change of the row's key on through updateKeyValue.
+        /// </summary>
+        public void UpdateIdOnAllRows(TAttId attributeId, DataCarrier dataCarrier, Action<IRow, DataCarrier, string, string> updateKeyValue)
+        {
+            var table = dataCarrier.GetTable(_table);
+            if (table == null || !table.ContainsColumn("newId")) return;
+            table.AddColumn("originalId", typeof(string));
+            foreach (var row in table.GetRows())
+            {
+                row.SetString("originalId", row.GetString("newId"));
+                updateKeyValue(row, dataCarrier, row.GetString("newId"), row.GetString(_field));
+            }
+        }
 
         private static DataTable Series(TAttId att) => ErpTables.Exists("aagidheader")
             ? ErpTables.Read("SELECT * FROM aagidheader WHERE client = @client AND attribute_id = @attribute_id ORDER BY no_series_id",

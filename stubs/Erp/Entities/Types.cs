@@ -56,10 +56,16 @@ namespace Agresso.Types
     public static partial class ValueUtil
     {
         public static bool IsNull(object value) => value == null || value is DBNull;
+        public static bool IsObjectEmpty(object value) => IsNull(value) || (value is string text && text.Trim().Length == 0);
+    }
+
+    public interface IReadOnlyRow
+    {
+        string GetString(string column);
     }
 
     /// <summary>A row of a data carrier table.</summary>
-    public interface IRow
+    public interface IRow : IReadOnlyRow
     {
         object this[string column] { get; set; }
         object this[int column] { get; }
@@ -67,7 +73,6 @@ namespace Agresso.Types
         RowStateType RowState { get; }
         object GetValue(string column);
         void SetValue(string column, object value);
-        string GetString(string column);
         void SetString(string column, string value);
         int GetInt(string column);
         void SetInt(string column, int value);

@@ -280,24 +280,9 @@ namespace Agresso.Foundation
             {
                 foreach (DataTable table in dc.Set.Tables)
                 {
-                    var dbColumns = DbColumns(db, table.TableName);
-                    if (dbColumns.Count == 0) continue;
-                    var keys = EntityMeta.OfTable(table.TableName)?.Keys ?? DbKeys(db, table.TableName);
-                    var columns = table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(dbColumns.Contains).ToList();
+                    var target = Target(db, table);
                     foreach (DataRow row in table.Rows)
-                    {
-                        switch (row.RowState)
-                        {
-                            case DataRowState.Added:
-                            case DataRowState.Modified:
-                                if (keys.Length == 0 || Update(db, table.TableName, columns, keys, row) == 0)
-                                    Insert(db, table.TableName, columns, row);
-                                break;
-                            case DataRowState.Deleted:
-                                if (keys.Length > 0) Delete(db, table.TableName, keys, row);
-                                break;
-                        }
-                    }
+                        Write(db, row, target);
                 }
                 db.CommitTransaction();
             }
@@ -307,6 +292,40 @@ namespace Agresso.Foundation
                 throw;
             }
             dc.Set.AcceptChanges();
+        }
+
+        /// <summary>Writes one row's change (as Save does for every row) and marks it stored.</summary>
+        public static void SaveRow(DataRow row)
+        {
+            var db = DatabaseContext.Current;
+            Write(db, row, Target(db, row.Table));
+            row.AcceptChanges();
+        }
+
+        /// <summary>The table's columns the database holds (none when it holds no such table) and its keys.</summary>
+        private static (List<string> columns, string[] keys) Target(IDatabase db, DataTable table)
+        {
+            var dbColumns = DbColumns(db, table.TableName);
+            var keys = dbColumns.Count == 0 ? new string[0] : EntityMeta.OfTable(table.TableName)?.Keys ?? DbKeys(db, table.TableName);
+            return (table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(dbColumns.Contains).ToList(), keys);
+        }
+
+        private static void Write(IDatabase db, DataRow row, (List<string> columns, string[] keys) target)
+        {
+            if (target.columns.Count == 0) return;
+            var table = row.Table;
+            var (columns, keys) = target;
+            switch (row.RowState)
+            {
+                case DataRowState.Added:
+                case DataRowState.Modified:
+                    if (keys.Length == 0 || Update(db, table.TableName, columns, keys, row) == 0)
+                        Insert(db, table.TableName, columns, row);
+                    break;
+                case DataRowState.Deleted:
+                    if (keys.Length > 0) Delete(db, table.TableName, keys, row);
+                    break;
+            }
         }
 
         private static int Update(IDatabase db, string table, List<string> columns, string[] keys, DataRow row)

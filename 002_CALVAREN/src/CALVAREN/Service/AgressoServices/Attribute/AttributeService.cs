@@ -29,6 +29,7 @@ namespace CALVAREN.Service.AgressoServices.Attribute
         protected internal override bool BeforeStartParsing()
         {
             // The attribute id must be set on the use case before the base class starts parsing.
+            UseCase.Ctx = Ctx;
             UseCase.SetAttributeId(AttributeId);
             UseCase.UseOptimisticConcurrency = true;
             return base.BeforeStartParsing();

@@ -98,7 +98,7 @@ namespace CALVAREN.Service.AgressoServices.Base
         /// Returns null when no property has that name; the bool-typed callers that unbox the
         /// result then throw.
         /// </summary>
-        protected object GetOriginalManagerPropertyValue(string propertyName)
+        protected dynamic GetOriginalManagerPropertyValue(string propertyName)
         {
             var originalProperty = GetOriginalManagerProperty(propertyName);
             return originalProperty?.GetValue(OriginalManager);
@@ -127,7 +127,7 @@ namespace CALVAREN.Service.AgressoServices.Base
             return originalField?.GetValue(OriginalManager);
         }
         
-        protected object CallOriginalMethod(string methodName, System.Type[] parameterTypes, object[] parameters)
+        protected dynamic CallOriginalMethod(string methodName, System.Type[] parameterTypes, object[] parameters)
         {
             // A null type array would make GetMethod throw, so it becomes empty for parameterless
             // methods such as ToString or GetHashCode.

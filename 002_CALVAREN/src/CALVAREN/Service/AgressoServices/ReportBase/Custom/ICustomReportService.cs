@@ -1,4 +1,5 @@
 using Agresso.Foundation;
+using Agresso.Interface.CoreServices;
 using Agresso.Meta;
 using CALVAREN.Service.Base;
 
@@ -8,7 +9,7 @@ namespace CALVAREN.Service.AgressoServices.ReportBase.Custom
     /// The use case the batch-input services order their ERP report through (implemented by
     /// CustomReportService).
     /// </summary>
-    internal interface ICustomReportService : IUseCase
+    internal interface ICustomReportService : IUseCase, IRepOrderSetup
     {
         CalvarenServiceContext Ctx { get; set; }
 
@@ -16,6 +17,6 @@ namespace CALVAREN.Service.AgressoServices.ReportBase.Custom
 
         DataCarrier GetRepParamData(ClientContext client, DataCarrier dataCarrier);
 
-        void SetServerQueue(ClientContext client, string serverQueue);
+        bool SetServerQueue(ClientContext client, string serverQueue);
     }
 }

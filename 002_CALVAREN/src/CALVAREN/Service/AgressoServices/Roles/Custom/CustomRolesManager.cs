@@ -7,6 +7,7 @@ using Agresso.Interface.Fundamentals.Users;
 using Agresso.Meta;
 using Agresso.Server.Foundation;
 using Agresso.Types;
+using AppContext = Agresso.Foundation.AppContext;
 
 namespace CALVAREN.Service.AgressoServices.Roles.Custom
 {
