@@ -22,7 +22,11 @@ CREATE TABLE aagrole (
     role_id         VARCHAR(25) NOT NULL PRIMARY KEY,
     description     VARCHAR(255) NOT NULL DEFAULT '',
     bflag           INT NOT NULL DEFAULT 0,
-    status          CHAR(1) NOT NULL DEFAULT 'N'
+    status          CHAR(1) NOT NULL DEFAULT 'N',
+    usertype        VARCHAR(2) NOT NULL DEFAULT '',
+    date_to         DATETIME,
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    last_update     DATETIME
 );
 CREATE TABLE asysmenu (
     menu_id         VARCHAR(25) NOT NULL PRIMARY KEY,
@@ -105,6 +109,8 @@ CREATE TABLE agldimvalue (
     period_to       INT NOT NULL DEFAULT 209999,
     rel_value       VARCHAR(25) NOT NULL DEFAULT '',
     last_update     DATETIME,
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    wf_state        VARCHAR(2) NOT NULL DEFAULT '',
     PRIMARY KEY (client, attribute_id, dim_value)
 );
 CREATE TABLE agldescription (
@@ -141,7 +147,6 @@ CREATE TABLE aglrelvalue (
     rel_attr_id     VARCHAR(4) NOT NULL,
     rel_value       VARCHAR(25) NOT NULL,
     percentage      DECIMAL(28,8) NOT NULL DEFAULT 100,
-    value_1         DECIMAL(28,8) NOT NULL DEFAULT 0,
     date_from       DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     date_to         DATETIME NOT NULL DEFAULT '2099-12-31 00:00:00',
     PRIMARY KEY (client, attribute_id, att_value, rel_attr_id, rel_value, date_from)
@@ -601,7 +606,16 @@ CREATE TABLE acrexchrates (
     currency                VARCHAR(25) NOT NULL DEFAULT '',
     date_from               DATETIME,
     reg_rate                DECIMAL(28,8) NOT NULL DEFAULT 0,
-    rate_exp                INT NOT NULL DEFAULT 0
+    rate_exp                INT NOT NULL DEFAULT 0,
+    cur_unit                INT NOT NULL DEFAULT 0,
+    exch_rate               DECIMAL(28,8) NOT NULL DEFAULT 0
+);
+CREATE TABLE acrcurrcodes (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    currency                VARCHAR(25) NOT NULL DEFAULT '',
+    description             VARCHAR(255) NOT NULL DEFAULT '',
+    cur_unit                INT NOT NULL DEFAULT 1,
+    PRIMARY KEY (client, currency)
 );
 CREATE TABLE ahsbalance (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
@@ -774,7 +788,8 @@ CREATE TABLE aprposcode (
 );
 CREATE TABLE aagroledetail (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
-    role_id                 VARCHAR(25) NOT NULL DEFAULT ''
+    role_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    user_id                 VARCHAR(25) NOT NULL DEFAULT ''
 );
 CREATE TABLE aaguserdetail (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
