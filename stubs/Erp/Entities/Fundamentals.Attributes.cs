@@ -52,6 +52,8 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public int PeriodFrom { get => Get<int>(); set => Set(value); }
         public string Status { get => Get<string>(); set => Set(value); }
         public double Value1 { get => Get<double>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
     }
 
     public interface IAddress : IUseCase

@@ -26,6 +26,15 @@ namespace Agresso.Interface.PCB.Project
         public string DimValue { get => Get<string>(); set => Set(value); }
         public string Project { get => Get<string>(); set => Set(value); }
         public string WorkOrder { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string Department { get => Get<string>(); set => Set(value); }
+        [Column("dim1")] public string Dimension1 { get => Get<string>(); set => Set(value); }
+        [Column("dim2")] public string Dimension2 { get => Get<string>(); set => Set(value); }
+        [Column("dim3")] public string Dimension3 { get => Get<string>(); set => Set(value); }
+        [Column("dim4")] public string Dimension4 { get => Get<string>(); set => Set(value); }
+        public string CustomerId { get => Get<string>(); set => Set(value); }
+        public string InvAttrId { get => Get<string>(); set => Set(value); }
+        public string InvoiceCode { get => Get<string>(); set => Set(value); }
     }
 
     [Table("atscostrates", "client", "unit_id", "price_elemnt", "costcategory", "resource_typ", "period_from")]
@@ -94,5 +103,14 @@ namespace Agresso.Interface.PCB.Project
         public bool InvFlag { get => Get<bool>(); set => Set(value); }
         public string Project { get => Get<string>(); set => Set(value); }
         public string WorkOrder { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string Department { get => Get<string>(); set => Set(value); }
+        [Column("dim1")] public string Dimension1 { get => Get<string>(); set => Set(value); }
+        [Column("dim2")] public string Dimension2 { get => Get<string>(); set => Set(value); }
+        [Column("dim3")] public string Dimension3 { get => Get<string>(); set => Set(value); }
+        [Column("dim4")] public string Dimension4 { get => Get<string>(); set => Set(value); }
+        public string CustomerId { get => Get<string>(); set => Set(value); }
+        public string InvAttrId { get => Get<string>(); set => Set(value); }
+        public string InvoiceCode { get => Get<string>(); set => Set(value); }
     }
 }
