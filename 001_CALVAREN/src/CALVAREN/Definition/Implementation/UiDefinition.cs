@@ -10,6 +10,8 @@ using CALVAREN.Common.Interface.Structures.UI;
 
 namespace CALVAREN.Definition.Implementation
 {
+    using IUiDefinition = CALVAREN.Common.Interface.IUiDefinition;
+
     /// <summary>
     /// Builds UI screen definitions from UiVersions.Xml, keeping only entries whose GroupVersion
     /// list holds the running version.
