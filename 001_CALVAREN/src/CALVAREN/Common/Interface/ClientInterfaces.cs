@@ -87,7 +87,7 @@ namespace CALVAREN.Common.Interface
         Task Write(IUiMasterFile uiMasterFile, IMasterFile masterFile, string path);
     }
 
-    [CALVARENComponent("CALVAREN.DataRetriever.Implementation.DataRetriever", "CALVAREN.DataRetriever")]
+    [CALVARENComponent("CALVAREN.Definition.Implementation.MasterFileRetriever", "CALVAREN.Definition")]
     public interface IDataRetriever
     {
         IEnumerable<IMasterFile> RetrieveData(IUiMasterFile uiMasterFile, Filter[] filters, string attribute);

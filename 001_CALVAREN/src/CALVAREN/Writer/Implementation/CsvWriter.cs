@@ -12,6 +12,8 @@ using System.Threading.Tasks;
 
 namespace CALVAREN.Writer.Implementation
 {
+    using ICsvWriter = CALVAREN.Common.Interface.ICsvWriter;
+
     internal sealed class CsvWriter : ICsvWriter
     {
         private IMasterFile _masterFile;

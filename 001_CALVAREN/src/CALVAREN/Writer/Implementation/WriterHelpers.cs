@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using System.Drawing;
+using System.IO;
 using System.Linq;
+using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Interface.Structures.UI;
 using OfficeOpenXml;
 using OfficeOpenXml.Style;
@@ -46,20 +48,6 @@ namespace CALVAREN.Common.Interface.Structures.Helpers
             cell.Style.Locked = true;
             cell.Style.Fill.PatternType = ExcelFillStyle.Solid;
             cell.Style.Fill.BackgroundColor.SetColor(Color.Red);
-        }
-    }
-
-    internal static class FieldListHelper
-    {
-        /// <summary>The fields that appear in a template: hidden fields are left out.</summary>
-        internal static List<T> CheckRemoveHidden<T>(List<T> fields) where T : IUiField
-        {
-            return fields.Where(f => !f.Hidden).ToList();
-        }
-
-        internal static List<T> ToFieldList<T>(IEnumerable<T> fields) where T : IUiField
-        {
-            return CheckRemoveHidden(fields.ToList());
         }
     }
 
@@ -191,6 +179,61 @@ namespace CALVAREN.Common.Interface.Structures.Helpers
 
                 row++;
             }
+        }
+    }
+}
+
+namespace CALVAREN.Writer.Implementation
+{
+    internal static class FieldListHelper
+    {
+        /// <summary>The fields that appear in a template: hidden fields are left out.</summary>
+        internal static List<T> CheckRemoveHidden<T>(List<T> fields) where T : IUiField
+        {
+            return fields.Where(f => !f.Hidden).ToList();
+        }
+
+        internal static List<T> ToFieldList<T>(IEnumerable<T> fields) where T : IUiField
+        {
+            return CheckRemoveHidden(fields.ToList());
+        }
+    }
+}
+
+namespace CALVAREN.Writer.Implementation.Helpers
+{
+    /// <summary>
+    /// Writes, beside the header files of a CSV template, the CSV set the CSV reader loads: the
+    /// main file MASTER_ATTRIBUTEID_1.csv and one MASTER_NAME.csv per related master file and flexi
+    /// group, each with the field names in its first line.
+    /// </summary>
+    internal sealed class CsvDirectoryWriter
+    {
+        private readonly string folder;
+
+        internal CsvDirectoryWriter(string folder)
+        {
+            this.folder = folder;
+        }
+
+        internal void WriteStructureFileForCsv(IUiMasterFile uiMasterFile, IMasterFile masterFile)
+        {
+            var attributeId = string.IsNullOrEmpty(masterFile.Attribute) ? string.Empty : CALVAREN.Common.Helpers.AttributeHelper.GetAttributeId(masterFile.Attribute);
+            this.Write(masterFile.MasterFileName + "_" + attributeId + "_1", uiMasterFile.Fields);
+            foreach (var related in uiMasterFile.RelatedMasterFiles.Where(x => x.IsSelected || x.Mandatory))
+            {
+                this.Write(related.MasterFileName.Contains(masterFile.MasterFileName) ? related.MasterFileName : masterFile.MasterFileName + "_" + related.MasterFileName, related.Fields);
+            }
+
+            foreach (var group in uiMasterFile.FlexiGroups.Where(x => x.IsSelected || x.Mandatory))
+            {
+                this.Write(masterFile.MasterFileName + "_" + group.FlexiGroupName, group.Fields);
+            }
+        }
+
+        private void Write(string name, IEnumerable<IUiField> fields)
+        {
+            File.WriteAllText(System.IO.Path.Combine(this.folder, name + ".csv"), string.Join(";", FieldListHelper.ToFieldList(fields).Select(f => f.FieldName)));
         }
     }
 }
