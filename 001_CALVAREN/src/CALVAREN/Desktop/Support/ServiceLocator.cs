@@ -23,8 +23,9 @@ public sealed class CALVARENComponentAttribute : Attribute
 
 /// <summary>
 /// Creates the implementation a component interface names in its
-/// <see cref="CALVARENComponentAttribute"/>. Facades (connection, context handler, definition,
-/// updater, writers, readers) are shared; <see cref="Create{T}"/> always makes a new object.
+/// <see cref="CALVARENComponentAttribute"/>. Create and Resolve make a new object each time (a
+/// field, a restriction, a screen's writer); GetFacade and GetInstance share one object per
+/// interface (the connection, context handler, definition, updater and readers of the loader).
 /// </summary>
 public static class ServiceLocator
 {
@@ -35,14 +36,14 @@ public static class ServiceLocator
         return (T)Activator.CreateInstance(FindType(typeof(T)), true);
     }
 
-    public static T Resolve<T>() where T : class
+    public static T Resolve<T>() where T : class => Create<T>();
+
+    public static T GetFacade<T>() where T : class
     {
         return (T)Facades.GetOrAdd(typeof(T), t => Activator.CreateInstance(FindType(t), true));
     }
 
-    public static T GetFacade<T>() where T : class => Resolve<T>();
-
-    public static T GetInstance<T>() where T : class => Resolve<T>();
+    public static T GetInstance<T>() where T : class => GetFacade<T>();
 
     private static Type FindType(Type contract)
     {

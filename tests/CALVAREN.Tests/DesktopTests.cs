@@ -1,0 +1,156 @@
+extern alias desktop;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using desktop::CALVAREN.Common.Context.Structure;
+using desktop::CALVAREN.Common.Interface;
+using desktop::CALVAREN.Common.Interface.Structures;
+using desktop::CALVAREN.Desktop;
+using OfficeOpenXml;
+using Xunit;
+using Registry = desktop::AttributeRegistry;
+using Locator = desktop::ServiceLocator;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>The desktop client's jobs that run without a server.</summary>
+    [Collection("desktop")]
+    public class DesktopTests
+    {
+        private const string MasterFileName = "Supplier";
+        private const string Attribute = "SUPPLIER";
+        private const string AttributeId = "A5";
+
+        /// <summary>Runs the command line and returns its result and what it printed to the error stream.</summary>
+        private static (bool failed, string errors) RunCommandLine(params string[] args)
+        {
+            var errors = new StringWriter();
+            var previous = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                return (new CommandLineRunner().Run(args).Result, errors.ToString());
+            }
+            finally
+            {
+                Console.SetError(previous);
+            }
+        }
+
+        /// <summary>The client's definition folder with one master file (the client's own field format) and its screen.</summary>
+        private static void WriteDefinitions()
+        {
+            var folder = Directory.CreateDirectory(desktop::DefinitionXmlProvider.DefinitionFolder).FullName;
+            File.WriteAllText(Path.Combine(folder, "MasterFiles.Xml"),
+                "<MasterFiles><MasterFile><Value>Supplier</Value><DisplayName>Supplier</DisplayName><AttributeId>A5</AttributeId>" +
+                "<TableName>asuheader</TableName><DataSetTableName>Supplier</DataSetTableName><KeyColumn>apar_id</KeyColumn>" +
+                "<ContainFlexiGroups>false</ContainFlexiGroups><ContainAddress>false</ContainAddress><ContainDocArchive>false</ContainDocArchive>" +
+                "</MasterFile></MasterFiles>");
+            File.WriteAllText(Path.Combine(folder, "UiVersions.Xml"),
+                "<UiVersions><MasterFile Name=\"Supplier\"><Name>Supplier</Name><Desc>Supplier</Desc><AttributeType>A5</AttributeType>" +
+                "<GroupVersion>1.0</GroupVersion></MasterFile></UiVersions>");
+            File.WriteAllText(Path.Combine(folder, "Supplier.xml"),
+                "<fields>" +
+                "<field><name>SupplierId</name><text><english>Supplier id</english></text><dbname>apar_id</dbname><datatype>String</datatype>" +
+                "<keyfield>true</keyfield><mandatory>Always</mandatory><maxlen>25</maxlen><autonumber>false</autonumber></field>" +
+                "<field><name>Name</name><text><english>Supplier name</english></text><dbname>apar_name</dbname><datatype>String</datatype>" +
+                "<mandatory>InsertionOnly</mandatory><maxlen>255</maxlen><acceptdefault>true</acceptdefault><default>NEW</default></field>" +
+                "</fields>");
+            Registry.SetAttributeStructureRange(new Dictionary<string, AttributeStructure>
+            {
+                [Attribute] = new AttributeStructure { Attribute = Attribute, AttributeId = AttributeId, Status = "N" }
+            });
+            Registry.SetAgressoVersion(new Version(1, 0));
+        }
+
+        /// <summary>Writes the template of the definition as the generate screen does (no data, help tab, no protection).</summary>
+        private static (IMasterFile definition, string path) WriteTemplate()
+        {
+            WriteDefinitions();
+            var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
+            var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            using (var writer = Locator.Resolve<IExcelWriter>())
+            {
+                writer.Write(screen, definition, new IMasterFile[0], path, false, true, false, string.Empty).Wait();
+            }
+
+            return (definition, path);
+        }
+
+        [Fact]
+        public void CommandLineReportsAMissingWorkbook()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+
+            var (failed, errors) = RunCommandLine(missing, "/validate");
+
+            Assert.True(failed);
+            Assert.Contains(missing + ": " + desktop::CalvarenFaultType.MasterFileDoesNotExits, errors);
+        }
+
+        [Fact]
+        public void CommandLineRefusesAFileWithoutExtension()
+        {
+            var (failed, errors) = RunCommandLine(Path.Combine(Path.GetTempPath(), "no-extension"));
+
+            Assert.True(failed);
+            Assert.Contains("#-994948407", errors);
+        }
+
+        [Fact]
+        public void TemplateWorkbookHoldsTheDefinitionsFieldsAndControlSheet()
+        {
+            var (_, path) = WriteTemplate();
+
+            using (var package = new ExcelPackage(new FileInfo(path)))
+            {
+                var sheet = package.Workbook.Worksheets[MasterFileName];
+                Assert.Equal("SupplierId", sheet.Cells[3, 2].Text);
+                Assert.Equal("Supplier id", sheet.Cells[4, 2].Text);
+                Assert.Equal("Name", sheet.Cells[3, 3].Text);
+                // A field that takes no default is marked; one that does carries its default.
+                Assert.Equal("*#NODEFAULT#*", sheet.Cells[1, 2].Text);
+                Assert.Equal("NEW", sheet.Cells[1, 3].Text);
+                var control = package.Workbook.Worksheets["ControlSheet"];
+                Assert.Equal(eWorkSheetHidden.Hidden, control.Hidden);
+                Assert.Equal(MasterFileName, control.Cells[2, 2].Text);
+                Assert.Equal(AttributeId, control.Cells[4, 2].Text);
+            }
+        }
+
+        [Fact]
+        public void CsvTemplateIsAZipOfHeaderFilesAndTheCsvSetTheReaderLoads()
+        {
+            WriteDefinitions();
+            var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
+            var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+
+            Locator.Resolve<ICsvWriter>().Write(screen, definition, path).Wait();
+
+            using (var zip = ZipFile.OpenRead(path))
+            {
+                Assert.Equal(new[] { "Supplier.A5.txt", "Supplier_A5_1.csv" }, zip.Entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
+                using (var reader = new StreamReader(zip.GetEntry("Supplier_A5_1.csv").Open()))
+                {
+                    Assert.Equal("SupplierId;Name", reader.ReadToEnd());
+                }
+            }
+        }
+
+        [Fact]
+        public void CommandLineLoadStopsAtTheRestrictedLicence()
+        {
+            var (_, path) = WriteTemplate();
+
+            var (failed, errors) = RunCommandLine(path, "/validate");
+
+            Assert.True(failed);
+            Assert.Contains(desktop::CalvarenFaultType.NotLicensed.ToString(), errors);
+        }
+    }
+}
