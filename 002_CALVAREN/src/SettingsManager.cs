@@ -23,7 +23,7 @@ internal sealed class SettingsManager
         {
             // The first load starts from an empty structure, so it holds only whatever the cache
             // already has.
-            _settings = GetInstance().GetMergedSettings(new SettingStructure());  
+            _settings = GetInstance().GetMergedSettings(new SettingStructure { BatchSizes = new System.Collections.Generic.Dictionary<string, BatchSizeSettingStructure>() });  
         }
         return _settings;
     }
@@ -74,7 +74,8 @@ internal sealed class SettingsManager
     /// </summary>
     private SettingStructure GetMergedSettings(SettingStructure targetSetting) 
     {
-        if (_settings != null)
+        // Settings read before the first sync have no batch sizes yet.
+        if (_settings?.BatchSizes != null)
         {
             foreach (var batchSetting in _settings.BatchSizes.Values)
             {

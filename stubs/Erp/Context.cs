@@ -50,7 +50,6 @@ namespace Agresso.Foundation
     {
         int Count { get; }
         ApplicationMessage GetNextMessage();
-        void Add(string message);
     }
 
     public interface ITitles
@@ -135,7 +134,8 @@ namespace Agresso.Foundation
 
         public ApplicationMessage GetNextMessage() => _messages.Dequeue();
 
-        public void Add(string message) => _messages.Enqueue(new ApplicationMessage(message));
+        /// <summary>Raised by the stand-in's own services.</summary>
+        internal void Add(string message) => _messages.Enqueue(new ApplicationMessage(message));
 
         public IEnumerator<ApplicationMessage> GetEnumerator()
         {
@@ -167,8 +167,8 @@ namespace Agresso.Foundation
         public abstract IApplicationSession Session { get; }
     }
 
-    /// <summary>The stand-in ERP's own context: one per thread, its database from ERP_DATABASE.</summary>
-    internal sealed class ErpApplicationContext : DefaultApplicationContext, IDatabaseFactory, IApplicationContextFactory
+    /// <summary>The stand-in ERP's own context: session, request, settings and messages of one thread.</summary>
+    internal sealed class ErpApplicationContext : DefaultApplicationContext, IDatabaseFactory
     {
         private readonly Session _session = new Session();
         private readonly ApplicationSettings _config = new ApplicationSettings();
@@ -180,40 +180,37 @@ namespace Agresso.Foundation
         public override IMessage Message => _message;
         public override IApplicationSession Session => _session;
 
-        public IApplicationContext CreateApplicationContext() => new ErpApplicationContext();
-
         public IDatabase CreateDatabase() => new SqliteDatabaseFactory(null).CreateDatabase();
+    }
+
+    /// <summary>The ERP's own factory: each thread (request) has its context.</summary>
+    internal sealed class ErpApplicationContextFactory : IApplicationContextFactory
+    {
+        [ThreadStatic] private static ErpApplicationContext _context;
+
+        public IApplicationContext CreateApplicationContext() => _context ??= new ErpApplicationContext();
     }
 
     public static class AppContext
     {
-        private static IApplicationContextFactory _factory = new ErpApplicationContext();
+        private static IApplicationContextFactory _factory = new ErpApplicationContextFactory();
         [ThreadStatic] private static IApplicationContext _current;
-        [ThreadStatic] private static IApplicationContextFactory _currentFrom;
 
-        /// <summary>Setting a factory makes the next read of Current ask it for the context.</summary>
+        /// <summary>Setting a factory makes the following reads of Current ask it for the context.</summary>
         public static IApplicationContextFactory ApplicationContextFactory
         {
             get => _factory;
-            set => _factory = value;
+            set
+            {
+                _factory = value;
+                _current = null;
+            }
         }
 
         public static IApplicationContext Current
         {
-            get
-            {
-                if (_current == null || _currentFrom != _factory)
-                {
-                    _current = _factory.CreateApplicationContext();
-                    _currentFrom = _factory;
-                }
-                return _current;
-            }
-            set
-            {
-                _current = value;
-                _currentFrom = _factory;
-            }
+            get => _current ?? _factory.CreateApplicationContext();
+            set => _current = value;
         }
 
         public static IApplicationSession Session => Current.Session;
@@ -248,8 +245,12 @@ namespace Agresso.Foundation
                 var scoped = ManagedConnectionBehaviourScope.Active;
                 if (scoped != null)
                     return scoped;
-                if (_current is SqliteDatabase open && (open.IsDisposed || (_factory == null && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                // A connection closed, or opened on the database the setting named before it changed, is replaced.
+                if (_current is SqliteDatabase open && (open.IsDisposed || (open.FollowsSetting && open.Path != SqliteDatabaseFactory.ResolvePath(null))))
+                {
+                    open.Dispose();
                     _current = null;
+                }
                 return _current ??= Factory.CreateDatabase();
             }
             set => _current = value;

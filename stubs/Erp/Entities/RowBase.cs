@@ -34,6 +34,9 @@ namespace Agresso.Meta
             set => SetValue(column, value);
         }
 
+        /// <summary>The value of the column at that position.</summary>
+        public object this[int column] => GetValue(Row.Table.Columns[column].ColumnName);
+
         public IEnumerable<string> Columns =>
             Row.Table.Columns.Cast<DataColumn>().Select(c => c.ColumnName).Where(c => !c.StartsWith("__")).ToArray();
 
@@ -57,6 +60,10 @@ namespace Agresso.Meta
         public bool IsPersisted { get; set; }
 
         public DataCarrier GetDataCarrier() => DataCarrier.Of(Row.Table);
+
+        public bool Contains(string column) => Row.Table.Columns.Contains(column);
+
+        public bool HasErrors => Row.HasErrors;
 
         public object GetValue(string column)
         {
@@ -195,6 +202,11 @@ namespace Agresso.Meta
             return (EntityBase)Activator.CreateInstance(entityType, (IRow)row);
         }
 
-        public object Parent => GetDataCarrier()?.ParentRow(this);
+        /// <summary>The row this entity was created under, as T.</summary>
+        public T Parent<T>() where T : EntityBase
+        {
+            var parent = GetDataCarrier()?.ParentRow(this);
+            return parent == null ? null : (T)Activator.CreateInstance(typeof(T), (IRow)parent);
+        }
     }
 }

@@ -1,21 +1,22 @@
+using CALVAREN.Definition.Interfaces;
+using CALVAREN.Utility;
 using System;
 using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
 using CALVAREN.Definition;
-using CALVAREN.Definition.Interfaces;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.AgressoServices.Attribute.Custom;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
 using CALVAREN.Service.AgressoServices.Shared;
-using CALVAREN.Utility;
 using System.Linq;
 
 namespace CALVAREN.Service.AgressoServices.Attribute
 {
     internal sealed class AttributeService : BaseMasterFileService<ICustomAttribute, AttributeValueMasterFileEntity>
     {
+        internal AttributeService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         /// <summary>
         /// Each access creates a new service instance.
         /// </summary>

@@ -2,7 +2,6 @@ using Agresso.Foundation;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Interface.HRMS.Training;
 using Agresso.Meta;
-using CALVAREN.Definition.Helpers;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Base.Interface;
@@ -14,6 +13,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 	/// <seealso cref="CALVAREN.Service.AgressoServices.Base.BaseMasterFileService{Agresso.Interface.HRMS.Training.ICourseEvent, Agresso.Interface.HRMS.Training.CourseEventEntity}" />
 	internal sealed class CourseEventService : BaseMasterFileService<ICourseEvent, CourseEventEntity>
 	{
+		internal CourseEventService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
 		/// <summary>
 		/// Each access builds a new service instance, so no state carries over between calls.
 		/// </summary>

@@ -1,3 +1,4 @@
+using Meta = Agresso.Meta;
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.Common;
 using Agresso.Interface.HRMS.Personnel;
@@ -13,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Position
     /// </summary>
     internal sealed class PositionRelationService : BaseMultipleRelationService<IPosition, EmploymentRelValueEntity>
     {
+        internal PositionRelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         /// <summary>
         /// Gets the name of the related master file.
         /// </summary>

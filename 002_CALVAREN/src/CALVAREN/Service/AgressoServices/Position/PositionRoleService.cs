@@ -1,3 +1,4 @@
+using Meta = Agresso.Meta;
 using Agresso.Foundation;
 using Agresso.Interface.HRMS.Common;
 using Agresso.Interface.HRMS.Position;
@@ -13,6 +14,8 @@ namespace CALVAREN.Service.AgressoServices.Position
     /// </summary>
     internal sealed class PositionRoleService : BaseMultipleRelationService<IPositionRole, PositionRoleEntity>
     {
+        internal PositionRoleService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         /// <summary>
         /// Gets the name of the related master file.
         /// </summary>

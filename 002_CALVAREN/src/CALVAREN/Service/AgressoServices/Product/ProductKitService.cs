@@ -1,7 +1,6 @@
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using CALVAREN.Definition.Structures;
-using CALVAREN.Service.Base.Extensions;
 using CALVAREN.Service.AgressoServices.Base;
 
 namespace CALVAREN.Service.AgressoServices.Product
@@ -11,6 +10,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductKitService : BaseMultipleRelationService<IProductMasterfile, KitComponentEntity>
     {
+        internal ProductKitService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         #region Overrides of BaseMultipleRelationService<IProductMasterfile,KitComponentEntity>
 
         protected override string RelatedMasterFileName { get { return "Kit"; } }

@@ -1,4 +1,3 @@
-using Agresso.Interface.ProcurementAndSales.Logistics;
 using Agresso.Interface.ProcurementAndSales.Product;
 using Agresso.Meta;
 using Agresso.Types;
@@ -16,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.Product
     /// </summary>
     internal sealed class ProductSalesService : BaseMultipleRelationService<IProductMasterfile, SalesPriceEntity>
     {
+        internal ProductSalesService(CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName
         {
             get { return "Sales"; }

@@ -3,7 +3,6 @@ namespace CALVAREN.Service.AgressoServices.Rate
     using System;
     using System.Diagnostics.CodeAnalysis;
     using Agresso.Foundation;
-    using Agresso.Interface.Core.SOAP.UseCase;
     using Agresso.Interface.HRMS.RatesAndBalances;
     using Agresso.Meta;
     using CALVAREN.Common;
@@ -16,6 +15,8 @@ namespace CALVAREN.Service.AgressoServices.Rate
     /// </summary>
     internal sealed class RateService : BaseMasterFileService<IRate, RateEntity>
     {
+        internal RateService(CALVAREN.Service.Base.CalvarenServiceContext ctx) : base(ctx) { }
+
         #region Protected Properties
 
         protected override bool HasAutoNumbering

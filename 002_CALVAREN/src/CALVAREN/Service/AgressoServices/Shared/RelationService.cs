@@ -8,16 +8,11 @@
 using System;
 using System.Linq;
 
-using Agresso.BusinessRules.Xml;
 using Agresso.Interface.Fundamentals.Attributes;
 using Agresso.Meta;
-using Agresso.Structures.Xml;
-using Agresso.UniEnterprise;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
-using CALVAREN.Service.MasterFileServices.Helpers.Attributes;
 using Agresso.Types;
-using Agresso.Structures;
 using Agresso.Foundation;
 using CALVAREN.Service.Base.Exceptions;
 using Agresso.Driver.Database;
@@ -30,6 +25,8 @@ namespace CALVAREN.Service.AgressoServices.Shared
     /// </summary>
     internal sealed class RelationService : BaseMultipleRelationService<IRelValue, RelValueEntity>
     {
+        internal RelationService(CALVAREN.Service.Base.CalvarenServiceContext ctx, Agresso.Meta.DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
         protected override string RelatedMasterFileName => "_Relation";
 
         public override void RetrieveValues(IMasterFile masterFile)

@@ -4,7 +4,6 @@ using Agresso.Foundation;
 using Agresso.Interface.HRMS.WorkSchedule;
 using Agresso.Meta;
 using Agresso.Types;
-using CALVAREN.Definition.Enums;
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.AgressoServices.Shared;
@@ -18,6 +17,8 @@ namespace CALVAREN.Service.AgressoServices.WorkSchedule
     /// </summary>
     internal sealed class WorkScheduleService: BaseMasterFileService<IWorkSchedule, WorkScheduleHeaderEntity>
     {
+        internal WorkScheduleService(CalvarenServiceContext ctx) : base(ctx) { }
+
        protected override string AutoNumberEntityTable => "ahsworkschedule";
        protected override string AutoNumberField => "work_schedule";
        
