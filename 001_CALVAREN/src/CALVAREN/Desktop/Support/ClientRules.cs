@@ -358,12 +358,13 @@ public sealed class AutonumberOption
     public string Flag { get; }
 }
 
-/// <summary>The result of saving one record: errors, and the old and new values of its keys.</summary>
+/// <summary>
+/// The result of saving one record: its errors and, for each key, the value in the file and the
+/// value the ERP gave it (the server reports the same in SaveUpdateResult/MasterFileKeys).
+/// </summary>
 public sealed class KeyResult
 {
     public List<string> Errors { get; } = new List<string>();
-
-    public List<KeyResult> KeyFields { get; } = new List<KeyResult>();
 
     public List<KeyPair> KeyFieldValue { get; } = new List<KeyPair>();
 
@@ -371,7 +372,8 @@ public sealed class KeyResult
 
     public bool HasErrors() => this.HasError();
 
-    public IEnumerable<KeyResult> GetKeyFieldValues() => this.KeyFields.Count > 0 ? this.KeyFields : new List<KeyResult> { this };
+    /// <summary>The record's key changes (the updater reads their KeyFieldValue).</summary>
+    public IEnumerable<KeyResult> GetKeyFieldValues() => new[] { this };
 }
 
 /// <summary>An old key value and the value the ERP gave it.</summary>
