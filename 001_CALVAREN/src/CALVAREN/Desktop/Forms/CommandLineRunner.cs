@@ -24,7 +24,7 @@ namespace CALVAREN.Desktop
                 else if (option == "/continue") settings.ContinueOnErrors = true;
                 else if (option == "/norefresh") settings.RefreshEnabled = false;
                 else if (option == "/exclude") settings.ExclusionEnabled = true;
-                else if (option.StartsWith("/allow:")) settings.AllowablesById = int.Parse(option.Substring(7));
+                else if (option.StartsWith("/allow:") && int.TryParse(option.Substring(7), out var allowables)) settings.AllowablesById = allowables;
                 else path = arg;
             }
 

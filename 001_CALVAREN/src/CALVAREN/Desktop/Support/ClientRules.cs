@@ -5,6 +5,7 @@ using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using CALVAREN.Common.CommonStructures;
+using CALVAREN.Common.Helpers;
 
 /// <summary>
 /// What the service reports about the licence. Until it has reported a full licence (no server,
@@ -166,10 +167,13 @@ public static class CollectionHelper
     public static T FirstOrNull<T>(System.Collections.IEnumerable items) where T : class => items?.OfType<T>().FirstOrDefault();
 }
 
-/// <summary>Rules about master files and their cells the client applies.</summary>
+/// <summary>
+/// Rules about master files and their cells the client applies; where the server has the same
+/// rule (CommonHelper) the client uses it.
+/// </summary>
 public static class MasterFileRules
 {
-    public static readonly DateTime MinDate = DateTime.MinValue;
+    public static readonly DateTime MinDate = CommonHelper.MinDate;
 
     /// <summary>The date format of the workbooks, as the user chose it (the server's GetConfigurationDateFormat).</summary>
     public static string jde() => AppSettings.GetInstance().DateFormat == CALVAREN.Common.DateFormat.MonthDayYear ? "MM'/'dd'/'yyyy" : "dd'/'MM'/'yyyy";
@@ -179,8 +183,8 @@ public static class MasterFileRules
 
     public static string GetDateTimeFormat() => jde();
 
-    /// <summary>Forward slashes in written values need .NET 4.5 (release key 378389) or later.</summary>
-    public static bool SupportsForwardSlashInWriteValues(int netFrameworkReleaseKey) => netFrameworkReleaseKey >= 378389;
+    /// <summary>Forward slashes in written values need the .NET release the server checks for.</summary>
+    public static bool SupportsForwardSlashInWriteValues(int netFrameworkReleaseKey) => CommonHelper.CheckForDotNetVersion(netFrameworkReleaseKey);
 
     public static string GetMasterFilenameString(string[] masterFileNames) => string.Join(", ", masterFileNames);
 
@@ -192,11 +196,12 @@ public static class MasterFileRules
 
     public static bool TableExists(string[] masterFileNames) => true;
 
-    public static bool IsTransaction(string masterFileName) => masterFileName.StartsWith("Transaction", StringComparison.Ordinal);
+    public static bool IsTransaction(string masterFileName) => CommonHelper.IsTransactionMasterFile(masterFileName);
 
-    public static bool IsAmendment(string masterFileName) => masterFileName.EndsWith("Amendment", StringComparison.Ordinal);
+    public static bool IsAmendment(string masterFileName) => CommonHelper.IsAmendmentMasterFile(masterFileName);
 
-    public static bool IsPayhead(string masterFileName) => masterFileName.StartsWith("Payhead", StringComparison.Ordinal);
+    /// <summary>The master file whose repeated values are checked (the server's attribute master file).</summary>
+    public static bool IsPayhead(string masterFileName) => CommonHelper.IsAttributeMasterFile(masterFileName);
 
     public static bool IsShareTableOrNotificationMasterFile(string masterFileName) => false;
 
@@ -209,19 +214,10 @@ public static class MasterFileRules
     }
 
     /// <summary>The column letters of a 1-based column number (1 = A, 27 = AA).</summary>
-    public static string GetColumnLetter(int column)
-    {
-        var letters = string.Empty;
-        for (; column > 0; column = (column - 1) / 26)
-        {
-            letters = (char)('A' + (column - 1) % 26) + letters;
-        }
-
-        return letters;
-    }
+    public static string GetColumnLetter(int column) => CommonHelper.GetColumnNameEquivalent(column);
 
     /// <summary>The column letters of a cell address ("AB12" gives "AB").</summary>
-    public static string GetColumnOrdinalFromAddress(string address) => Regex.Match(address, "^[A-Za-z]+").Value;
+    public static string GetColumnOrdinalFromAddress(string address) => CommonHelper.GetColumnFromRange(address);
 
     /// <summary>Called before each retrieve; the rules keep no per-retrieve state.</summary>
     public static void Reset()
