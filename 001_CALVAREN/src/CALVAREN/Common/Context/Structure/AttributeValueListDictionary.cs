@@ -13,7 +13,7 @@ namespace CALVAREN.Common.Context.Structure
     /// Cache of all values per attribute id. Attributes with more values than ValueLimit are stored
     /// in the temporary LiteDB file and queried there, while smaller ones stay in memory.
     /// </summary>
-    public class AttributeValueListDictionary : CachedDictionary<string, List<AttributeValueStructure>>
+    public partial class AttributeValueListDictionary : CachedDictionary<string, List<AttributeValueStructure>>
     {
         public AttributeValueListDictionary()
         {
@@ -38,7 +38,7 @@ namespace CALVAREN.Common.Context.Structure
             {
                 using (var dataSet = ServiceCaller.GetAttributeValues(AttributeHelper.GetAttributeId(key), null, i, STATIC.UDM_GET_ATTRIBUTE_VALUES_COUNT + i))
                 using (var db = useLiteDb ? new LiteDatabase(Path.GetTempPath() + STATIC.LITE_DB_FILE) : null)
-                using (var trans = useLiteDb ? db.BeginTrans() : null)
+                using (var trans = useLiteDb && db.BeginTrans() ? db : null)
                 {
                     var col = useLiteDb ? GetCollection(db) : null;
                     try
@@ -62,7 +62,7 @@ namespace CALVAREN.Common.Context.Structure
                 Dictionary.Add(key, new List<AttributeValueStructure>());
         }
 
-        private void ReadDataSetRows(string key, DataSet dataSet, LiteCollection<AttributeValueStructure> liteCollection, bool useLiteDb)
+        private void ReadDataSetRows(string key, DataSet dataSet, ILiteCollection<AttributeValueStructure> liteCollection, bool useLiteDb)
         {
             for (int i = 0; i < dataSet.Tables[0].Rows.Count; i++)
             {
@@ -151,7 +151,7 @@ namespace CALVAREN.Common.Context.Structure
                      db.DropCollection(STATIC.LITE_DB_TABLE);
                      // Shrink releases the space of the dropped collection inside the temporary
                      // file.
-                     db.Shrink();
+                     db.Rebuild();
                  }
             }
             catch (Exception)
