@@ -154,7 +154,8 @@ public static class Other
 {
     public const string Comma = ",";
     public static readonly string ExcelRowProgressBar = "#Other.ExcelRowProgressBar";
-    public static readonly string Na = "#Other.Na";
+    /// <summary>The default-value cell of a field that takes no default (the marker the server writes and reads too).</summary>
+    public const string Na = "*#NODEFAULT#*";
 }
 public static class FieldName
 {

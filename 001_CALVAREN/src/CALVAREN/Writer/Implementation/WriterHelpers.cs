@@ -14,9 +14,6 @@ namespace CALVAREN.Common.Interface.Structures.Helpers
     /// <summary>The header block and columns of a template sheet.</summary>
     internal static class SheetFormatter
     {
-        /// <summary>Marks the default-value cell of a field that takes no default.</summary>
-        internal const string NoDefaultMarker = "*#NODEFAULT#*";
-
         /// <summary>Rows 1 to 4 (default, mandatory, field name, display name) form a locked grey block with a filter on the display names; the field-name row is hidden.</summary>
         internal static void SetExcelAutoFilter(int fieldCount, ExcelWorksheet sheet)
         {
@@ -44,7 +41,7 @@ namespace CALVAREN.Common.Interface.Structures.Helpers
         internal static void SetDefaultCellMergeAndUnlock(int index, ExcelWorksheet sheet)
         {
             var cell = sheet.Cells[1, index + 2];
-            cell.Value = NoDefaultMarker;
+            cell.Value = Other.Na;
             cell.Style.Locked = true;
             cell.Style.Fill.PatternType = ExcelFillStyle.Solid;
             cell.Style.Fill.BackgroundColor.SetColor(Color.Red);
