@@ -1,8 +1,5 @@
 using MessageDialog = global::DialogService;
 using OfficeOpenXml;
-using DocumentContext = OfficeOpenXml.ExcelWorksheet;
-using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
-using CellRange = OfficeOpenXml.ExcelRange;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;

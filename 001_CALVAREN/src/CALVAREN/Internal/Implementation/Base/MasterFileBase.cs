@@ -83,7 +83,7 @@ namespace CALVAREN.Internal.Implementation.Base
             if (field?.FieldType == typeof(DateTime))
             {
                 if (field.Value is DateTime)
-                    return (DateTime)field.Value;
+                    return field.Value;
                 else if (field.Value is string)
                 {
                     DateTime dateTime;
@@ -91,15 +91,15 @@ namespace CALVAREN.Internal.Implementation.Base
                     // Text is tried first against the exact configured format, then as a date with
                     // offset, and finally its first 19 characters are parsed as-is; a string
                     // shorter than 19 characters throws there.
-                    if (!DateTime.TryParseExact((string)field.Value, MasterFileRules.GetDateTimeFormat(), CultureInfo.InvariantCulture,
+                    if (!DateTime.TryParseExact(field.Value, MasterFileRules.GetDateTimeFormat(), CultureInfo.InvariantCulture,
                         DateTimeStyles.None, out dateTime))
                     {
-                        if (DateTimeOffset.TryParse((string)field.Value, out dateTimeOffset))
+                        if (DateTimeOffset.TryParse(field.Value, out dateTimeOffset))
                         {
                             // Returns the clock time as written, dropping the offset.
                             return dateTimeOffset.DateTime;
                         }
-                        return (DateTime)DateTime.Parse(((string)field.Value).Substring(0, 19));
+                        return (DateTime)DateTime.Parse(field.Value.Substring(0, 19));
                     }
                     return dateTime;
                 }

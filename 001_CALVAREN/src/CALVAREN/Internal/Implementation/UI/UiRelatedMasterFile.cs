@@ -2,6 +2,7 @@ namespace CALVAREN.Internal.Implementation.UI
 {
     using Base;
     using Common.Interface.Structures.UI;
+    using Common.Structures;
 
     /// <summary>
     /// A file that depends on a parent master file and takes its combined and prefix settings from

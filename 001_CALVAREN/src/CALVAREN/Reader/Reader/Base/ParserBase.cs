@@ -3,7 +3,6 @@ using OfficeOpenXml;
 using Mandatory = global::MandatoryMode;
 using DocumentContext = OfficeOpenXml.ExcelWorksheet;
 using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
-using CellRange = OfficeOpenXml.ExcelRange;
 using CALVAREN.Reader.Exceptions;
 using CALVAREN.Reader.Validation;
 using System;
