@@ -1370,3 +1370,122 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IG', 'COURSEEVENT', 'Course event', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
 -- End of the definition tables.
+
+-- Tables the master-file save services write (save/update issue)
+CREATE TABLE adsdocument (
+    doc_guid        VARCHAR(36) NOT NULL PRIMARY KEY,
+    doc_library     VARCHAR(25) NOT NULL DEFAULT '',
+    doc_type        VARCHAR(25) NOT NULL DEFAULT '',
+    doc_system_id   VARCHAR(25) NOT NULL DEFAULT '',
+    title           VARCHAR(255) NOT NULL DEFAULT '',
+    description     VARCHAR(255) NOT NULL DEFAULT '',
+    free_text       VARCHAR(255) NOT NULL DEFAULT '',
+    total_pages     INT NOT NULL DEFAULT 1,
+    latest_revision INT NOT NULL DEFAULT 1,
+    file_content    BLOB
+);
+CREATE TABLE adsindexvalue (
+    doc_guid        VARCHAR(36) NOT NULL,
+    sequence_no     INT NOT NULL,
+    index_value     VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (doc_guid, sequence_no)
+);
+-- The counters' rows name their attribute (autonumber and contact numbering read them by it).
+ALTER TABLE aagiddetail ADD COLUMN attribute_id VARCHAR(4) NOT NULL DEFAULT '';
+INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order)
+VALUES ('EN', 'A0', 'C1', 'Account cost centre', 'N', '', '', 0, 0, '', 'N', 1);
+CREATE TABLE aagusersec (
+    user_id                 VARCHAR(25) NOT NULL PRIMARY KEY,
+    abw_password            VARCHAR(255) NOT NULL DEFAULT '',
+    domain_info             VARCHAR(255) NOT NULL DEFAULT '',
+    identity_services_info  VARCHAR(255) NOT NULL DEFAULT '',
+    force_password_change   INT NOT NULL DEFAULT 0,
+    password_never_expires  INT NOT NULL DEFAULT 0,
+    variant                 INT NOT NULL DEFAULT 0,
+    user_stamp              VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprrules (
+    client                  VARCHAR(25) NOT NULL,
+    pd                      VARCHAR(25) NOT NULL,
+    pd_cost_distr           INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (client, pd)
+);
+-- A flexi-field group on personnel, with its value table.
+CREATE TABLE afxresinfo (
+    client                  VARCHAR(25) NOT NULL,
+    attribute_id            VARCHAR(4) NOT NULL,
+    dim_value               VARCHAR(25) NOT NULL,
+    line_no                 INT NOT NULL DEFAULT 0,
+    badge_no                VARCHAR(25) NOT NULL DEFAULT '',
+    PRIMARY KEY (client, attribute_id, dim_value, line_no)
+);
+INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('RESINFO', 'Resource information', 'afxresinfo', 0, 'N');
+INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
+VALUES ('RESINFO', 'badge_no', 1, 'Badge number', 'A', 25, '', '', 0);
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, status) VALUES ('EN', 'C0', 'RESINFO', 0, 0, 'N');
+
+-- Batch input (LG04 logistics, GL07 postings): the columns the batch-input rows carry beyond the definitions'
+-- tables, what the order checks read (articles with amount set, deliveries, the over-delivery parameter),
+-- the report variants per function and module with their parameters, the server queues, and the report
+-- server's process rows (status 'T' once an order has run, message 'OK' unless it failed)
+ALTER TABLE algbatchinput ADD COLUMN disc_percent DECIMAL(28,8) NOT NULL DEFAULT 0;
+ALTER TABLE algarticle ADD COLUMN amount_set INT NOT NULL DEFAULT 0;
+CREATE TABLE algdelivery (
+    client          VARCHAR(25) NOT NULL DEFAULT '',
+    order_id        INT NOT NULL DEFAULT 0,
+    line_no         INT NOT NULL DEFAULT 0,
+    vow_val         DECIMAL(28,8) NOT NULL DEFAULT 0
+);
+ALTER TABLE aagvireportvariants ADD COLUMN module VARCHAR(25) NOT NULL DEFAULT '';
+CREATE TABLE aagrepparam (
+    report_name     VARCHAR(25) NOT NULL,
+    variant         INT NOT NULL,
+    client          VARCHAR(25) NOT NULL DEFAULT '',
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    param_id        VARCHAR(50) NOT NULL,
+    sequence_no     INT NOT NULL DEFAULT 0,
+    param_def       VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (report_name, variant, param_id)
+);
+CREATE TABLE aagserverqueue (
+    server_queue    VARCHAR(25) NOT NULL PRIMARY KEY,
+    description     VARCHAR(255) NOT NULL DEFAULT '',
+    status          CHAR(1) NOT NULL DEFAULT 'N',
+    type            CHAR(1) NOT NULL DEFAULT 'P'
+);
+CREATE TABLE aagprocessinfo (
+    report_name     VARCHAR(25) NOT NULL,
+    sequence_no     INT NOT NULL,
+    client          VARCHAR(25) NOT NULL DEFAULT '',
+    user_id         VARCHAR(25) NOT NULL DEFAULT '',
+    status          CHAR(1) NOT NULL DEFAULT 'N',
+    message         VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (report_name, sequence_no)
+);
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('PO117', 117, 'LG04', 'Purchase order batch input', 'PO');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('PO320', 320, 'LG04', 'Goods received batch input', 'PO');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('SO103', 103, 'LG04', 'Sales order batch input', 'SO');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('ST48', 48, 'LG04', 'Stock batch input', 'ST');
+INSERT INTO asysmenu (menu_id, func_id, func_name, description, module) VALUES ('BI88', 88, 'GL07', 'Batch input of transactions', 'BI');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (117, 1, 'Standard', 'PO');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (320, 1, 'Standard', 'PO');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (103, 1, 'Standard', 'SO');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (48, 1, 'Standard', 'ST');
+INSERT INTO aagvireportvariants (func_id, variant, description, module) VALUES (88, 1, 'Standard', 'BI');
+INSERT INTO aagserverqueue (server_queue, description, status, type) VALUES ('DEFAULT', 'Default queue', 'N', 'P');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_0', 0, '1');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_1', 1, 'DEFAULT');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_2', 2, '5');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_3', 3, '');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_4', 4, '0');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_5', 5, 'N');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'param_8', 8, 'Auto-select');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('LG04', 1, 'general_param_server_queue', 9, 'DEFAULT');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_0', 0, '1');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_1', 1, 'DEFAULT');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_2', 2, '5');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_3', 3, '');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_4', 4, '0');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_5', 5, 'N');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_8', 8, 'Auto-select');
+INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'general_param_server_queue', 9, 'DEFAULT');
