@@ -18,7 +18,14 @@ namespace CALVAREN.Common.Context.Structure
         /// fetched again. List lookup is linear in the number of keys searched.
         /// </summary>
         private readonly List<TKey> _searchedKeys = new List<TKey>();
-        private readonly Lazy<IConnection> _serviceCaller = new Lazy<IConnection>(ServiceLocator.Resolve<IConnection>);
+        // Like the server's own service object, each dictionary has its own connection, with its
+        // service clients started.
+        private readonly Lazy<IConnection> _serviceCaller = new Lazy<IConnection>(() =>
+        {
+            var connection = ServiceLocator.Resolve<IConnection>();
+            connection.StartContextService();
+            return connection;
+        });
 
         protected CachedDictionary()
         {
