@@ -13,6 +13,9 @@ namespace Agresso.Interface.Financials.Asset.Asset
     public class AssetBookEntity : EntityBase
     {
         public AssetBookEntity(IRow row) : base(row) { }
+        public string PostSetupId { get => Get<string>(); set => Set(value); }
+        public string Currency { get => Get<string>(); set => Set(value); }
+        public double BaseAmount { get => Get<double>(); set => Set(value); }
         public string AssetAttributeId { get => Get<string>(); set => Set(value); }
         public string AssetId { get => Get<string>(); set => Set(value); }
         public string Att1Id { get => Get<string>(); set => Set(value); }
@@ -30,13 +33,29 @@ namespace Agresso.Interface.Financials.Asset.Asset
         public string DeprMethod { get => Get<string>(); set => Set(value); }
         public string DeprTableId { get => Get<string>(); set => Set(value); }
         public string Frequency { get => Get<string>(); set => Set(value); }
-        public int LifeTime { get => Get<int>(); set => Set(value); }
+        [Column("lifetime")] public int LifeTime { get => Get<int>(); set => Set(value); }
     }
 
     [Table("aatasset", "client", "asset_id")]
     public class AssetEntity : EntityBase
     {
         public AssetEntity(IRow row) : base(row) { }
+        [Column("master_att_id")] public string Attribute { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
+        [Column("dim_1_fixed")] public bool Dim1Fixed { get => Get<bool>(); set => Set(value); }
+        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
+        [Column("dim_2_fixed")] public bool Dim2Fixed { get => Get<bool>(); set => Set(value); }
+        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
+        [Column("dim_3_fixed")] public bool Dim3Fixed { get => Get<bool>(); set => Set(value); }
+        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
+        [Column("dim_4_fixed")] public bool Dim4Fixed { get => Get<bool>(); set => Set(value); }
+        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
+        [Column("dim_5_fixed")] public bool Dim5Fixed { get => Get<bool>(); set => Set(value); }
+        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
+        [Column("dim_6_fixed")] public bool Dim6Fixed { get => Get<bool>(); set => Set(value); }
+        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
+        [Column("dim_7_fixed")] public bool Dim7Fixed { get => Get<bool>(); set => Set(value); }
         public string AssetAttributeId { get => Get<string>(); set => Set(value); }
         public string AssetGroup { get => Get<string>(); set => Set(value); }
         public string AssetId { get => Get<string>(); set => Set(value); }

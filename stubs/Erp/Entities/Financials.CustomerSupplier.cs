@@ -13,20 +13,26 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     {
         public CustomerEntityBase(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
-        public string CustomerID { get => Get<string>(); set => Set(value); }
-        public string HeadOffice { get => Get<string>(); set => Set(value); }
+        [Column("apar_id")] public string CustomerID { get => Get<string>(); set => Set(value); }
+        [Column("main_apar_id")] public string HeadOffice { get => Get<string>(); set => Set(value); }
     }
 
     [Table("acuheader", "client", "apar_id")]
     public class CustomerEntity : CustomerEntityBase
     {
         public CustomerEntity(IRow row) : base(row) { }
+        [Column("apar_name")] public string CustomerName { get => Get<string>(); set => Set(value); }
+        public string ShortName { get => Get<string>(); set => Set(value); }
+        [Column("apar_gr_id")] public string CustomerGroupID { get => Get<string>(); set => Set(value); }
     }
 
     [Table("acufactor", "client", "factor_short")]
     public class CustomerFactoringEntity : EntityBase
     {
         public CustomerFactoringEntity(IRow row) : base(row) { }
+        public string FactorShort { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string AparId { get => Get<string>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
     }
 
@@ -34,6 +40,8 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class CustomerGroupEntity : EntityBase
     {
         public CustomerGroupEntity(IRow row) : base(row) { }
+        public string AparGrId { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
     }
 
@@ -113,6 +121,9 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class SupplierFactoringEntity : SupplierFactoringEntityBase
     {
         public SupplierFactoringEntity(IRow row) : base(row) { }
+        public string FactorShort { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string AparId { get => Get<string>(); set => Set(value); }
     }
 
     public interface ISupplierGroup : IUseCase
@@ -128,6 +139,8 @@ namespace Agresso.Interface.Financials.CustomerSupplier
     public class SupplierGroupEntity : EntityBase
     {
         public SupplierGroupEntity(IRow row) : base(row) { }
+        public string AparGrId { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
     }
 }

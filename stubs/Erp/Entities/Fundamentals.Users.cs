@@ -38,6 +38,10 @@ namespace Agresso.Interface.Fundamentals.Users
     public class RoleHeaderEntity : EntityBase
     {
         public RoleHeaderEntity(IRow row) : base(row) { }
+        public bool MenuAccess { get => Get<bool>(); set => Set(value); }
+        public bool WorkFlow { get => Get<bool>(); set => Set(value); }
+        public bool Position { get => Get<bool>(); set => Set(value); }
+        public bool ShareTasks { get => Get<bool>(); set => Set(value); }
         public long Bflag { get => Get<long>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
@@ -62,6 +66,14 @@ namespace Agresso.Interface.Fundamentals.Users
     public class UserEntity : EntityBase
     {
         public UserEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
+        public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
+        [Column("password")] public string ABWPassword { get => Get<string>(); set => Set(value); }
+        public bool ForcePasswordChange { get => Get<bool>(); set => Set(value); }
+        public bool PasswordNeverExpires { get => Get<bool>(); set => Set(value); }
+        public string DomainInfo { get => Get<string>(); set => Set(value); }
+        public string Unit4Id { get => Get<string>(); set => Set(value); }
         public string Administrator { get => Get<string>(); set => Set(value); }
         public string AdministratorFlag { get => Get<string>(); set => Set(value); }
         public string DefClient { get => Get<string>(); set => Set(value); }
@@ -93,6 +105,8 @@ namespace Agresso.Interface.Fundamentals.Users
     public class UserLinkEntity : EntityBase
     {
         public UserLinkEntity(IRow row) : base(row) { }
+        [Column("dim_value")] public string ResourceId { get => Get<string>(); set => Set(value); }
+        [Column("client")] public string ClientId { get => Get<string>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public string UserId { get => Get<string>(); set => Set(value); }
         public string DimValue { get => Get<string>(); set => Set(value); }

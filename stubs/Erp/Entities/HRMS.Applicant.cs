@@ -13,6 +13,7 @@ namespace Agresso.Interface.HRMS.Applicant
     public class ApplicantEntity : EntityBase
     {
         public ApplicantEntity(IRow row) : base(row) { }
+        public string Name { get => Get<string>(); set => Set(value); }
         public string Applicant { get => Get<string>(); set => Set(value); }
         public int SequenceNo { get => Get<int>(); set => Set(value); }
     }

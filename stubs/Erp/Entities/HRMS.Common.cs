@@ -22,6 +22,7 @@ namespace Agresso.Interface.HRMS.Common
     public class ResGLAnalysisEntity : EntityBase
     {
         public ResGLAnalysisEntity(IRow row) : base(row) { }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
         public double Percentage { get => Get<double>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }

@@ -13,6 +13,8 @@ namespace Agresso.Interface.HRMS.Personnel
     public class EmploymentEntity : EntityBase
     {
         public EmploymentEntity(IRow row) : base(row) { }
+        public string SequenceRef { get => Get<string>(); set => Set(value); }
+        public string PostId { get => Get<string>(); set => Set(value); }
         public double ParttimePct { get => Get<double>(); set => Set(value); }
         public bool BflagExclude { get => Get<bool>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
@@ -93,6 +95,8 @@ namespace Agresso.Interface.HRMS.Personnel
     public class PaytransferEntity : EntityBase
     {
         public PaytransferEntity(IRow row) : base(row) { }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
         public static class ColumnNames
         {
             public const string Client = "client";

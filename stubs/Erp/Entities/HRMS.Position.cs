@@ -44,6 +44,10 @@ namespace Agresso.Interface.HRMS.Position
     public class PositionCodeEntity : EntityBase
     {
         public PositionCodeEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string WageRule { get => Get<string>(); set => Set(value); }
+        public int Variant { get => Get<int>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public string PostCode { get => Get<string>(); set => Set(value); }
@@ -53,6 +57,11 @@ namespace Agresso.Interface.HRMS.Position
     public class PositionEntity : EntityBase
     {
         public PositionEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string WageRule { get => Get<string>(); set => Set(value); }
+        public int Variant { get => Get<int>(); set => Set(value); }
+        public string ScaleId { get => Get<string>(); set => Set(value); }
+        public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
         public string PostId { get => Get<string>(); set => Set(value); }
     }

@@ -13,6 +13,9 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
     public class BalanceEntity : EntityBase
     {
         public BalanceEntity(IRow row) : base(row) { }
+        public string AttributeId2 { get => Get<string>(); set => Set(value); }
+        public string DimValue2 { get => Get<string>(); set => Set(value); }
+        [Column("value_1")] public double Value1 { get => Get<double>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
@@ -65,6 +68,15 @@ namespace Agresso.Interface.HRMS.RatesAndBalances
     public class ValuedefEntity : EntityBase
     {
         public ValuedefEntity(IRow row) : base(row) { }
+        public string ValueId { get => Get<string>(); set => Set(value); }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string RegUnit { get => Get<string>(); set => Set(value); }
+        public string FormulaId { get => Get<string>(); set => Set(value); }
+        public bool IsVirtualRate { get => Get<bool>(); set => Set(value); }
+        public bool CompleteInTS { get => Get<bool>(); set => Set(value); }
+        public bool CompleteInAbsence { get => Get<bool>(); set => Set(value); }
+        public bool ShowAbsence { get => Get<bool>(); set => Set(value); }
+        public bool ShowTSE { get => Get<bool>(); set => Set(value); }
         public int ValueType { get => Get<int>(); set => Set(value); }
     }
 }

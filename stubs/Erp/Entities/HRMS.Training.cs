@@ -13,6 +13,7 @@ namespace Agresso.Interface.HRMS.Training
     public class CourseCompetenceEntity : EntityBase
     {
         public CourseCompetenceEntity(IRow row) : base(row) { }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
         public string DimValue { get => Get<string>(); set => Set(value); }
         public string RelAttrId { get => Get<string>(); set => Set(value); }
@@ -23,6 +24,7 @@ namespace Agresso.Interface.HRMS.Training
     public class CourseEntity : EntityBase
     {
         public CourseEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
         public string Course { get => Get<string>(); set => Set(value); }
     }
 
@@ -30,6 +32,7 @@ namespace Agresso.Interface.HRMS.Training
     public class CourseEventEntity : EntityBase
     {
         public CourseEventEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
         public string Course { get => Get<string>(); set => Set(value); }
         public string CourseId { get => Get<string>(); set => Set(value); }
         public int TimeFrom { get => Get<int>(); set => Set(value); }
@@ -62,6 +65,7 @@ namespace Agresso.Interface.HRMS.Training
     public class EquipmentEntity : EntityBase
     {
         public EquipmentEntity(IRow row) : base(row) { }
+        public string RelValue { get => Get<string>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
         public string DimValue { get => Get<string>(); set => Set(value); }
         public int SequenceNo { get => Get<int>(); set => Set(value); }
@@ -99,6 +103,10 @@ namespace Agresso.Interface.HRMS.Training
     public class TrainingReqEntity : EntityBase
     {
         public TrainingReqEntity(IRow row) : base(row) { }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        public string RelAttrId { get => Get<string>(); set => Set(value); }
+        public string RelValue { get => Get<string>(); set => Set(value); }
+        public string AttributeId { get => Get<string>(); set => Set(value); }
     }
 
     public interface ITrainingReq : IUseCase

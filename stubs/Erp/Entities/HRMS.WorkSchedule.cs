@@ -33,6 +33,8 @@ namespace Agresso.Interface.HRMS.WorkSchedule
     public class WorkScheduleHeaderEntity : EntityBase
     {
         public WorkScheduleHeaderEntity(IRow row) : base(row) { }
+        public int WeekNo { get => Get<int>(); set => Set(value); }
+        public int DayNo { get => Get<int>(); set => Set(value); }
         public bool PartTimePercentage { get => Get<bool>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public string Description { get => Get<string>(); set => Set(value); }
@@ -53,6 +55,10 @@ namespace Agresso.Interface.HRMS.WorkSchedule
     public class ResScheduleEntity : EntityBase
     {
         public ResScheduleEntity(IRow row) : base(row) { }
+        public string ResourceId { get => Get<string>(); set => Set(value); }
+        public string PostId { get => Get<string>(); set => Set(value); }
+        public DateTime TransDate { get => Get<DateTime>(); set => Set(value); }
+        public string WorkSchedule { get => Get<string>(); set => Set(value); }
         public int TimeFrom { get => Get<int>(); set => Set(value); }
         public int TimeTo { get => Get<int>(); set => Set(value); }
         public void SetBFlagsFromCheckBox() { }

@@ -41,6 +41,11 @@ namespace Agresso.Interface.PCB.Project
     public class CostRatesEntity : EntityBase
     {
         public CostRatesEntity(IRow row) : base(row) { }
+        public string UnitId { get => Get<string>(); set => Set(value); }
+        public string PriceElemnt { get => Get<string>(); set => Set(value); }
+        public string Costcategory { get => Get<string>(); set => Set(value); }
+        public string ResourceTyp { get => Get<string>(); set => Set(value); }
+        public int PeriodFrom { get => Get<int>(); set => Set(value); }
         public static class ColumnNames
         {
             public const string Client = "client";
@@ -74,6 +79,7 @@ namespace Agresso.Interface.PCB.Project
     public class InvinfoEntity : EntityBase
     {
         public InvinfoEntity(IRow row) : base(row) { }
+        public string InvoiceCode { get => Get<string>(); set => Set(value); }
         public string DimValue { get => Get<string>(); set => Set(value); }
     }
 
@@ -90,6 +96,13 @@ namespace Agresso.Interface.PCB.Project
     public class ProjectEntity : EntityBase
     {
         public ProjectEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
+        public string UnitId { get => Get<string>(); set => Set(value); }
+        public string CustomerId { get => Get<string>(); set => Set(value); }
+        public string Currency { get => Get<string>(); set => Set(value); }
+        public string CurType { get => Get<string>(); set => Set(value); }
+        public bool InvFlag { get => Get<bool>(); set => Set(value); }
+        public string InvAttrId { get => Get<string>(); set => Set(value); }
         public string HeadProject { get => Get<string>(); set => Set(value); }
         public string InvStatus { get => Get<string>(); set => Set(value); }
         public string InvoiceCode { get => Get<string>(); set => Set(value); }

@@ -57,6 +57,8 @@ namespace Agresso.Interface.ProcurementAndSales.Product
     public class ProductEntity : EntityBase
     {
         public ProductEntity(IRow row) : base(row) { }
+        public string ArtDescr { get => Get<string>(); set => Set(value); }
+        public string UnitCode { get => Get<string>(); set => Set(value); }
         public TCounter ArticleId { get => Get<TCounter>(); set => Set(value); }
         public string Article { get => Get<string>(); set => Set(value); }
     }

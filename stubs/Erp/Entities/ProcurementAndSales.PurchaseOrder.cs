@@ -33,6 +33,20 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     public class PurchaseOrderHeaderEntity : EntityBase
     {
         public PurchaseOrderHeaderEntity(IRow row) : base(row) { }
+        public string AparId { get => Get<string>(); set => Set(value); }
+        public string MainAparId { get => Get<string>(); set => Set(value); }
+        public string ContractId { get => Get<string>(); set => Set(value); }
+        public int Period { get => Get<int>(); set => Set(value); }
+        [Column("apar_d_type")] public string AparDTypeCol { get => Get<string>(); set => Set(value); }
+        public string AparDId { get => Get<string>(); set => Set(value); }
+        public string AparRefType { get => Get<string>(); set => Set(value); }
+        public string AparRefId { get => Get<string>(); set => Set(value); }
+        public string Warehouse { get => Get<string>(); set => Set(value); }
+        [Column("control_qty_delivered")] public int ControlQuantityDelivered { get => Get<int>(); set => Set(value); }
+        [Column("control_amt_ordered")] public int ControlAmountOrdered { get => Get<int>(); set => Set(value); }
+        [Column("control_amt_delivered")] public int ControlAmountDelivered { get => Get<int>(); set => Set(value); }
+        [Column("header_text")] public string HeaderTextCode { get => Get<string>(); set => Set(value); }
+        [Column("footer_text")] public string FooterTextCode { get => Get<string>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public long OrderId { get => Get<long>(); set => Set(value); }
         public string Status { get => Get<string>(); set => Set(value); }
@@ -48,6 +62,28 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     public class PurchaseOrderDetailEntity : EntityBase
     {
         public PurchaseOrderDetailEntity(IRow row) : base(row) { }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public string ArtDescr { get => Get<string>(); set => Set(value); }
+        public string SupArticle { get => Get<string>(); set => Set(value); }
+        public double DiscPercent { get => Get<double>(); set => Set(value); }
+        public DateTime RevDelDate { get => Get<DateTime>(); set => Set(value); }
+        public int TemplateId { get => Get<int>(); set => Set(value); }
+        public string Warehouse { get => Get<string>(); set => Set(value); }
+        public string Location { get => Get<string>(); set => Set(value); }
+        public string ProductText { get => Get<string>(); set => Set(value); }
+        public int Period { get => Get<int>(); set => Set(value); }
+        public string Account { get => Get<string>(); set => Set(value); }
+        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
+        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
+        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
+        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
+        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
+        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
+        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
+        public string TaxCode { get => Get<string>(); set => Set(value); }
+        public string TaxSystem { get => Get<string>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
+        public double Amount { get => Get<double>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public long OrderId { get => Get<long>(); set => Set(value); }
         public int LineNo { get => Get<int>(); set => Set(value); }
