@@ -605,6 +605,7 @@ CREATE TABLE acrexchrates (
     cur_type                VARCHAR(25) NOT NULL DEFAULT '',
     currency                VARCHAR(25) NOT NULL DEFAULT '',
     date_from               DATETIME,
+    date_to                 DATETIME,
     reg_rate                DECIMAL(28,8) NOT NULL DEFAULT 0,
     rate_exp                INT NOT NULL DEFAULT 0,
     cur_unit                INT NOT NULL DEFAULT 0,
@@ -1504,3 +1505,4 @@ INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def)
 INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_5', 5, 'N');
 INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_8', 8, 'Auto-select');
 INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'general_param_server_queue', 9, 'DEFAULT');
+INSERT INTO acrcurrcodes (client, currency, description, cur_unit) VALUES ('EN', 'USD', 'US dollar', 100);

@@ -115,5 +115,21 @@ namespace CALVAREN.Tests
             var badge = Query("SELECT badge_no FROM afxresinfo WHERE client = 'EN' AND attribute_id = 'C0' AND dim_value = 'R200'");
             Assert.Equal("B-2", badge.Rows.Cast<DataRow>().Single()["badge_no"]);
         }
+    
+
+        [Fact]
+        public void NewExchangeRatesGetTheirKeyAndDefaultsAndAnOlderRateEndsTheDayBeforeTheNext()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("ExchangeRate_A2.csv", "CurType,Currency,DateFrom,RegRate\nBANK,USD,01/01/2026,9.5\nBANK,USD,01/03/2026,10")));
+
+            Assert.Empty(result.Errors);
+            var rates = Query("SELECT date_from, date_to, cur_unit, exch_rate FROM acrexchrates WHERE client = 'EN' AND cur_type = 'BANK' AND currency = 'USD' ORDER BY date_from")
+                .Rows.Cast<DataRow>().ToList();
+            Assert.Equal(2, rates.Count);
+            Assert.Equal(new System.DateTime(2026, 2, 28), System.Convert.ToDateTime(rates[0]["date_to"]));
+            Assert.Equal(100, System.Convert.ToInt32(rates[0]["cur_unit"]));
+            Assert.Equal(950.0, System.Convert.ToDouble(rates[0]["exch_rate"]));
+        }
     }
 }

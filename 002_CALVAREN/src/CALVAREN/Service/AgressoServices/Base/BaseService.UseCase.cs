@@ -19,10 +19,12 @@ namespace CALVAREN.Service.AgressoServices.Base
         }
 
         /// <summary>
-        /// Adds a new row of the entity's table to the carrier.
+        /// Adds a new row of the entity's table to the carrier and marks the current file's row as
+        /// added, as the relation services' CreateRowAndRetrieveAsEntity do.
         /// </summary>
         protected internal virtual IRow GetNewRow()
         {
+            RowAdded = true;
             return UseCase.AddRow(Client, CalvarenDataCarrier, Definition.TableName);
         }
 
