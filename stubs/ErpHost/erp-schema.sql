@@ -1506,3 +1506,7 @@ INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def)
 INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'param_8', 8, 'Auto-select');
 INSERT INTO aagrepparam (report_name, variant, param_id, sequence_no, param_def) VALUES ('GL07', 1, 'general_param_server_queue', 9, 'DEFAULT');
 INSERT INTO acrcurrcodes (client, currency, description, cur_unit) VALUES ('EN', 'USD', 'US dollar', 100);
+INSERT INTO aagparameter (name, sys_setup_code, client, value, on_flag) VALUES ('DEF_PERIOD_FROM', 'EN', 'EN', '200001', 1);
+INSERT INTO aagparameter (name, sys_setup_code, client, value, on_flag) VALUES ('DEF_PERIOD_TO', 'EN', 'EN', '209999', 1);
+INSERT INTO ahsresources (client, resource_id, name, short_name, date_from, date_to) VALUES ('EN', 'R1', 'First resource', 'R1', '2020-01-01 00:00:00', '2099-12-31 00:00:00');
+INSERT INTO agldimvalue (client, attribute_id, dim_value, description, status) VALUES ('EN', 'C0', 'R1', 'First resource', 'N');

@@ -25,6 +25,13 @@ namespace Agresso.Interface.HRMS.Payroll
     internal sealed class PayScaleUseCase : EntityUseCase, IPayScale
     {
         public PayScaleUseCase() : base(typeof(Agresso.Interface.HRMS.Payroll.PayScaleHeaderEntity)) { }
+        /// <summary>A pay scale is kept as a value of attribute C20.</summary>
+        public override IRow AddRow(ClientContext client, DataCarrier dataCarrier, string table, IRow parent = null)
+        {
+            var row = base.AddRow(client, dataCarrier, table, parent);
+            if (table == "agldimvalue") ((RowBase)row).SetString("attribute_id", "C20");
+            return row;
+        }
     }
 
     [Table("aprpdregister", "client", "pd")]
