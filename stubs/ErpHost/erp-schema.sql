@@ -1510,3 +1510,5 @@ INSERT INTO aagparameter (name, sys_setup_code, client, value, on_flag) VALUES (
 INSERT INTO aagparameter (name, sys_setup_code, client, value, on_flag) VALUES ('DEF_PERIOD_TO', 'EN', 'EN', '209999', 1);
 INSERT INTO ahsresources (client, resource_id, name, short_name, date_from, date_to) VALUES ('EN', 'R1', 'First resource', 'R1', '2020-01-01 00:00:00', '2099-12-31 00:00:00');
 INSERT INTO agldimvalue (client, attribute_id, dim_value, description, status) VALUES ('EN', 'C0', 'R1', 'First resource', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id, period_type)
+VALUES ('EN', 'C3', 'EMPGROUP', 'Employee group', 'N', '4', 'A', 25, '', '1');

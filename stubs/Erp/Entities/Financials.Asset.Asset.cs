@@ -98,11 +98,12 @@ namespace Agresso.Interface.Financials.Asset.Asset
         public AssetMasterFileUseCase() : base(typeof(Agresso.Interface.Financials.Asset.Asset.AssetEntity)) { }
     }
 
-    public interface IAssetRelationValue
+    public interface IAssetRelationValue : IUseCase
     {
     }
 
-    internal sealed class ErpAssetRelationValue : IAssetRelationValue
+    internal sealed class ErpAssetRelationValue : EntityUseCase, IAssetRelationValue
     {
+        public ErpAssetRelationValue() : base(typeof(AssetRelvalueEntity)) { }
     }
 }
