@@ -75,15 +75,7 @@ namespace Agresso.Interface.HRMS.Personnel
         /// <summary>A new employment gets the client's next sequence_ref when saved, and its relation values with it.</summary>
         public override bool Save(DataCarrier dataCarrier)
         {
-            if (!dataCarrier.Contains("aprresourcepost")) return base.Save(dataCarrier);
-            var next = Convert.ToInt32(ErpTables.Read("SELECT COALESCE(MAX(CAST(sequence_ref AS INTEGER)), 0) FROM aprresourcepost WHERE client = @client",
-                "client", Foundation.AppContext.Request.Client).Rows[0][0]);
-            foreach (var employment in dataCarrier.GetEntities<EmploymentEntity>().Where(e => e.RowState == RowStateType.New))
-            {
-                employment.SequenceRef = (++next).ToString();
-                foreach (var relation in employment.Details<EmploymentRelValueEntity>())
-                    relation["sequence_ref"] = next;
-            }
+            NumberNewRows(dataCarrier, "aprresourcepost", "sequence_ref");
             return base.Save(dataCarrier);
         }
         public void SyncParttimePctFromEmployments(PersonnelEntity personnel, DateTime date) { var e = personnel.GetDataCarrier().GetEntities<EmploymentEntity>().FirstOrDefault(x => x.ResourceId == personnel.ResourceId && x.DateFrom <= date && date <= x.DateTo); if (e != null) personnel.ParttimePct = e.ParttimePct; }

@@ -16,6 +16,12 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     internal sealed class PurchaseOrderRegistrationUseCase : EntityUseCase, IPurchaseOrderRegistration
     {
         public PurchaseOrderRegistrationUseCase() : base(typeof(Agresso.Interface.ProcurementAndSales.PurchaseOrder.PurchaseOrderHeaderEntity)) { }
+        /// <summary>A new order gets the client's next order number when saved, and its lines with it.</summary>
+        public override bool Save(DataCarrier dataCarrier)
+        {
+            NumberNewRows(dataCarrier, "apoheader", "order_id");
+            return base.Save(dataCarrier);
+        }
     }
 
     public class POTransDetailViewEntity : EntityBase
@@ -54,7 +60,7 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public string DeliveryFlag { get => Get<string>(); set => Set(value); }
         public DateTime DelivDate { get => Get<DateTime>(); set => Set(value); }
         public string OrderType { get => Get<string>(); set => Set(value); }
-        public int TransId { get => Get<int>(); set => Set(value); }
+        public TCounter TransId { get => Get<TCounter>(); set => Set(value); }
         public string VoucherType { get => Get<string>(); set => Set(value); }
     }
 

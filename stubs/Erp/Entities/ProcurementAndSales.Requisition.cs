@@ -16,6 +16,12 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
     internal sealed class RequisitionUseCase : EntityUseCase, IRequisition
     {
         public RequisitionUseCase() : base(typeof(Agresso.Interface.ProcurementAndSales.Requisition.ReqHeaderEntity)) { }
+        /// <summary>A new order gets the client's next order number when saved, and its lines with it.</summary>
+        public override bool Save(DataCarrier dataCarrier)
+        {
+            NumberNewRows(dataCarrier, "aporeqheader", "order_id");
+            return base.Save(dataCarrier);
+        }
     }
 
     public class RequisitionEntity : EntityBase
@@ -39,7 +45,7 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public string AparId { get => Get<string>(); set => Set(value); }
         public string ContractId { get => Get<string>(); set => Set(value); }
         public string TransId { get => Get<string>(); set => Set(value); }
-        public string OrderId { get => Get<string>(); set => Set(value); }
+        public long OrderId { get => Get<long>(); set => Set(value); }
         public string ResourceId { get => Get<string>(); set => Set(value); }
         public string ResourceId2 { get => Get<string>(); set => Set(value); }
         public string Status { get => Get<string>(); set => Set(value); }

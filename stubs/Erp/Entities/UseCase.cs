@@ -96,6 +96,7 @@ namespace Agresso.Foundation
         public virtual IRow AddRow(ClientContext client, DataCarrier dataCarrier, string table, IRow parent = null)
         {
             var row = dataCarrier.AddRow(table, parent);
+            EntityStore.SetDbDefaults((RowBase)row);
             if (row.Columns.Contains("client")) row.SetString("client", client.Client);
             return row;
         }
@@ -116,6 +117,28 @@ namespace Agresso.Foundation
         public bool ValidateField(ClientContext client, IRow row, string propertyName) => ValidateField(row, propertyName);
 
         public virtual void SetDefaultValues(IRow row, bool newRow) { }
+
+        /// <summary>
+        /// Gives each new row of the table the client's next number in the column (the ERP numbers
+        /// new orders and employments on save), and the rows created under it the same number.
+        /// </summary>
+        protected static void NumberNewRows(DataCarrier dataCarrier, string table, string column)
+        {
+            if (!dataCarrier.Contains(table)) return;
+            var rows = dataCarrier.Set.Tables[table].Rows.Cast<DataRow>().Where(r => r.RowState == DataRowState.Added).Select(r => new RowBase(r)).ToList();
+            if (rows.Count == 0) return;
+            var sql = new Sql("SELECT COALESCE(MAX(CAST(" + column + " AS INTEGER)), 0) FROM " + table + " WHERE client = @client");
+            sql["client"] = rows[0].GetString("client");
+            var max = new DataTable();
+            DatabaseContext.Current.Read(sql, max);
+            var next = Convert.ToInt64(max.Rows[0][0]);
+            foreach (var row in rows)
+            {
+                row.SetValue(column, ++next);
+                foreach (var child in dataCarrier.ChildRows(row).Where(c => c.Contains(column)))
+                    child.SetValue(column, next);
+            }
+        }
     }
 
     /// <summary>Turns an entity query into its SQL select.</summary>
@@ -246,6 +269,28 @@ namespace Agresso.Foundation
         private static string[] DbKeys(IDatabase db, string table) =>
             TableInfo(db, table).Rows.Cast<DataRow>().Where(r => Convert.ToInt32(r["pk"]) > 0)
                 .OrderBy(r => Convert.ToInt32(r["pk"])).Select(r => Convert.ToString(r["name"])).ToArray();
+
+        /// <summary>A new row takes the database's column defaults (such as status 'N') for the columns it holds.</summary>
+        internal static void SetDbDefaults(RowBase row)
+        {
+            foreach (DataRow column in TableInfo(DatabaseContext.Current, row.InternalTableName).Rows)
+            {
+                var name = Convert.ToString(column["name"]);
+                var value = column["dflt_value"] as string;
+                if (value == null || !row.Contains(name)) continue;
+                double number;
+                object stored;
+                if (value.Length > 1 && value[0] == '\'' && value[value.Length - 1] == '\'')
+                    stored = value.Substring(1, value.Length - 2).Replace("''", "'");
+                else if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                    stored = number;
+                else continue;
+                var type = row.GetColumnType(name);
+                if (type != typeof(string) && stored is string text && !double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                    continue;
+                row.SetValue(name, stored);
+            }
+        }
 
         /// <summary>
         /// Adds the database table's columns (with their types) to the carrier's table of that name,
