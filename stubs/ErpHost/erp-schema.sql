@@ -357,9 +357,11 @@ CREATE TABLE adsdoctypehead (
     doc_library     VARCHAR(25) NOT NULL,
     doc_type        VARCHAR(25) NOT NULL,
     doc_key_id      VARCHAR(4) NOT NULL DEFAULT '',
+    doc_key         VARCHAR(25) NOT NULL DEFAULT '',
     PRIMARY KEY (doc_library, doc_type)
 );
 CREATE TABLE adsdoctypedet (
+    doc_library     VARCHAR(25) NOT NULL DEFAULT '',
     doc_type        VARCHAR(25) NOT NULL,
     attribute_id    VARCHAR(4) NOT NULL,
     sequence_no     INT NOT NULL DEFAULT 0,
@@ -368,6 +370,8 @@ CREATE TABLE adsdoctypedet (
     doc_key_flag    INT NOT NULL DEFAULT 0,
     index_key_flag  INT NOT NULL DEFAULT 0,
     val_status      INT NOT NULL DEFAULT 0,
+    data_type       VARCHAR(25) NOT NULL DEFAULT '',
+    description     VARCHAR(255) NOT NULL DEFAULT '',
     PRIMARY KEY (doc_type, attribute_id)
 );
 
@@ -547,10 +551,10 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status, d
 VALUES ('EN', 'F1', 'ASSET', 'Asset', 'N', '', 'A', 25, '');
 INSERT INTO aatassetgroup (client, asset_group, at_attr_id, status) VALUES ('EN', 'MACH', 'F1', 'N');
 INSERT INTO adsdoctypehead (doc_library, doc_type, doc_key_id) VALUES ('EN', 'INV', 'B0');
-INSERT INTO adsdoctypedet (doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
-VALUES ('INV', 'C1', 1, '', 25, 1, 0, 3);
-INSERT INTO adsdoctypedet (doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
-VALUES ('INV', 'B0', 2, '', 25, 0, 0, 0);
+INSERT INTO adsdoctypedet (doc_library, doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
+VALUES ('EN', 'INV', 'C1', 1, '', 25, 1, 0, 3);
+INSERT INTO adsdoctypedet (doc_library, doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
+VALUES ('EN', 'INV', 'B0', 2, '', 25, 0, 0, 0);
 INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('PRJINFO', 'Project information', 'afxprjinfo', 0, 'N');
 INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
 VALUES ('PRJINFO', 'remark', 1, 'Remark', 'A', 50, '', 'dim_value', 1);
@@ -1512,3 +1516,5 @@ INSERT INTO ahsresources (client, resource_id, name, short_name, date_from, date
 INSERT INTO agldimvalue (client, attribute_id, dim_value, description, status) VALUES ('EN', 'C0', 'R1', 'First resource', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id, period_type)
 VALUES ('EN', 'C3', 'EMPGROUP', 'Employee group', 'N', '4', 'A', 25, '', '1');
+INSERT INTO adslibrary (doc_library, attribute_id) VALUES ('EN', '');
+INSERT INTO adsdocliblink (client, doc_library) VALUES ('EN', 'EN');

@@ -20,6 +20,7 @@ namespace Agresso.Interface.DocArchive
         public string DocSystemId { get => Get<string>(); set => Set(value); }
         public string DocType { get => Get<string>(); set => Set(value); }
         public string FreeText { get => Get<string>(); set => Set(value); }
+        public string CoPath { get => Get<string>(); set => Set(value); }
         public int TotalPages { get => Get<int>(); set => Set(value); }
         public int LatestRevision { get => Get<int>(); set => Set(value); }
     }

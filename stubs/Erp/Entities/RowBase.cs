@@ -199,7 +199,7 @@ namespace Agresso.Meta
         {
             var dc = GetDataCarrier();
             var row = dc.NewRow(entityType, this);
-            return (EntityBase)Activator.CreateInstance(entityType, (IRow)row);
+            return (EntityBase)Activator.CreateInstance(entityType, (IRow)new RowBase(row));
         }
 
         /// <summary>The row this entity was created under, as T.</summary>

@@ -253,8 +253,11 @@ namespace Agresso.Interface.ApplicationServices.DocArchiveServices
     {
         public DataCarrier GetForClient(string client, bool includeInactive)
         {
+            // A library serves the clients linked to it in adsdocliblink.
+            var sql = new Sql("SELECT l.*, k.client FROM adslibrary l JOIN adsdocliblink k ON k.doc_library = l.doc_library WHERE k.client = @client");
+            sql["client"] = client;
             var dc = new DataCarrier();
-            EntityStore.Load(dc, new EntityQuery(typeof(LibraryEntity)).AddFilter("client", client));
+            EntityStore.LoadTable(dc, "adslibrary", sql, typeof(LibraryEntity));
             return dc;
         }
 
