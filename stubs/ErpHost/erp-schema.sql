@@ -333,6 +333,7 @@ CREATE TABLE aagidheader (
     no_series_id    VARCHAR(25) NOT NULL,
     attribute_id    VARCHAR(4) NOT NULL,
     status          CHAR(1) NOT NULL DEFAULT 'N',
+    manual_flag     INT NOT NULL DEFAULT 0,
     PRIMARY KEY (client, no_series_id)
 );
 CREATE TABLE aagiddetail (
@@ -341,6 +342,14 @@ CREATE TABLE aagiddetail (
     line_no         INT NOT NULL DEFAULT 0,
     next_no         INT NOT NULL DEFAULT 1,
     PRIMARY KEY (client, no_series_id, line_no)
+);
+CREATE TABLE aagidcountdet (
+    client          VARCHAR(25) NOT NULL,
+    no_series_id    VARCHAR(25) NOT NULL,
+    line_no         INT NOT NULL DEFAULT 0,
+    rel_value       VARCHAR(25) NOT NULL DEFAULT '',
+    next_no         INT NOT NULL DEFAULT 1,
+    PRIMARY KEY (client, no_series_id, line_no, rel_value)
 );
 
 -- Document archive
@@ -1518,3 +1527,5 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status, d
 VALUES ('EN', 'C3', 'EMPGROUP', 'Employee group', 'N', '4', 'A', 25, '', '1');
 INSERT INTO adslibrary (doc_library, attribute_id) VALUES ('EN', '');
 INSERT INTO adsdocliblink (client, doc_library) VALUES ('EN', 'EN');
+INSERT INTO aagidheader (client, no_series_id, attribute_id) VALUES ('EN', 'CU', 'A4');
+INSERT INTO aagiddetail (client, no_series_id, line_no, next_no, attribute_id) VALUES ('EN', 'CU', 1, 50001, 'A4');

@@ -131,5 +131,22 @@ namespace CALVAREN.Tests
             Assert.Equal(100, System.Convert.ToInt32(rates[0]["cur_unit"]));
             Assert.Equal(950.0, System.Convert.ToDouble(rates[0]["exch_rate"]));
         }
+    
+
+        [Fact]
+        public void ANewCustomerIsNumberedFromTheSeriesAndTheNewKeyIsReportedForItsFileId()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Customer_A4.csv", "CustomerID,CustomerName,CustomerGroupID\nC-NEW,Numbered customer,C1")));
+
+            Assert.Empty(result.Errors);
+            var key = result.MasterFilesIds.MasterFileKeys.Single();
+            Assert.Equal("C-NEW", key.KeyFieldOldValue);
+            Assert.True(long.TryParse(key.KeyFieldNewValue, out _));
+            var customer = Query("SELECT apar_name, main_apar_id FROM acuheader WHERE client = 'EN' AND apar_id = '" + key.KeyFieldNewValue + "'");
+            var row = customer.Rows.Cast<DataRow>().Single();
+            Assert.Equal("Numbered customer", row["apar_name"]);
+            Assert.Equal(key.KeyFieldNewValue, row["main_apar_id"]);
+        }
     }
 }

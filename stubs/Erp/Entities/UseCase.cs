@@ -67,6 +67,7 @@ namespace Agresso.Foundation
         /// </summary>
         public virtual bool Save(DataCarrier dataCarrier)
         {
+            NumberNewKeys(dataCarrier);
             bool valid = true;
             foreach (DataTable table in dataCarrier.Set.Tables)
             {
@@ -79,6 +80,63 @@ namespace Agresso.Foundation
             if (!valid) return false;
             EntityStore.Save(dataCarrier);
             return true;
+        }
+
+        /// <summary>
+        /// The number series the carrier names (its aagidheader row, set up by the autonumber
+        /// service) numbers the new main rows whose key still holds the new-row title: each takes the
+        /// series' next number not yet used in its table, every row holding the title takes that
+        /// number, and the counter moves on. The series row itself is not saved.
+        /// </summary>
+        private void NumberNewKeys(DataCarrier dataCarrier)
+        {
+            if (!dataCarrier.Contains("aagidheader")) return;
+            var header = dataCarrier.Set.Tables["aagidheader"];
+            var series = header.Rows.Cast<DataRow>().Where(r => r.RowState != DataRowState.Deleted)
+                .Select(r => Convert.ToString(r["no_series_id"])).FirstOrDefault();
+            header.AcceptChanges();
+            var meta = EntityMeta.Of(MainEntity);
+            if (string.IsNullOrEmpty(series) || !dataCarrier.Contains(meta.TableName)) return;
+            var placeholder = AppContext.Titles.GetTitle(44922, "[NEW]");
+            var rows = dataCarrier.Set.Tables.Cast<DataTable>().SelectMany(t => t.Rows.Cast<DataRow>())
+                .Where(r => r.RowState == DataRowState.Added || r.RowState == DataRowState.Modified).Select(r => new RowBase(r)).ToList();
+            foreach (var row in rows.Where(r => r.InternalTableName == meta.TableName))
+                foreach (var key in meta.Keys.Where(k => row.Contains(k) && row.GetString(k) == placeholder))
+                {
+                    var number = NextNumber(row.GetString("client"), series, meta.TableName, key);
+                    foreach (var r in rows)
+                        foreach (var column in r.Columns.Where(c => r.GetString(c) == placeholder).ToList())
+                            r.SetValue(column, number);
+                }
+        }
+
+        private static string NextNumber(string client, string series, string table, string column)
+        {
+            var db = DatabaseContext.Current;
+            var counter = new Sql("SELECT line_no, next_no FROM aagiddetail WHERE client = @client AND no_series_id = @series ORDER BY line_no");
+            counter["client"] = client;
+            counter["series"] = series;
+            var lines = new DataTable();
+            db.Read(counter, lines);
+            if (lines.Rows.Count == 0) throw new AgressoException("Number series " + series + " has no counter");
+            var next = Convert.ToInt64(lines.Rows[0]["next_no"]);
+            while (true)
+            {
+                var used = new Sql("SELECT COUNT(*) FROM " + table + " WHERE client = @client AND " + column + " = @value");
+                used["client"] = client;
+                used["value"] = next.ToString(CultureInfo.InvariantCulture);
+                var count = new DataTable();
+                db.Read(used, count);
+                if (Convert.ToInt64(count.Rows[0][0]) == 0) break;
+                next++;
+            }
+            var move = new Sql("UPDATE aagiddetail SET next_no = @next WHERE client = @client AND no_series_id = @series AND line_no = @line_no");
+            move["next"] = next + 1;
+            move["client"] = client;
+            move["series"] = series;
+            move["line_no"] = lines.Rows[0]["line_no"];
+            db.Execute(move);
+            return next.ToString(CultureInfo.InvariantCulture);
         }
 
         protected virtual bool ValidateRow(EntityMeta meta, RowBase row)
