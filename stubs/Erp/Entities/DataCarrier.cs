@@ -316,7 +316,7 @@ namespace Agresso.Meta
                 Set.Tables.Add(target);
             }
             foreach (DataColumn c in source.Columns)
-                if (!target.Columns.Contains(c.ColumnName)) target.Columns.Add(c.ColumnName, c.DataType);
+                if (!target.Columns.Contains(c.ColumnName)) target.Columns.Add(c.ColumnName, c.DataType).DefaultValue = c.DefaultValue;
             var keys = meta?.Keys ?? new string[0];
             foreach (var row in rows.ToList())
             {

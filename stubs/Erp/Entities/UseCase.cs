@@ -277,7 +277,11 @@ namespace Agresso.Foundation
                 var row = dc.NewRow(tableName, null);
                 foreach (DataColumn c in read.Columns)
                 {
-                    if (!table.Columns.Contains(c.ColumnName)) table.Columns.Add(c.ColumnName, c.DataType == typeof(DBNull) ? typeof(string) : c.DataType);
+                    if (!table.Columns.Contains(c.ColumnName))
+                    {
+                        var added = table.Columns.Add(c.ColumnName, c.DataType == typeof(DBNull) ? typeof(string) : c.DataType);
+                        added.DefaultValue = EntityMeta.DefaultFor(added.DataType);
+                    }
                     var v = source[c];
                     var type = table.Columns[c.ColumnName].DataType;
                     row[c.ColumnName] = v is DBNull ? EntityMeta.DefaultFor(type) : FromDb(v, type);
