@@ -136,6 +136,7 @@ namespace Agresso.Interface.HRMS.Personnel
         public const string EntityTable_date_from = "date_from";
     }
 
+    [Table("ahsrelatives", "client", "resource_id", "name")]
     public class RelativesEntity : EntityBase
     {
         public RelativesEntity(IRow row) : base(row) { }

@@ -39,6 +39,7 @@ namespace Agresso.Interface.HRMS.Training
         public int TimeTo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("ataparticipant", "client", "course_id", "participant")]
     public class CourseParticipantEntity : EntityBase
     {
         public CourseParticipantEntity(IRow row) : base(row) { }
@@ -50,11 +51,12 @@ namespace Agresso.Interface.HRMS.Training
         public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("ataschedule", "client", "course_id", "date_1")]
     public class CourseScheduleEntity : EntityBase
     {
         public CourseScheduleEntity(IRow row) : base(row) { }
         public string CourseId { get => Get<string>(); set => Set(value); }
-        public DateTime Date1 { get => Get<DateTime>(); set => Set(value); }
+        [Column("date_1")] public DateTime Date1 { get => Get<DateTime>(); set => Set(value); }
         public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
         public int SequenceNo { get => Get<int>(); set => Set(value); }
         public int TimeFrom { get => Get<int>(); set => Set(value); }
@@ -90,9 +92,11 @@ namespace Agresso.Interface.HRMS.Training
         public CourseEventUseCase() : base(typeof(Agresso.Interface.HRMS.Training.CourseEventEntity)) { }
     }
 
+    [Table("ataoutlineinfo", "client", "attribute_id", "dim_value", "type")]
     public class OutlineInfoEntity : EntityBase
     {
         public OutlineInfoEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
         public string AttributeId { get => Get<string>(); set => Set(value); }
         public string DimValue { get => Get<string>(); set => Set(value); }
         public int SequenceNo { get => Get<int>(); set => Set(value); }
@@ -118,7 +122,7 @@ namespace Agresso.Interface.HRMS.Training
         public TrainingReqUseCase() : base(typeof(Agresso.Interface.HRMS.Training.TrainingReqEntity)) { }
     }
 
-    [Table("ahsrelcourse", "client", "course_id", "related_course")]
+    [Table("atarelcourse", "client", "attribute_id", "dim_value", "rel_course")]
     public class RelatedCourseEntity : EntityBase
     {
         public RelatedCourseEntity(IRow row) : base(row) { }

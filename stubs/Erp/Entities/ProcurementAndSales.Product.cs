@@ -9,9 +9,11 @@ using Agresso.Types;
 
 namespace Agresso.Interface.ProcurementAndSales.Product
 {
+    [Table("algartdescr", "client", "article_id", "language", "text_type", "line_no")]
     public class ArtdescrEntity : EntityBase
     {
         public ArtdescrEntity(IRow row) : base(row) { }
+        public string Description { get => Get<string>(); set => Set(value); }
         public string Language { get => Get<string>(); set => Set(value); }
         public int LineNo { get => Get<int>(); set => Set(value); }
         public string TextType { get => Get<string>(); set => Set(value); }
@@ -25,6 +27,7 @@ namespace Agresso.Interface.ProcurementAndSales.Product
         public string RelValue { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("algeancodes", "client", "article_id", "ean")]
     public class EanCodesEntity : EntityBase
     {
         public EanCodesEntity(IRow row) : base(row) { }
@@ -39,6 +42,12 @@ namespace Agresso.Interface.ProcurementAndSales.Product
     internal sealed class ProductMasterfileUseCase : EntityUseCase, IProductMasterfile
     {
         public ProductMasterfileUseCase() : base(typeof(Agresso.Interface.ProcurementAndSales.Product.ProductEntity)) { }
+        /// <summary>A new article gets the client's next article_id when saved (a stored one keeps its own), and its rows with it.</summary>
+        public override bool Save(DataCarrier dataCarrier)
+        {
+            NumberNewRows(dataCarrier, "algarticle", "article_id", "article");
+            return base.Save(dataCarrier);
+        }
     }
 
     public class KitComponentEntity : EntityBase
@@ -47,6 +56,7 @@ namespace Agresso.Interface.ProcurementAndSales.Product
         public int SequenceNo { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("algartcharges", "client", "article_id", "charge_code")]
     public class ProductChargesEntity : EntityBase
     {
         public ProductChargesEntity(IRow row) : base(row) { }
@@ -63,6 +73,7 @@ namespace Agresso.Interface.ProcurementAndSales.Product
         public string Article { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("apoprice", "client", "article_id", "apar_id", "sort_order")]
     public class PurchasePriceEntity : EntityBase
     {
         public PurchasePriceEntity(IRow row) : base(row) { }
@@ -72,14 +83,17 @@ namespace Agresso.Interface.ProcurementAndSales.Product
         public int SortOrder { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("asoprice", "client", "article_id", "date_from", "unit_code", "apar_gr_id", "apar_id")]
     public class SalesPriceEntity : EntityBase
     {
         public SalesPriceEntity(IRow row) : base(row) { }
+        public string AparGrId { get => Get<string>(); set => Set(value); }
         public string AparId { get => Get<string>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public string UnitCode { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("algunits", "client", "article_id", "unit_code")]
     public class UnitEntity : EntityBase
     {
         public UnitEntity(IRow row) : base(row) { }

@@ -178,9 +178,10 @@ namespace Agresso.Foundation
 
         /// <summary>
         /// Gives each new row of the table the client's next number in the column (the ERP numbers
-        /// new orders and employments on save), and the rows created under it the same number.
+        /// new orders, employments and articles on save), and the rows created under it the same
+        /// number. With storedBy, a new row whose key is already stored keeps the stored number.
         /// </summary>
-        protected static void NumberNewRows(DataCarrier dataCarrier, string table, string column)
+        protected static void NumberNewRows(DataCarrier dataCarrier, string table, string column, params string[] storedBy)
         {
             if (!dataCarrier.Contains(table)) return;
             var rows = dataCarrier.Set.Tables[table].Rows.Cast<DataRow>().Where(r => r.RowState == DataRowState.Added).Select(r => new RowBase(r)).ToList();
@@ -192,9 +193,19 @@ namespace Agresso.Foundation
             var next = Convert.ToInt64(max.Rows[0][0]);
             foreach (var row in rows)
             {
-                row.SetValue(column, ++next);
+                long number;
+                var stored = new DataTable();
+                if (storedBy.Length > 0)
+                {
+                    var find = new Sql("SELECT " + column + " FROM " + table + " WHERE client = @client" + string.Concat(storedBy.Select(k => " AND " + k + " = @" + k)));
+                    find["client"] = row.GetString("client");
+                    foreach (var k in storedBy) find[k] = row.GetValue(k);
+                    DatabaseContext.Current.Read(find, stored);
+                }
+                number = stored.Rows.Count > 0 ? Convert.ToInt64(stored.Rows[0][0]) : ++next;
+                row.SetValue(column, number);
                 foreach (var child in dataCarrier.ChildRows(row).Where(c => c.Contains(column)))
-                    child.SetValue(column, next);
+                    child.SetValue(column, number);
             }
         }
     }
