@@ -715,7 +715,9 @@ CREATE TABLE aprpdlimit (
 CREATE TABLE aprpdrel (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
     pd_rel                  VARCHAR(25) NOT NULL DEFAULT '',
-    pd                      VARCHAR(25) NOT NULL DEFAULT ''
+    pd                      VARCHAR(25) NOT NULL DEFAULT '',
+    last_update             DATETIME,
+    user_id                 VARCHAR(25) NOT NULL DEFAULT ''
 );
 CREATE TABLE aprpaytransfer (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
@@ -951,7 +953,10 @@ CREATE TABLE atarelcourse (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
     attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
     dim_value               VARCHAR(25) NOT NULL DEFAULT '',
-    rel_course              VARCHAR(25) NOT NULL DEFAULT ''
+    rel_course              VARCHAR(25) NOT NULL DEFAULT '',
+    bflag                   INT NOT NULL DEFAULT 0,
+    comments                VARCHAR(255) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0
 );
 CREATE TABLE atacalendar (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
@@ -966,6 +971,14 @@ CREATE TABLE ataparticipant (
     course_id               VARCHAR(25) NOT NULL DEFAULT '',
     participant             VARCHAR(25) NOT NULL DEFAULT '',
     apar_type               VARCHAR(4) NOT NULL DEFAULT ''
+);
+CREATE TABLE ataparticipants (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    course_id               VARCHAR(25) NOT NULL DEFAULT '',
+    participant             VARCHAR(25) NOT NULL DEFAULT '',
+    apar_type               VARCHAR(4) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    change_type             INT NOT NULL DEFAULT 0
 );
 CREATE TABLE ataschedule (
     client                  VARCHAR(25) NOT NULL DEFAULT '',

@@ -22,7 +22,19 @@ namespace Agresso.Interface.Fundamentals.Users
         /// <summary>Adds a role-and-client row for the user.</summary>
         public void AddUserDetailRow(DataCarrier dataCarrier, string client, string roleId, bool status, string userId, string notification = null) { var d = dataCarrier.Create<UserDetailEntity>(); d.Client = client; d.RoleId = roleId; d.UserId = userId; }
         public void AddDefaultSecurityRow(DataCarrier dataCarrier, string userId) { var s = dataCarrier.Create<UsersecEntity>(); s.UserId = userId; }
-        public void UpdateDimValueOnUserLink(DataCarrier dataCarrier, string client, string userId, string dimValue) { foreach (var l in dataCarrier.GetEntities<UserLinkEntity>().Where(x => x.UserId == userId && x.Client == client)) l.DimValue = dimValue; }
+        /// <summary>Links the user to the dimension value in the client, adding the link when the user has none there.</summary>
+        public void UpdateDimValueOnUserLink(DataCarrier dataCarrier, string client, string userId, string dimValue)
+        {
+            var links = dataCarrier.GetEntities<UserLinkEntity>().Where(x => x.UserId == userId && x.Client == client).ToList();
+            if (links.Count == 0)
+            {
+                var link = dataCarrier.Create<UserLinkEntity>();
+                link.Client = client;
+                link.UserId = userId;
+                links.Add(link);
+            }
+            foreach (var l in links) l.DimValue = dimValue;
+        }
     }
 
     [Table("aagroledetail", "client", "role_id")]

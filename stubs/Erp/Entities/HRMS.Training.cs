@@ -39,7 +39,7 @@ namespace Agresso.Interface.HRMS.Training
         public int TimeTo { get => Get<int>(); set => Set(value); }
     }
 
-    [Table("ataparticipant", "client", "course_id", "participant")]
+    [Table("ataparticipants", "client", "course_id", "participant")]
     public class CourseParticipantEntity : EntityBase
     {
         public CourseParticipantEntity(IRow row) : base(row) { }

@@ -283,16 +283,18 @@ namespace Agresso.Foundation
             var table = dc.EnsureTable(tableName, meta);
             var read = new DataTable();
             DatabaseContext.Current.Read(sql, read);
+            // The carrier table gets the result's columns even when no row is read.
+            foreach (DataColumn c in read.Columns)
+                if (!table.Columns.Contains(c.ColumnName))
+                {
+                    var added = table.Columns.Add(c.ColumnName, c.DataType == typeof(DBNull) ? typeof(string) : c.DataType);
+                    added.DefaultValue = EntityMeta.DefaultFor(added.DataType);
+                }
             foreach (DataRow source in read.Rows)
             {
                 var row = dc.NewRow(tableName, null);
                 foreach (DataColumn c in read.Columns)
                 {
-                    if (!table.Columns.Contains(c.ColumnName))
-                    {
-                        var added = table.Columns.Add(c.ColumnName, c.DataType == typeof(DBNull) ? typeof(string) : c.DataType);
-                        added.DefaultValue = EntityMeta.DefaultFor(added.DataType);
-                    }
                     var v = source[c];
                     var type = table.Columns[c.ColumnName].DataType;
                     row[c.ColumnName] = v is DBNull ? EntityMeta.DefaultFor(type) : FromDb(v, type);
