@@ -1542,3 +1542,4 @@ INSERT INTO adslibrary (doc_library, attribute_id) VALUES ('EN', '');
 INSERT INTO adsdocliblink (client, doc_library) VALUES ('EN', 'EN');
 INSERT INTO aagidheader (client, no_series_id, attribute_id) VALUES ('EN', 'CU', 'A4');
 INSERT INTO aagiddetail (client, no_series_id, line_no, next_no, attribute_id) VALUES ('EN', 'CU', 1, 50001, 'A4');
+INSERT INTO aagrole (role_id, description, bflag, status) VALUES ('POSROLE', 'Position role', 16, 'N');
