@@ -260,6 +260,7 @@ namespace Agresso.Server.Foundation
         protected virtual IRow OnAddRow(ClientContext client, DataCarrier dc, string tableName, IRow parentRow)
         {
             var row = dc.AddRow(tableName, parentRow);
+            EntityStore.SetDbDefaults((RowBase)row);
             foreach (var column in row.Columns)
             {
                 var value = column == "client" ? client?.Client : GetDefault(client, tableName, column, ManagedEntity);
