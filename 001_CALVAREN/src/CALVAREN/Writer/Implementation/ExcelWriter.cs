@@ -1,4 +1,9 @@
 using CALVAREN.Common.Helpers;
+using OfficeOpenXml;
+using DocumentContext = OfficeOpenXml.ExcelWorksheet;
+using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
+using CellRange = OfficeOpenXml.ExcelRange;
+using SheetVisibility = OfficeOpenXml.eWorkSheetHidden;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Interface.Structures.Helpers;
@@ -12,6 +17,8 @@ using System.Threading.Tasks;
 
 namespace CALVAREN.Writer.Implementation
 {
+    using IExcelWriter = CALVAREN.Common.Interface.IExcelWriter;
+
     /// <summary>
     /// Builds a new template workbook: one sheet per record type, with default values in row 1,
     /// mandatory markers in row 2, field names in row 3 and display names in row 4, all starting at
@@ -76,7 +83,7 @@ namespace CALVAREN.Writer.Implementation
                 Workbook = package.Workbook;
 
                 var numberOfMasterFiles = combinedMasterFile.MasterFiles.Count;
-                var colorProvider = new TabColorPalette(numberOfMasterFiles);
+                var colorProvider = new CALVAREN.Writer.Helper.ColorHelper(numberOfMasterFiles);
                 // Progress is reported before each type is written, so it runs from 0 up to just
                 // below 100 and never reaches 100 here.
                 for (int i = 0; i < numberOfMasterFiles; i++)
@@ -91,7 +98,7 @@ namespace CALVAREN.Writer.Implementation
                     try
                     {
                         //colours for masterfiles and all linked sheets under
-                        var currentcolor = colorProvider.GetColor();
+                        var currentcolor = colorProvider.GetNextColor();
 
                         CreateSheet(masterFile.DisplayName, uiMasterFile.Fields.ToList(), currentcolor);
 
