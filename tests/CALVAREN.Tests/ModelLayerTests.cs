@@ -18,18 +18,31 @@ namespace CALVAREN.Tests
     /// holds supplier 10001 (attribute A5, SUPPLIER) and no other supplier.
     /// </summary>
     [Collection("ErpDatabase")]
-    public class ModelLayerTests
+    public class ModelLayerTests : System.IDisposable
     {
         public ModelLayerTests(ErpDatabaseFixture database)
         {
+            // As the loader does with its load_type and continue_on_error parameters: every
+            // operation is allowed and rows with errors are kept.
+            SettingsManager.GetSettings().CalvarenOperation = (int)CalvarenOperation.InsertUpdate;
+            SettingsManager.GetSettings().ContinueOnError = false;
             Factory.CreateObject<IContextHandler>().RefreshContext();
-            SettingsManager.SyncSettings();
         }
 
-        private static IUiMasterFile SupplierUi()
+        /// <summary>
+        /// As the loader does at its end: the context is cleaned, which closes the temp tables.
+        /// </summary>
+        public void Dispose() => Factory.CreateObject<IContextHandler>().CleanContext();
+
+        private static IUiMasterFile SupplierUi(IMasterFile definition)
         {
-            var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Supplier");
+            var uiDefinition = Factory.CreateObject<IUiDefinition>();
+            var ui = uiDefinition.GetUiDefinition("Supplier");
+            uiDefinition.LoadRelationAndFlexiFields(ui, definition);
             ui.Fields.ForEach(f => f.IsSelected = true);
+            var address = ui.RelatedMasterFiles.Single(r => r.MasterFileName == "Address");
+            address.IsSelected = true;
+            address.Fields.ForEach(f => f.IsSelected = true);
             return ui;
         }
 
@@ -45,16 +58,20 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
-        public void AWorkbookFromTheTemplateWriterReadsBackAsUpdateAndInsertsAndFlagsAnInsertWithoutItsMandatoryName()
+        public void AWorkbookFromTheTemplateWriterReadsBackAsAnUpdateAndInsertsWithAddressesAndFlagsAnInsertWithoutItsMandatoryName()
         {
             var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");
             byte[] workbook;
-            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(), definition, null, false, false, null))
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(definition), definition, null, false, false, null))
             {
                 var sheet = package.Workbook.Worksheets[definition.DisplayName];
                 SetRow(sheet, 5, new Dictionary<string, string> { ["SupplierID"] = "10001", ["ShortName"] = "FIRST2" });
                 SetRow(sheet, 6, new Dictionary<string, string> { ["SupplierID"] = "20001", ["SupplierName"] = "New supplier", ["SupplierGroupID"] = "S1" });
                 SetRow(sheet, 7, new Dictionary<string, string> { ["SupplierID"] = "20002", ["SupplierGroupID"] = "S1" });
+                // A new supplier needs a general address (address type 1).
+                var addresses = package.Workbook.Worksheets["Address"];
+                SetRow(addresses, 5, new Dictionary<string, string> { ["RelatedId"] = "20001", ["AddressType"] = "1", ["SequenceNo"] = "1", ["Address"] = "Main street 1" });
+                SetRow(addresses, 6, new Dictionary<string, string> { ["RelatedId"] = "20002", ["AddressType"] = "1", ["SequenceNo"] = "1", ["Address"] = "Main street 2" });
                 workbook = package.GetAsByteArray();
             }
 
@@ -68,7 +85,46 @@ namespace CALVAREN.Tests
             Assert.Equal("FIRST2", masterFiles["10001"].GetFieldValue("ShortName"));
             Assert.Equal(Operation.Insert, masterFiles["20001"].Operation);
             Assert.False(masterFiles["20001"].HasError);
+            Assert.Equal("Main street 1", Assert.Single(masterFiles["20001"].RelatedMasterFiles).GetFieldValue("Address"));
             Assert.True(masterFiles["20002"].HasError);
+            Assert.True(masterFiles["20002"].FieldHasError("SupplierName"));
+        }
+
+        [Fact]
+        public void TheIdsASaveGaveToNewSuppliersAreWrittenBackIntoTheirRowsAndAddresses()
+        {
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");
+            CALVAREN.Common.Context.CalvarenContext.AttributeDefinitions["SUPPLIER"].HasAutonumbering = true;
+            byte[] workbook;
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(definition), definition, null, false, false, null))
+            {
+                SetRow(package.Workbook.Worksheets[definition.DisplayName], 5, new Dictionary<string, string> { ["SupplierID"] = "NEW1", ["SupplierName"] = "New supplier" });
+                SetRow(package.Workbook.Worksheets["Address"], 5, new Dictionary<string, string> { ["RelatedId"] = "NEW1", ["AddressType"] = "1" });
+                workbook = package.GetAsByteArray();
+            }
+            var saved = new SaveUpdateResult();
+            saved.MasterFilesIds.MasterFileKeys.Add(new MasterFileKeys { KeyFieldName = "SupplierID", KeyFieldOldValue = "NEW1", KeyFieldNewValue = "30001" });
+
+            var updated = Factory.CreateObject<IExcelUpdater>().UpdateMasterFileIds(workbook, definition, new List<SaveUpdateResult> { saved });
+
+            using (var package = new OfficeOpenXml.ExcelPackage(new System.IO.MemoryStream(updated)))
+            {
+                Assert.Equal("30001", CellOf(package.Workbook.Worksheets[definition.DisplayName], 5, "SupplierID"));
+                Assert.Equal("30001", CellOf(package.Workbook.Worksheets["Address"], 5, "RelatedId"));
+                Assert.Equal("New supplier", CellOf(package.Workbook.Worksheets[definition.DisplayName], 5, "SupplierName"));
+            }
+        }
+
+        private static string CellOf(OfficeOpenXml.ExcelWorksheet sheet, int row, string fieldName)
+        {
+            for (var column = 2; column <= sheet.Dimension.End.Column; column++)
+            {
+                if (sheet.Cells[3, column].Value as string == fieldName)
+                {
+                    return sheet.Cells[row, column].Value?.ToString();
+                }
+            }
+            return null;
         }
 
         [Fact]
