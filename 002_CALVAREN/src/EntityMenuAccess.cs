@@ -123,6 +123,21 @@ internal sealed class EntityMenuAccess
 
    private static IAccessRights _iAccessRights => iAccessRights ?? (iAccessRights = Agresso.Foundation.ObjectFactory.CreateInstance<IAccessRights>());
 
+   /// <summary>
+   /// The current user's rights on each of the plug-in's entries under "CALVAREN1100" (the same entries
+   /// HasEntityAccess searches), by menu id.
+   /// </summary>
+   public static Dictionary<string, Agresso.Interface.CoreServices.AccessRights> GetUserRights()
+   {
+      Agresso.Foundation.EntityQuery entQry = new Agresso.Foundation.EntityQuery(typeof(MenuEntityBase));
+      entQry.AddFilter("tree_type", Agresso.Foundation.BinOpType.Equal, (int)TreeType.Objects);
+      entQry.AddFilter("module", Agresso.Foundation.BinOpType.Equal, "CALVAREN");
+      entQry.AddFilter("parent_menu_id", Agresso.Foundation.BinOpType.Equal, "CALVAREN1100");
+      var menuIds = iObjectMenuHandler.Select(Agresso.Foundation.AppContext.Session.Client, entQry, iObjectMenuHandler.GetEmpty(Agresso.Foundation.AppContext.Session.Client)).GetEntities<MenuEntity>().Select(m => m.MenuId).ToList();
+      return _iAccessRights.LoadTree(Agresso.Foundation.AppContext.Session.UserId, Agresso.Foundation.AppContext.Session.Client, TreeType.Objects)
+         .Where(x => menuIds.Contains(x.Id)).ToDictionary(x => x.Id, x => x.Rights);
+   }
+
    public static bool HasEntityAccess(string entityName, CALVAREN.Common.AccessFlags rights)
    {
       Agresso.Foundation.EntityQuery entQry = new Agresso.Foundation.EntityQuery(typeof(MenuEntityBase));

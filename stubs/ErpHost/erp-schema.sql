@@ -453,6 +453,9 @@ CREATE TABLE asyscounter (
 INSERT INTO acrclient (client, client_name, sys_setup_code, language, leg_act_cli, cur_client, pay_client)
 VALUES ('EN', 'Demo company', 'EN', 'EN', 'EN', 'EN', 'EN');
 INSERT INTO aaguser (user_id, description, language, status) VALUES ('SYSEN', 'System user', 'EN', 'N');
+-- The password the ERP's web-services host checks a caller's credentials against
+ALTER TABLE aaguser ADD COLUMN password VARCHAR(255) NOT NULL DEFAULT '';
+UPDATE aaguser SET password = 'sysen' WHERE user_id = 'SYSEN';
 INSERT INTO aagrole (role_id, description, status) VALUES ('ADMIN', 'Administrators', 'N');
 
 INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id)

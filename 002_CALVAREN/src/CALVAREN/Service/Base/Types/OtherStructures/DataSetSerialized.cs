@@ -1,7 +1,9 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace CALVAREN.Service.Base.Types.OtherStructures
 {
+    [DataContract(Namespace = "http://services.agresso.com/CALVARENService/CALVARENService")]
     public class DataSetSerialized
     {
         private string _Data;
@@ -17,6 +19,7 @@ namespace CALVAREN.Service.Base.Types.OtherStructures
                 Data = CompressionHelper.Compress(Data);
         }
 
+        [DataMember]
         public string Data
         {
             get { return _Data; } 
