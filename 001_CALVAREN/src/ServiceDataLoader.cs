@@ -3,6 +3,8 @@ using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context.Structure;
 using CALVAREN.Connection.Parser;
 using CALVAREN.Desktop.CALVARENServiceProxy;
+using CALVAREN.Service.Base;
+using CALVAREN.Service.Base.Types.OtherStructures;
 using System;
 using System.Collections.Generic;
 using System.Data;
@@ -88,7 +90,7 @@ internal sealed class ServiceDataLoader : ServiceClientBase
 
         GetCompanyLanguageResponse response = this.aioc.GetCompanyLanguage(new GetCompanyLanguageRequest(request));
 
-        return PayloadDecoder.zkm(response.Body.GetCompanyLanguageResult);
+        return Compressor.DecompressString(response.Body.GetCompanyLanguageResult);
     }
 
     internal IDictionary<string, AssetAttributeStructure> GetAssetAttributes()
@@ -123,7 +125,7 @@ internal sealed class ServiceDataLoader : ServiceClientBase
 
         GetSystemSetupCodeResponse response = this.aioc.GetSystemSetupCode(new GetSystemSetupCodeRequest(request));
 
-        return PayloadDecoder.zkm(response.Body.GetSystemSetupCodeResult);
+        return Compressor.DecompressString(response.Body.GetSystemSetupCodeResult);
     }
 
     internal IDictionary<string, List<AccountRuleStructure>> GetAccountRules()
@@ -156,61 +158,61 @@ internal sealed class ServiceDataLoader : ServiceClientBase
                 Dim = new[]
                 {
                     new AccountDimRule(
-                        dim             : definitionValue.Dim1,
-                        dimId           : definitionValue.Dim1Id,
-                        flag            : definitionValue.Dim1Flag,
-                        vals            : definitionValue.Dim1DefaultVal,
-                        defMatrixSearch : definitionValue.Dim1Matrix,
-                        relFlag         : definitionValue.Dim1Rel,
-                        relId           : definitionValue.Dim1RelId),
+                        attribute       : definitionValue.Dim1,
+                        attributeId     : definitionValue.Dim1Id,
+                        dimFlag         : definitionValue.Dim1Flag,
+                        defaultValue    : definitionValue.Dim1DefaultVal,
+                        matrixId        : definitionValue.Dim1Matrix,
+                        relatedAttr     : definitionValue.Dim1Rel,
+                        relatedAttrId   : definitionValue.Dim1RelId),
                     new AccountDimRule(
-                        dim             : definitionValue.Dim2,
-                        dimId           : definitionValue.Dim2Id,
-                        flag            : definitionValue.Dim2Flag,
-                        vals            : definitionValue.Dim2DefaultVal,
-                        defMatrixSearch : definitionValue.Dim2Matrix,
-                        relFlag         : definitionValue.Dim2Rel,
-                        relId           : definitionValue.Dim2RelId),
+                        attribute       : definitionValue.Dim2,
+                        attributeId     : definitionValue.Dim2Id,
+                        dimFlag         : definitionValue.Dim2Flag,
+                        defaultValue    : definitionValue.Dim2DefaultVal,
+                        matrixId        : definitionValue.Dim2Matrix,
+                        relatedAttr     : definitionValue.Dim2Rel,
+                        relatedAttrId   : definitionValue.Dim2RelId),
                     new AccountDimRule(
-                        dim             : definitionValue.Dim3,
-                        dimId           : definitionValue.Dim3Id,
-                        flag            : definitionValue.Dim3Flag,
-                        vals            : definitionValue.Dim3DefaultVal,
-                        defMatrixSearch : definitionValue.Dim3Matrix,
-                        relFlag         : definitionValue.Dim3Rel,
-                        relId           : definitionValue.Dim3RelId),
+                        attribute       : definitionValue.Dim3,
+                        attributeId     : definitionValue.Dim3Id,
+                        dimFlag         : definitionValue.Dim3Flag,
+                        defaultValue    : definitionValue.Dim3DefaultVal,
+                        matrixId        : definitionValue.Dim3Matrix,
+                        relatedAttr     : definitionValue.Dim3Rel,
+                        relatedAttrId   : definitionValue.Dim3RelId),
                     new AccountDimRule(
-                        dim             : definitionValue.Dim4,
-                        dimId           : definitionValue.Dim4Id,
-                        flag            : definitionValue.Dim4Flag,
-                        vals            : definitionValue.Dim4DefaultVal,
-                        defMatrixSearch : definitionValue.Dim4Matrix,
-                        relFlag         : definitionValue.Dim4Rel,
-                        relId           : definitionValue.Dim4RelId),
+                        attribute       : definitionValue.Dim4,
+                        attributeId     : definitionValue.Dim4Id,
+                        dimFlag         : definitionValue.Dim4Flag,
+                        defaultValue    : definitionValue.Dim4DefaultVal,
+                        matrixId        : definitionValue.Dim4Matrix,
+                        relatedAttr     : definitionValue.Dim4Rel,
+                        relatedAttrId   : definitionValue.Dim4RelId),
                     new AccountDimRule(
-                        dim             : definitionValue.Dim5,
-                        dimId           : definitionValue.Dim5Id,
-                        flag            : definitionValue.Dim5Flag,
-                        vals            : definitionValue.Dim5DefaultVal,
-                        defMatrixSearch : definitionValue.Dim5Matrix,
-                        relFlag         : definitionValue.Dim5Rel,
-                        relId           : definitionValue.Dim5RelId),
+                        attribute       : definitionValue.Dim5,
+                        attributeId     : definitionValue.Dim5Id,
+                        dimFlag         : definitionValue.Dim5Flag,
+                        defaultValue    : definitionValue.Dim5DefaultVal,
+                        matrixId        : definitionValue.Dim5Matrix,
+                        relatedAttr     : definitionValue.Dim5Rel,
+                        relatedAttrId   : definitionValue.Dim5RelId),
                     new AccountDimRule(
-                        dim             : definitionValue.Dim6,
-                        dimId           : definitionValue.Dim6Id,
-                        flag            : definitionValue.Dim6Flag,
-                        vals            : definitionValue.Dim6DefaultVal,
-                        defMatrixSearch : definitionValue.Dim6Matrix,
-                        relFlag         : definitionValue.Dim6Rel,
-                        relId           : definitionValue.Dim6RelId),
+                        attribute       : definitionValue.Dim6,
+                        attributeId     : definitionValue.Dim6Id,
+                        dimFlag         : definitionValue.Dim6Flag,
+                        defaultValue    : definitionValue.Dim6DefaultVal,
+                        matrixId        : definitionValue.Dim6Matrix,
+                        relatedAttr     : definitionValue.Dim6Rel,
+                        relatedAttrId   : definitionValue.Dim6RelId),
                     new AccountDimRule(
-                        dim             : definitionValue.Dim7,
-                        dimId           : definitionValue.Dim7Id,
-                        flag            : definitionValue.Dim7Flag,
-                        vals            : definitionValue.Dim7DefaultVal,
-                        defMatrixSearch : definitionValue.Dim7Matrix,
-                        relFlag         : definitionValue.Dim7Rel,
-                        relId           : definitionValue.Dim7RelId)
+                        attribute       : definitionValue.Dim7,
+                        attributeId     : definitionValue.Dim7Id,
+                        dimFlag         : definitionValue.Dim7Flag,
+                        defaultValue    : definitionValue.Dim7DefaultVal,
+                        matrixId        : definitionValue.Dim7Matrix,
+                        relatedAttr     : definitionValue.Dim7Rel,
+                        relatedAttrId   : definitionValue.Dim7RelId)
                 }
             };
 

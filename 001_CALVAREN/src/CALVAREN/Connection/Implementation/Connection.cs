@@ -10,6 +10,7 @@ namespace CALVAREN.Connection.Implementation
     using System.Xml;
 
     using CALVAREN.Common.CommonStructures;
+    using CALVAREN.Common.Context.Matrix;
     using CALVAREN.Common.Context.Structure;
     using CALVAREN.Common.Interface;
     using CALVAREN.Common.Interface.Structures;
@@ -641,7 +642,7 @@ namespace CALVAREN.Connection.Implementation
             {
                 try
                 {
-                    var list = request.Execute(tableName, valueColumn, descriptionColumn, filter, orderColumn);
+                    var list = request.Execute(valueColumn, descriptionColumn, tableName, filter, orderColumn);
 
                     // Stored only after a successful fetch, so failures are never cached;
                     // CleanContext empties this cache on every refresh.
@@ -699,7 +700,7 @@ namespace CALVAREN.Connection.Implementation
             {
                 try
                 {
-                    var list = request.ExecuteObjectData(assembly, type, arguments, dbField, tableName);
+                    var list = request.ExecuteObjectData(assembly, type, arguments, dbField, tableName, AppSettings.aiuv().atbd());
 
                     DefinitionCache.StoreDataListValues(assembly, type, arguments, dbField, tableName, list);
 
@@ -732,7 +733,7 @@ namespace CALVAREN.Connection.Implementation
             {
                 try
                 {
-                    return request.GetMatrixDefinition(matrixId);
+                    return request.GetMatrixDefinition(AppSettings.aiuv().atbd(), matrixId);
                 }
                 catch (Exception exception)
                 {
@@ -782,7 +783,7 @@ namespace CALVAREN.Connection.Implementation
             {
                 try
                 {
-                    request.SaveSettings(settings);
+                    request.SaveSettings(settings, settings.GetBatchSizes());
                 }
                 catch (Exception e)
                 {

@@ -9,6 +9,7 @@ using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Structures;
 using CALVAREN.Desktop.CALVARENServiceProxy;
+using CALVAREN.Internal.Implementation;
 
 #endregion
 
@@ -24,7 +25,7 @@ namespace CALVAREN.Connection.Parser
         /// <summary>
         /// One crypter is shared by all instances through a static property.
         /// </summary>
-        private static StringCrypter Crypter { get; } = new StringCrypter();
+        private static CALVAREN.Common.License.Crypter Crypter { get; } = new CALVAREN.Common.License.Crypter();
 
         private List<WebServiceFlexiGroup> ParseWebServiceFlexiGroups(IMasterFile m)
         {

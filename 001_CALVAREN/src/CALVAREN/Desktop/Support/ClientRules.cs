@@ -67,6 +67,12 @@ public static class CombinedFileHelper
 
     public static bool IsMasterFileLicensed(string masterFileName) => LicenceState.GetMasterFiles().Contains(masterFileName);
 
+    /// <summary>Whether a menu id is the menu entry of one of the plug-in's master files.</summary>
+    public static bool sdt(string menuId) => EntityMenuAccess.EntityMenuIds.ContainsValue(menuId);
+
+    /// <summary>The master file whose menu entry the menu id is.</summary>
+    public static string sds(string menuId) => EntityMenuAccess.EntityMenuIds.First(m => m.Value == menuId).Key;
+
     public static bool EnabledCombinedMasterFiles(string combinedMasterFileName) => enabled.Contains(combinedMasterFileName);
 
     public static bool CombinedMasterFileHaslogic(string combinedMasterFileName) => enabled.Contains(combinedMasterFileName);

@@ -229,6 +229,9 @@ public sealed class AppSettings
 
     public string Url { get; set; } = "http://127.0.0.1:8085/CALVARENService";
 
+    /// <summary>The ERP password the web service checks with the user name and client.</summary>
+    public string Password { get; set; } = string.Empty;
+
     public bool IgnoreAcceptedValues { get; set; }
 
     public int MaxAttributeValueCount { get; set; } = 1000;

@@ -20,6 +20,9 @@ namespace CALVAREN.Internal.Implementation
     /// </summary>
     internal sealed class MasterFile : MasterFileBase, IMasterFile
     {
+        /// <summary>The ending of the name of a master file's own relations file (e.g. Account_Relation).</summary>
+        internal const string RelatedMasterFileNamePostfix = "_Relation";
+
         public List<IRelatedMasterFile> RelatedMasterFiles { get; set; } = new List<IRelatedMasterFile>();
         public List<IFlexiGroup> FlexiGroups { get; set; } = new List<IFlexiGroup>();
         public IEnumerable<Version> CompatibleVersions { get; set; } = new List<Version>();
