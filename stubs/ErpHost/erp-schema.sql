@@ -1358,6 +1358,8 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'AJ', 'CUSTGROUP', 'Customer group', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'A18', 'CUSTFACTOR', 'Customer factoring company', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'AV', 'PAYCODE', 'Payment and deduction', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'GA', 'SUPPGROUP', 'Supplier group', 'N');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C7', 'APPLICANT', 'Applicant', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'GJ', 'SUPPFACTOR', 'Supplier factoring company', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C0', 'RESOURCE', 'Resource', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'C20', 'PAYSCALE', 'Pay scale', 'N');
@@ -1370,3 +1372,57 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IA', 'COURSE', 'Course', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'IG', 'COURSEEVENT', 'Course event', 'N');
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
+-- End of the definition tables.
+
+-- Tables the master-file save services write (save/update issue)
+CREATE TABLE adsdocument (
+    doc_guid        VARCHAR(36) NOT NULL PRIMARY KEY,
+    doc_library     VARCHAR(25) NOT NULL DEFAULT '',
+    doc_type        VARCHAR(25) NOT NULL DEFAULT '',
+    doc_system_id   VARCHAR(25) NOT NULL DEFAULT '',
+    title           VARCHAR(255) NOT NULL DEFAULT '',
+    description     VARCHAR(255) NOT NULL DEFAULT '',
+    free_text       VARCHAR(255) NOT NULL DEFAULT '',
+    total_pages     INT NOT NULL DEFAULT 1,
+    latest_revision INT NOT NULL DEFAULT 1,
+    file_content    BLOB
+);
+CREATE TABLE adsindexvalue (
+    doc_guid        VARCHAR(36) NOT NULL,
+    sequence_no     INT NOT NULL,
+    index_value     VARCHAR(255) NOT NULL DEFAULT '',
+    PRIMARY KEY (doc_guid, sequence_no)
+);
+-- The counters' rows name their attribute (autonumber and contact numbering read them by it).
+ALTER TABLE aagiddetail ADD COLUMN attribute_id VARCHAR(4) NOT NULL DEFAULT '';
+INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order)
+VALUES ('EN', 'A0', 'C1', 'Account cost centre', 'N', '', '', 0, 0, '', 'N', 1);
+CREATE TABLE aagusersec (
+    user_id                 VARCHAR(25) NOT NULL PRIMARY KEY,
+    abw_password            VARCHAR(255) NOT NULL DEFAULT '',
+    domain_info             VARCHAR(255) NOT NULL DEFAULT '',
+    identity_services_info  VARCHAR(255) NOT NULL DEFAULT '',
+    force_password_change   INT NOT NULL DEFAULT 0,
+    password_never_expires  INT NOT NULL DEFAULT 0,
+    variant                 INT NOT NULL DEFAULT 0,
+    user_stamp              VARCHAR(25) NOT NULL DEFAULT ''
+);
+CREATE TABLE aprrules (
+    client                  VARCHAR(25) NOT NULL,
+    pd                      VARCHAR(25) NOT NULL,
+    pd_cost_distr           INT NOT NULL DEFAULT 0,
+    PRIMARY KEY (client, pd)
+);
+-- A flexi-field group on personnel, with its value table.
+CREATE TABLE afxresinfo (
+    client                  VARCHAR(25) NOT NULL,
+    attribute_id            VARCHAR(4) NOT NULL,
+    dim_value               VARCHAR(25) NOT NULL,
+    line_no                 INT NOT NULL DEFAULT 0,
+    badge_no                VARCHAR(25) NOT NULL DEFAULT '',
+    PRIMARY KEY (client, attribute_id, dim_value, line_no)
+);
+INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('RESINFO', 'Resource information', 'afxresinfo', 0, 'N');
+INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
+VALUES ('RESINFO', 'badge_no', 1, 'Badge number', 'A', 25, '', '', 0);
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, status) VALUES ('EN', 'C0', 'RESINFO', 0, 0, 'N');

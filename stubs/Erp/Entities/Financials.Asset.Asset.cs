@@ -9,6 +9,7 @@ using Agresso.Types;
 
 namespace Agresso.Interface.Financials.Asset.Asset
 {
+    [Table("aatassetbook", "client", "asset_id", "depr_book_id")]
     public class AssetBookEntity : EntityBase
     {
         public AssetBookEntity(IRow row) : base(row) { }
@@ -32,6 +33,7 @@ namespace Agresso.Interface.Financials.Asset.Asset
         public int LifeTime { get => Get<int>(); set => Set(value); }
     }
 
+    [Table("aatasset", "client", "asset_id")]
     public class AssetEntity : EntityBase
     {
         public AssetEntity(IRow row) : base(row) { }
@@ -45,6 +47,7 @@ namespace Agresso.Interface.Financials.Asset.Asset
         public DateTime LastUpdate { get => Get<DateTime>(); set => Set(value); }
     }
 
+    [Table("aatrelvalue", "client", "asset_id", "rel_attr_id", "rel_value", "date_from")]
     public class AssetRelvalueEntity : EntityBase
     {
         public AssetRelvalueEntity(IRow row) : base(row) { }

@@ -29,6 +29,7 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public double Percentage { get => Get<double>(); set => Set(value); }
     }
 
+    [Table("apoheader", "client", "order_id")]
     public class PurchaseOrderHeaderEntity : EntityBase
     {
         public PurchaseOrderHeaderEntity(IRow row) : base(row) { }
@@ -43,6 +44,7 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public string VoucherType { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("apodetail", "client", "order_id", "line_no")]
     public class PurchaseOrderDetailEntity : EntityBase
     {
         public PurchaseOrderDetailEntity(IRow row) : base(row) { }
