@@ -453,9 +453,6 @@ CREATE TABLE asyscounter (
 INSERT INTO acrclient (client, client_name, sys_setup_code, language, leg_act_cli, cur_client, pay_client)
 VALUES ('EN', 'Demo company', 'EN', 'EN', 'EN', 'EN', 'EN');
 INSERT INTO aaguser (user_id, description, language, status) VALUES ('SYSEN', 'System user', 'EN', 'N');
--- The password the ERP's web-services host checks a caller's credentials against
-ALTER TABLE aaguser ADD COLUMN password VARCHAR(255) NOT NULL DEFAULT '';
-UPDATE aaguser SET password = 'sysen' WHERE user_id = 'SYSEN';
 INSERT INTO aagrole (role_id, description, status) VALUES ('ADMIN', 'Administrators', 'N');
 
 INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id)
@@ -1325,6 +1322,8 @@ ALTER TABLE aaguser ADD COLUMN time_to     VARCHAR(5) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN password    VARCHAR(50) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN force_password_change INT NOT NULL DEFAULT 0;
 ALTER TABLE aaguser ADD COLUMN password_never_expires INT NOT NULL DEFAULT 0;
+-- The seed user's password, which the ERP's web-services host checks a caller's credentials against
+UPDATE aaguser SET password = 'sysen' WHERE user_id = 'SYSEN';
 ALTER TABLE aaguser ADD COLUMN domain_info    VARCHAR(255) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN unit4_id    VARCHAR(255) NOT NULL DEFAULT '';
 ALTER TABLE algarticle ADD COLUMN art_descr    VARCHAR(255) NOT NULL DEFAULT '';

@@ -1,0 +1,123 @@
+extern alias desktop;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using Agresso.Foundation;
+using Agresso.ServerExtension;
+using CALVAREN.Desktop.CALVARENServiceProxy;
+using CALVAREN.Service.Base.Types.OtherStructures;
+using CALVAREN.Service.Web;
+using ErpStandIn;
+using Xunit;
+using Connection = desktop::CALVAREN.Connection.Implementation.Connection;
+using ContextException = desktop::ContextException;
+using DesktopSettings = desktop::AppSettings;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>
+    /// The CALVAREN web service hosted in the test process on 127.0.0.1 (as ErpHost serve hosts it),
+    /// called by the desktop's connection and by a client of the contract.
+    /// </summary>
+    [Collection("ErpDatabase")]
+    public sealed class WebServiceTests : IDisposable
+    {
+        private readonly ServiceHost _host;
+        private readonly Uri _address;
+
+        public WebServiceTests(ErpDatabaseFixture database)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _address = new Uri("http://127.0.0.1:" + port + "/CALVARENService");
+            _host = new ServiceHost(new CALVARENWebService(WebServiceLogon.Logon, new StandInReport("CALVARENService", "EN", null)), _address);
+            _host.AddServiceEndpoint(typeof(ICALVARENService), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, string.Empty);
+            _host.Open();
+
+            var settings = DesktopSettings.GetInstance();
+            settings.Url = _address.ToString();
+            settings.UserName = "SYSEN";
+            settings.Client = "EN";
+            settings.Password = "sysen";
+            settings.Compress = true;
+        }
+
+        public void Dispose() => _host.Close();
+
+        private static WSCredentials Credentials(string password = "sysen") => new WSCredentials { Username = "SYSEN", Client = "EN", Password = password };
+
+        [Fact]
+        public void TheDesktopsLookupOfValuesAndDescriptionsComesFromTheServersQuery()
+        {
+            // The desktop names the table first; the service takes the columns first.
+            var values = new Connection().GetDefinitionValues("agldimvalue", "dim_value", "description", "attribute_id = 'C1' AND status = 'N'", "dim_value DESC").ToList();
+
+            Assert.Equal(new[] { "200", "100" }, values.Select(v => v.Code));
+            Assert.Equal("Sales", values[0].GetDescription());
+        }
+
+        [Fact]
+        public void ASupplierSentThroughTheServiceIsSavedAndReadBackCompressed()
+        {
+            var factory = new ChannelFactory<ICALVARENService>(new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new EndpointAddress(_address));
+            var client = factory.CreateChannel();
+            try
+            {
+                var supplier = new WebServiceMasterFile { Operation = Operation.Insert, Name = "Supplier", AttributeId = "A5", DisplayName = "Supplier" };
+                foreach (var (name, value) in new[] { ("SupplierID", "20101"), ("SupplierName", "Web supplier"), ("ShortName", "WEB"), ("SupplierGroupID", "S1") })
+                {
+                    supplier.Fields.Add(new WebServiceField { FieldName = name, TypeStr = typeof(string).FullName, ValueStr = value, KeyField = name == "SupplierID" });
+                }
+
+                var saved = client.SaveUpdate(new SaveUpdateRequest(new SaveUpdateRequestBody
+                {
+                    credentials = Credentials(),
+                    masterFiles = new List<WebServiceMasterFile> { supplier }
+                })).Body.SaveUpdateResult;
+
+                Assert.Empty(saved.Errors);
+                var read = client.GetDataSet(new GetDataSetRequest(new GetDataSetRequestBody
+                {
+                    credentials = Credentials(),
+                    sql = "SELECT apar_name FROM asuheader WHERE client = 'EN' AND apar_id = '20101'",
+                    compress = true
+                })).Body.GetDataSetResult;
+                Assert.Equal("Web supplier", ToDataSet(read).Tables[0].Rows.Cast<DataRow>().Single()["apar_name"]);
+            }
+            finally
+            {
+                ((IClientChannel)client).Abort();
+                factory.Abort();
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordIsRefusedAndTheDesktopReportsIt()
+        {
+            DesktopSettings.GetInstance().Password = "wrong";
+            try
+            {
+                Assert.Throws<ContextException>(() => new Connection().GetDefinitionValues("agldimvalue", "dim_value", "description", "attribute_id = 'C1'", "dim_value"));
+            }
+            finally
+            {
+                DesktopSettings.GetInstance().Password = "sysen";
+            }
+        }
+
+        /// <summary>As the desktop's clients decode a DataSet: gunzip, Base64, XML with its schema.</summary>
+        private static DataSet ToDataSet(DataSetSerialized serialized)
+        {
+            var dataSet = new DataSet();
+            using var stream = new System.IO.MemoryStream(Convert.FromBase64String(CompressionHelper.Decompress(serialized.Data)));
+            dataSet.ReadXml(stream, XmlReadMode.ReadSchema);
+            return dataSet;
+        }
+    }
+}
