@@ -38,7 +38,9 @@ namespace CALVAREN.Tests
             _address = new Uri("http://127.0.0.1:" + port + "/CALVARENService");
             _host = new ServiceHost(new CALVARENWebService(WebServiceLogon.Logon, new StandInReport("CALVARENService", "EN", null)), _address);
             _host.AddServiceEndpoint(typeof(ICALVARENService), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, string.Empty);
-            _host.Open();
+            // Mono's ServiceHost leaves an ambient transaction scope on the thread that opens and closes
+            // it; that thread is its own so the tests' threads keep opening database connections.
+            OnOwnThread(_host.Open);
 
             var settings = DesktopSettings.GetInstance();
             settings.Url = _address.ToString();
@@ -48,7 +50,27 @@ namespace CALVAREN.Tests
             settings.Compress = true;
         }
 
-        public void Dispose() => _host.Close();
+        public void Dispose() => OnOwnThread(_host.Close);
+
+        private static void OnOwnThread(Action action)
+        {
+            Exception failure = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw failure;
+        }
 
         private static WSCredentials Credentials(string password = "sysen") => new WSCredentials { Username = "SYSEN", Client = "EN", Password = password };
 
