@@ -85,6 +85,26 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void TheGenerateJobsRetrieveBringsTheServersRowsWithTheirRelationsToTheDesktop()
+        {
+            var main = new MainSelect { DataSetTableName = "Project", TableName = "agldimvalue",
+                Sql = "SELECT dim_value, description FROM agldimvalue WHERE client = 'EN' AND attribute_id = 'B0'" };
+            var relations = new ChildSelect
+            {
+                DataSetTableName = "Project_Relation", TableName = "aglrelvalue",
+                SqlNoFilter = "SELECT att_value, rel_attr_id, rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'B0'",
+                SqlWithFilter = "SELECT att_value, rel_attr_id, rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'B0' AND rel_value = '200'",
+                KeyParentColumns = new List<ParentColumnRelation> { new ParentColumnRelation { KeyColumn = "dim_value", ChildColumn = "att_value" } }
+            };
+
+            var data = new Connection().RetrieveData(main, new List<ChildSelect> { relations });
+
+            var project = Assert.Single(data.Tables["Project"].Rows.Cast<DataRow>());
+            Assert.Equal("P2", project["dim_value"]);
+            Assert.Equal("200", Assert.Single(project.GetChildRows("Project_Project_Relation"))["rel_value"]);
+        }
+
+        [Fact]
         public void ASupplierSentThroughTheServiceIsSavedAndReadBackCompressed()
         {
             var factory = new ChannelFactory<ICALVARENService>(new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new EndpointAddress(_address));
