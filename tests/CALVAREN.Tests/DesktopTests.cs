@@ -1,0 +1,189 @@
+extern alias desktop;
+
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Linq;
+using desktop::CALVAREN.Common.Context.Structure;
+using desktop::CALVAREN.Common.Interface;
+using desktop::CALVAREN.Common.Interface.Structures;
+using desktop::CALVAREN.Desktop;
+using OfficeOpenXml;
+using Xunit;
+using Registry = desktop::AttributeRegistry;
+using Locator = desktop::ServiceLocator;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>The desktop client's jobs that run without a server.</summary>
+    [Collection("desktop")]
+    public class DesktopTests
+    {
+        private const string MasterFileName = "Supplier";
+        private const string Attribute = "SUPPLIER";
+        private const string AttributeId = "A5";
+
+        /// <summary>Runs the command line and returns its result and what it printed to the error stream.</summary>
+        private static (bool failed, string errors) RunCommandLine(params string[] args)
+        {
+            var errors = new StringWriter();
+            var previous = Console.Error;
+            Console.SetError(errors);
+            try
+            {
+                return (new CommandLineRunner().Run(args).Result, errors.ToString());
+            }
+            finally
+            {
+                Console.SetError(previous);
+            }
+        }
+
+        /// <summary>The client's definition folder with one master file (the client's own field format) and its screen.</summary>
+        private static void WriteDefinitions()
+        {
+            var folder = Directory.CreateDirectory(desktop::DefinitionXmlProvider.DefinitionFolder).FullName;
+            File.WriteAllText(Path.Combine(folder, "MasterFiles.Xml"),
+                "<MasterFiles><MasterFile><Value>Supplier</Value><DisplayName>Supplier</DisplayName><AttributeId>A5</AttributeId>" +
+                "<TableName>asuheader</TableName><DataSetTableName>Supplier</DataSetTableName><KeyColumn>apar_id</KeyColumn>" +
+                "<ContainFlexiGroups>false</ContainFlexiGroups><ContainAddress>false</ContainAddress><ContainDocArchive>false</ContainDocArchive>" +
+                "</MasterFile></MasterFiles>");
+            File.WriteAllText(Path.Combine(folder, "UiVersions.Xml"),
+                "<UiVersions><MasterFile Name=\"Supplier\"><Name>Supplier</Name><Desc>Supplier</Desc><AttributeType>A5</AttributeType>" +
+                "<GroupVersion>1.0</GroupVersion></MasterFile></UiVersions>");
+            File.WriteAllText(Path.Combine(folder, "Supplier.xml"),
+                "<fields>" +
+                "<field><name>SupplierId</name><text><english>Supplier id</english></text><dbname>apar_id</dbname><datatype>String</datatype>" +
+                "<keyfield>true</keyfield><mandatory>Always</mandatory><maxlen>25</maxlen><autonumber>false</autonumber></field>" +
+                "<field><name>Name</name><text><english>Supplier name</english></text><dbname>apar_name</dbname><datatype>String</datatype>" +
+                "<mandatory>InsertionOnly</mandatory><maxlen>255</maxlen><acceptdefault>true</acceptdefault><default>NEW</default></field>" +
+                "</fields>");
+            Registry.SetAttributeStructureRange(new Dictionary<string, AttributeStructure>
+            {
+                [Attribute] = new AttributeStructure { Attribute = Attribute, AttributeId = AttributeId, Status = "N" }
+            });
+            Registry.SetAgressoVersion(new Version(1, 0));
+        }
+
+        /// <summary>Writes the template of the definition as the generate screen does (no data, help tab, no protection).</summary>
+        private static (IMasterFile definition, string path) WriteTemplate()
+        {
+            WriteDefinitions();
+            var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
+            var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            using (var writer = Locator.Resolve<IExcelWriter>())
+            {
+                writer.Write(screen, definition, new IMasterFile[0], path, false, true, false, string.Empty).Wait();
+            }
+
+            return (definition, path);
+        }
+
+        [Fact]
+        public void CommandLineReportsAMissingWorkbook()
+        {
+            var missing = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+
+            var (failed, errors) = RunCommandLine(missing, "/validate");
+
+            Assert.True(failed);
+            Assert.Contains(missing + ": " + desktop::CalvarenFaultType.MasterFileDoesNotExits, errors);
+        }
+
+        [Fact]
+        public void CommandLineRefusesAFileWithoutExtension()
+        {
+            var (failed, errors) = RunCommandLine(Path.Combine(Path.GetTempPath(), "no-extension"));
+
+            Assert.True(failed);
+            Assert.Contains("#-994948407", errors);
+        }
+
+        [Fact]
+        public void TemplateWorkbookHoldsTheDefinitionsFieldsAndControlSheet()
+        {
+            var (_, path) = WriteTemplate();
+
+            using (var package = new ExcelPackage(new FileInfo(path)))
+            {
+                var sheet = package.Workbook.Worksheets[MasterFileName];
+                Assert.Equal("SupplierId", sheet.Cells[3, 2].Text);
+                Assert.Equal("Supplier id", sheet.Cells[4, 2].Text);
+                Assert.Equal("Name", sheet.Cells[3, 3].Text);
+                // A field that takes no default is marked; one that does carries its default.
+                Assert.Equal("*#NODEFAULT#*", sheet.Cells[1, 2].Text);
+                Assert.Equal("NEW", sheet.Cells[1, 3].Text);
+                var control = package.Workbook.Worksheets["ControlSheet"];
+                Assert.Equal(eWorkSheetHidden.Hidden, control.Hidden);
+                Assert.Equal(MasterFileName, control.Cells[2, 2].Text);
+                Assert.Equal(AttributeId, control.Cells[4, 2].Text);
+            }
+        }
+
+        [Fact]
+        public void CsvTemplateIsAZipOfHeaderFilesAndTheCsvSetTheReaderLoads()
+        {
+            WriteDefinitions();
+            var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
+            var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
+            var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+
+            Locator.Resolve<ICsvWriter>().Write(screen, definition, path).Wait();
+
+            using (var zip = ZipFile.OpenRead(path))
+            {
+                Assert.Equal(new[] { "Supplier.A5.txt", "Supplier_A5_1.csv" }, zip.Entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
+                using (var reader = new StreamReader(zip.GetEntry("Supplier_A5_1.csv").Open()))
+                {
+                    Assert.Equal("SupplierId;Name", reader.ReadToEnd());
+                }
+            }
+        }
+
+        private static IMasterFile Rate(string valueId, DateTime from, DateTime to)
+        {
+            var rate = Locator.Create<IMasterFile>();
+            rate.MasterFileName = "Rate";
+            foreach (var (name, type, value) in new (string, Type, object)[]
+                     { ("ValueId", typeof(string), valueId), ("AttributeId", typeof(string), "R1"), ("DimValue", typeof(string), "D1"), ("DateFrom", typeof(DateTime), from), ("DateTo", typeof(DateTime), to) })
+            {
+                var field = Locator.Create<IField>();
+                field.FieldName = name;
+                field.FieldType = type;
+                field.Value = value;
+                field.OwnerMasterFile = rate;
+                rate.Fields.Add(field);
+            }
+
+            return rate;
+        }
+
+        [Fact]
+        public void RatesOfOneValueWithOverlappingDatesAreRefused()
+        {
+            var first = Rate("V1", new DateTime(2024, 1, 1), new DateTime(2024, 6, 30));
+            var overlapping = Rate("V1", new DateTime(2024, 6, 1), new DateTime(2024, 12, 31));
+            var other = Rate("V2", new DateTime(2024, 3, 1), new DateTime(2024, 4, 30));
+            desktop::ErrorLogger.Clear();
+
+            desktop::CALVAREN.Reader.Validation.RateValidator.ValidateZone(new[] { first, overlapping, other });
+
+            Assert.True(first.HasError && overlapping.HasError);
+            Assert.False(other.HasError);
+            Assert.Single(desktop::ErrorLogger.Errors);
+        }
+
+        [Fact]
+        public void CommandLineLoadStopsAtTheRestrictedLicence()
+        {
+            var (_, path) = WriteTemplate();
+
+            var (failed, errors) = RunCommandLine(path, "/validate");
+
+            Assert.True(failed);
+            Assert.Contains(desktop::CalvarenFaultType.NotLicensed.ToString(), errors);
+        }
+    }
+}
