@@ -15,7 +15,11 @@ using ErpStandIn;
 using Xunit;
 using Connection = desktop::CALVAREN.Connection.Implementation.Connection;
 using ContextException = desktop::ContextException;
+using DesktopAttribute = desktop::CALVAREN.Common.Context.Structure.AttributeStructure;
+using DesktopField = desktop::CALVAREN.Internal.Implementation.Field;
+using DesktopMasterFile = desktop::CALVAREN.Internal.Implementation.MasterFile;
 using DesktopSettings = desktop::AppSettings;
+using Registry = desktop::AttributeRegistry;
 
 namespace CALVAREN.Tests
 {
@@ -72,8 +76,6 @@ namespace CALVAREN.Tests
                 throw failure;
         }
 
-        private static WSCredentials Credentials(string password = "sysen") => new WSCredentials { Username = "SYSEN", Client = "EN", Password = password };
-
         [Fact]
         public void TheDesktopsLookupOfValuesAndDescriptionsComesFromTheServersQuery()
         {
@@ -105,38 +107,24 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
-        public void ASupplierSentThroughTheServiceIsSavedAndReadBackCompressed()
+        public async System.Threading.Tasks.Task TheLoadJobsSaveOfANewSupplierReachesTheErpThroughTheService()
         {
-            var factory = new ChannelFactory<ICALVARENService>(new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, new EndpointAddress(_address));
-            var client = factory.CreateChannel();
-            try
+            // The attribute the desktop's context holds for suppliers (the desktop tests hold the same).
+            if (!Registry.GetAttributes().ContainsKey("SUPPLIER"))
+                Registry.GetAttributes()["SUPPLIER"] = new DesktopAttribute { Attribute = "SUPPLIER", AttributeId = "A5", Status = "N" };
+            var supplier = new DesktopMasterFile { MasterFileName = "Supplier", DisplayName = "Supplier", Attribute = "SUPPLIER", Operation = desktop::OperationType.Insert, KeyColumns = new[] { "apar_id" } };
+            foreach (var (name, column, value) in new[] { ("SupplierID", "apar_id", "20101"), ("SupplierName", "apar_name", "Web supplier"), ("ShortName", "short_name", "WEB"), ("SupplierGroupID", "apar_gr_id", "S1") })
             {
-                var supplier = new WebServiceMasterFile { Operation = Operation.Insert, Name = "Supplier", AttributeId = "A5", DisplayName = "Supplier" };
-                foreach (var (name, value) in new[] { ("SupplierID", "20101"), ("SupplierName", "Web supplier"), ("ShortName", "WEB"), ("SupplierGroupID", "S1") })
-                {
-                    supplier.Fields.Add(new WebServiceField { FieldName = name, TypeStr = typeof(string).FullName, ValueStr = value, KeyField = name == "SupplierID" });
-                }
-
-                var saved = client.SaveUpdate(new SaveUpdateRequest(new SaveUpdateRequestBody
-                {
-                    credentials = Credentials(),
-                    masterFiles = new List<WebServiceMasterFile> { supplier }
-                })).Body.SaveUpdateResult;
-
-                Assert.Empty(saved.Errors);
-                var read = client.GetDataSet(new GetDataSetRequest(new GetDataSetRequestBody
-                {
-                    credentials = Credentials(),
-                    sql = "SELECT apar_name FROM asuheader WHERE client = 'EN' AND apar_id = '20101'",
-                    compress = true
-                })).Body.GetDataSetResult;
-                Assert.Equal("Web supplier", ToDataSet(read).Tables[0].Rows.Cast<DataRow>().Single()["apar_name"]);
+                supplier.Fields.Add(new DesktopField { FieldName = name, DatabaseName = column, DisplayName = name, FieldType = typeof(string), Value = value, KeyField = column == "apar_id", OwnerMasterFile = supplier });
             }
-            finally
-            {
-                ((IClientChannel)client).Abort();
-                factory.Abort();
-            }
+
+            var results = await new Connection().SaveUpdate(new[] { supplier });
+
+            Assert.False(Assert.Single(results).HasError());
+            using var saved = DatabaseContext.CreateNestedConnection();
+            var savedName = string.Empty;
+            saved.ReadValue("SELECT apar_name FROM asuheader WHERE client = 'EN' AND apar_id = '20101'", ref savedName);
+            Assert.Equal("Web supplier", savedName);
         }
 
         [Fact]
@@ -151,15 +139,6 @@ namespace CALVAREN.Tests
             {
                 DesktopSettings.GetInstance().Password = "sysen";
             }
-        }
-
-        /// <summary>As the desktop's clients decode a DataSet: gunzip, Base64, XML with its schema.</summary>
-        private static DataSet ToDataSet(DataSetSerialized serialized)
-        {
-            var dataSet = new DataSet();
-            using var stream = new System.IO.MemoryStream(Convert.FromBase64String(CompressionHelper.Decompress(serialized.Data)));
-            dataSet.ReadXml(stream, XmlReadMode.ReadSchema);
-            return dataSet;
         }
     }
 }

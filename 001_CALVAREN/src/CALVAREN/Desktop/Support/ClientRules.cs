@@ -231,15 +231,21 @@ public static class MasterFileRules
     }
 }
 
+/// <summary>
+/// A record's operation: a new record (Insert) or one the ERP has (Update). The client's code names each
+/// of the two under several names (the reader sets Insert or Delete, the validations test Create or
+/// Update, the access check dbCreate or dbChange), so the names are aliases of the two values, which
+/// are also the values of the service's Operation.
+/// </summary>
 public enum OperationType
 {
-    Add,
     Insert,
-    Create,
     Update,
-    Delete,
-    dbCreate,
-    dbChange
+    Add = Insert,
+    Create = Insert,
+    dbCreate = Insert,
+    Delete = Update,
+    dbChange = Update
 }
 
 public enum MandatoryMode
