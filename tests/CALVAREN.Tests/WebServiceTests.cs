@@ -133,7 +133,8 @@ namespace CALVAREN.Tests
             DesktopSettings.GetInstance().Password = "wrong";
             try
             {
-                Assert.Throws<ContextException>(() => new Connection().GetDefinitionValues("agldimvalue", "dim_value", "description", "attribute_id = 'C1'", "dim_value"));
+                var refused = Assert.Throws<ContextException>(() => new Connection().GetDefinitionValues("agldimvalue", "dim_value", "description", "attribute_id = 'C1'", "dim_value"));
+                Assert.Contains("The user, company or password is not valid.", refused.Message);
             }
             finally
             {

@@ -22,8 +22,12 @@ namespace CALVAREN.Service.Web
     /// CALVARENService (or, for the operations it lacks, the code that holds the data) and encodes the
     /// result the way the desktop decodes it: short strings and DataSets compressed, lists flat.
     /// </summary>
+    /// <remarks>
+    /// Faults carry the exception's message and detail, as an ASMX service's faults do and as the
+    /// desktop shows them (under Mono a FaultException's own reason reaches the caller only so).
+    /// </remarks>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Single,
-        Namespace = "http://services.agresso.com/CALVARENService/CALVARENService")]
+        IncludeExceptionDetailInFaults = true, Namespace = "http://services.agresso.com/CALVARENService/CALVARENService")]
     public sealed class CALVARENWebService : ICALVARENService
     {
         /// <summary>The release key of .NET Framework 4.8, the framework the service is built for.</summary>
