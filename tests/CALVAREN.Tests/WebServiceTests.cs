@@ -128,6 +128,26 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void TheDesktopsAttributeValuesComePagedWithTheRelationsOfThePagesValues()
+        {
+            var connection = new Connection();
+            connection.StartContextService();
+            try
+            {
+                var page = connection.GetAttributeValues("B0", null, 1, 2);
+
+                var value = Assert.Single(page.Tables[0].Rows.Cast<DataRow>());
+                Assert.Equal("P2", value["IVL_CODE"]);
+                var relation = Assert.Single(page.Tables[1].Rows.Cast<DataRow>());
+                Assert.Equal(("P2", "C1", "200"), (relation["IVL_CODE"], relation["RELATED_ATTRID"], relation["DIRECTREL_VALUE"]));
+            }
+            finally
+            {
+                connection.DisposeContextService();
+            }
+        }
+
+        [Fact]
         public void AWrongPasswordIsRefusedAndTheDesktopReportsIt()
         {
             DesktopSettings.GetInstance().Password = "wrong";
