@@ -79,11 +79,11 @@ namespace Agresso.ServerExtension
         private static void StoreLog(string reportName, int orderNo, string userId, byte[] log)
         {
             var blobId = CurrentContext.Services.GetCounter().Get("REPBLOB_ID", "AGR");
-            var blob = new Sql("INSERT INTO acrprintblob (blob_id, blob_size, type) VALUES (@blob_id, @blob_size, '0')");
+            var blob = new Sql("INSERT INTO acrprintblob (blob_id, blob_size, type, blob_image) VALUES (@blob_id, @blob_size, '0', @blob_image)");
             blob["blob_id"] = blobId;
             blob["blob_size"] = log.Length;
+            blob["blob_image"] = log;
             DatabaseContext.Current.Execute(blob);
-            DatabaseContext.Current.UpdateBlob("acrprintblob", "blob_image", "blob_id = " + blobId, log);
             var file = new Sql("INSERT INTO acrrepfile (orderno, sequence_no, report_name, blob_id, description, type, user_id) VALUES (@orderno, 1, @report_name, @blob_id, @description, 'A', @user_id)");
             file["orderno"] = orderNo;
             file["report_name"] = reportName;

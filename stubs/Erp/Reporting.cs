@@ -140,7 +140,7 @@ namespace Agresso.ServerExtension
 
         public static List<ResultFile> Get(string reportName, int orderNo)
         {
-            var sql = new Sql("SELECT blob_id, description FROM acrrepfile WHERE report_name = @report_name AND orderno = @orderno ORDER BY sequence_no");
+            var sql = new Sql("SELECT f.description, b.blob_image FROM acrrepfile f LEFT JOIN acrprintblob b ON b.blob_id = f.blob_id WHERE f.report_name = @report_name AND f.orderno = @orderno ORDER BY f.sequence_no");
             sql["report_name"] = reportName;
             sql["orderno"] = orderNo;
             var table = new DataTable();
@@ -148,7 +148,7 @@ namespace Agresso.ServerExtension
             return table.Rows.Cast<DataRow>().Select(row => new ResultFile
             {
                 Description = row["description"].ToString(),
-                Content = DatabaseContext.Current.GetBlob("acrprintblob", "blob_image", "blob_id = " + Convert.ToInt64(row["blob_id"]))
+                Content = row["blob_image"] as byte[]
             }).ToList();
         }
     }
