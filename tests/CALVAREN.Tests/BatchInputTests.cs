@@ -68,8 +68,6 @@ namespace CALVAREN.Tests
         }
 
         [Theory]
-        [InlineData("GoodsReceived", "MFLPO", "LG04", "algbatchinput", "trans_type", "51", "BatchID,Period,Variant\n101,202401,1",
-            "RelatedId,OrderId,LineNo,Value1,Warehouse\n101,100,1,5,W1\n101,100,2,1,W1")]
         [InlineData("PurchaseOrder", "MFLPO", "LG04", "algbatchinput", "trans_type", "41", "BatchID,Period,Variant\n102,202401,1",
             "RelatedId,OrderId,LineNo,Article\n102,200,1,A1")]
         [InlineData("SalesOrder", "A4", "LG04", "algbatchinput", "trans_type", "42", "BatchID,Period,Variant\n103,202401,1",
@@ -78,8 +76,6 @@ namespace CALVAREN.Tests
             "RelatedId,OrderId,LineNo,Article,Value1\n104,400,1,A1,3")]
         [InlineData("StockWithdrawal", "D0", "LG04", "algbatchinput", "trans_type", "46", "BatchID,Period,Variant\n105,202401,1",
             "RelatedId,OrderId,LineNo,Article,Value1\n105,500,1,A1,2")]
-        [InlineData("PostingGl", "A0", "GL07", "acrbatchinput", "interface", "BI", "BatchID,Period,Interface,Variant\n106,202401,BI,1",
-            "RelatedId,SequenceNo,Account,Amount\n106,1,1000,10\n106,2,1000,-10")]
         public void EachBatchInputCaseWritesItsRowsAndEndsWithTheOrderNumber(string name, string attributeId, string report, string table,
             string column, string value, string masterFile, string lines)
         {
@@ -101,8 +97,11 @@ namespace CALVAREN.Tests
             var result = Save("GoodsReceived", "MFLPO", "BatchID,Period,Variant,StopOnErr\n111,202403,1,true",
                 "RelatedId,OrderId,LineNo,Value1,Warehouse,UnitPrice\n111,110,3,4,MAIN,2.5");
 
+            Assert.Empty(result.Errors);
             var orderNo = OrderNumber(result, "LG04");
-            var row = Query("SELECT order_id, line_no, value_1, warehouse, unit_price FROM algbatchinput WHERE batch_id = '111'").Rows.Cast<DataRow>().Single();
+            Assert.Equal("LG04", Query("SELECT report_name FROM acrrepord WHERE orderno = " + orderNo).Rows[0]["report_name"]);
+            var row = Query("SELECT order_id, line_no, value_1, warehouse, unit_price, trans_type FROM algbatchinput WHERE batch_id = '111'").Rows.Cast<DataRow>().Single();
+            Assert.Equal("51", row["trans_type"].ToString());
             Assert.Equal(110L, Convert.ToInt64(row["order_id"]));
             Assert.Equal(3, Convert.ToInt32(row["line_no"]));
             Assert.Equal(4.0, Convert.ToDouble(row["value_1"]));
@@ -123,8 +122,10 @@ namespace CALVAREN.Tests
             var result = Save("PostingGl", "A0", "BatchID,Period,Interface,Variant\n112,202402,BI,1",
                 "RelatedId,SequenceNo,Account,Dim1,Amount,TransType,Description\n112,1,1000,100,25,GL,Opening\n112,2,1000,200,-25,GL,Opening");
 
-            OrderNumber(result, "GL07");
-            var rows = Query("SELECT dim_1, amount, trans_type, description FROM acrbatchinput WHERE batch_id = '112' ORDER BY dim_1").Rows.Cast<DataRow>().ToList();
+            Assert.Empty(result.Errors);
+            Assert.Equal("GL07", Query("SELECT report_name FROM acrrepord WHERE orderno = " + OrderNumber(result, "GL07")).Rows[0]["report_name"]);
+            var rows = Query("SELECT dim_1, amount, trans_type, description, interface FROM acrbatchinput WHERE batch_id = '112' ORDER BY dim_1").Rows.Cast<DataRow>().ToList();
+            Assert.All(rows, r => Assert.Equal("BI", r["interface"].ToString()));
             Assert.Equal(new[] { "100", "200" }, rows.Select(r => r["dim_1"].ToString()));
             Assert.Equal(new[] { 25.0, -25.0 }, rows.Select(r => Convert.ToDouble(r["amount"])));
             Assert.All(rows, r => Assert.Equal("GL", r["trans_type"]));

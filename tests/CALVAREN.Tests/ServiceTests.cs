@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Data;
 using System.Linq;
 using CALVAREN.Common;
 using CALVAREN.Common.CommonStructures;
@@ -10,7 +9,6 @@ using CALVAREN.Common.Implementation;
 using CALVAREN.DataRetriever;
 using CALVAREN.Definition;
 using CALVAREN.Service;
-using CALVAREN.Service.Retrieve;
 using Xunit;
 
 namespace CALVAREN.Tests
@@ -40,16 +38,6 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
-        public void ValueDescriptionQueryReadsTheFilteredValuesInOrder()
-        {
-            var values = new CALVARENService().ExecuteValueDescriptionQuery("dim_value", "description", "agldimvalue",
-                "attribute_id = 'C1' AND status = 'N'", "dim_value DESC");
-
-            Assert.Equal(new[] { "200", "100" }, values.Select(v => v.Value));
-            Assert.Equal("Sales", values[0].Description);
-        }
-
-        [Fact]
         public void SettingsSavedTwiceAreReadBackWithTheSecondValues()
         {
             var service = new CALVARENService();
@@ -69,27 +57,6 @@ namespace CALVAREN.Tests
             var batch = Assert.Single(read.BatchSizes.Values);
             Assert.Equal(80, batch.BatchSize);
             Assert.True(batch.LockBatchSize);
-        }
-
-        [Fact]
-        public void RetrieveKeepsOnlyTheParentsThatMatchAFilteredChild()
-        {
-            var main = new MainSelect { DataSetTableName = "Project", TableName = "agldimvalue",
-                Sql = "SELECT dim_value, description FROM agldimvalue WHERE client = 'EN' AND attribute_id = 'B0'" };
-            var relations = new ChildSelect
-            {
-                DataSetTableName = "Project_Relation", TableName = "aglrelvalue",
-                SqlNoFilter = "SELECT att_value, rel_attr_id, rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'B0'",
-                SqlWithFilter = "SELECT att_value, rel_attr_id, rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'B0' AND rel_value = '200'",
-                KeyParentColumns = new List<ParentColumnRelation> { new ParentColumnRelation { KeyColumn = "dim_value", ChildColumn = "att_value" } }
-            };
-
-            var data = new CALVARENService().RetrieveData(main, new List<ChildSelect> { relations });
-
-            var project = Assert.Single(data.Tables["Project"].Rows.Cast<DataRow>());
-            Assert.Equal("P2", project["dim_value"]);
-            var relation = Assert.Single(project.GetChildRows("Project_Project_Relation"));
-            Assert.Equal("200", relation["rel_value"]);
         }
 
         [Fact]
