@@ -240,15 +240,16 @@ namespace CALVAREN.Service.Web
         }
 
         /// <summary>
-        /// The licence code's answer for the caller's company. A refused licence leaves the desktop in
-        /// its restricted (demo) mode: the master files are listed, its own cap limits what it saves.
+        /// The licence code's answer for the caller's company. A refused licence opens no master file
+        /// and leaves the desktop in its restricted (demo) mode.
         /// </summary>
         public GetLicenceInformationResponse GetLicenceInformation(GetLicenceInformationRequest request)
         {
             Logon(request.Body.credentials);
             var (valid, _) = LicenseValidator.ValidateLicense(_database, request.Body.credentials.Client);
             var result = new LicenseInformation { DemoVersion = !valid };
-            result.LicensedModules.AddRange(EntityMenuAccess.EntityMenuIds.Keys);
+            if (valid)
+                result.LicensedModules.AddRange(EntityMenuAccess.EntityMenuIds.Keys);
             return new GetLicenceInformationResponse(new GetLicenceInformationResponseBody { GetLicenceInformationResult = result });
         }
 
