@@ -40,36 +40,20 @@ namespace CALVAREN.Tests
             }
         }
 
-        /// <summary>The client's definition folder with one master file (the client's own field format) and its screen.</summary>
-        private static void WriteDefinitions()
+        /// <summary>The context a connection would have set for the shipped definition folder: the attribute and the ERP's version.</summary>
+        private static void SetContext()
         {
-            var folder = Directory.CreateDirectory(desktop::DefinitionXmlProvider.DefinitionFolder).FullName;
-            File.WriteAllText(Path.Combine(folder, "MasterFiles.Xml"),
-                "<MasterFiles><MasterFile><Value>Supplier</Value><DisplayName>Supplier</DisplayName><AttributeId>A5</AttributeId>" +
-                "<TableName>asuheader</TableName><DataSetTableName>Supplier</DataSetTableName><KeyColumn>apar_id</KeyColumn>" +
-                "<ContainFlexiGroups>false</ContainFlexiGroups><ContainAddress>false</ContainAddress><ContainDocArchive>false</ContainDocArchive>" +
-                "</MasterFile></MasterFiles>");
-            File.WriteAllText(Path.Combine(folder, "UiVersions.Xml"),
-                "<UiVersions><MasterFile Name=\"Supplier\"><Name>Supplier</Name><Desc>Supplier</Desc><AttributeType>A5</AttributeType>" +
-                "<GroupVersion>1.0</GroupVersion></MasterFile></UiVersions>");
-            File.WriteAllText(Path.Combine(folder, "Supplier.xml"),
-                "<fields>" +
-                "<field><name>SupplierId</name><text><english>Supplier id</english></text><dbname>apar_id</dbname><datatype>String</datatype>" +
-                "<keyfield>true</keyfield><mandatory>Always</mandatory><maxlen>25</maxlen><autonumber>false</autonumber></field>" +
-                "<field><name>Name</name><text><english>Supplier name</english></text><dbname>apar_name</dbname><datatype>String</datatype>" +
-                "<mandatory>InsertionOnly</mandatory><maxlen>255</maxlen><acceptdefault>true</acceptdefault><default>NEW</default></field>" +
-                "</fields>");
             Registry.SetAttributeStructureRange(new Dictionary<string, AttributeStructure>
             {
                 [Attribute] = new AttributeStructure { Attribute = Attribute, AttributeId = AttributeId, Status = "N" }
             });
-            Registry.SetAgressoVersion(new Version(1, 0));
+            Registry.SetAgressoVersion(new Version("7.0.0.3"));
         }
 
         /// <summary>Writes the template of the definition as the generate screen does (no data, help tab, no protection).</summary>
         private static (IMasterFile definition, string path) WriteTemplate()
         {
-            WriteDefinitions();
+            SetContext();
             var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
             var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
@@ -109,12 +93,12 @@ namespace CALVAREN.Tests
             using (var package = new ExcelPackage(new FileInfo(path)))
             {
                 var sheet = package.Workbook.Worksheets[MasterFileName];
-                Assert.Equal("SupplierId", sheet.Cells[3, 2].Text);
+                Assert.Equal("SupplierID", sheet.Cells[3, 2].Text);
                 Assert.Equal("Supplier id", sheet.Cells[4, 2].Text);
-                Assert.Equal("Name", sheet.Cells[3, 3].Text);
-                // A field that takes no default is marked; one that does carries its default.
+                Assert.Equal("SupplierName", sheet.Cells[3, 3].Text);
+                // A field that takes no default is marked; one that takes a default but has none is left empty.
                 Assert.Equal("*#NODEFAULT#*", sheet.Cells[1, 2].Text);
-                Assert.Equal("NEW", sheet.Cells[1, 3].Text);
+                Assert.Equal(string.Empty, sheet.Cells[1, 3].Text);
                 var control = package.Workbook.Worksheets["ControlSheet"];
                 Assert.Equal(eWorkSheetHidden.Hidden, control.Hidden);
                 Assert.Equal(MasterFileName, control.Cells[2, 2].Text);
@@ -125,7 +109,7 @@ namespace CALVAREN.Tests
         [Fact]
         public void CsvTemplateIsAZipOfHeaderFilesAndTheCsvSetTheReaderLoads()
         {
-            WriteDefinitions();
+            SetContext();
             var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
             var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
             var path = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
@@ -137,7 +121,7 @@ namespace CALVAREN.Tests
                 Assert.Equal(new[] { "Supplier.A5.txt", "Supplier_A5_1.csv" }, zip.Entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
                 using (var reader = new StreamReader(zip.GetEntry("Supplier_A5_1.csv").Open()))
                 {
-                    Assert.Equal("SupplierId;Name", reader.ReadToEnd());
+                    Assert.Equal("SupplierID;SupplierName;ShortName;SupplierGroupID;HeadOffice;ExternalReference;CustomerID", reader.ReadToEnd());
                 }
             }
         }
