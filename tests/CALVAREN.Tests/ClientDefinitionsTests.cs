@@ -1,9 +1,11 @@
 extern alias desktop;
 
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using desktop::CALVAREN.Common.Context.Structure;
 using desktop::CALVAREN.Common.Interface;
 using Xunit;
 using Registry = desktop::AttributeRegistry;
@@ -38,6 +40,23 @@ namespace CALVAREN.Tests
                 Assert.True(screen.Fields.Any(f => f.RelatedIdOrMainIdField), name);
                 Assert.Equal(definition.RelatedMasterFiles.Select(r => r.MasterFileName), screen.RelatedMasterFiles.Select(r => r.MasterFileName));
             }
+        }
+
+        [Fact]
+        public void TheScreensAddressRelationAndDocumentArchiveLoadFromTheFolder()
+        {
+            Registry.SetAgressoVersion(new Version("7.0.0.3"));
+            var supplier = new AttributeStructure { Attribute = "SUPPLIER", AttributeId = "A5", Status = "N", HasDocumentArchive = true };
+            supplier.Relations.Add(new global::CALVAREN.Common.Context.Structure.RelationStructure());
+            Registry.SetAttributeStructureRange(new Dictionary<string, AttributeStructure> { ["SUPPLIER"] = supplier });
+            var screens = Locator.Resolve<IUiDefinition>();
+            var screen = screens.GetUiDefinition("Supplier");
+
+            screens.LoadRelationAndFlexiFields(screen, Locator.Resolve<IDefinition>().GetMasterFileDefinition("Supplier", null));
+
+            Assert.Equal(new[] { "ADD", "SupplierREL", "INS" }, screen.RelatedMasterFiles.Select(r => r.MasterFileName));
+            // The address and document archive take the supplier's id as theirs.
+            Assert.Equal(new[] { "Supplier id", "Related id", "Supplier id" }, screen.RelatedMasterFiles.Select(r => r.Fields.First(f => f.RelatedIdOrMainIdField).DisplayName));
         }
     }
 }
