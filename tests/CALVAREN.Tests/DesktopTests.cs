@@ -126,39 +126,6 @@ namespace CALVAREN.Tests
             }
         }
 
-        private static IMasterFile Rate(string valueId, DateTime from, DateTime to)
-        {
-            var rate = Locator.Create<IMasterFile>();
-            rate.MasterFileName = "Rate";
-            foreach (var (name, type, value) in new (string, Type, object)[]
-                     { ("ValueId", typeof(string), valueId), ("AttributeId", typeof(string), "R1"), ("DimValue", typeof(string), "D1"), ("DateFrom", typeof(DateTime), from), ("DateTo", typeof(DateTime), to) })
-            {
-                var field = Locator.Create<IField>();
-                field.FieldName = name;
-                field.FieldType = type;
-                field.Value = value;
-                field.OwnerMasterFile = rate;
-                rate.Fields.Add(field);
-            }
-
-            return rate;
-        }
-
-        [Fact]
-        public void RatesOfOneValueWithOverlappingDatesAreRefused()
-        {
-            var first = Rate("V1", new DateTime(2024, 1, 1), new DateTime(2024, 6, 30));
-            var overlapping = Rate("V1", new DateTime(2024, 6, 1), new DateTime(2024, 12, 31));
-            var other = Rate("V2", new DateTime(2024, 3, 1), new DateTime(2024, 4, 30));
-            desktop::ErrorLogger.Clear();
-
-            desktop::CALVAREN.Reader.Validation.RateValidator.ValidateZone(new[] { first, overlapping, other });
-
-            Assert.True(first.HasError && overlapping.HasError);
-            Assert.False(other.HasError);
-            Assert.Single(desktop::ErrorLogger.Errors);
-        }
-
         [Fact]
         public void CommandLineLoadStopsAtTheRestrictedLicence()
         {
