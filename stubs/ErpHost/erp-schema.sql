@@ -1364,6 +1364,8 @@ ALTER TABLE aaguser ADD COLUMN time_to     VARCHAR(5) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN password    VARCHAR(50) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN force_password_change INT NOT NULL DEFAULT 0;
 ALTER TABLE aaguser ADD COLUMN password_never_expires INT NOT NULL DEFAULT 0;
+-- The seed user's password, which the ERP's web-services host checks a caller's credentials against
+UPDATE aaguser SET password = 'sysen' WHERE user_id = 'SYSEN';
 ALTER TABLE aaguser ADD COLUMN domain_info    VARCHAR(255) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN unit4_id    VARCHAR(255) NOT NULL DEFAULT '';
 ALTER TABLE algarticle ADD COLUMN art_descr    VARCHAR(255) NOT NULL DEFAULT '';

@@ -68,6 +68,12 @@ public static class CombinedFileHelper
 
     public static bool IsMasterFileLicensed(string masterFileName) => LicenceState.GetMasterFiles().Contains(masterFileName);
 
+    /// <summary>Whether a menu id is the menu entry of one of the plug-in's master files.</summary>
+    public static bool sdt(string menuId) => EntityMenuAccess.EntityMenuIds.ContainsValue(menuId);
+
+    /// <summary>The master file whose menu entry the menu id is.</summary>
+    public static string sds(string menuId) => EntityMenuAccess.EntityMenuIds.First(m => m.Value == menuId).Key;
+
     public static bool EnabledCombinedMasterFiles(string combinedMasterFileName) => enabled.Contains(combinedMasterFileName);
 
     public static bool CombinedMasterFileHaslogic(string combinedMasterFileName) => enabled.Contains(combinedMasterFileName);
@@ -225,15 +231,21 @@ public static class MasterFileRules
     }
 }
 
+/// <summary>
+/// A record's operation: a new record (Insert) or one the ERP has (Update). The client's code names each
+/// of the two under several names (the reader sets Insert or Delete, the validations test Create or
+/// Update, the access check dbCreate or dbChange), so the names are aliases of the two values, which
+/// are also the values of the service's Operation.
+/// </summary>
 public enum OperationType
 {
-    Add,
     Insert,
-    Create,
     Update,
-    Delete,
-    dbCreate,
-    dbChange
+    Add = Insert,
+    Create = Insert,
+    dbCreate = Insert,
+    Delete = Update,
+    dbChange = Update
 }
 
 public enum MandatoryMode

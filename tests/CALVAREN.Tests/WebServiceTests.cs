@@ -1,0 +1,165 @@
+extern alias desktop;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using Agresso.Foundation;
+using Agresso.ServerExtension;
+using CALVAREN.Desktop.CALVARENServiceProxy;
+using CALVAREN.Service.Base.Types.OtherStructures;
+using CALVAREN.Service.Web;
+using ErpStandIn;
+using Xunit;
+using Connection = desktop::CALVAREN.Connection.Implementation.Connection;
+using ContextException = desktop::ContextException;
+using DesktopAttribute = desktop::CALVAREN.Common.Context.Structure.AttributeStructure;
+using DesktopField = desktop::CALVAREN.Internal.Implementation.Field;
+using DesktopMasterFile = desktop::CALVAREN.Internal.Implementation.MasterFile;
+using DesktopSettings = desktop::AppSettings;
+using Registry = desktop::AttributeRegistry;
+
+namespace CALVAREN.Tests
+{
+    /// <summary>
+    /// The CALVAREN web service hosted in the test process on 127.0.0.1 (as ErpHost serve hosts it),
+    /// called by the desktop's connection and by a client of the contract.
+    /// </summary>
+    [Collection("ErpDatabase")]
+    public sealed class WebServiceTests : IDisposable
+    {
+        private readonly ServiceHost _host;
+        private readonly Uri _address;
+
+        public WebServiceTests(ErpDatabaseFixture database)
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            _address = new Uri("http://127.0.0.1:" + port + "/CALVARENService");
+            _host = new ServiceHost(new CALVARENWebService(WebServiceLogon.Logon, new StandInReport("CALVARENService", "EN", null)), _address);
+            _host.AddServiceEndpoint(typeof(ICALVARENService), new BasicHttpBinding { MaxReceivedMessageSize = int.MaxValue }, string.Empty);
+            // Mono's ServiceHost leaves an ambient transaction scope on the thread that opens and closes
+            // it; that thread is its own so the tests' threads keep opening database connections.
+            OnOwnThread(_host.Open);
+
+            var settings = DesktopSettings.GetInstance();
+            settings.Url = _address.ToString();
+            settings.UserName = "SYSEN";
+            settings.Client = "EN";
+            settings.Password = "sysen";
+            settings.Compress = true;
+        }
+
+        public void Dispose() => OnOwnThread(_host.Close);
+
+        private static void OnOwnThread(Action action)
+        {
+            Exception failure = null;
+            var thread = new System.Threading.Thread(() =>
+            {
+                try
+                {
+                    action();
+                }
+                catch (Exception exception)
+                {
+                    failure = exception;
+                }
+            });
+            thread.Start();
+            thread.Join();
+            if (failure != null)
+                throw failure;
+        }
+
+        [Fact]
+        public void TheDesktopsLookupOfValuesAndDescriptionsComesFromTheServersQuery()
+        {
+            // The desktop names the table first; the service takes the columns first.
+            var values = new Connection().GetDefinitionValues("agldimvalue", "dim_value", "description", "attribute_id = 'C1' AND status = 'N'", "dim_value DESC").ToList();
+
+            Assert.Equal(new[] { "200", "100" }, values.Select(v => v.Code));
+            Assert.Equal("Sales", values[0].GetDescription());
+        }
+
+        [Fact]
+        public void TheGenerateJobsRetrieveBringsTheServersRowsWithTheirRelationsToTheDesktop()
+        {
+            var main = new MainSelect { DataSetTableName = "Project", TableName = "agldimvalue",
+                Sql = "SELECT dim_value, description FROM agldimvalue WHERE client = 'EN' AND attribute_id = 'B0'" };
+            var relations = new ChildSelect
+            {
+                DataSetTableName = "Project_Relation", TableName = "aglrelvalue",
+                SqlNoFilter = "SELECT att_value, rel_attr_id, rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'B0'",
+                SqlWithFilter = "SELECT att_value, rel_attr_id, rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'B0' AND rel_value = '200'",
+                KeyParentColumns = new List<ParentColumnRelation> { new ParentColumnRelation { KeyColumn = "dim_value", ChildColumn = "att_value" } }
+            };
+
+            var data = new Connection().RetrieveData(main, new List<ChildSelect> { relations });
+
+            var project = Assert.Single(data.Tables["Project"].Rows.Cast<DataRow>());
+            Assert.Equal("P2", project["dim_value"]);
+            Assert.Equal("200", Assert.Single(project.GetChildRows("Project_Project_Relation"))["rel_value"]);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task TheLoadJobsSaveOfANewSupplierReachesTheErpThroughTheService()
+        {
+            // The attribute the desktop's context holds for suppliers (the desktop tests hold the same).
+            if (!Registry.GetAttributes().ContainsKey("SUPPLIER"))
+                Registry.GetAttributes()["SUPPLIER"] = new DesktopAttribute { Attribute = "SUPPLIER", AttributeId = "A5", Status = "N" };
+            var supplier = new DesktopMasterFile { MasterFileName = "Supplier", DisplayName = "Supplier", Attribute = "SUPPLIER", Operation = desktop::OperationType.Insert, KeyColumns = new[] { "apar_id" } };
+            foreach (var (name, column, value) in new[] { ("SupplierID", "apar_id", "20101"), ("SupplierName", "apar_name", "Web supplier"), ("ShortName", "short_name", "WEB"), ("SupplierGroupID", "apar_gr_id", "S1") })
+            {
+                supplier.Fields.Add(new DesktopField { FieldName = name, DatabaseName = column, DisplayName = name, FieldType = typeof(string), Value = value, KeyField = column == "apar_id", OwnerMasterFile = supplier });
+            }
+
+            var results = await new Connection().SaveUpdate(new[] { supplier });
+
+            Assert.False(Assert.Single(results).HasError());
+            using var saved = DatabaseContext.CreateNestedConnection();
+            var savedName = string.Empty;
+            saved.ReadValue("SELECT apar_name FROM asuheader WHERE client = 'EN' AND apar_id = '20101'", ref savedName);
+            Assert.Equal("Web supplier", savedName);
+        }
+
+        [Fact]
+        public void TheDesktopsAttributeValuesComePagedWithTheRelationsOfThePagesValues()
+        {
+            var connection = new Connection();
+            connection.StartContextService();
+            try
+            {
+                var page = connection.GetAttributeValues("B0", null, 1, 2);
+
+                var value = Assert.Single(page.Tables[0].Rows.Cast<DataRow>());
+                Assert.Equal("P2", value["IVL_CODE"]);
+                var relation = Assert.Single(page.Tables[1].Rows.Cast<DataRow>());
+                Assert.Equal(("P2", "C1", "200"), (relation["IVL_CODE"], relation["RELATED_ATTRID"], relation["DIRECTREL_VALUE"]));
+            }
+            finally
+            {
+                connection.DisposeContextService();
+            }
+        }
+
+        [Fact]
+        public void AWrongPasswordIsRefusedAndTheDesktopReportsIt()
+        {
+            DesktopSettings.GetInstance().Password = "wrong";
+            try
+            {
+                var refused = Assert.Throws<ContextException>(() => new Connection().GetDefinitionValues("agldimvalue", "dim_value", "description", "attribute_id = 'C1'", "dim_value"));
+                Assert.Contains("The user, company or password is not valid.", refused.Message);
+            }
+            finally
+            {
+                DesktopSettings.GetInstance().Password = "sysen";
+            }
+        }
+    }
+}
