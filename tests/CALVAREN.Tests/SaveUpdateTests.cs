@@ -41,13 +41,13 @@ namespace CALVAREN.Tests
         public void SupplierWithAnAddressIsInsertedAndReadBack()
         {
             var result = _service.SaveUpdate(Read(
-                ("Supplier_A5.csv", "SupplierID,SupplierName,ShortName,SupplierGroupID\n20001,Second supplier,SECOND,S1"),
-                ("Supplier_Address.csv", "RelatedId,AddressType,SequenceNo,Address,Place,Province,ZipCode\n20001,1,1,Main street 1,Oslo,,0150")));
+                ("Supplier_A5.csv", "SupplierID,SupplierName,ShortName,SupplierGroupID\n21001,Second supplier,SECOND,S1"),
+                ("Supplier_Address.csv", "RelatedId,AddressType,SequenceNo,Address,Place,Province,ZipCode\n21001,1,1,Main street 1,Oslo,,0150")));
 
             Assert.Empty(result.Errors);
-            var supplier = Query("SELECT apar_name, short_name FROM asuheader WHERE client = 'EN' AND apar_id = '20001'");
+            var supplier = Query("SELECT apar_name, short_name FROM asuheader WHERE client = 'EN' AND apar_id = '21001'");
             Assert.Equal("Second supplier", supplier.Rows.Cast<DataRow>().Single()["apar_name"]);
-            var address = Query("SELECT address, place FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '20001'");
+            var address = Query("SELECT address, place FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '21001'");
             Assert.Equal("Main street 1", address.Rows.Cast<DataRow>().Single()["address"]);
         }
 

@@ -402,7 +402,10 @@ namespace Agresso.Foundation
                 {
                     var target = Target(db, table);
                     foreach (DataRow row in table.Rows)
+                    {
+                        if (row.RowState == DataRowState.Added) AddAttributeValue(db, table.TableName, row);
                         Write(db, row, target);
+                    }
                 }
                 db.CommitTransaction();
             }
@@ -412,6 +415,47 @@ namespace Agresso.Foundation
                 throw;
             }
             dc.Set.AcceptChanges();
+        }
+
+        /// <summary>
+        /// The ERP keeps each row of these master-file tables as a value of its attribute in
+        /// agldimvalue: table, attribute, key column and description column.
+        /// </summary>
+        private static readonly Dictionary<string, (string attribute, string key, string description)> AttributeValueTables =
+            new Dictionary<string, (string, string, string)>(StringComparer.OrdinalIgnoreCase)
+            {
+                ["aglaccounts"] = ("A0", "account", "description"),
+                ["acuheader"] = ("A4", "apar_id", "apar_name"),
+                ["asuheader"] = ("A5", "apar_id", "apar_name"),
+                ["acugrparid"] = ("AJ", "apar_gr_id", "description"),
+                ["asugrparid"] = ("GA", "apar_gr_id", "description"),
+                ["acufactor"] = ("A18", "factor_short", "description"),
+                ["asufactor"] = ("GJ", "factor_short", "description"),
+                ["aprpdregister"] = ("AV", "pd", "description"),
+                ["atsproject"] = ("B0", "project", "description"),
+                ["atsworkorder"] = ("BF", "work_order", "description"),
+                ["ahsresources"] = ("C0", "resource_id", "name"),
+                ["ahsworkschedule"] = ("C5", "work_schedule", "description"),
+                ["apsapplicant"] = ("C7", "applicant", "name"),
+                ["aprposcode"] = ("C14", "post_code", "description"),
+                ["aprpost"] = ("CG", "post_id", "description"),
+                ["algarticle"] = ("D0", "article", "art_descr"),
+                ["atacourse"] = ("IA", "course", "description"),
+                ["atacalendar"] = ("IG", "course_id", "description"),
+            };
+
+        /// <summary>Adds the attribute value of a new master-file row when the attribute has none of that value.</summary>
+        private static void AddAttributeValue(IDatabase db, string table, DataRow row)
+        {
+            if (!AttributeValueTables.TryGetValue(table, out var value) || !row.Table.Columns.Contains("client") || !row.Table.Columns.Contains(value.key))
+                return;
+            var sql = new Sql("INSERT INTO agldimvalue (client, attribute_id, dim_value, description, status) SELECT @client, @attribute_id, @dim_value, @description, 'N' " +
+                              "WHERE NOT EXISTS (SELECT 1 FROM agldimvalue WHERE client = @client AND attribute_id = @attribute_id AND dim_value = @dim_value)");
+            sql["client"] = Convert.ToString(row["client"]);
+            sql["attribute_id"] = value.attribute;
+            sql["dim_value"] = Convert.ToString(row[value.key]);
+            sql["description"] = row.Table.Columns.Contains(value.description) ? Convert.ToString(row[value.description]) : "";
+            db.Execute(sql);
         }
 
         /// <summary>Writes one row's change (as Save does for every row) and marks it stored.</summary>
