@@ -87,20 +87,6 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
-        public void PersonnelIsInsertedAndReadBack()
-        {
-            var result = _service.SaveUpdate(Read(
-                ("Personnel_C0.csv", "ResourceId,Name,ShortName\nR100,Ann Smith,ANN")));
-
-            Assert.Empty(result.Errors);
-            var resource = Query("SELECT name, short_name FROM ahsresources WHERE client = 'EN' AND resource_id = 'R100'");
-            var row = resource.Rows.Cast<DataRow>().Single();
-            Assert.Equal("Ann Smith", row["name"]);
-            Assert.Equal("ANN", row["short_name"]);
-        }
-    
-
-        [Fact]
         public void PersonnelFlexiFieldsAreWrittenToTheGroupsTableAndUpdatedOnTheSameLine()
         {
             var first = _service.SaveUpdate(Read(
@@ -114,6 +100,9 @@ namespace CALVAREN.Tests
             Assert.Empty(second.Errors);
             var badge = Query("SELECT badge_no FROM afxresinfo WHERE client = 'EN' AND attribute_id = 'C0' AND dim_value = 'R200'");
             Assert.Equal("B-2", badge.Rows.Cast<DataRow>().Single()["badge_no"]);
+            var resource = Query("SELECT name, short_name FROM ahsresources WHERE client = 'EN' AND resource_id = 'R200'").Rows.Cast<DataRow>().Single();
+            Assert.Equal("Bo Berg", resource["name"]);
+            Assert.Equal("BO", resource["short_name"]);
         }
     
 
