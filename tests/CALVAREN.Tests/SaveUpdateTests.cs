@@ -137,5 +137,18 @@ namespace CALVAREN.Tests
             Assert.Equal("Numbered customer", row["apar_name"]);
             Assert.Equal(key.KeyFieldNewValue, row["main_apar_id"]);
         }
+
+        // A rule of the product's custom roles manager, run by the save.
+        [Fact]
+        public void ANewRoleClientGetsTheRoleAsAnA11ValueWithTheHeadersDescription()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Role_A11.csv", "RoleId,Description,Status\nCLERK,Clerks,N"),
+                ("Role_Client.csv", "RelatedId,Client\nCLERK,EN")));
+
+            Assert.Empty(result.Errors);
+            var value = Query("SELECT description FROM agldimvalue WHERE client = 'EN' AND attribute_id = 'A11' AND dim_value = 'CLERK'");
+            Assert.Equal("Clerks", value.Rows.Cast<DataRow>().Single()["description"]);
+        }
     }
 }
