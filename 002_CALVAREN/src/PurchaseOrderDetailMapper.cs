@@ -7,12 +7,14 @@ using CALVAREN.Definition.Structures;
 using Agresso.Foundation;
 using Agresso.Types;
 using Agresso.Interface.AccountingStructure.Transactions;
+using CALVAREN.Service.AgressoServices.Base;
+using CALVAREN.Service.Base;
 
 /// <summary>
 /// Syncs amended purchase order lines from loaded related data onto order detail records, rejecting
 /// changes the line's current status forbids.
 /// </summary>
-internal sealed class PurchaseOrderDetailMapper : RelatedEntitySyncBase<IPurchaseOrderRegistration, PurchaseOrderDetailEntity>
+internal sealed class PurchaseOrderDetailMapper : BaseMultipleRelationService<IPurchaseOrderRegistration, PurchaseOrderDetailEntity>
 {
     /// <summary>
     /// One amendment validator is created once and shared by every mapper instance and call.
@@ -27,7 +29,11 @@ internal sealed class PurchaseOrderDetailMapper : RelatedEntitySyncBase<IPurchas
     /// <summary>
     /// Gets the related master file name.
     /// </summary>
-    protected override string GetRelatedMasterFileName()
+    internal PurchaseOrderDetailMapper(CalvarenServiceContext ctx, DataCarrier dataCarrier) : base(ctx, dataCarrier) { }
+
+    protected override string RelatedMasterFileName => GetRelatedMasterFileName();
+
+    private string GetRelatedMasterFileName()
     {
         return "PurchaseOrderAmendment_Details";
     }
@@ -39,7 +45,7 @@ internal sealed class PurchaseOrderDetailMapper : RelatedEntitySyncBase<IPurchas
     /// <returns></returns>
     protected override TempTableQuery GetFilterQuery(IRelatedMasterFile mainMasterFile)
     {
-        return new TempTableQuery().AppendExpression("client", TempTableOperator.Equal, GetClient())
+        return new TempTableQuery().AppendExpression("client", TempTableOperator.Equal, Ctx.Client)
             .And().AppendExpression("order_id", TempTableOperator.Equal, mainMasterFile.Id)
             .And().AppendExpression("line_no", TempTableOperator.Equal, mainMasterFile.GetFieldValue<int>("LineNo"));
     }
@@ -93,7 +99,7 @@ internal sealed class PurchaseOrderDetailMapper : RelatedEntitySyncBase<IPurchas
         // status, not the incoming one.
         string orignalStatus = detail.Status;
 
-        detail.SetValue("client", GetServiceContext().Client);
+        detail.SetValue("client", Ctx.Client);
         UpdateLineNo(detail, relatedMasterFile);
         SetAndValidateIfValueIsDifferent(detail, relatedMasterFile, "Article", "article");
 
@@ -191,7 +197,7 @@ internal sealed class PurchaseOrderDetailMapper : RelatedEntitySyncBase<IPurchas
     private void UpdateLineNo(PurchaseOrderDetailEntity detail, IRelatedMasterFile masterFile)
     {
         // Line numbers are rewritten only while modification tracking is suppressed.
-        if (SuppressSetModified)
+        if (RowAdded)
         {
             int lineNo = masterFile.GetFieldValue<int>("LineNo");
 
@@ -214,7 +220,7 @@ internal sealed class PurchaseOrderDetailMapper : RelatedEntitySyncBase<IPurchas
         // Single quotes are doubled so the article can sit inside the quoted filter text, e.g.
         // O'Neil becomes O''Neil.
         string article = detail.Article == null ? null : detail.Article.Replace("'", "''");
-        if (GetDataCarrier().SelectOne("ProductsAmountSet", "article = '" + article + "'") != null)
+        if (CalvarenDataCarrier.SelectOne("ProductsAmountSet", "article = '" + article + "'") != null)
         {
             // Articles found in ProductsAmountSet always get a revaluation flag of 1 and ignore
             // the loaded value.

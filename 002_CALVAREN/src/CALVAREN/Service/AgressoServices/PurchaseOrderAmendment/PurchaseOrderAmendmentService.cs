@@ -27,7 +27,7 @@ internal sealed class PurchaseOrderAmendmentService : BaseMasterFileService<IPur
     private static ICreateWorkflow WorkflowCreatorFactory => ObjectFactory.CreateInstance<ICreateWorkflow>();
     private static IPOCommitmentController PoCommitmentControllerFactory => ObjectFactory.CreateInstance<IPOCommitmentController>();
 
-    private PurchaseOrderAmendmentDetailService PoAmendmentDetailService => new(Ctx, CalvarenDataCarrier);
+    private PurchaseOrderDetailMapper PoAmendmentDetailService => new(Ctx, CalvarenDataCarrier);
     private PurchaseOrderAmendmentTransDetailService PurchaseOrderAmendmentTransDetailService => new(Ctx, CalvarenDataCarrier);
 
     protected internal override void BeforeHandleMasterfile(IMasterFile mf, PurchaseOrderHeaderEntity ent)
@@ -182,7 +182,7 @@ internal sealed class PurchaseOrderAmendmentService : BaseMasterFileService<IPur
                         foreach (PurchaseOrderDetailEntity poDet in ent.Details<PurchaseOrderDetailEntity>()
                                      .Where(detail => detail.Status != ent.Status))
                         {
-                            if (PoAmendmentDetailService.CanSetNewStatus(poDet, ent.Status))
+                            if (PoAmendmentDetailService.IsStatusChangeAllowed(poDet, ent.Status))
                             {
                                 poDet.Status = ent.Status;
                             }
