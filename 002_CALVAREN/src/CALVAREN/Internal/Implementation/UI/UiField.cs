@@ -6,6 +6,7 @@ namespace CALVAREN.Internal.Implementation.UI
 {
     internal class UiField : IUiField
     {
+        [JsonProperty]
         private bool _selected;
 
         public bool RelatedIdOrMainIdField { get; set; }
@@ -19,7 +20,7 @@ namespace CALVAREN.Internal.Implementation.UI
         public int Length { get; set; }
         public bool ShowInDataRetrieve { get; set; }
         /// <summary>
-        /// Left out of JSON because its value depends on Mandatory and Hidden.
+        /// Left out of JSON because its value depends on Mandatory and Hidden; the assigned choice goes into the JSON as _selected.
         /// </summary>
         [JsonIgnore]
         public bool IsSelected
