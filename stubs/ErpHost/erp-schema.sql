@@ -323,6 +323,10 @@ CREATE TABLE acrflexiconnect (
     flexi_gr_id     VARCHAR(25) NOT NULL,
     tab             INT NOT NULL DEFAULT 0,
     section         INT NOT NULL DEFAULT 0,
+    section_name    VARCHAR(255) NOT NULL DEFAULT '',
+    rule_id         INT NOT NULL DEFAULT 0,
+    bflag           INT NOT NULL DEFAULT 0,
+    menu_id         VARCHAR(25) NOT NULL DEFAULT '',
     status          CHAR(1) NOT NULL DEFAULT 'N',
     PRIMARY KEY (client, attribute_id, flexi_gr_id)
 );
@@ -567,7 +571,14 @@ VALUES ('EN', 'INV', 'B0', 2, '', 25, 0, 0, 0);
 INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('PRJINFO', 'Project information', 'afxprjinfo', 0, 'N');
 INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
 VALUES ('PRJINFO', 'remark', 1, 'Remark', 'A', 50, '', 'dim_value', 1);
-INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, status) VALUES ('EN', 'B0', 'PRJINFO', 1, 1, 'N');
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, section_name, menu_id, status)
+VALUES ('EN', 'B0', 'PRJINFO', 1, 1, 'Information', 'B0EN01', 'N');
+-- The same attribute's flexi groups in a second client 'E2' (mandatory there, another section name, one more group),
+-- for CALVAREN07's comparison of two clients
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, section_name, bflag, menu_id, status)
+VALUES ('E2', 'B0', 'PRJINFO', 1, 1, 'Project details', 1, 'B0E201', 'N');
+INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, section_name, menu_id, status)
+VALUES ('E2', 'B0', 'RESINFO', 1, 2, 'Resource', 'B0E201', 'N');
 INSERT INTO aglaccounts (client, account, description, account_type, account_rule, period_from, period_to, status)
 VALUES ('EN', '3000', 'Sales', 'P', 1, 0, 209999, 'N');
 INSERT INTO aglrules (client, account_rule, description, status, att_1_id, dim_1_flag, att_2_id, dim_2_flag, matrix_id_2, rel_2_id,
