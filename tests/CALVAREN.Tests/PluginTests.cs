@@ -477,5 +477,60 @@ namespace CALVAREN.Tests
             Assert.Equal(true, fields.Rows[id]["_mark_row_column"]);
             Assert.Equal(true, fields.Rows[shortName]["_mark_row_column"]);
         }
+
+        [Fact]
+        public void TheLoadWithTheDefaultSettingsSavesInBatchesOfTheMasterFilesDefaultSize()
+        {
+            // A user who has saved no batch sizes of their own reads the default rows.
+            DatabaseContext.Current.Execute("DELETE FROM amflbatchsizesetting WHERE user_name <> ''");
+            new MasterFileLoader().Initialize(StartReport("CALVAREN04", new Dictionary<string, string>()));
+            byte[] workbook;
+            using (var package = new ExcelPackage(new MemoryStream(Workbook("Supplier"))))
+            {
+                var sheet = package.Workbook.Worksheets["Supplier"];
+                foreach (var (column, value) in new[] { (2, "10001"), (3, "Loaded supplier"), (4, "S1") })
+                    sheet.Cells[5, column].Value = value;
+                workbook = package.GetAsByteArray();
+            }
+            var context = Factory.CreateObject<CALVAREN.Common.Interface.IContextHandler>();
+            context.RefreshContext();
+            try
+            {
+                // What CALVAREN04 does behind the licence: the rows read, saved in chunks of the master file's batch size.
+                var masterFiles = Factory.CreateObject<CALVAREN.Reader.IExcelReader>().Read(workbook).ToList();
+                Assert.False(SettingsManager.GetSettings().ContinueOnError);
+                var chunks = masterFiles.Slice(SettingsManager.GetSettings().BatchSizes[masterFiles.First().MasterFileName].BatchSize);
+
+                Assert.All(chunks, chunk => Assert.False(new CALVAREN.Service.CALVARENService().SaveUpdate(chunk.ToList()).HasError));
+                Assert.Equal(1, Count("SELECT COUNT(*) FROM asuheader WHERE client = 'EN' AND apar_id = '10001' AND apar_name = 'Loaded supplier'"));
+            }
+            finally
+            {
+                context.CleanContext();
+            }
+        }
+
+        [Fact]
+        public void TheFieldsChosenOnTheGenerateScreenReachTheWorkbookOfCalvaren05()
+        {
+            var form = OpenGenerate("Supplier");
+            var fields = form.Data.Tables["tab_fields_Supplier"];
+            form.MarkRow("tab_fields_Supplier", fields.Rows.IndexOf(fields.Select("fieldName = 'ShortName'")[0]), true);
+            form.CallAction("GenerateExcel");
+            string id = null;
+            DatabaseContext.Current.ReadValue("SELECT param_value FROM acrrepordpar WHERE param_name = 'generate_id' ORDER BY orderno DESC", ref id);
+
+            // What CALVAREN05 does behind the licence: the stored request read back, its master file written.
+            var request = Newtonsoft.Json.JsonConvert.DeserializeObject<GenerateStructure>(Encoding.UTF8.GetString(DatabaseContext.Current.GetBlob("amflgenerate", "blob", "id = '" + id + "'")),
+                new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore, TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All });
+            var generator = new MasterFileGenerator();
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(request.MasterFile, (Definition.Structures.IMasterFile)Call(generator, "RetrieveMasterfile", request.MasterFile),
+                new Definition.Structures.IMasterFile[0], request.AcceptedValues, request.ProtectedWorkbook, request.WorkBookPassword))
+            {
+                var sheet = package.Workbook.Worksheets["Supplier"];
+                var columns = Enumerable.Range(2, sheet.Dimension.End.Column - 1).Select(c => sheet.Cells[3, c].Text).ToList();
+                Assert.Equal(new[] { "SupplierID", "SupplierName", "ShortName", "SupplierGroupID" }, columns);
+            }
+        }
     }
 }
