@@ -54,7 +54,7 @@ namespace CALVAREN.Tests
             Assert.Equal(3, read.DateFormat);
             Assert.True(read.TestMode);
             Assert.Equal("secret", read.WorkBookPassword);
-            var batch = Assert.Single(read.BatchSizes.Values);
+            var batch = read.BatchSizes["Supplier"];
             Assert.Equal(80, batch.BatchSize);
             Assert.True(batch.LockBatchSize);
         }
