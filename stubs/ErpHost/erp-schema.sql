@@ -573,8 +573,13 @@ INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_t
 VALUES ('PRJINFO', 'remark', 1, 'Remark', 'A', 50, '', 'dim_value', 1);
 INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, section_name, menu_id, status)
 VALUES ('EN', 'B0', 'PRJINFO', 1, 1, 'Information', 'B0EN01', 'N');
--- The same attribute's flexi groups in a second client 'E2' (mandatory there, another section name, one more group),
--- for CALVAREN07's comparison of two clients
+-- A second client 'E2' with the same attributes and flexi groups that differ (mandatory there, another section
+-- name, one more group), for CALVAREN07's comparison of two clients
+INSERT INTO acrclient (client, client_name, sys_setup_code, language, leg_act_cli, cur_client, pay_client)
+VALUES ('E2', 'Second company', 'EN', 'EN', 'E2', 'E2', 'E2');
+INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id)
+SELECT 'E2', attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id FROM agldimension
+WHERE client = 'EN' AND attribute_id IN ('B0', 'C1');
 INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, section_name, bflag, menu_id, status)
 VALUES ('E2', 'B0', 'PRJINFO', 1, 1, 'Project details', 1, 'B0E201', 'N');
 INSERT INTO acrflexiconnect (client, attribute_id, flexi_gr_id, tab, section, section_name, menu_id, status)

@@ -142,7 +142,7 @@ namespace CALVAREN.Tests
                     DatabaseContext.Current.Execute("DELETE FROM acrclient");
                     Assert.Equal(0, DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM acrclient").GetInt());
                 }
-                Assert.Equal(1, DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM acrclient").GetInt());
+                Assert.Equal(2, DatabaseContext.Current.ReadValue("SELECT COUNT(*) FROM acrclient").GetInt());
             }
             finally
             {

@@ -414,13 +414,8 @@ namespace CALVAREN.Tests
         [Fact]
         public void SetupCheckerReportsTheRelationSettingsThatDifferBetweenClients()
         {
-            foreach (var sql in new[]
-            {
-                "INSERT INTO acrclient (client, client_name, sys_setup_code) VALUES ('E2', 'Second company', 'EN')",
-                "INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id) SELECT 'E2', attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id FROM agldimension WHERE client = 'EN' AND attribute_id IN ('B0', 'C1')",
-                "INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order) VALUES ('E2', 'B0', 'C1', 'Project cost centre', 'N', 'O', '', 0, 0, '', 'N', 1)"
-            })
-                DatabaseContext.Current.Execute(sql);
+            // The seed's second client E2 holds B0 and C1; the relation is optional there.
+            DatabaseContext.Current.Execute("INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order) VALUES ('E2', 'B0', 'C1', 'Project cost centre', 'N', 'O', '', 0, 0, '', 'N', 1)");
             try
             {
                 var report = StartReport("CALVAREN07", new Dictionary<string, string>());
@@ -439,8 +434,6 @@ namespace CALVAREN.Tests
             finally
             {
                 DatabaseContext.Current.Execute("DELETE FROM aglrelation WHERE client = 'E2'");
-                DatabaseContext.Current.Execute("DELETE FROM agldimension WHERE client = 'E2'");
-                DatabaseContext.Current.Execute("DELETE FROM acrclient WHERE client = 'E2'");
             }
         }
 
