@@ -8,6 +8,7 @@ using System.Net.Sockets;
 using System.ServiceModel;
 using Agresso.Foundation;
 using Agresso.ServerExtension;
+using CALVAREN.Common.Context.Structure;
 using CALVAREN.Desktop.CALVARENServiceProxy;
 using CALVAREN.Service.Base.Types.OtherStructures;
 using CALVAREN.Service.Web;
@@ -125,6 +126,41 @@ namespace CALVAREN.Tests
             var savedName = string.Empty;
             saved.ReadValue("SELECT apar_name FROM asuheader WHERE client = 'EN' AND apar_id = '20101'", ref savedName);
             Assert.Equal("Web supplier", savedName);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ASupplierWithTwoAddressesAndAPersonnelWithItsFlexiGroupSaveTheirRowsThroughTheService()
+        {
+            foreach (var (attribute, id) in new[] { ("SUPPLIER", "A5"), ("RESOURCE", "C0") })
+                if (!Registry.GetAttributes().ContainsKey(attribute))
+                    Registry.GetAttributes()[attribute] = new DesktopAttribute { Attribute = attribute, AttributeId = id, Status = "N" };
+            Registry.GetFlexiFields()["RESINFO"] = new FlexiGroupContextStructure { Name = "RESINFO", Fields = { new FlexiFieldContextDefinition { FieldName = "badge_no", DisplayName = "Badge number" } } };
+            void Fill(desktop::CALVAREN.Internal.Implementation.Base.MasterFileBase owner, params (string name, string value)[] fields) =>
+                owner.Fields.AddRange(fields.Select(f => new DesktopField { FieldName = f.name, DatabaseName = f.name, DisplayName = f.name, FieldType = typeof(string), Value = f.value, OwnerMasterFile = owner }));
+            var supplier = new DesktopMasterFile { MasterFileName = "Supplier", Attribute = "SUPPLIER", Operation = desktop::OperationType.Insert };
+            Fill(supplier, ("SupplierID", "20102"), ("SupplierName", "Two addresses"), ("ShortName", "TWO"), ("SupplierGroupID", "S1"));
+            foreach (var (type, street) in new[] { ("1", "Main street 1"), ("2", "Side street 2") })
+            {
+                var address = new desktop::CALVAREN.Internal.Implementation.RelatedMasterFile { MasterFileName = "Address", ParentMasterFile = supplier };
+                Fill(address, ("RelatedId", "20102"), ("AddressType", type), ("SequenceNo", "1"), ("Address", street));
+                supplier.RelatedMasterFiles.Add(address);
+            }
+            var personnel = new DesktopMasterFile { MasterFileName = "Personnel", Attribute = "RESOURCE", Operation = desktop::OperationType.Insert };
+            Fill(personnel, ("ResourceId", "R202"), ("Name", "Cy Dahl"), ("ShortName", "CY"));
+            var group = new desktop::CALVAREN.Internal.Implementation.FlexiField.FlexiGroup { FlexiGroupName = "RESINFO", OwnerMasterFile = personnel };
+            group.FlexiFields.Add(new desktop::CALVAREN.Internal.Implementation.FlexiField.FlexiField { FieldName = "badge_no", FieldType = typeof(string), Value = "B-9", OwnerFlexiGroup = group });
+            personnel.FlexiGroups.Add(group);
+
+            var results = (await new Connection().SaveUpdate(new[] { supplier })).Concat(await new Connection().SaveUpdate(new[] { personnel }));
+
+            Assert.All(results, r => Assert.False(r.HasError()));
+            using var saved = DatabaseContext.CreateNestedConnection();
+            var addresses = new DataTable();
+            saved.Read("SELECT address FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '20102' ORDER BY address_type", addresses);
+            Assert.Equal(new[] { "Main street 1", "Side street 2" }, addresses.Rows.Cast<DataRow>().Select(r => r["address"]));
+            var badge = string.Empty;
+            saved.ReadValue("SELECT badge_no FROM afxresinfo WHERE client = 'EN' AND attribute_id = 'C0' AND dim_value = 'R202'", ref badge);
+            Assert.Equal("B-9", badge);
         }
 
         [Fact]

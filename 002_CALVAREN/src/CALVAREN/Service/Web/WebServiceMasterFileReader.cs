@@ -53,7 +53,6 @@ namespace CALVAREN.Service.Web
                 }
 
                 var relatedMasterFile = (IRelatedMasterFile)relatedDefinition.ShallowClone();
-                relatedMasterFile.Operation = masterFile.Operation;
                 relatedMasterFile.ParentMasterFile = masterFile;
                 relatedMasterFile.Fields.AddRange(related.Fields.Select(f => ReadField(f, relatedDefinition.Fields, relatedMasterFile, text)));
                 masterFile.RelatedMasterFiles.Add(relatedMasterFile);
@@ -69,7 +68,6 @@ namespace CALVAREN.Service.Web
                 }
 
                 var flexiGroup = groupDefinition.ShallowClone();
-                flexiGroup.Operation = masterFile.Operation;
                 flexiGroup.OwnerMasterFile = masterFile;
                 foreach (var f in group.FlexiFields)
                 {
@@ -82,7 +80,6 @@ namespace CALVAREN.Service.Web
 
                     var flexiField = (IFlexiField)fieldDefinition.ShallowClone();
                     flexiField.OwnerFlexiGroup = flexiGroup;
-                    flexiField.OwnerMasterFile = masterFile;
                     flexiField.Value = ReadValue(text(f.ValueStr), flexiField.FieldType);
                     flexiGroup.FlexiFields.Add(flexiField);
                 }
