@@ -39,6 +39,14 @@ namespace CALVAREN.Service.Web
                 ? CalvarenContext.AttributeDefinitions.Values.FirstOrDefault(a => a.AttributeId == attributeId)?.Attribute
                 : null;
             var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition(name, attribute);
+            if (definition == null)
+            {
+                // An unknown name goes on by itself to the service's "Invalid MasterFile".
+                var unknown = Factory.CreateObject<IMasterFile>();
+                unknown.MasterFileName = name;
+                return unknown;
+            }
+
             var masterFile = (IMasterFile)definition.ShallowClone();
             masterFile.Operation = record.Operation == Desktop.CALVARENServiceProxy.Operation.Update ? Common.Operation.Update : Common.Operation.Insert;
             masterFile.Fields.AddRange(record.Fields.Select(f => ReadField(f, definition.Fields, masterFile, text)));
