@@ -22,7 +22,7 @@ internal abstract class DefinitionXmlProvider
     protected static XmlDocument GetMasterFileXmlFromDatabase(string masterFileName)
     {
         var connection = ServiceLocator.Resolve<IConnection>();
-        var stored = connection.GetDefinitionValues("SELECT xml FROM amfltemplate WHERE name = '" + masterFileName?.Replace("'", "''") + "'").FirstOrDefault();
+        var stored = connection.GetDefinitionValues("SELECT xml AS Value, name AS Description FROM amfltemplate WHERE name = '" + masterFileName?.Replace("'", "''") + "'").FirstOrDefault();
         if (string.IsNullOrEmpty(stored?.Code))
         {
             return null;
