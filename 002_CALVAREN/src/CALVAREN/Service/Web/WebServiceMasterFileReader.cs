@@ -39,6 +39,14 @@ namespace CALVAREN.Service.Web
                 ? CalvarenContext.AttributeDefinitions.Values.FirstOrDefault(a => a.AttributeId == attributeId)?.Attribute
                 : null;
             var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition(name, attribute);
+            if (definition == null)
+            {
+                // An unknown name goes on by itself to the service's "Invalid MasterFile".
+                var unknown = Factory.CreateObject<IMasterFile>();
+                unknown.MasterFileName = name;
+                return unknown;
+            }
+
             var masterFile = (IMasterFile)definition.ShallowClone();
             masterFile.Operation = record.Operation == Desktop.CALVARENServiceProxy.Operation.Update ? Common.Operation.Update : Common.Operation.Insert;
             masterFile.Fields.AddRange(record.Fields.Select(f => ReadField(f, definition.Fields, masterFile, text)));
@@ -53,7 +61,6 @@ namespace CALVAREN.Service.Web
                 }
 
                 var relatedMasterFile = (IRelatedMasterFile)relatedDefinition.ShallowClone();
-                relatedMasterFile.Operation = masterFile.Operation;
                 relatedMasterFile.ParentMasterFile = masterFile;
                 relatedMasterFile.Fields.AddRange(related.Fields.Select(f => ReadField(f, relatedDefinition.Fields, relatedMasterFile, text)));
                 masterFile.RelatedMasterFiles.Add(relatedMasterFile);
@@ -69,7 +76,6 @@ namespace CALVAREN.Service.Web
                 }
 
                 var flexiGroup = groupDefinition.ShallowClone();
-                flexiGroup.Operation = masterFile.Operation;
                 flexiGroup.OwnerMasterFile = masterFile;
                 foreach (var f in group.FlexiFields)
                 {
@@ -82,7 +88,6 @@ namespace CALVAREN.Service.Web
 
                     var flexiField = (IFlexiField)fieldDefinition.ShallowClone();
                     flexiField.OwnerFlexiGroup = flexiGroup;
-                    flexiField.OwnerMasterFile = masterFile;
                     flexiField.Value = ReadValue(text(f.ValueStr), flexiField.FieldType);
                     flexiGroup.FlexiFields.Add(flexiField);
                 }
