@@ -985,7 +985,9 @@ CREATE TABLE ataschedule (
     course_id               VARCHAR(25) NOT NULL DEFAULT '',
     date_1                  DATETIME,
     time_from               VARCHAR(5) NOT NULL DEFAULT '',
-    time_to                 VARCHAR(5) NOT NULL DEFAULT ''
+    time_to                 VARCHAR(5) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    last_update             DATETIME
 );
 CREATE TABLE atawaitlist (
     client                  VARCHAR(25) NOT NULL DEFAULT '',

@@ -22,6 +22,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 
 		private CourseEventParticipantService ParticipantService => new CourseEventParticipantService(Ctx, CalvarenDataCarrier);
 
+		private CourseEventScheduleService ScheduleService => new CourseEventScheduleService(Ctx, CalvarenDataCarrier);
+
 		private CourseEventWaitService WaitService => new CourseEventWaitService(Ctx, CalvarenDataCarrier);
 
 		protected override string AutoNumberEntityTable => "atacalendar";
@@ -52,6 +54,7 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 		{
 			InformationService.SetRelations(masterFile, entity);
 			ParticipantService.SetRelations(masterFile, entity);
+			ScheduleService.SetRelations(masterFile, entity);
 			WaitService.SetRelations(masterFile, entity);
 		}
 
