@@ -471,7 +471,7 @@ CREATE TABLE asyscounter (
 INSERT INTO acrclient (client, client_name, sys_setup_code, language, leg_act_cli, cur_client, pay_client)
 VALUES ('EN', 'Demo company', 'EN', 'EN', 'EN', 'EN', 'EN');
 INSERT INTO aaguser (user_id, description, language, status) VALUES ('SYSEN', 'System user', 'EN', 'N');
-INSERT INTO aagrole (role_id, description, status) VALUES ('ADMIN', 'Administrators', 'N');
+INSERT INTO aagrole (role_id, description, status, date_to) VALUES ('ADMIN', 'Administrators', 'N', '2099-12-31 00:00:00');
 
 INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id)
 VALUES ('EN', 'A0', 'ACCOUNT', 'Account', 'N', '1', 'A', 25, '');
@@ -1546,4 +1546,4 @@ INSERT INTO adslibrary (doc_library, attribute_id) VALUES ('EN', '');
 INSERT INTO adsdocliblink (client, doc_library) VALUES ('EN', 'EN');
 INSERT INTO aagidheader (client, no_series_id, attribute_id) VALUES ('EN', 'CU', 'A4');
 INSERT INTO aagiddetail (client, no_series_id, line_no, next_no, attribute_id) VALUES ('EN', 'CU', 1, 50001, 'A4');
-INSERT INTO aagrole (role_id, description, bflag, status) VALUES ('POSROLE', 'Position role', 16, 'N');
+INSERT INTO aagrole (role_id, description, bflag, status, date_to) VALUES ('POSROLE', 'Position role', 16, 'N', '2099-12-31 00:00:00');
