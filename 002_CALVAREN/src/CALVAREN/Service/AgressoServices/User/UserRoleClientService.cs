@@ -32,6 +32,7 @@ namespace CALVAREN.Service.AgressoServices.User
             if (entity == null || (relatedMasterFile.Operation != null && relatedMasterFile.Operation == Operation.Insert))
             {
                 UseCase.AddUserDetailRow(CalvarenDataCarrier, relatedMasterFile.GetFieldValue<string>("Client"), _roleId, true, relatedMasterFile.Id);
+                RowAdded = true;
                 // Re-read after adding so the returned entity is the row now held in the data
                 // carrier.
                 entity = RetrieveEntityFromDataCarrier(relatedMasterFile, filterQuery);
