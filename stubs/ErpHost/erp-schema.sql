@@ -966,12 +966,6 @@ CREATE TABLE atacalendar (
     time_from               VARCHAR(5) NOT NULL DEFAULT '',
     time_to                 VARCHAR(5) NOT NULL DEFAULT ''
 );
-CREATE TABLE ataparticipant (
-    client                  VARCHAR(25) NOT NULL DEFAULT '',
-    course_id               VARCHAR(25) NOT NULL DEFAULT '',
-    participant             VARCHAR(25) NOT NULL DEFAULT '',
-    apar_type               VARCHAR(4) NOT NULL DEFAULT ''
-);
 CREATE TABLE ataparticipants (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
     course_id               VARCHAR(25) NOT NULL DEFAULT '',
@@ -988,12 +982,6 @@ CREATE TABLE ataschedule (
     time_to                 VARCHAR(5) NOT NULL DEFAULT '',
     sequence_no             INT NOT NULL DEFAULT 0,
     last_update             DATETIME
-);
-CREATE TABLE atawaitlist (
-    client                  VARCHAR(25) NOT NULL DEFAULT '',
-    course_id               VARCHAR(25) NOT NULL DEFAULT '',
-    participant             VARCHAR(25) NOT NULL DEFAULT '',
-    apar_type               VARCHAR(4) NOT NULL DEFAULT ''
 );
 CREATE TABLE aatasset (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
