@@ -817,10 +817,25 @@ CREATE TABLE acruserlink (
     user_id                 VARCHAR(25) NOT NULL DEFAULT '',
     dim_value               VARCHAR(25) NOT NULL DEFAULT ''
 );
+CREATE TABLE awfsubstrule (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    wf_user_id              VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    rel_attr_id             VARCHAR(4) NOT NULL DEFAULT '',
+    recipient               VARCHAR(25) NOT NULL DEFAULT '',
+    bflag                   INT NOT NULL DEFAULT 0,
+    user_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    last_update             DATETIME
+);
 CREATE TABLE awfsubstruledetail (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
+    wf_user_id              VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    include_user            VARCHAR(25) NOT NULL DEFAULT '',
+    exclude_user            VARCHAR(25) NOT NULL DEFAULT '',
     user_id                 VARCHAR(25) NOT NULL DEFAULT '',
-    include_user            VARCHAR(25) NOT NULL DEFAULT ''
+    last_update             DATETIME
 );
 CREATE TABLE atsproject (
     client                  VARCHAR(25) NOT NULL DEFAULT '',

@@ -138,6 +138,19 @@ namespace CALVAREN.Tests
             Assert.Equal(key.KeyFieldNewValue, row["main_apar_id"]);
         }
 
+        [Fact]
+        public void AUsersSubstituteIsStoredUnderItsSubstitutionRule()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("User_GN.csv", "UserId,Description,DateFrom\nSUBST1,Substituted user,01/01/2026"),
+                ("User_Substitute.csv", "RelatedId,IncludeUser\nSUBST1,SYSEN")));
+
+            Assert.Empty(result.Errors);
+            Assert.Equal(1, Query("SELECT sequence_no FROM awfsubstrule WHERE client = 'EN' AND wf_user_id = 'SUBST1'").Rows.Count);
+            var substitute = Query("SELECT include_user FROM awfsubstruledetail WHERE client = 'EN' AND wf_user_id = 'SUBST1' AND sequence_no = 1");
+            Assert.Equal("SYSEN", substitute.Rows.Cast<DataRow>().Single()["include_user"]);
+        }
+
         // A rule of the product's custom roles manager, run by the save.
         [Fact]
         public void ANewRoleClientGetsTheRoleAsAnA11ValueWithTheHeadersDescription()

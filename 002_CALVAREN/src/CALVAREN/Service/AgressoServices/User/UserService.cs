@@ -210,6 +210,9 @@ internal sealed class UserService(CalvarenServiceContext ctx) :
     }
     protected internal override bool PostSave(bool success)
     {
+        if (success)
+            NotificationsAndSubstitutionRelation();
+
         return base.PostSave(success);
     }
 
