@@ -475,7 +475,7 @@ CREATE TABLE asyscounter (
 INSERT INTO acrclient (client, client_name, sys_setup_code, language, leg_act_cli, cur_client, pay_client)
 VALUES ('EN', 'Demo company', 'EN', 'EN', 'EN', 'EN', 'EN');
 INSERT INTO aaguser (user_id, description, language, status) VALUES ('SYSEN', 'System user', 'EN', 'N');
-INSERT INTO aagrole (role_id, description, status) VALUES ('ADMIN', 'Administrators', 'N');
+INSERT INTO aagrole (role_id, description, status, date_to) VALUES ('ADMIN', 'Administrators', 'N', '2099-12-31 00:00:00');
 
 INSERT INTO agldimension (client, attribute_id, att_name, description, status, dim_position, data_type, data_length, rel_attr_id)
 VALUES ('EN', 'A0', 'ACCOUNT', 'Account', 'N', '1', 'A', 25, '');
@@ -833,10 +833,25 @@ CREATE TABLE acruserlink (
     user_id                 VARCHAR(25) NOT NULL DEFAULT '',
     dim_value               VARCHAR(25) NOT NULL DEFAULT ''
 );
+CREATE TABLE awfsubstrule (
+    client                  VARCHAR(25) NOT NULL DEFAULT '',
+    wf_user_id              VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    attribute_id            VARCHAR(4) NOT NULL DEFAULT '',
+    rel_attr_id             VARCHAR(4) NOT NULL DEFAULT '',
+    recipient               VARCHAR(25) NOT NULL DEFAULT '',
+    bflag                   INT NOT NULL DEFAULT 0,
+    user_id                 VARCHAR(25) NOT NULL DEFAULT '',
+    last_update             DATETIME
+);
 CREATE TABLE awfsubstruledetail (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
+    wf_user_id              VARCHAR(25) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    include_user            VARCHAR(25) NOT NULL DEFAULT '',
+    exclude_user            VARCHAR(25) NOT NULL DEFAULT '',
     user_id                 VARCHAR(25) NOT NULL DEFAULT '',
-    include_user            VARCHAR(25) NOT NULL DEFAULT ''
+    last_update             DATETIME
 );
 CREATE TABLE atsproject (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
@@ -982,12 +997,6 @@ CREATE TABLE atacalendar (
     time_from               VARCHAR(5) NOT NULL DEFAULT '',
     time_to                 VARCHAR(5) NOT NULL DEFAULT ''
 );
-CREATE TABLE ataparticipant (
-    client                  VARCHAR(25) NOT NULL DEFAULT '',
-    course_id               VARCHAR(25) NOT NULL DEFAULT '',
-    participant             VARCHAR(25) NOT NULL DEFAULT '',
-    apar_type               VARCHAR(4) NOT NULL DEFAULT ''
-);
 CREATE TABLE ataparticipants (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
     course_id               VARCHAR(25) NOT NULL DEFAULT '',
@@ -1001,13 +1010,9 @@ CREATE TABLE ataschedule (
     course_id               VARCHAR(25) NOT NULL DEFAULT '',
     date_1                  DATETIME,
     time_from               VARCHAR(5) NOT NULL DEFAULT '',
-    time_to                 VARCHAR(5) NOT NULL DEFAULT ''
-);
-CREATE TABLE atawaitlist (
-    client                  VARCHAR(25) NOT NULL DEFAULT '',
-    course_id               VARCHAR(25) NOT NULL DEFAULT '',
-    participant             VARCHAR(25) NOT NULL DEFAULT '',
-    apar_type               VARCHAR(4) NOT NULL DEFAULT ''
+    time_to                 VARCHAR(5) NOT NULL DEFAULT '',
+    sequence_no             INT NOT NULL DEFAULT 0,
+    last_update             DATETIME
 );
 CREATE TABLE aatasset (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
@@ -1560,4 +1565,4 @@ INSERT INTO adslibrary (doc_library, attribute_id) VALUES ('EN', '');
 INSERT INTO adsdocliblink (client, doc_library) VALUES ('EN', 'EN');
 INSERT INTO aagidheader (client, no_series_id, attribute_id) VALUES ('EN', 'CU', 'A4');
 INSERT INTO aagiddetail (client, no_series_id, line_no, next_no, attribute_id) VALUES ('EN', 'CU', 1, 50001, 'A4');
-INSERT INTO aagrole (role_id, description, bflag, status) VALUES ('POSROLE', 'Position role', 16, 'N');
+INSERT INTO aagrole (role_id, description, bflag, status, date_to) VALUES ('POSROLE', 'Position role', 16, 'N', '2099-12-31 00:00:00');
