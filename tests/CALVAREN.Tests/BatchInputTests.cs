@@ -132,6 +132,23 @@ namespace CALVAREN.Tests
             Assert.All(rows, r => Assert.Equal("Opening", r["description"]));
         }
 
+        // The loader saves nothing when the reader flagged a record, so each line must pass the reader.
+        [Fact]
+        public void SeveralLinesOfOneBatchPassTheReaderAndAreStagedEach()
+        {
+            var read = Factory.CreateObject<ICsvReader>().Read(new[]
+            {
+                new KeyValuePair<string, string>("PurchaseOrder_MFLPO.csv", "BatchID,Period,Variant\n151,202401,1"),
+                new KeyValuePair<string, string>("PurchaseOrder_Header.csv", "RelatedId,OrderId\n151,600\n151,601"),
+                new KeyValuePair<string, string>("PurchaseOrder_Lines.csv", "RelatedId,OrderId,LineNo,Article\n151,600,1,A1\n151,600,2,A2\n151,601,1,A1"),
+            });
+
+            Assert.DoesNotContain(read, m => m.HasError || m.RelatedMasterFiles.Any(r => r.HasError));
+            Assert.Empty(_service.SaveUpdate(read).Errors);
+            var rows = Query("SELECT order_id, line_no FROM algbatchinput WHERE batch_id = '151' ORDER BY order_id, line_no").Rows.Cast<DataRow>();
+            Assert.Equal(new[] { "600/0", "600/1", "600/2", "601/0", "601/1" }, rows.Select(r => r["order_id"] + "/" + r["line_no"]));
+        }
+
         [Fact]
         public void ABatchIdAlreadyUsedForTheClientIsRefusedAndWritesNothing()
         {
