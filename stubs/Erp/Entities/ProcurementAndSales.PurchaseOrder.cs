@@ -97,7 +97,7 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public string Article { get => Get<string>(); set => Set(value); }
         public string UnitCode { get => Get<string>(); set => Set(value); }
         public double RevPrice { get => Get<double>(); set => Set(value); }
-        public int RevVal { get => Get<int>(); set => Set(value); }
+        public double RevVal { get => Get<double>(); set => Set(value); }
         public string NewStatus { get => Get<string>(); set => Set(value); }
         public bool NewStatusOk { get => Get<bool>(); set => Set(value); }
         public string ValidationOfStatusMessage { get => Get<string>(); set => Set(value); }
