@@ -33,6 +33,17 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public TCounter OrderId { get => Get<TCounter>(); set => Set(value); }
         public double Amount { get => Get<double>(); set => Set(value); }
         public double Percentage { get => Get<double>(); set => Set(value); }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public string Account { get => Get<string>(); set => Set(value); }
+        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
+        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
+        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
+        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
+        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
+        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
+        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
+        public string TaxCode { get => Get<string>(); set => Set(value); }
+        public string TaxSystem { get => Get<string>(); set => Set(value); }
     }
 
     [Table("apoheader", "client", "order_id")]
