@@ -3,7 +3,11 @@ using System.Collections.Generic;
 using System.Data;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
 using System.ServiceModel;
+using System.Threading;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Context.Matrix;
 using CALVAREN.Common.Interface.Structures;
@@ -17,11 +21,46 @@ namespace CALVAREN.Desktop.CALVARENServiceProxy
     internal abstract class ServiceClientBase : IDisposable
     {
         private readonly ChannelFactory<ICALVARENService> _factory;
+        private readonly ICALVARENService _channel;
 
         protected ServiceClientBase()
         {
             _factory = new ChannelFactory<ICALVARENService>(Binding(), new EndpointAddress(AppSettings.aiuv().Url));
-            this.aioc = _factory.CreateChannel();
+            _channel = _factory.CreateChannel();
+            this.aioc = (ICALVARENService)new NoSynchronizationContextProxy(_channel).GetTransparentProxy();
+        }
+
+        /// <summary>
+        /// Makes each call with no synchronization context on the thread: under Mono the HTTP channel's
+        /// request waits for work it posts to the caller's context, so a call from the UI thread never returned.
+        /// </summary>
+        private sealed class NoSynchronizationContextProxy : RealProxy
+        {
+            private readonly ICALVARENService _channel;
+
+            internal NoSynchronizationContextProxy(ICALVARENService channel) : base(typeof(ICALVARENService))
+            {
+                _channel = channel;
+            }
+
+            public override IMessage Invoke(IMessage message)
+            {
+                var call = (IMethodCallMessage)message;
+                var context = SynchronizationContext.Current;
+                SynchronizationContext.SetSynchronizationContext(null);
+                try
+                {
+                    return new ReturnMessage(call.MethodBase.Invoke(_channel, call.Args), null, 0, call.LogicalCallContext, call);
+                }
+                catch (TargetInvocationException exception)
+                {
+                    return new ReturnMessage(exception.InnerException, call);
+                }
+                finally
+                {
+                    SynchronizationContext.SetSynchronizationContext(context);
+                }
+            }
         }
 
         /// <summary>The proxy of the service.</summary>
@@ -59,7 +98,7 @@ namespace CALVAREN.Desktop.CALVARENServiceProxy
 
         public void Dispose()
         {
-            var channel = (IClientChannel)this.aioc;
+            var channel = (IClientChannel)_channel;
             if (channel.State == CommunicationState.Faulted)
             {
                 channel.Abort();

@@ -27,7 +27,7 @@ namespace CALVAREN.Desktop.UIComponents
         protected override void OnPaint(PaintEventArgs e)
         {
             var bounds = this.ClientRectangle;
-            ProgressBarRenderer.DrawHorizontalBar(e.Graphics, bounds);
+            ControlPaint.DrawBorder3D(e.Graphics, bounds, Border3DStyle.SunkenOuter);
             var done = new Rectangle(bounds.X, bounds.Y, bounds.Width * (this.Value - this.Minimum) / Math.Max(1, this.Maximum - this.Minimum), bounds.Height);
             e.Graphics.FillRectangle(Brushes.LightGreen, done);
             TextRenderer.DrawText(e.Graphics, this.text ?? string.Empty, this.Font, bounds, Color.Black);
