@@ -121,8 +121,40 @@ namespace CALVAREN.Tests
                 Assert.Equal(new[] { "Supplier.A5.txt", "Supplier_A5_1.csv" }, zip.Entries.Select(e => e.Name).OrderBy(n => n, StringComparer.Ordinal));
                 using (var reader = new StreamReader(zip.GetEntry("Supplier_A5_1.csv").Open()))
                 {
-                    Assert.Equal("SupplierID;SupplierName;ShortName;SupplierGroupID;HeadOffice;ExternalReference;CustomerID", reader.ReadToEnd());
+                    Assert.Equal("SupplierID;SupplierName;SupplierGroupID", reader.ReadToEnd());
                 }
+            }
+        }
+
+        [Fact]
+        public void TemplatesHoldTheMandatoryAndTheSelectedFieldsOnly()
+        {
+            SetContext();
+            var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition(MasterFileName, null);
+            var screen = Locator.Resolve<IUiDefinition>().GetUiDefinition(MasterFileName);
+            // ShortName is selected; HeadOffice, ExternalReference and CustomerID are left unselected and are not mandatory.
+            screen.Fields.Single(f => f.FieldName == "ShortName").IsSelected = true;
+            var workbook = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            var csvSet = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".zip");
+
+            using (var writer = Locator.Resolve<IExcelWriter>())
+            {
+                writer.Write(screen, definition, new IMasterFile[0], workbook, false, true, false, string.Empty).Wait();
+            }
+
+            Locator.Resolve<ICsvWriter>().Write(screen, definition, csvSet).Wait();
+
+            var expected = new[] { "SupplierID", "SupplierName", "ShortName", "SupplierGroupID" };
+            using (var package = new ExcelPackage(new FileInfo(workbook)))
+            {
+                var sheet = package.Workbook.Worksheets[MasterFileName];
+                Assert.Equal(expected, Enumerable.Range(2, sheet.Dimension.End.Column - 1).Select(c => sheet.Cells[3, c].Text));
+            }
+
+            using (var zip = ZipFile.OpenRead(csvSet))
+            using (var reader = new StreamReader(zip.GetEntry("Supplier_A5_1.csv").Open()))
+            {
+                Assert.Equal(string.Join(";", expected), reader.ReadToEnd());
             }
         }
 

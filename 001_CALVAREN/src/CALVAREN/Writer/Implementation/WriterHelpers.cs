@@ -78,7 +78,7 @@ namespace CALVAREN.Common.Interface.Structures.Helpers
 
             sheet.Cells.Style.Numberformat.Format = ApplicationConstants.ExcelTextNumberFormat;
             var row = 1;
-            var shown = new HashSet<string>(this.uiMasterFile.Fields.Select(f => f.FieldName));
+            var shown = new HashSet<string>(CALVAREN.Writer.Implementation.FieldListHelper.ToFieldList(this.uiMasterFile.Fields).Select(f => f.FieldName));
             var definitions = this.masterFile.Fields
                 .Concat(this.masterFile.RelatedMasterFiles.SelectMany(r => r.Fields))
                 .Where(f => f.Restriction != null && shown.Contains(f.FieldName));
@@ -184,10 +184,10 @@ namespace CALVAREN.Writer.Implementation
 {
     internal static class FieldListHelper
     {
-        /// <summary>The fields that appear in a template: hidden fields are left out.</summary>
+        /// <summary>The fields that appear in a template: the mandatory and the selected ones; hidden fields are left out.</summary>
         internal static List<T> CheckRemoveHidden<T>(List<T> fields) where T : IUiField
         {
-            return fields.Where(f => !f.Hidden).ToList();
+            return fields.Where(f => (f.Mandatory != MandatoryMode.Never || f.IsSelected) && !f.Hidden).ToList();
         }
 
         internal static List<T> ToFieldList<T>(IEnumerable<T> fields) where T : IUiField
