@@ -24,7 +24,7 @@ namespace CALVAREN.Tests
         private const string Attribute = "SUPPLIER";
         private const string AttributeId = "A5";
 
-        /// <summary>Runs the command line and returns its result and what it printed to the error stream.</summary>
+        /// <summary>Runs the command line with /norefresh (no server: the context is the test's) and returns its result and what it printed to the error stream.</summary>
         private static (bool failed, string errors) RunCommandLine(params string[] args)
         {
             var errors = new StringWriter();
@@ -32,7 +32,7 @@ namespace CALVAREN.Tests
             Console.SetError(errors);
             try
             {
-                return (new CommandLineRunner().Run(args).Result, errors.ToString());
+                return (new CommandLineRunner().Run(args.Concat(new[] { "/norefresh" }).ToArray()).Result, errors.ToString());
             }
             finally
             {

@@ -1,13 +1,14 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using CALVAREN.Common.Interface;
 
 namespace CALVAREN.Desktop
 {
     /// <summary>
     /// The command line: loads one workbook or CSV set (the load job of the main window, without
-    /// the window) and prints its result. Options: /validate (validation only), /continue
-    /// (continue on errors), /norefresh, /exclude, /allow:N (allowables by id).
+    /// the window, after filling the context as its Connect does) and prints its result. Options:
+    /// /validate (validation only), /continue (continue on errors), /norefresh, /exclude, /allow:N (allowables by id).
     /// Run gives true when the load failed or reported errors.
     /// </summary>
     public sealed class CommandLineRunner
@@ -36,6 +37,15 @@ namespace CALVAREN.Desktop
 
             try
             {
+                // The context is filled as the main window's Connect fills it; /norefresh leaves it, as the loader reads the switch.
+                if (settings.IsRefreshEnabled())
+                {
+                    var context = ServiceLocator.GetFacade<IContextHandler>();
+                    context.ProgressEvt -= ConsoleLoader.Report;
+                    context.ProgressEvt += ConsoleLoader.Report;
+                    await context.RefreshContext();
+                }
+
                 var records = await new ConsoleLoader().LoadAsync(null, Path.GetFullPath(path), DialogService.GetInstance());
                 foreach (var error in ErrorLogger.Errors)
                 {
@@ -57,8 +67,10 @@ namespace CALVAREN.Desktop
         {
             public ConsoleLoader()
             {
-                this.ProgressEvt += (sender, e) => Console.WriteLine("{0,3}% {1}", e.Progress(), e.Message());
+                this.ProgressEvt += Report;
             }
+
+            internal static void Report(object sender, ProgressEventArgs e) => Console.WriteLine("{0,3}% {1}", e.Progress(), e.Message());
 
             public override bool ProcessFile(string masterFileName, bool isInsert) => false;
         }
