@@ -12,6 +12,10 @@ using ErpStandIn;
 using Xunit;
 using AppContext = Agresso.Foundation.AppContext;
 
+// The desktop's context (AttributeRegistry) is one static store that the desktop and the web-service tests
+// both fill, so the test collections run one after another.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace CALVAREN.Tests
 {
     /// <summary>A fresh ERP database (schema and seed data) that the session points at through ERP_DATABASE.</summary>
