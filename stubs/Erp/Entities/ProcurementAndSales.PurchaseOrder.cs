@@ -7,6 +7,28 @@ using Agresso.Foundation;
 using Agresso.Meta;
 using Agresso.Types;
 
+namespace Agresso.Interface.ProcurementAndSales
+{
+    /// <summary>The accounting columns an order or requisition line and its split rows share.</summary>
+    public abstract class AccountingLineEntityBase : EntityBase
+    {
+        protected AccountingLineEntityBase(IRow row) : base(row) { }
+        public int SequenceNo { get => Get<int>(); set => Set(value); }
+        public string Account { get => Get<string>(); set => Set(value); }
+        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
+        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
+        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
+        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
+        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
+        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
+        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
+        public string TaxCode { get => Get<string>(); set => Set(value); }
+        public string TaxSystem { get => Get<string>(); set => Set(value); }
+        public double Percentage { get => Get<double>(); set => Set(value); }
+        public double Amount { get => Get<double>(); set => Set(value); }
+    }
+}
+
 namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
 {
     public interface IPurchaseOrderRegistration : IUseCase
@@ -24,26 +46,13 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         }
     }
 
-    public class POTransDetailViewEntity : EntityBase
+    public class POTransDetailViewEntity : AccountingLineEntityBase
     {
         public POTransDetailViewEntity(IRow row) : base(row) { }
         public string Client { get => Get<string>(); set => Set(value); }
         public string WfState { get => Get<string>(); set => Set(value); }
         public int LineNo { get => Get<int>(); set => Set(value); }
         public TCounter OrderId { get => Get<TCounter>(); set => Set(value); }
-        public double Amount { get => Get<double>(); set => Set(value); }
-        public double Percentage { get => Get<double>(); set => Set(value); }
-        public int SequenceNo { get => Get<int>(); set => Set(value); }
-        public string Account { get => Get<string>(); set => Set(value); }
-        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
-        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
-        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
-        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
-        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
-        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
-        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
-        public string TaxCode { get => Get<string>(); set => Set(value); }
-        public string TaxSystem { get => Get<string>(); set => Set(value); }
     }
 
     [Table("apoheader", "client", "order_id")]
@@ -76,10 +85,9 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
     }
 
     [Table("apodetail", "client", "order_id", "line_no")]
-    public class PurchaseOrderDetailEntity : EntityBase
+    public class PurchaseOrderDetailEntity : AccountingLineEntityBase
     {
         public PurchaseOrderDetailEntity(IRow row) : base(row) { }
-        public int SequenceNo { get => Get<int>(); set => Set(value); }
         public string ArtDescr { get => Get<string>(); set => Set(value); }
         public string SupArticle { get => Get<string>(); set => Set(value); }
         public double DiscPercent { get => Get<double>(); set => Set(value); }
@@ -89,18 +97,6 @@ namespace Agresso.Interface.ProcurementAndSales.PurchaseOrder
         public string Location { get => Get<string>(); set => Set(value); }
         public string ProductText { get => Get<string>(); set => Set(value); }
         public int Period { get => Get<int>(); set => Set(value); }
-        public string Account { get => Get<string>(); set => Set(value); }
-        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
-        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
-        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
-        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
-        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
-        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
-        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
-        public string TaxCode { get => Get<string>(); set => Set(value); }
-        public string TaxSystem { get => Get<string>(); set => Set(value); }
-        public double Percentage { get => Get<double>(); set => Set(value); }
-        public double Amount { get => Get<double>(); set => Set(value); }
         public string Client { get => Get<string>(); set => Set(value); }
         public long OrderId { get => Get<long>(); set => Set(value); }
         public int LineNo { get => Get<int>(); set => Set(value); }

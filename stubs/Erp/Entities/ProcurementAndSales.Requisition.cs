@@ -58,14 +58,11 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public int VoucherNo { get => Get<int>(); set => Set(value); }
     }
 
-    public class ReqTransDetailEntity : EntityBase
+    public class ReqTransDetailEntity : AccountingLineEntityBase
     {
         public ReqTransDetailEntity(IRow row) : base(row) { }
         public int OrderId { get => Get<int>(); set => Set(value); }
-        public double Amount { get => Get<double>(); set => Set(value); }
         public int LineNo { get => Get<int>(); set => Set(value); }
-        public double Percentage { get => Get<double>(); set => Set(value); }
-        public int SequenceNo { get => Get<int>(); set => Set(value); }
         public string SupArticle { get => Get<string>(); set => Set(value); }
         public double RevPrice { get => Get<double>(); set => Set(value); }
         public DateTime RevDelDate { get => Get<DateTime>(); set => Set(value); }
@@ -73,23 +70,12 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public string Warehouse { get => Get<string>(); set => Set(value); }
         public string Location { get => Get<string>(); set => Set(value); }
         public int Period { get => Get<int>(); set => Set(value); }
-        public string Account { get => Get<string>(); set => Set(value); }
-        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
-        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
-        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
-        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
-        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
-        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
-        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
-        public string TaxCode { get => Get<string>(); set => Set(value); }
-        public string TaxSystem { get => Get<string>(); set => Set(value); }
     }
 
     [Table("aporeqdetail", "client", "order_id", "line_no")]
-    public class ReqdetailEntity : EntityBase
+    public class ReqdetailEntity : AccountingLineEntityBase
     {
         public ReqdetailEntity(IRow row) : base(row) { }
-        public int SequenceNo { get => Get<int>(); set => Set(value); }
         public string ArtDescr { get => Get<string>(); set => Set(value); }
         public string SupArticle { get => Get<string>(); set => Set(value); }
         public double RevPrice { get => Get<double>(); set => Set(value); }
@@ -99,18 +85,6 @@ namespace Agresso.Interface.ProcurementAndSales.Requisition
         public string Location { get => Get<string>(); set => Set(value); }
         public string ProductText { get => Get<string>(); set => Set(value); }
         public int Period { get => Get<int>(); set => Set(value); }
-        public string Account { get => Get<string>(); set => Set(value); }
-        [Column("dim_1")] public string Dim1 { get => Get<string>(); set => Set(value); }
-        [Column("dim_2")] public string Dim2 { get => Get<string>(); set => Set(value); }
-        [Column("dim_3")] public string Dim3 { get => Get<string>(); set => Set(value); }
-        [Column("dim_4")] public string Dim4 { get => Get<string>(); set => Set(value); }
-        [Column("dim_5")] public string Dim5 { get => Get<string>(); set => Set(value); }
-        [Column("dim_6")] public string Dim6 { get => Get<string>(); set => Set(value); }
-        [Column("dim_7")] public string Dim7 { get => Get<string>(); set => Set(value); }
-        public string TaxCode { get => Get<string>(); set => Set(value); }
-        public string TaxSystem { get => Get<string>(); set => Set(value); }
-        public double Percentage { get => Get<double>(); set => Set(value); }
-        public double Amount { get => Get<double>(); set => Set(value); }
         public DateTime DelivDate { get => Get<DateTime>(); set => Set(value); }
         public string Responsible { get => Get<string>(); set => Set(value); }
         public string ContractId { get => Get<string>(); set => Set(value); }
