@@ -31,7 +31,7 @@ namespace CALVAREN.Writer.Implementation
             server.DisplayName = masterFile.DisplayName;
             server.Attribute = masterFile.Attribute;
             server.AllowRetrieve = masterFile.AllowRetrieve;
-            server.Fields = ToServer(masterFile.Fields);
+            server.Fields = ToServer<ServerUi.IUiField>(masterFile.Fields);
             server.RelatedMasterFiles = masterFile.RelatedMasterFiles.Select(related =>
             {
                 var serverRelated = CALVAREN.Common.Factory.CreateObject<ServerUi.IUiRelatedMasterFile>();
@@ -39,7 +39,7 @@ namespace CALVAREN.Writer.Implementation
                 serverRelated.DisplayName = related.DisplayName;
                 serverRelated.Mandatory = related.Mandatory;
                 serverRelated.IsSelected = related.IsSelected;
-                serverRelated.Fields = ToServer(related.Fields);
+                serverRelated.Fields = ToServer<ServerUi.IUiField>(related.Fields);
                 serverRelated.ParentMasterFile = server;
                 return serverRelated;
             }).ToList();
@@ -49,20 +49,21 @@ namespace CALVAREN.Writer.Implementation
                 serverGroup.MasterFileName = group.MasterFileName;
                 serverGroup.DisplayName = group.DisplayName;
                 serverGroup.FlexiGroupName = group.FlexiGroupName;
-                serverGroup.Mandatory = group.Mandatory;
                 serverGroup.IsSelected = group.IsSelected;
-                serverGroup.Fields = ToServer(group.Fields);
+                // The server's group keeps its fields as FlexiFields and computes Mandatory and Fields from them.
+                serverGroup.FlexiFields = ToServer<ServerUi.IUiFlexiField>(group.Fields);
+                serverGroup.FlexiFields.ForEach(field => field.OwnerFlexiGroup = serverGroup);
                 serverGroup.OwnerMasterFile = server;
                 return serverGroup;
             }).ToList();
             return server;
         }
 
-        private static List<ServerUi.IUiField> ToServer(IEnumerable<IUiField> fields)
+        private static List<T> ToServer<T>(IEnumerable<IUiField> fields) where T : ServerUi.IUiField
         {
             return fields.Select(field =>
             {
-                var serverField = CALVAREN.Common.Factory.CreateObject<ServerUi.IUiField>();
+                var serverField = CALVAREN.Common.Factory.CreateObject<T>();
                 serverField.FieldName = field.FieldName;
                 serverField.DisplayName = field.DisplayName;
                 serverField.DatabaseName = field.DatabaseName;
