@@ -198,7 +198,8 @@ public static class MasterFileRules
 
     public static bool IsRegularMasterFile(string[] masterFileNames) => masterFileNames.All(n => !string.IsNullOrEmpty(n));
 
-    public static bool MasterFileIsDependent(string masterFileName) => AttributeRegistry.GetAttributes().Values.Any(a => a.DirectRelatedAttribute == masterFileName);
+    /// <summary>The master files that take their attribute from the generate screen (the server's dynamic-attribute master files).</summary>
+    public static bool MasterFileIsDependent(string masterFileName) => CommonHelper.IsDynamicAttributeMasterFile(masterFileName);
 
     public static bool TableExists(string[] masterFileNames) => true;
 
