@@ -13,7 +13,7 @@ namespace Agresso.Interface.HRMS.Personnel
     public class EmploymentEntity : EntityBase
     {
         public EmploymentEntity(IRow row) : base(row) { }
-        public string SequenceRef { get => Get<string>(); set => Set(value); }
+        public int SequenceRef { get => Get<int>(); set => Set(value); }
         public string PostId { get => Get<string>(); set => Set(value); }
         public double ParttimePct { get => Get<double>(); set => Set(value); }
         public bool BflagExclude { get => Get<bool>(); set => Set(value); }
@@ -22,13 +22,14 @@ namespace Agresso.Interface.HRMS.Personnel
         public string ResourceId { get => Get<string>(); set => Set(value); }
     }
 
+    [Table("aprposrelvalue", "client", "sequence_ref", "sequence_no")]
     public class EmploymentRelValueEntity : EntityBase
     {
         public EmploymentRelValueEntity(IRow row) : base(row) { }
-        public bool BFlag1 { get => Get<bool>(); set => Set(value); }
-        public bool BFlag2 { get => Get<bool>(); set => Set(value); }
-        public bool BFlag3 { get => Get<bool>(); set => Set(value); }
-        public bool BFlag4 { get => Get<bool>(); set => Set(value); }
+        [Column("bflag_1")] public bool BFlag1 { get => Get<bool>(); set => Set(value); }
+        [Column("bflag_2")] public bool BFlag2 { get => Get<bool>(); set => Set(value); }
+        [Column("bflag_3")] public bool BFlag3 { get => Get<bool>(); set => Set(value); }
+        [Column("bflag_4")] public bool BFlag4 { get => Get<bool>(); set => Set(value); }
         public int Bflag { get => Get<int>(); set => Set(value); }
         public DateTime DateFrom { get => Get<DateTime>(); set => Set(value); }
         public DateTime DateTo { get => Get<DateTime>(); set => Set(value); }
@@ -40,7 +41,7 @@ namespace Agresso.Interface.HRMS.Personnel
         public string ResourceId { get => Get<string>(); set => Set(value); }
         public int SequenceNo { get => Get<int>(); set => Set(value); }
         public int SequenceRef { get => Get<int>(); set => Set(value); }
-        public double Value1 { get => Get<double>(); set => Set(value); }
+        [Column("value_1")] public double Value1 { get => Get<double>(); set => Set(value); }
         /// <summary>Copies the column values of another row.</summary>
         public void Copy(EntityBase other) { foreach (var c in other.Columns) if (Columns.Contains(c)) SetValue(c, other.GetValue(c)); }
     }
