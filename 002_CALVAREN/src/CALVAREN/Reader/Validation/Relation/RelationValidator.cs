@@ -358,8 +358,8 @@ namespace CALVAREN.Reader.Validation.Relation
                 else
                 {
                     valueExists.SetFlagged(true);
-                    valueExists.GetRelationValue().DateFrom = item.FieldExists("DateFrom", true) ? item.GetDateFieldValue("DateFrom") : existingRanges[lineNumber].GetRelationValue().DateFrom;
-                    valueExists.GetRelationValue().DateTo = item.FieldExists("DateTo", true) ? item.GetDateFieldValue("DateTo") : existingRanges[lineNumber].GetRelationValue().DateTo;
+                    valueExists.GetRelationValue().DateFrom = item.FieldExists("DateFrom", true) ? item.GetDateFieldValue("DateFrom") : valueExists.GetRelationValue().DateFrom;
+                    valueExists.GetRelationValue().DateTo = item.FieldExists("DateTo", true) ? item.GetDateFieldValue("DateTo") : valueExists.GetRelationValue().DateTo;
                     valueExists.GetRelationValue().Value = item.GetFieldValue("RelValue");
                 }
             }
