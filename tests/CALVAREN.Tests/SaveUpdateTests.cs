@@ -20,7 +20,9 @@ namespace CALVAREN.Tests
     {
         private readonly CALVARENService _service = new CALVARENService();
 
-        public SaveUpdateTests(ErpDatabaseFixture database)
+        public SaveUpdateTests(ErpDatabaseFixture database) => RefreshContext();
+
+        private void RefreshContext()
         {
             // The loader refreshes the context before it reads a file (ContextHandler.RefreshContext);
             // reading and saving need the attributes and the attribute helper's temp tables.
@@ -28,6 +30,24 @@ namespace CALVAREN.Tests
             CalvarenContext.AttributeDefinitions = _service.GetAttributeDefinitions("EN");
             CalvarenContext.FlexiFields = _service.GetFlexiFieldDefinitions("EN");
             AttributeHelper.Init();
+        }
+
+        /// <summary>
+        /// Runs the test with a cost-centre relation on the resource attribute (the seeded employment's
+        /// relation value is one), so employments get their relation file.
+        /// </summary>
+        private void WithResourceRelation(System.Action test)
+        {
+            Agresso.Foundation.DatabaseContext.Current.Execute("INSERT INTO aglrelation (client, attribute_id, rel_attr_id, description, status, required, flag, percent_set, duplicates, dim_v1_txt, period_id, sort_order) VALUES ('EN', 'C0', 'C1', 'Resource cost centre', 'N', '', '', 0, 0, '', 'N', 1)");
+            try
+            {
+                RefreshContext();
+                test();
+            }
+            finally
+            {
+                Agresso.Foundation.DatabaseContext.Current.Execute("DELETE FROM aglrelation WHERE client = 'EN' AND attribute_id = 'C0'");
+            }
         }
 
         public void Dispose() => AttributeHelper.Clear();
@@ -50,6 +70,58 @@ namespace CALVAREN.Tests
             var address = Query("SELECT address, place FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '21001'");
             Assert.Equal("Main street 1", address.Rows.Cast<DataRow>().Single()["address"]);
         }
+
+        [Fact]
+        public void AProjectWithAnAddressIsInsertedAndItsAddressStored()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("Project_B0.csv", "Project,Description\nP9,Ninth project"),
+                ("Project_Relation.csv", "RelatedId,RelAttr,LineNo,RelValue\nP9,COSTC,0,100"),
+                ("Project_Address.csv", "RelatedId,AddressType,SequenceNo,Address,Place\nP9,1,1,Project street 1,Oslo")));
+
+            Assert.Empty(result.Errors);
+            var address = Query("SELECT address FROM agladdress WHERE client = 'EN' AND attribute_id = 'B0' AND dim_value = 'P9'");
+            Assert.Equal("Project street 1", address.Rows.Cast<DataRow>().Single()["address"]);
+        }
+
+        [Fact]
+        public void ABalanceOfAnExistingResourceWithoutASecondAttributeIsStored()
+        {
+            // As the loader with load type insert/update; the resource exists, so the row is an update.
+            SettingsManager.GetSettings().CalvarenOperation = (int)CalvarenOperation.InsertUpdate;
+            var balance = Read(("Balance_C0.csv", "DimValue,ValueId,DateFrom,Value1\nR1,HOLIDAY,01/01/2026,25"));
+
+            Assert.False(balance.Single().HasError);
+            Assert.Empty(_service.SaveUpdate(balance).Errors);
+            var row = Query("SELECT value_1, attribute_id2 FROM ahsbalance WHERE client = 'EN' AND attribute_id = 'C0' AND dim_value = 'R1' AND value_id = 'HOLIDAY'");
+            Assert.Equal(25.0, System.Convert.ToDouble(row.Rows.Cast<DataRow>().Single()["value_1"]));
+        }
+
+        [Fact]
+        public void ANewEmploymentIsStoredWithItsRelationValue() => WithResourceRelation(() =>
+        {
+            var result = _service.SaveUpdate(Read(
+                ("PersonnelEmployment_C0.csv", "SequenceRef,ResourceId,PostId,DateFrom,DateTo\nNEW1,R1,POST2,01/01/2026,31/12/2026"),
+                ("PersonnelEmployment_Relation.csv", "RelatedId,RelAttr,SequenceNo,RelValue\nNEW1,COSTC,1,200")));
+
+            Assert.Empty(result.Errors);
+            var employment = Query("SELECT sequence_ref FROM aprresourcepost WHERE client = 'EN' AND resource_id = 'R1' AND post_id = 'POST2'");
+            var sequenceRef = System.Convert.ToInt32(employment.Rows.Cast<DataRow>().Single()["sequence_ref"]);
+            var relation = Query("SELECT rel_value FROM aprposrelvalue WHERE client = 'EN' AND rel_attr_id = 'C1' AND sequence_ref = " + sequenceRef);
+            Assert.Equal("200", relation.Rows.Cast<DataRow>().Single()["rel_value"]);
+        });
+
+        // The employment relation file has no date columns: the updated line takes its dates from the stored line.
+        [Fact]
+        public void AnExistingEmploymentsRelationLineGivenWithoutDatesIsReadAsAnUpdateOfThatLine() => WithResourceRelation(() =>
+        {
+            var employment = Read(
+                ("PersonnelEmployment_C0.csv", "SequenceRef,ResourceId,PostId,DateFrom,DateTo\n1,R1,POST1,01/01/2020,31/12/2099"),
+                ("PersonnelEmployment_Relation.csv", "RelatedId,RelAttr,SequenceNo,RelValue\n1,COSTC,1,200")).Single();
+
+            Assert.False(employment.HasError);
+            Assert.Equal("200", employment.RelatedMasterFiles.Single().GetFieldValue("RelValue"));
+        });
 
         [Fact]
         public void AnExistingSupplierIsUpdatedInPlace()
