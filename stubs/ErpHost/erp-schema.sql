@@ -149,6 +149,7 @@ CREATE TABLE aglrelvalue (
     percentage      DECIMAL(28,8) NOT NULL DEFAULT 100,
     date_from       DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     date_to         DATETIME NOT NULL DEFAULT '2099-12-31 00:00:00',
+    rel_id          VARCHAR(36) NOT NULL DEFAULT (lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(6)))),
     PRIMARY KEY (client, attribute_id, att_value, rel_attr_id, rel_value, date_from)
 );
 CREATE TABLE agladdress (

@@ -87,6 +87,22 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void AnAccountsRelationValueChangedOnReloadIsChangedInItsOwnRow()
+        {
+            const string account = "Account,PeriodFrom,PeriodTo,Description,AccountType\n2100,0,209999,Loans,B";
+            var first = _service.SaveUpdate(Read(("Account_A0.csv", account), ("Account_Relation.csv", "RelatedId,RelAttr,LineNo,RelValue\n2100,COSTC,0,200")));
+            // The next load refreshes the context first, so the reader finds the account stored and reads an update.
+            AttributeHelper.Clear();
+            AttributeHelper.Init();
+            var second = _service.SaveUpdate(Read(("Account_A0.csv", account), ("Account_Relation.csv", "RelatedId,RelAttr,LineNo,RelValue\n2100,COSTC,0,100")));
+
+            Assert.Empty(first.Errors);
+            Assert.Empty(second.Errors);
+            var relation = Query("SELECT rel_value FROM aglrelvalue WHERE client = 'EN' AND attribute_id = 'A0' AND att_value = '2100' AND rel_attr_id = 'C1'");
+            Assert.Equal("100", relation.Rows.Cast<DataRow>().Single()["rel_value"]);
+        }
+
+        [Fact]
         public void PersonnelFlexiFieldsAreWrittenToTheGroupsTableAndUpdatedOnTheSameLine()
         {
             var first = _service.SaveUpdate(Read(

@@ -72,6 +72,15 @@ namespace Agresso.Interface.Fundamentals.Attributes
     internal sealed class AttributeValueMasterFileUseCase : EntityUseCase, IAttributeValueMasterFile
     {
         public AttributeValueMasterFileUseCase() : base(typeof(Agresso.Interface.Fundamentals.Attributes.AttributeValueRelationEntity)) { }
+        /// <summary>The selected attribute values come with their stored relation values (aglrelvalue).</summary>
+        public override DataCarrier Select(ClientContext client, EntityQuery query, DataCarrier dataCarrier)
+        {
+            var dc = base.Select(client, query, dataCarrier);
+            var relations = new EntityQuery(typeof(RelValueEntity));
+            foreach (var f in query.Filters) relations.AddFilter(f.Column == "dim_value" ? "att_value" : f.Column, f.Operator, f.Value);
+            EntityStore.Load(dc, relations);
+            return dc;
+        }
     }
 
     public interface IRelValue : IUseCase
@@ -111,8 +120,9 @@ namespace Agresso.Interface.Fundamentals.Attributes
         public const string EntityTable = "aagidheader";
     }
 
-    [Table("aglrelvalue", "client", "attribute_id", "att_value", "rel_attr_id", "rel_value", "date_from")]
-    /// <summary>The columns RelValueEntity shares with the ERP's other views of the table.</summary>
+    [Table("aglrelvalue", "client", "rel_id")]
+    /// <summary>The columns RelValueEntity shares with the ERP's other views of the table. A row is
+    /// keyed on its own id rel_id, so an edit of its relation value or dates changes that row.</summary>
     public abstract class RelValueEntityBase : EntityBase
     {
         protected RelValueEntityBase(IRow row) : base(row) { }
