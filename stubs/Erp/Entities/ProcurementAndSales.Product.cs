@@ -42,9 +42,21 @@ namespace Agresso.Interface.ProcurementAndSales.Product
     internal sealed class ProductMasterfileUseCase : EntityUseCase, IProductMasterfile
     {
         public ProductMasterfileUseCase() : base(typeof(Agresso.Interface.ProcurementAndSales.Product.ProductEntity)) { }
+        /// <summary>The selected articles come with their stored units (algunits).</summary>
+        public override DataCarrier Select(ClientContext client, EntityQuery query, DataCarrier dataCarrier)
+        {
+            var dc = base.Select(client, query, dataCarrier);
+            var ids = dc.GetEntities<ProductEntity>().Select(a => "'" + a.ArticleId.Value + "'");
+            EntityStore.Load(dc, new EntityQuery(typeof(UnitEntity)).AddFilter("client", client.Client).AddFilter("article_id", BinOpType.In, "(" + string.Join(",", ids) + ")"));
+            return dc;
+        }
         /// <summary>A new article gets the client's next article_id when saved (a stored one keeps its own), and its rows with it.</summary>
         public override bool Save(DataCarrier dataCarrier)
         {
+            // Rows added under a stored article (a new unit, charge, ...) take its article_id.
+            foreach (RowBase article in dataCarrier.GetRows("algarticle"))
+                foreach (var child in dataCarrier.ChildRows(article).Where(c => c.Row.RowState == System.Data.DataRowState.Added && c.Contains("article_id")))
+                    child.SetValue("article_id", article.GetValue("article_id"));
             NumberNewRows(dataCarrier, "algarticle", "article_id", "article");
             return base.Save(dataCarrier);
         }
