@@ -1403,7 +1403,7 @@ ALTER TABLE apoheader ADD COLUMN apar_d_type    VARCHAR(4) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN apar_d_id    VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN apar_ref_type   VARCHAR(4) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN apar_ref_id    VARCHAR(25) NOT NULL DEFAULT '';
-ALTER TABLE apoheader ADD COLUMN delivery_flag   INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN delivery_flag   VARCHAR(1) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN warehouse    VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN control_qty_delivered INT NOT NULL DEFAULT 0;
 ALTER TABLE apoheader ADD COLUMN control_amt_ordered  INT NOT NULL DEFAULT 0;
