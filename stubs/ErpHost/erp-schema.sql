@@ -785,7 +785,8 @@ CREATE TABLE aprresglanalysis (
     sequence_no             INT NOT NULL DEFAULT 0,
     date_from               DATETIME,
     date_to                 DATETIME,
-    sequence_ref            INT NOT NULL DEFAULT 0
+    sequence_ref            INT NOT NULL DEFAULT 0,
+    percentage              DECIMAL(28,8) NOT NULL DEFAULT 0
 );
 CREATE TABLE ahstrainingreq (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
