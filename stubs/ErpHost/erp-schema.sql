@@ -149,6 +149,7 @@ CREATE TABLE aglrelvalue (
     percentage      DECIMAL(28,8) NOT NULL DEFAULT 100,
     date_from       DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     date_to         DATETIME NOT NULL DEFAULT '2099-12-31 00:00:00',
+    rel_id          VARCHAR(36) NOT NULL DEFAULT (lower(hex(randomblob(4)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(2)) || '-' || hex(randomblob(6)))),
     PRIMARY KEY (client, attribute_id, att_value, rel_attr_id, rel_value, date_from)
 );
 CREATE TABLE agladdress (
@@ -784,7 +785,8 @@ CREATE TABLE aprresglanalysis (
     sequence_no             INT NOT NULL DEFAULT 0,
     date_from               DATETIME,
     date_to                 DATETIME,
-    sequence_ref            INT NOT NULL DEFAULT 0
+    sequence_ref            INT NOT NULL DEFAULT 0,
+    percentage              DECIMAL(28,8) NOT NULL DEFAULT 0
 );
 CREATE TABLE ahstrainingreq (
     client                  VARCHAR(25) NOT NULL DEFAULT '',
@@ -1402,7 +1404,7 @@ ALTER TABLE apoheader ADD COLUMN apar_d_type    VARCHAR(4) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN apar_d_id    VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN apar_ref_type   VARCHAR(4) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN apar_ref_id    VARCHAR(25) NOT NULL DEFAULT '';
-ALTER TABLE apoheader ADD COLUMN delivery_flag   INT NOT NULL DEFAULT 0;
+ALTER TABLE apoheader ADD COLUMN delivery_flag   VARCHAR(1) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN warehouse    VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE apoheader ADD COLUMN control_qty_delivered INT NOT NULL DEFAULT 0;
 ALTER TABLE apoheader ADD COLUMN control_amt_ordered  INT NOT NULL DEFAULT 0;
