@@ -22,6 +22,8 @@ namespace CALVAREN.Tests
         {
             // The ERP version the server reports for the stand-in's BASE_VERSION ("700 SP3").
             Registry.SetAgressoVersion(new Version("7.0.0.3"));
+            // No attribute in the context: the definitions hold no shared related files (address, relation, archive) yet.
+            Registry.GetAttributes().Clear();
             var index = new XmlDocument();
             index.Load(Path.Combine(desktop::DefinitionXmlProvider.DefinitionFolder, "MasterFiles.Xml"));
             var names = index.SelectNodes("//MasterFile/Value").Cast<XmlNode>().Select(n => n.InnerText).ToList();
@@ -52,9 +54,12 @@ namespace CALVAREN.Tests
             var screens = Locator.Resolve<IUiDefinition>();
             var screen = screens.GetUiDefinition("Supplier");
 
-            screens.LoadRelationAndFlexiFields(screen, Locator.Resolve<IDefinition>().GetMasterFileDefinition("Supplier", null));
+            var definition = Locator.Resolve<IDefinition>().GetMasterFileDefinition("Supplier", null);
+            screens.LoadRelationAndFlexiFields(screen, definition);
 
             Assert.Equal(new[] { "ADD", "SupplierREL", "INS" }, screen.RelatedMasterFiles.Select(r => r.MasterFileName));
+            // The load's definition holds the same files, so its readers read their sheets.
+            Assert.Equal(new[] { "ADD", "SupplierREL", "INS" }, definition.RelatedMasterFiles.Select(r => r.MasterFileName));
             // The address and document archive take the supplier's id as theirs.
             Assert.Equal(new[] { "Supplier id", "Related id", "Supplier id" }, screen.RelatedMasterFiles.Select(r => r.Fields.First(f => f.RelatedIdOrMainIdField).DisplayName));
         }

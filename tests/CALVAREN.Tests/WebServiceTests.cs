@@ -164,6 +164,44 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void TheDesktopsReaderReadsTheAddressSheetItsWriterWrote()
+        {
+            // The context a connection would set for suppliers; the reader asks the service whether each supplier is new.
+            Registry.GetAttributes()["SUPPLIER"] = new DesktopAttribute { Attribute = "SUPPLIER", AttributeId = "A5", Status = "N", Length = 25 };
+            Registry.SetAgressoVersion(new Version("7.0.0.3"));
+            var definition = desktop::ServiceLocator.Resolve<desktop::CALVAREN.Common.Interface.IDefinition>().GetMasterFileDefinition("Supplier", null);
+            var screens = desktop::ServiceLocator.Resolve<desktop::CALVAREN.Common.Interface.IUiDefinition>();
+            var screen = screens.GetUiDefinition("Supplier");
+            screens.LoadRelationAndFlexiFields(screen, definition);
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), Guid.NewGuid() + ".xlsx");
+            using (var writer = desktop::ServiceLocator.Resolve<desktop::CALVAREN.Common.Interface.IExcelWriter>())
+                writer.Write(screen, definition, new desktop::CALVAREN.Common.Interface.Structures.IMasterFile[0], path, false, true, false, string.Empty).Wait();
+            using (var package = new OfficeOpenXml.ExcelPackage(new System.IO.FileInfo(path)))
+            {
+                void Rows(string sheet, params string[][] rows)
+                {
+                    for (var row = 0; row < rows.Length; row++)
+                        for (var column = 0; column < rows[row].Length; column++)
+                            package.Workbook.Worksheets[sheet].Cells[row + 5, column + 2].Value = rows[row][column];
+                }
+
+                Rows("Supplier", new[] { "30001", "First", "S1" }, new[] { "30002", "Second", "S1" });
+                Rows("ADD", new[] { "30001", "1", "1" }, new[] { "30001", "2", "1" }, new[] { "30002", "1", "1" });
+                package.Save();
+            }
+
+            desktop::ErrorLogger.Clear();
+            desktop::CALVAREN.Reader.Reader.Base.ParserBase.Definition = definition;
+            var suppliers = new desktop::CALVAREN.Reader.Reader.Base.ExcelParser().ParseMasterFileLayout(path);
+
+            Assert.Equal(2, suppliers.Count);
+            // Each address row is read; the key name that hangs it on its supplier is a hidden string
+            // (MainSheetHeaders.Classification), whose placeholder finds no parent.
+            Assert.Equal(3, desktop::ErrorLogger.Errors.Count);
+            Assert.All(desktop::ErrorLogger.Errors, e => Assert.StartsWith("#MissingParentMasterFileException: , ADD,", e));
+        }
+
+        [Fact]
         public void TheDesktopsAttributeValuesComePagedWithTheRelationsOfThePagesValues()
         {
             var connection = new Connection();

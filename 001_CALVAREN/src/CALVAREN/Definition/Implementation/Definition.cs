@@ -274,12 +274,55 @@ namespace CALVAREN.Definition.Implementation
                 masterFile.RelatedMasterFiles.Add(related);
             }
 
+            AddSharedRelatedMasterFiles(masterFile);
             if (masterFile.ContainFlexiGroups)
             {
                 this.AddFlexiGroups(masterFile);
             }
 
             return masterFile;
+        }
+
+        /// <summary>
+        /// The shared related master files the screen adds (UiDefinitionRelation.LoadSharedRelatedMasterfiles),
+        /// under its names and conditions and in its order, with the fields of ADD.xml, NAMEREL.xml and
+        /// INS.xml; table, keys and mandatory as the server's DefinitionRelation sets them. An attribute
+        /// the context does not hold has none.
+        /// </summary>
+        private static void AddSharedRelatedMasterFiles(IMasterFile masterFile)
+        {
+            if (!AttributeRegistry.GetAttributes().TryGetValue(masterFile.Attribute ?? string.Empty, out var attribute))
+            {
+                return;
+            }
+
+            if (CollectionHelper.HasAny(attribute.Relations) && masterFile.MasterFileAcceptRelations())
+            {
+                masterFile.RelatedMasterFiles.Insert(0, CreateSharedRelatedMasterFile(masterFile, "Relation", masterFile.MasterFileName + "REL", attribute.Relations.Any(r => r.Mandatory), masterFile.RelationTableName, masterFile.RelationKeyColumns));
+            }
+
+            if (masterFile.ContainAddress || (masterFile.MasterFileName == "PAY" && attribute.MandatoryAddress))
+            {
+                masterFile.RelatedMasterFiles.Insert(0, CreateSharedRelatedMasterFile(masterFile, "ADD", "ADD", attribute.MandatoryAddress, "agladdress", new[] { "dim_value" }));
+            }
+
+            if (masterFile.ContainDocArchive && (masterFile.MasterFileName == "PAY" || attribute.HasDocumentArchive))
+            {
+                masterFile.RelatedMasterFiles.Add(CreateSharedRelatedMasterFile(masterFile, "INS", "INS", false, "adsrevision", new[] { "dim_value" }));
+            }
+        }
+
+        private static IRelatedMasterFile CreateSharedRelatedMasterFile(IMasterFile masterFile, string displayName, string name, bool mandatory, string tableName, IEnumerable<string> keyColumns)
+        {
+            var related = ServiceLocator.Create<IRelatedMasterFile>();
+            related.ParentMasterFile = masterFile;
+            related.DisplayName = displayName;
+            related.MasterFileName = name;
+            related.Mandatory = mandatory;
+            related.TableName = tableName;
+            related.KeyColumns = keyColumns;
+            related.Fields = ReadFields(related).ToList();
+            return related;
         }
 
         /// <summary>A combined master file lists its master files (MFile) in MasterFiles.Xml; each is read as above.</summary>
