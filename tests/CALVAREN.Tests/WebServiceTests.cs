@@ -141,7 +141,8 @@ namespace CALVAREN.Tests
             Fill(supplier, ("SupplierID", "20102"), ("SupplierName", "Two addresses"), ("ShortName", "TWO"), ("SupplierGroupID", "S1"));
             foreach (var (type, street) in new[] { ("1", "Main street 1"), ("2", "Side street 2") })
             {
-                var address = new desktop::CALVAREN.Internal.Implementation.RelatedMasterFile { MasterFileName = "Address", ParentMasterFile = supplier };
+                // Under the desktop's name of the shared address file; the server's definition names it Address.
+                var address = new desktop::CALVAREN.Internal.Implementation.RelatedMasterFile { MasterFileName = "ADD", ParentMasterFile = supplier };
                 Fill(address, ("RelatedId", "20102"), ("AddressType", type), ("SequenceNo", "1"), ("Address", street));
                 supplier.RelatedMasterFiles.Add(address);
             }

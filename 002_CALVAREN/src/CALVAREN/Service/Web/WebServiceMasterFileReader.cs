@@ -53,7 +53,7 @@ namespace CALVAREN.Service.Web
 
             foreach (var related in record.RelatedMasterFile)
             {
-                var relatedName = text(related.Name);
+                var relatedName = ServerRelatedName(text(related.Name), name);
                 var relatedDefinition = definition.RelatedMasterFiles.FirstOrDefault(r => r.MasterFileName == relatedName);
                 if (relatedDefinition == null)
                 {
@@ -96,6 +96,15 @@ namespace CALVAREN.Service.Web
             }
 
             return masterFile;
+        }
+
+        /// <summary>The desktop's names of the shared related files (ADD, NAMEREL, INS) as the server's definition names them (DefinitionRelation).</summary>
+        private static string ServerRelatedName(string relatedName, string masterFileName)
+        {
+            return relatedName == "ADD" ? "Address"
+                : relatedName == "INS" ? "DocumentArchive"
+                : relatedName == masterFileName + "REL" ? masterFileName + "_Relation"
+                : relatedName;
         }
 
         private static IField ReadField(WebServiceField sent, IEnumerable<IField> definitions, IMasterFileBase owner, Func<string, string> text)
