@@ -18,7 +18,7 @@ using CALVAREN.Common.Interface.Structures.UI;
 /// </summary>
 internal abstract class DefinitionXmlProvider
 {
-    /// <summary>The server's custom template of a master file, as the server reads it; null when there is none.</summary>
+    /// <summary>The server's custom template of a master file; null when there is none or it holds none of the client's field elements (the server's own field format), so the shipped file is read.</summary>
     protected static XmlDocument GetMasterFileXmlFromDatabase(string masterFileName)
     {
         var connection = ServiceLocator.Resolve<IConnection>();
@@ -30,7 +30,7 @@ internal abstract class DefinitionXmlProvider
 
         var document = new XmlDocument();
         document.LoadXml(stored.Code);
-        return document.HasChildNodes ? document : null;
+        return document.GetElementsByTagName("field").Count > 0 ? document : null;
     }
 
     protected static XmlDocument GetMasterFileXmlFromFile(string masterFileName)
