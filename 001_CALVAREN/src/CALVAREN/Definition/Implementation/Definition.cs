@@ -215,9 +215,9 @@ namespace CALVAREN.Definition.Implementation
                 field.Mandatory = BooleanConverter.ParseEnum<MandatoryMode>(node["mandatory"].InnerText);
             }
 
-            // As on the server: a related master file's key is the field that names its parent.
-            field.RelatedIdOrMainIdField = key;
-            field.ShowInDataRetrieve = !(isRelated && key) && bool.Parse(node["showindataretrieve"]?.InnerText ?? "true");
+            // As on the server: a related master file's key field RelatedId names its parent; its other key fields are retrieved.
+            field.RelatedIdOrMainIdField = key && (!isRelated || field.FieldName == "RelatedId");
+            field.ShowInDataRetrieve = !(isRelated && field.RelatedIdOrMainIdField) && bool.Parse(node["showindataretrieve"]?.InnerText ?? "true");
             return field;
         }
 
