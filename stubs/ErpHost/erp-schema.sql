@@ -568,6 +568,15 @@ INSERT INTO adsdoctypedet (doc_library, doc_type, attribute_id, sequence_no, def
 VALUES ('EN', 'INV', 'C1', 1, '', 25, 1, 0, 3);
 INSERT INTO adsdoctypedet (doc_library, doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
 VALUES ('EN', 'INV', 'B0', 2, '', 25, 0, 0, 0);
+-- The project flexi group's value table, with the column its flexi definition names
+CREATE TABLE afxprjinfo (
+    client                  VARCHAR(25) NOT NULL,
+    attribute_id            VARCHAR(4) NOT NULL,
+    dim_value               VARCHAR(25) NOT NULL,
+    line_no                 INT NOT NULL DEFAULT 0,
+    remark                  VARCHAR(50) NOT NULL DEFAULT '',
+    PRIMARY KEY (client, attribute_id, dim_value, line_no)
+);
 INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('PRJINFO', 'Project information', 'afxprjinfo', 0, 'N');
 INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
 VALUES ('PRJINFO', 'remark', 1, 'Remark', 'A', 50, '', 'dim_value', 1);
