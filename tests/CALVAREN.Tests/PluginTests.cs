@@ -99,6 +99,8 @@ namespace CALVAREN.Tests
         /// <summary>A workbook for the master file as the generator writes it.</summary>
         private static byte[] Workbook(string masterFile)
         {
+            // The generator writes with the context refreshed, as the generate screen leaves it.
+            Factory.CreateObject<CALVAREN.Common.Interface.IContextHandler>().RefreshContext();
             var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition(masterFile);
             var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition(masterFile);
             using (var writer = Factory.CreateObject<IExcelWriter>())
@@ -523,6 +525,57 @@ namespace CALVAREN.Tests
                 var sheet = package.Workbook.Worksheets["Supplier"];
                 var columns = Enumerable.Range(2, sheet.Dimension.End.Column - 1).Select(c => sheet.Cells[3, c].Text).ToList();
                 Assert.Equal(new[] { "SupplierID", "SupplierName", "ShortName", "SupplierGroupID" }, columns);
+            }
+        }
+
+        [Fact]
+        public void ACourseEventGeneratedWithItsParticipantsAndLoadedAgainKeepsItsResourceParticipant()
+        {
+            DatabaseContext.Current.Execute("INSERT INTO agldimvalue (client, attribute_id, dim_value, description, status) VALUES ('EN', 'IA', 'CO21', 'Course', 'N')");
+            var context = Factory.CreateObject<CALVAREN.Common.Interface.IContextHandler>();
+            var service = new CALVAREN.Service.CALVARENService();
+            context.RefreshContext();
+            try
+            {
+                Assert.False(service.SaveUpdate(Factory.CreateObject<CALVAREN.Reader.ICsvReader>().Read(new[] {
+                    new KeyValuePair<string, string>("CourseEvent_IG.csv", "CourseId,Course,Description\nE21,CO21,Course event"),
+                    new KeyValuePair<string, string>("CourseEvent_Participant.csv", "RelatedId,Participant,AparType\nE21,R1,C0") })).HasError);
+            }
+            finally
+            {
+                context.CleanContext();
+            }
+            var form = OpenGenerate("CourseEvent");
+            form.SetValue("tab_header_CourseEvent_Participant", "activateCheckBox", 0, 1);
+            form.MarkRow("tab_fields_CourseEvent_Participant", 2, true);
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "CourseEvent");
+            form.SetValue("filter_table", "field", 0, "CourseId");
+            form.SetValue("filter_table", "operator", 0, "Equal");
+            form.SetValue("filter_table", "value", 0, "E21");
+            form.CallAction("GenerateExcel");
+            string id = null;
+            DatabaseContext.Current.ReadValue("SELECT param_value FROM acrrepordpar WHERE param_name = 'generate_id' ORDER BY orderno DESC", ref id);
+            var request = Newtonsoft.Json.JsonConvert.DeserializeObject<GenerateStructure>(Encoding.UTF8.GetString(DatabaseContext.Current.GetBlob("amflgenerate", "blob", "id = '" + id + "'")),
+                new Newtonsoft.Json.JsonSerializerSettings { ReferenceLoopHandling = Newtonsoft.Json.ReferenceLoopHandling.Ignore, TypeNameHandling = Newtonsoft.Json.TypeNameHandling.All });
+            context.RefreshContext();
+            try
+            {
+                // What CALVAREN05 does behind the licence: the filtered master files retrieved and written; then the workbook loaded as CALVAREN04 loads it.
+                var values = Factory.CreateObject<CALVAREN.DataRetriever.IDataRetriever>().RetrieveData(request.MasterFile, request.Filters, null).ToArray();
+                byte[] workbook;
+                using (var package = Factory.CreateObject<IExcelWriter>().Write(request.MasterFile, (Definition.Structures.IMasterFile)Call(new MasterFileGenerator(), "RetrieveMasterfile", request.MasterFile),
+                    values, request.AcceptedValues, request.ProtectedWorkbook, request.WorkBookPassword))
+                    workbook = package.GetAsByteArray();
+
+                Assert.False(service.SaveUpdate(Factory.CreateObject<CALVAREN.Reader.IExcelReader>().Read(workbook).ToList()).HasError);
+                string type = null;
+                DatabaseContext.Current.ReadValue("SELECT apar_type FROM ataparticipants WHERE client = 'EN' AND course_id = 'E21' AND participant = 'R1'", ref type);
+                Assert.Equal("H", type);
+            }
+            finally
+            {
+                context.CleanContext();
             }
         }
     }
