@@ -74,7 +74,7 @@ namespace CALVAREN.Tests
 
                 var project = Assert.Single(masterFiles);
                 Assert.Equal("P2", project.GetFieldValue("DimValue"));
-                Assert.Equal("B0", project.GetFieldValue("Attribute"));
+                Assert.Equal("PROJECT", project.GetFieldValue("Attribute"));
             }
             finally
             {
