@@ -119,7 +119,8 @@ namespace Agresso.Meta
         internal static object DefaultFor(Type stored)
         {
             if (stored == typeof(string)) return "";
-            if (stored == typeof(DateTime)) return DateTime.MinValue;
+            // An unset date is the ERP's empty date, as the product stores one (TDate.Min).
+            if (stored == typeof(DateTime)) return Agresso.Types.TDate.Min;
             if (stored == typeof(Guid)) return Guid.Empty;
             if (stored == typeof(byte[])) return DBNull.Value;
             return Convert.ChangeType(0, stored);
