@@ -569,6 +569,15 @@ INSERT INTO adsdoctypedet (doc_library, doc_type, attribute_id, sequence_no, def
 VALUES ('EN', 'INV', 'C1', 1, '', 25, 1, 0, 3);
 INSERT INTO adsdoctypedet (doc_library, doc_type, attribute_id, sequence_no, default_value, data_length, doc_key_flag, index_key_flag, val_status)
 VALUES ('EN', 'INV', 'B0', 2, '', 25, 0, 0, 0);
+-- The project flexi group's value table, with the column its flexi definition names
+CREATE TABLE afxprjinfo (
+    client                  VARCHAR(25) NOT NULL,
+    attribute_id            VARCHAR(4) NOT NULL,
+    dim_value               VARCHAR(25) NOT NULL,
+    line_no                 INT NOT NULL DEFAULT 0,
+    remark                  VARCHAR(50) NOT NULL DEFAULT '',
+    PRIMARY KEY (client, attribute_id, dim_value, line_no)
+);
 INSERT INTO aagflexiheader (flexi_gr_id, description, table_name, bflag, status) VALUES ('PRJINFO', 'Project information', 'afxprjinfo', 0, 'N');
 INSERT INTO aagflexidetail (flexi_gr_id, column_name, sequence_no, title, data_type, data_length, attribute_id, owner_column, bflag)
 VALUES ('PRJINFO', 'remark', 1, 'Remark', 'A', 50, '', 'dim_value', 1);
@@ -1108,7 +1117,7 @@ CREATE TABLE algbatchinput (
     mark_attention          VARCHAR(255) NOT NULL DEFAULT '',
     mark_ctry_cd            VARCHAR(255) NOT NULL DEFAULT '',
     markings                VARCHAR(255) NOT NULL DEFAULT '',
-    order_date              DATETIME,
+    order_date              DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     order_id                INT NOT NULL DEFAULT 0,
     order_type              VARCHAR(255) NOT NULL DEFAULT '',
     pay_method              VARCHAR(255) NOT NULL DEFAULT '',
@@ -1139,9 +1148,9 @@ CREATE TABLE algbatchinput (
     att_5_id                VARCHAR(255) NOT NULL DEFAULT '',
     att_6_id                VARCHAR(255) NOT NULL DEFAULT '',
     att_7_id                VARCHAR(255) NOT NULL DEFAULT '',
-    confirm_date            DATETIME,
+    confirm_date            DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     cur_amount              DECIMAL(28,8) NOT NULL DEFAULT 0,
-    deliv_date              DATETIME,
+    deliv_date              DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     dim_1                   VARCHAR(255) NOT NULL DEFAULT '',
     dim_2                   VARCHAR(255) NOT NULL DEFAULT '',
     dim_3                   VARCHAR(255) NOT NULL DEFAULT '',
@@ -1160,7 +1169,7 @@ CREATE TABLE algbatchinput (
     line_no                 INT NOT NULL DEFAULT 0,
     location                VARCHAR(255) NOT NULL DEFAULT '',
     lot                     VARCHAR(255) NOT NULL DEFAULT '',
-    obs_date                DATETIME,
+    obs_date                DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     rel_value               VARCHAR(255) NOT NULL DEFAULT '',
     sequence_ref            INT NOT NULL DEFAULT 0,
     serial_no               VARCHAR(255) NOT NULL DEFAULT '',
@@ -1236,7 +1245,7 @@ CREATE TABLE acrbatchinput (
     dim_6                   VARCHAR(255) NOT NULL DEFAULT '',
     dim_7                   VARCHAR(255) NOT NULL DEFAULT '',
     description             VARCHAR(255) NOT NULL DEFAULT '',
-    trans_date              DATETIME,
+    trans_date              DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     currency                VARCHAR(255) NOT NULL DEFAULT '',
     tax_code                VARCHAR(255) NOT NULL DEFAULT '',
     tax_system              VARCHAR(255) NOT NULL DEFAULT '',
@@ -1245,7 +1254,7 @@ CREATE TABLE acrbatchinput (
     value_3                 DECIMAL(28,8) NOT NULL DEFAULT 0,
     amount                  DECIMAL(28,8) NOT NULL DEFAULT 0,
     cur_amount              DECIMAL(28,8) NOT NULL DEFAULT 0,
-    voucher_date            DATETIME,
+    voucher_date            DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     ext_ref                 VARCHAR(255) NOT NULL DEFAULT '',
     sequence_no             INT NOT NULL DEFAULT 0,
     account2                VARCHAR(255) NOT NULL DEFAULT '',
@@ -1254,7 +1263,7 @@ CREATE TABLE acrbatchinput (
     apar_id                 VARCHAR(255) NOT NULL DEFAULT '',
     apar_name               VARCHAR(255) NOT NULL DEFAULT '',
     apar_type               VARCHAR(255) NOT NULL DEFAULT '',
-    arrival_date            DATETIME,
+    arrival_date            DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     arrive_id               INT NOT NULL DEFAULT 0,
     bank_acc_type           VARCHAR(255) NOT NULL DEFAULT '',
     bank_account            VARCHAR(255) NOT NULL DEFAULT '',
@@ -1262,12 +1271,12 @@ CREATE TABLE acrbatchinput (
     base_curr               DECIMAL(28,8) NOT NULL DEFAULT 0,
     clearing_code           VARCHAR(255) NOT NULL DEFAULT '',
     commitment              VARCHAR(255) NOT NULL DEFAULT '',
-    compl_delay             DATETIME,
+    compl_delay             DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     complaint               VARCHAR(255) NOT NULL DEFAULT '',
     curr_licence            VARCHAR(255) NOT NULL DEFAULT '',
-    disc_date               DATETIME,
+    disc_date               DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     discount                DECIMAL(28,8) NOT NULL DEFAULT 0,
-    due_date                DATETIME,
+    due_date                DATETIME NOT NULL DEFAULT '1900-01-01 00:00:00',
     ext_inv_ref             VARCHAR(255) NOT NULL DEFAULT '',
     factor_short            VARCHAR(255) NOT NULL DEFAULT '',
     intrule_id              VARCHAR(255) NOT NULL DEFAULT '',
@@ -1382,13 +1391,14 @@ ALTER TABLE aagrole ADD COLUMN share_tasks    INT NOT NULL DEFAULT 0;
 ALTER TABLE aaguser ADD COLUMN def_client    VARCHAR(25) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN date_from    DATETIME;
 ALTER TABLE aaguser ADD COLUMN date_to     DATETIME;
-ALTER TABLE aaguser ADD COLUMN time_from    VARCHAR(5) NOT NULL DEFAULT '';
-ALTER TABLE aaguser ADD COLUMN time_to     VARCHAR(5) NOT NULL DEFAULT '';
+ALTER TABLE aaguser ADD COLUMN time_from    INT NOT NULL DEFAULT 0;
+ALTER TABLE aaguser ADD COLUMN time_to     INT NOT NULL DEFAULT 0;
 ALTER TABLE aaguser ADD COLUMN password    VARCHAR(50) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN force_password_change INT NOT NULL DEFAULT 0;
 ALTER TABLE aaguser ADD COLUMN password_never_expires INT NOT NULL DEFAULT 0;
 -- The seed user's password, which the ERP's web-services host checks a caller's credentials against
 UPDATE aaguser SET password = 'sysen' WHERE user_id = 'SYSEN';
+UPDATE aaguser SET date_from = '1900-01-01 00:00:00', date_to = '2099-12-31 00:00:00' WHERE user_id = 'SYSEN';
 ALTER TABLE aaguser ADD COLUMN domain_info    VARCHAR(255) NOT NULL DEFAULT '';
 ALTER TABLE aaguser ADD COLUMN unit4_id    VARCHAR(255) NOT NULL DEFAULT '';
 ALTER TABLE algarticle ADD COLUMN art_descr    VARCHAR(255) NOT NULL DEFAULT '';
