@@ -112,15 +112,20 @@ namespace CALVAREN.Tests
         });
 
         // The employment relation file has no date columns: the updated line takes its dates from the stored line.
+        // The stored employment and its line are changed in place.
         [Fact]
-        public void AnExistingEmploymentsRelationLineGivenWithoutDatesIsReadAsAnUpdateOfThatLine() => WithResourceRelation(() =>
+        public void AnExistingEmploymentsRelationLineGivenWithoutDatesIsSavedAsAnUpdateOfThatLine() => WithResourceRelation(() =>
         {
-            var employment = Read(
+            var employments = Read(
                 ("PersonnelEmployment_C0.csv", "SequenceRef,ResourceId,PostId,DateFrom,DateTo\n1,R1,POST1,01/01/2020,31/12/2099"),
-                ("PersonnelEmployment_Relation.csv", "RelatedId,RelAttr,SequenceNo,RelValue\n1,COSTC,1,200")).Single();
+                ("PersonnelEmployment_Relation.csv", "RelatedId,RelAttr,SequenceNo,RelValue\n1,COSTC,1,200"));
 
-            Assert.False(employment.HasError);
-            Assert.Equal("200", employment.RelatedMasterFiles.Single().GetFieldValue("RelValue"));
+            Assert.False(employments.Single().HasError);
+            Assert.Equal("200", employments.Single().RelatedMasterFiles.Single().GetFieldValue("RelValue"));
+            Assert.Empty(_service.SaveUpdate(employments).Errors);
+            Assert.Single(Query("SELECT sequence_ref FROM aprresourcepost WHERE client = 'EN' AND resource_id = 'R1' AND post_id = 'POST1'").Rows);
+            var relation = Query("SELECT rel_value FROM aprposrelvalue WHERE client = 'EN' AND sequence_ref = 1");
+            Assert.Equal("200", relation.Rows.Cast<DataRow>().Single()["rel_value"]);
         });
 
         [Fact]

@@ -241,7 +241,9 @@ namespace Agresso.Meta
         {
             var name = EntityMeta.Of(typeof(T)).TableName;
             var result = new EntityCollection<T>();
-            if (Contains(name)) result.AddRange(Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>));
+            // As in the database, a value that is no number matches no row of a number column.
+            try { if (Contains(name)) result.AddRange(Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>)); }
+            catch (EvaluateException) { }
             return result;
         }
 

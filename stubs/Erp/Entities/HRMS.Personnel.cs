@@ -72,6 +72,18 @@ namespace Agresso.Interface.HRMS.Personnel
     internal sealed class PersonnelUseCase : EntityUseCase, IPersonnel
     {
         public PersonnelUseCase() : base(typeof(Agresso.Interface.HRMS.Personnel.PersonnelEntity)) { }
+        /// <summary>The selected resources come with their stored employments and the employments' relation values.</summary>
+        public override DataCarrier Select(ClientContext client, EntityQuery query, DataCarrier dataCarrier)
+        {
+            var dc = base.Select(client, query, dataCarrier);
+            foreach (var detail in new[] { typeof(EmploymentEntity), typeof(EmploymentRelValueEntity) })
+            {
+                var details = new EntityQuery(detail);
+                foreach (var f in query.Filters) details.AddFilter(f.Column, f.Operator, f.Value);
+                EntityStore.Load(dc, details);
+            }
+            return dc;
+        }
         /// <summary>The part-time percentage follows the employment valid at the date.</summary>
         /// <summary>A new employment gets the client's next sequence_ref when saved, and its relation values with it.</summary>
         public override bool Save(DataCarrier dataCarrier)

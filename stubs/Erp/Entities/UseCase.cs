@@ -361,7 +361,9 @@ namespace Agresso.Foundation
                     stored = number;
                 else continue;
                 var type = row.GetColumnType(name);
-                if (type != typeof(string) && stored is string text && !double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
+                if (type == typeof(DateTime) && stored is string date && DateTime.TryParse(date, CultureInfo.InvariantCulture, DateTimeStyles.None, out var day))
+                    stored = day;
+                else if (type != typeof(string) && stored is string text && !double.TryParse(text, NumberStyles.Float, CultureInfo.InvariantCulture, out number))
                     continue;
                 row.SetValue(name, stored);
             }
