@@ -58,17 +58,19 @@ namespace CALVAREN.Tests
         private DataTable Query(string sql) => _service.GetDataSet(sql).Tables[0];
 
         [Fact]
-        public void SupplierWithAnAddressIsInsertedAndReadBack()
+        public void SupplierWithTwoAddressesIsInsertedAndReadBack()
         {
-            var result = _service.SaveUpdate(Read(
+            var files = Read(
                 ("Supplier_A5.csv", "SupplierID,SupplierName,ShortName,SupplierGroupID\n21001,Second supplier,SECOND,S1"),
-                ("Supplier_Address.csv", "RelatedId,AddressType,SequenceNo,Address,Place,Province,ZipCode\n21001,1,1,Main street 1,Oslo,,0150")));
+                ("Supplier_Address.csv", "RelatedId,AddressType,SequenceNo,Address,Place,Province,ZipCode\n21001,1,1,Main street 1,Oslo,,0150\n21001,2,1,Box 7,Oslo,,0151"));
 
-            Assert.Empty(result.Errors);
+            // Two addresses of one supplier differ by type: no repeated relation.
+            Assert.False(files.Single().HasError);
+            Assert.Empty(_service.SaveUpdate(files).Errors);
             var supplier = Query("SELECT apar_name, short_name FROM asuheader WHERE client = 'EN' AND apar_id = '21001'");
             Assert.Equal("Second supplier", supplier.Rows.Cast<DataRow>().Single()["apar_name"]);
-            var address = Query("SELECT address, place FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '21001'");
-            Assert.Equal("Main street 1", address.Rows.Cast<DataRow>().Single()["address"]);
+            var address = Query("SELECT address FROM agladdress WHERE client = 'EN' AND attribute_id = 'A5' AND dim_value = '21001' ORDER BY address_type");
+            Assert.Equal(new object[] { "Main street 1", "Box 7" }, address.Rows.Cast<DataRow>().Select(r => r["address"]));
         }
 
         [Fact]
