@@ -232,18 +232,22 @@ namespace Agresso.Meta
 
         public IRow SelectOne(string table, string filter) => Select(table, filter).FirstOrDefault();
 
-        public IRow[] Select(string table, string filter) =>
-            Contains(table) ? Set.Tables[table].Select(filter).Select(r => (IRow)new RowBase(r)).ToArray() : new IRow[0];
+        public IRow[] Select(string table, string filter) => Matching(table, filter).Select(r => (IRow)new RowBase(r)).ToArray();
+
+        /// <summary>The table's rows the filter matches; as in the database, a value that is no number matches no row of a number column.</summary>
+        private DataRow[] Matching(string table, string filter)
+        {
+            if (!Contains(table)) return new DataRow[0];
+            try { return Set.Tables[table].Select(string.IsNullOrEmpty(filter) ? null : filter); }
+            catch (EvaluateException) { return new DataRow[0]; }
+        }
 
         public IEntityCollection<T> SelectEntities<T>(ITempTableQuery query, bool throwOnEmptySet = false) where T : EntityBase => SelectEntities<T>(query?.FilterExpression, throwOnEmptySet);
 
         public IEntityCollection<T> SelectEntities<T>(string filter, bool throwOnEmptySet = false) where T : EntityBase
         {
-            var name = EntityMeta.Of(typeof(T)).TableName;
             var result = new EntityCollection<T>();
-            // As in the database, a value that is no number matches no row of a number column.
-            try { if (Contains(name)) result.AddRange(Set.Tables[name].Select(string.IsNullOrEmpty(filter) ? null : filter).Select(Wrap<T>)); }
-            catch (EvaluateException) { }
+            result.AddRange(Matching(EntityMeta.Of(typeof(T)).TableName, filter).Select(Wrap<T>));
             return result;
         }
 
