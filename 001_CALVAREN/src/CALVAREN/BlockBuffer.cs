@@ -40,10 +40,10 @@ namespace CALVAREN
                 throw new System.ArgumentException(ResourceStrings.hjs(-995086828));
             }
             int written = 0;
-            // Strict greater-than: input that exactly fills the buffer stays buffered instead of
-            // flushing, so after this call BufferedCount can equal Buffer.Length.
+            // Greater-or-equal: input that exactly fills the buffer is flushed at once, so after
+            // this call BufferedCount stays below Buffer.Length.
             int free = Buffer.Length - BufferedCount;
-            if (count > free) {
+            if (count >= free) {
                 System.Array.Copy(input, inputOffset, Buffer, BufferedCount, free);
                 written += Transform.isg(Buffer, 0, Buffer.Length, output, outputOffset);
                 BufferedCount = 0;
