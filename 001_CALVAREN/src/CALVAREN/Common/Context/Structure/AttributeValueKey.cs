@@ -13,6 +13,12 @@ namespace CALVAREN.Common.Context.Structure
         public string AttributeId { get; set; }
         public string DimValue { get; set; }
 
+        private static readonly IEqualityComparer<AttributeValueKey> KeyComparer = new AttributeIdDimValueEqualityComparer();
+
+        public override bool Equals(object obj) => KeyComparer.Equals(this, obj as AttributeValueKey);
+
+        public override int GetHashCode() => KeyComparer.GetHashCode(this);
+
         private sealed class AttributeIdDimValueEqualityComparer : IEqualityComparer<AttributeValueKey>
         {
             public bool Equals(AttributeValueKey x, AttributeValueKey y)
