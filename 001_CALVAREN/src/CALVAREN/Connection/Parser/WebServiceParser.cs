@@ -177,17 +177,17 @@ namespace CALVAREN.Connection.Parser
                     DisplayName = _encrypt ? Crypter.Encrypt((string) rf.DisplayName) : rf.DisplayName,
                     Fields = ParseWebServiceRelatedFields(rf)
                 };
-                // This compares Name after it may have been encrypted, so with encryption on it
-                // matches only if the encrypted name equals the constant.
-                if (relatedMasterFile.Name == RelatedMasterFileName.PermitToLoaders)
+                // This compares the plain master file name, so it matches whether or not
+                // encryption is on.
+                if (rf.MasterFileName == RelatedMasterFileName.PermitToLoaders)
                 {
                     var field = new WebServiceField
                     {
-                        FieldName = FieldCaption.LoadersPermit,
-                        DisplayName = FieldCaption.LoadersPermit,
+                        FieldName = _encrypt ? Crypter.Encrypt(FieldCaption.LoadersPermit) : FieldCaption.LoadersPermit,
+                        DisplayName = _encrypt ? Crypter.Encrypt(FieldCaption.LoadersPermit) : FieldCaption.LoadersPermit,
                         KeyField = false,
-                        TypeStr = TypeCaption.String,
-                        ValueStr = GetFileContent(rf.Fields.First(x => x.FieldName == FieldName.RelatedMainID).Value)
+                        TypeStr = _encrypt ? Crypter.Encrypt(TypeCaption.String) : TypeCaption.String,
+                        ValueStr = _encrypt ? Crypter.Encrypt(GetFileContent(rf.Fields.First(x => x.FieldName == FieldName.RelatedMainID).Value)) : GetFileContent(rf.Fields.First(x => x.FieldName == FieldName.RelatedMainID).Value)
                     };
                     relatedMasterFile.Fields.Add(field);
                 }
