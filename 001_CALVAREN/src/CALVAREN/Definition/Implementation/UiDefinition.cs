@@ -69,12 +69,12 @@ namespace CALVAREN.Definition.Implementation
         }
 
         /// <summary>
-        /// Looks up the node by the MasterFile element name, the same query GetUiDefinition uses,
-        /// not a CombinedMasterFile element.
+        /// Looks up the node by the CombinedMasterFile element name, matched the same way as in
+        /// GetUiDefinition.
         /// </summary>
         public IUiCombinedMasterFile GetCombinedUiDefinition(string masterFileName)
         {
-            var combinedMasterFile = DefinitionXmlProvider.GetDefinitionXmlFromFolder("UiVersions.Xml").SelectSingleNode("//MasterFile[@Name='" + masterFileName + "']");
+            var combinedMasterFile = DefinitionXmlProvider.GetDefinitionXmlFromFolder("UiVersions.Xml").SelectSingleNode("//CombinedMasterFile[@Name='" + masterFileName + "']");
 
             IEnumerable<Version> versionsList = combinedMasterFile?["GroupVersion"]?.InnerText.Split(';').Select(v => new Version(v));
 
