@@ -320,7 +320,7 @@ namespace CALVAREN.Internal.Implementation.Base
 
                     Type geType = outputType.GetGenericArguments()[0];
 
-                    return Convert.ChangeType(value, geType);
+                    return ParseValue(geType, value);
                 }
 
                 // Floating-point cells must use a single dot as the decimal separator: "1,5" and
