@@ -129,7 +129,7 @@ namespace CALVAREN.Internal.Implementation.FlexiField
                 // string makes it rebuild on the next read, using the owner's current attribute.
                 if (string.IsNullOrEmpty(_selectQuery))
                 {
-                    _selectQuery = "SELECT * FROM " + TableName + " " + AppSettings.GetInstance().GetCustomSqlJoinStatement() + " WHERE " + ColumnNames.OwnerTablesOwner + " = " + AttributeHelper.GetAttributeId(OwnerMasterFile.Attribute) + " AND " + ColumnNames.DeleteReference + " = NULL";
+                    _selectQuery = "SELECT * FROM " + TableName + " " + AppSettings.GetInstance().GetCustomSqlJoinStatement() + " WHERE " + ColumnNames.OwnerTablesOwner + " = " + AttributeHelper.GetAttributeId(OwnerMasterFile.Attribute) + " AND " + ColumnNames.DeleteReference + " IS NULL";
                 }
 
                 return _selectQuery;
