@@ -71,7 +71,7 @@ namespace CALVAREN.Internal.Implementation
         {
             ParentMasterFile = null,
             MasterFileName = MasterFileName,
-            DisplayName = DisplayName,
+            DisplayName = base.DisplayName,
             Mandatory = Mandatory,
             KeyColumns = KeyColumns,
             SelectQuery = SelectQuery,
