@@ -17,6 +17,7 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
     {
         private static IConnection _serviceCaller;
         private readonly List<AcceptedField> _acceptedFields = new List<AcceptedField>();
+        private readonly List<ValueDescriptionStructure> _fieldValues = new List<ValueDescriptionStructure>();
         protected readonly List<ValueDescriptionStructure> AdditionalValues = new List<ValueDescriptionStructure>();
         private List<ValueDescriptionStructure> _values;
         private int? _count;
@@ -128,11 +129,10 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
         /// </summary>
         public ValueDescriptionStructure GetRandomAcceptedValue()
         {
-            // Before the first load, only the manually added values are drawn from. An empty list
-            // makes the index access throw, because Random.Next(0) returns 0.
-            return _values == null
-                       ? AdditionalValues[Random.Next(AdditionalValues.Count)]
-                       : _values[Random.Next(_values.Count)];
+            // Before the first load the accepted values are loaded first, so GetValues is included.
+            // An empty list makes the index access throw, because Random.Next(0) returns 0.
+            var values = (List<ValueDescriptionStructure>)AcceptedValues;
+            return values[Random.Next(values.Count)];
         }
 
         /// <summary>
@@ -143,8 +143,13 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
         /// <param name="masterFile">The master file.</param>
         public void RefreshAcceptedValuesWithAcceptedFields(IMasterFileBase masterFile)
         {
-            // Each matching field value is appended to AdditionalValues, so calling this more than
-            // once adds the same values again.
+            // Values added by a previous call are removed first, then each matching field value is
+            // appended to AdditionalValues.
+            foreach(ValueDescriptionStructure previous in _fieldValues)
+            {
+                AdditionalValues.Remove(previous);
+            }
+            _fieldValues.Clear();
             foreach(AcceptedField field in AcceptedFields)
             {
                 if(field.MasterFile == masterFile.MasterFileName)
@@ -186,7 +191,9 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
             // accepted code.
             if(!string.IsNullOrEmpty(value))
             {
-                AdditionalValues.Add(new ValueDescriptionStructure(value));
+                var fieldValue = new ValueDescriptionStructure(value);
+                _fieldValues.Add(fieldValue);
+                AdditionalValues.Add(fieldValue);
             }
         }
 
