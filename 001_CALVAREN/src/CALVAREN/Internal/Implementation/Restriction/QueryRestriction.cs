@@ -86,9 +86,9 @@ namespace CALVAREN.Internal.Implementation.Restriction
             {
                 foreach(IQueryFilter queryFilter in Filters)
                 {
-                    // Looks for " = " with spaces, which the filter text never contains, so
-                    // conditions after the first are not joined with "and".
-                    if(filter.Contains(@" = "))
+                    // Checks whether a condition was already written, so "and" is needed to
+                    // join the next condition.
+                    if(!string.IsNullOrEmpty(filter))
                     {
                         filter += @" and " + queryFilter.Column + @"='" + EscapeValue(queryFilter.Value) + @"' ";
                     }

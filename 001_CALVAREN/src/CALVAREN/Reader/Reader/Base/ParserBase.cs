@@ -163,7 +163,10 @@ namespace CALVAREN.Reader.Reader.Base
                     // the first key containing relatedId anywhere, so with keys {A,X} and {B,A},
                     // relatedId A resolves to {A,X}.
                     list.AddRange(keyList.Skip(1));
-                    return MasterFiles[list];
+                    if (MasterFiles.TryGetValue(list, out var parent))
+                    {
+                        return parent;
+                    }
                 }
             }
 
@@ -184,7 +187,10 @@ namespace CALVAREN.Reader.Reader.Base
             {
                 var list = new List<string> { relatedId };
                 list.AddRange(keyList.Skip(1));
-                return MasterFiles[list];
+                if (MasterFiles.TryGetValue(list, out var parent))
+                {
+                    return parent;
+                }
             }
             if (!MasterFiles.ContainsKey(new[] { relatedId }))
             {

@@ -207,7 +207,11 @@ namespace CALVAREN.Reader.Reader.Base
             {
                 var list = new List<string> { relatedId };
                 list.AddRange(keys.Skip(1));
-                return MasterFiles[list];
+                IMasterFile parent;
+                if (MasterFiles.TryGetValue(list, out parent))
+                {
+                    return parent;
+                }
             }
 
             if (!MasterFiles.ContainsKey(new[] { relatedId }))
