@@ -65,7 +65,7 @@ internal sealed class FieldValueFormatter
             // any case, or bool.Parse throws a FormatException.
             bool value = a.Value is string && (a.Value == "-1" || a.Value == "0")
                 ? (bool)Convert.ToBoolean(Convert.ToInt32(a.Value))
-                : (bool)bool.Parse(a.Value);
+                : a.Value is string ? (bool)bool.Parse(a.Value) : (bool)Convert.ToBoolean(a.Value);
             return value ? "TRUE" : "FALSE";
         }
 
