@@ -455,7 +455,7 @@ public sealed class FilterGrid : DataGridView
 		var text2 = (string)row.Cells[3].Value;
 		// Only for this one field, and only when the typed text is a known attribute name, the
 		// filter carries the attribute id instead of the text the user typed.
-		if (text == ResourceStrings.hjs(-994846207) && AttributeRegistry.jry().ContainsKey(text2))
+		if (text == ResourceStrings.hjs(-994846207) && text2 != null && AttributeRegistry.jry().ContainsKey(text2))
 		{
 			return AttributeHelper.GetAttributeId(text2);
 		}
