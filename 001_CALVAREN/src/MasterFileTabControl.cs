@@ -208,9 +208,9 @@ public sealed class MasterFileTabControl : TabControl
             : item.IsSelected ? CheckState.Checked : CheckState.Unchecked;
         selectCheckBox.Enabled = !item.Mandatory;
 
-        // Runs after the check state is read. It overwrites the item's selection with its
-        // mandatory flag, so a non-mandatory item loses any earlier selection here.
-        item.IsSelected = item.Mandatory;
+        // Runs after the check state is read. A mandatory item is marked selected, and a
+        // non-mandatory item keeps any earlier selection.
+        item.IsSelected = item.Mandatory || item.IsSelected;
 
         // The handler is attached after the initial state is set, so building the tab does not
         // fire it.
