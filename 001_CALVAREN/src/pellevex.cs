@@ -355,9 +355,9 @@ public sealed class FileListForm : Form
 		// The date and time are cut from fixed positions after the log prefix, so the parse
 		// depends on log file names keeping that exact layout.
 		string text = a.Substring(a.IndexOf("GPKI_ASM_C_Log", StringComparison.Ordinal));
-		string text2 = text.Substring(8, 8);
-		string text3 = text.Substring(16, 2) + " : " + text.Substring(18, 2) + " : " + text.Substring(20, 2);
-		string text4 = Path.GetFileNameWithoutExtension(text.Substring(23));
+		string text2 = text.Substring(15, 8);
+		string text3 = text.Substring(23, 2) + " : " + text.Substring(25, 2) + " : " + text.Substring(27, 2);
+		string text4 = Path.GetFileNameWithoutExtension(text.Substring(30));
 
 		return new string[]
 		{
