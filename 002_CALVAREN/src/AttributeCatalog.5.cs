@@ -212,8 +212,8 @@ internal sealed partial class AttributeCatalog {
                 var list = new List<ValueDescriptionStructure>();
                 foreach (DataRow item in queryResult.Rows) {
                     list.Add(new ValueDescriptionStructure {
-                        Value = (string)item["Value"],
-                        Description = (string)item["Description"]
+                        Value = ReadValueOrDefault<string>(item["Value"]),
+                        Description = ReadValueOrDefault<string>(item["Description"])
                     });
                 }
                 return list;
@@ -230,8 +230,8 @@ internal sealed partial class AttributeCatalog {
                 var list = new List<ValueDescriptionStructure>();
                 foreach (DataRow item in queryResult.Rows) {
                     list.Add(new ValueDescriptionStructure {
-                        Value = (string)item["Value"],
-                        Description = (string)item["Description"]
+                        Value = ReadValueOrDefault<string>(item["Value"]),
+                        Description = ReadValueOrDefault<string>(item["Description"])
                     });
                 }
                 return list;

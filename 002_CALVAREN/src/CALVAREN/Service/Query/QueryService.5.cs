@@ -303,7 +303,7 @@ namespace CALVAREN.Service.Query
             var dataList = new List<ValueDescriptionStructure>();
             foreach (DataRow row in dataTable.Rows)
             {
-                dataList.Add(new ValueDescriptionStructure { Value = (string)row["Value"], Description = (string)row["Description"] });
+                dataList.Add(new ValueDescriptionStructure { Value = Convert<string>(row["Value"]), Description = Convert<string>(row["Description"]) });
             }
             return dataList;
         }
