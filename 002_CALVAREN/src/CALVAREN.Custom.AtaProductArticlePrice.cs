@@ -5,6 +5,7 @@ using Agresso.Meta;
 using Agresso.Types;
 using Agresso.Foundation;
 using System;
+using System.Linq;
 
 internal sealed class SalesPriceSync : RelatedEntitySyncBase<IProductMasterfile, SalesPriceEntity>
 {
@@ -46,7 +47,7 @@ internal sealed class SalesPriceSync : RelatedEntitySyncBase<IProductMasterfile,
     {
         if (dataCarrier.Count("salesprice_filter") != 0) return;
 
-        var salesPriceType = Type.GetType("Agresso.Interface.ProcurementAndSales.Logistics.SalesPriceFilterEntity");
+        var salesPriceType = AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType("Agresso.Interface.ProcurementAndSales.Logistics.SalesPriceFilterEntity")).FirstOrDefault(t => t != null);
         if (salesPriceType == null) return;
 
         var salesPriceFilterEntity = dataCarrier.CreateDefault(salesPriceType) as IRow;
