@@ -47,7 +47,7 @@ internal sealed class CourseParticipantSync : RelatedEntitySyncBase<ICourseEvent
         if (maxSequenceNo == 0)
         {
             var secNo = GetMaxSequenceNumberFromDb();
-            entity.SequenceNo = secNo == 0 ? 0 : secNo + 1;
+            entity.SequenceNo = secNo + 1;
             return;
         }
 
