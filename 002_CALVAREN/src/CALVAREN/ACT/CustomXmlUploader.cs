@@ -65,7 +65,7 @@ namespace CALVAREN.ACT
                     statement = CurrentContext.Database.CreateStatement();
                     statement.Assign("INSERT INTO amfltemplate (name, xml) VALUES (@name, @xml)");
                     statement["name"] = this.GetName();
-                    statement["xml"] = File.ReadAllText(this.GetPath()).Replace("'", "&apos;");
+                    statement["xml"] = File.ReadAllText(this.GetPath());
                     CurrentContext.Database.Execute(statement);
 
                     Logger.Instance.LogToReport("Uploaded '" + this.GetName() + "' customization");
