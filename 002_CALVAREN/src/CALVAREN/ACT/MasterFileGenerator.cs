@@ -10,6 +10,7 @@ using CALVAREN.Definition.Structures;
 using CALVAREN.Definition.Structures.UI;
 using CALVAREN.Writer;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using OfficeOpenXml;
 using System;
 using System.Collections.Generic;
@@ -65,6 +66,47 @@ namespace CALVAREN.ACT
             }
 
             return _definition.GetMasterFileDefinition(uiMasterFile.MasterFileName, null);
+        }
+
+        private sealed class GenerateTypeBinder : ISerializationBinder
+        {
+            private readonly DefaultSerializationBinder _inner = new DefaultSerializationBinder();
+
+            public Type BindToType(string assemblyName, string typeName)
+            {
+                var type = _inner.BindToType(assemblyName, typeName);
+                if (!IsAllowed(type))
+                {
+                    throw new JsonSerializationException($"Type '{typeName}' is not allowed.");
+                }
+
+                return type;
+            }
+
+            public void BindToName(Type serializedType, out string assemblyName, out string typeName)
+            {
+                _inner.BindToName(serializedType, out assemblyName, out typeName);
+            }
+
+            private static bool IsAllowed(Type type)
+            {
+                if (type.IsArray)
+                {
+                    return IsAllowed(type.GetElementType());
+                }
+
+                if (type.IsGenericType)
+                {
+                    var def = type.GetGenericTypeDefinition();
+                    var ns = def.Namespace ?? string.Empty;
+                    return (def == typeof(Nullable<>) || ns == "System.Collections.Generic" || ns.StartsWith("CALVAREN", StringComparison.Ordinal))
+                        && type.GetGenericArguments().All(IsAllowed);
+                }
+
+                return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)
+                    || type == typeof(DateTime) || type == typeof(Guid)
+                    || (type.Namespace != null && type.Namespace.StartsWith("CALVAREN", StringComparison.Ordinal));
+            }
         }
 
         #endregion Private methods
@@ -125,7 +167,8 @@ namespace CALVAREN.ACT
             var request = JsonConvert.DeserializeObject<GenerateStructure>(data, new JsonSerializerSettings
             {
                 ReferenceLoopHandling = ReferenceLoopHandling.Ignore,
-                TypeNameHandling = TypeNameHandling.All
+                TypeNameHandling = TypeNameHandling.All,
+                SerializationBinder = new GenerateTypeBinder()
             });
 
             try
