@@ -73,9 +73,9 @@ namespace CALVAREN.ACT
             SettingsManager.GetSettings().ValidateAmount = string.IsNullOrEmpty(validateAmount) ? SettingsManager.GetSettings().ValidateAmount : IsThisStringTrue(validateAmount);
             SettingsManager.GetSettings().StopWhenTransactionWarning = string.IsNullOrEmpty(stopWhenTransactionWarning) ? SettingsManager.GetSettings().StopWhenTransactionWarning : IsThisStringTrue(stopWhenTransactionWarning);
             SettingsManager.GetSettings().DetailLog = string.IsNullOrEmpty(detailedLog) ? SettingsManager.GetSettings().DetailLog : IsThisStringTrue(detailedLog);
-            // This Enum.Parse runs before the load_type validation further down, so an unknown
-            // value throws here, outside the try block.
-            SettingsManager.GetSettings().CalvarenOperation = string.IsNullOrEmpty(calvarenOperation) ? SettingsManager.GetSettings().CalvarenOperation : (int)Enum.Parse(typeof(CalvarenOperation), calvarenOperation);
+            // An unknown value keeps the stored setting here. The load_type validation further
+            // down reports it.
+            SettingsManager.GetSettings().CalvarenOperation = !string.IsNullOrEmpty(calvarenOperation) && Enum.TryParse<CalvarenOperation>(calvarenOperation, out var parsedOperation) ? (int)parsedOperation : SettingsManager.GetSettings().CalvarenOperation;
             SettingsManager.GetSettings().AllowEmptyCsvFields = string.IsNullOrEmpty(allEmpCsv) ? SettingsManager.GetSettings().AllowEmptyCsvFields : IsThisStringTrue(allEmpCsv);
 
             string helpTable = string.Empty;
@@ -146,14 +146,14 @@ namespace CALVAREN.ACT
                     // The last "_suffix" before ".csv" is stripped to get the table name. For
                     // example, "Customer_2024x.csv" becomes "Customer.csv". A name with no
                     // underscore is left unchanged.
-                    var tableFullName = Regex.Replace(csvFileName, @"_{1}[^_]+\.csv$", ".csv");
+                    var tableFullName = Regex.Replace(csvFileName, @"_{1}[^_]+\.csv$", ".csv", RegexOptions.IgnoreCase);
 
                     var csvDataCollection = new List<KeyValuePair<string, string>>
                     {
                         new KeyValuePair<string, string>(tableFullName, File.ReadAllText(GetImportPath(fileName))),
                     };
 
-                    var matching = Regex.Match(csvFileName, @"_{1}([^_]+)\.csv$");
+                    var matching = Regex.Match(csvFileName, @"_{1}([^_]+)\.csv$", RegexOptions.IgnoreCase);
                     // Sibling CSV files in the same folder that share the suffix are loaded
                     // together with the chosen file. Without a suffix, every other .csv in the
                     // folder is loaded. The chosen file itself is skipped so it is not read twice.
@@ -164,7 +164,7 @@ namespace CALVAREN.ACT
                         Directory.EnumerateFiles(importPath, searchPattern)
                             .Where(path => Path.GetFileName(path) != csvFileName)
                             .Select(path => new KeyValuePair<string, string>(
-                                Regex.Replace(Path.GetFileName(path), @"_{1}[^_]+\.csv$", ".csv"),
+                                Regex.Replace(Path.GetFileName(path), @"_{1}[^_]+\.csv$", ".csv", RegexOptions.IgnoreCase),
                                 File.ReadAllText(path)
                             ))
                     );
@@ -278,7 +278,7 @@ namespace CALVAREN.ACT
                         Logger.Instance.LogToReport(
                             string.Format(
                                 "{0} rows uploaded",
-                                saveUpdateResult.Count(r => !r.HasError)
+                                saveUpdateResult.Select((r, idx) => r.HasError ? 0 : chunks[idx].Length).Sum()
                             )
                         );
 
@@ -292,7 +292,7 @@ namespace CALVAREN.ACT
                                 csvFileName,
                                 csvDataLength,
                                 masterFiles.Count,
-                                saveUpdateResult.Count(r => !r.HasError)
+                                saveUpdateResult.Select((r, idx) => r.HasError ? 0 : chunks[idx].Length).Sum()
                             );
                         }
                     }
@@ -335,6 +335,7 @@ namespace CALVAREN.ACT
             if (!string.IsNullOrEmpty(fileName))
             {
                 return Path.GetExtension(fileName)
+                    .ToLowerInvariant()
                     .Contains("csv");
             }
 
