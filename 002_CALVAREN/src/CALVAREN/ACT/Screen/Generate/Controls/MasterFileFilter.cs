@@ -177,8 +177,11 @@ namespace CALVAREN.ACT.Screen.Generate.Controls
             }
 
             var fieldType = GetUiMasterFileByMasterFileName(e.Row[ColumnMasterFileName].ToString())
-                .Fields.First(f => f.FieldName == e.Row[ColumnField].ToString())
-                .Type.ToLower();
+                ?.Fields.FirstOrDefault(f => f.FieldName == e.Row[ColumnField].ToString())
+                ?.Type.ToLower();
+
+            if (fieldType == null)
+                return;
 
             switch (fieldType)
             {
@@ -217,8 +220,8 @@ namespace CALVAREN.ACT.Screen.Generate.Controls
                     // Rows with an empty value are dropped unless they are readonly. This is how
                     // True, False, Empty and NotEmpty rows are kept even though their value is
                     // blank.
-                    if (!string.IsNullOrEmpty(value) || isReadonly.Equals("1"))
-                        filters.Add(GetFilterFromDataRow(filterTable.Rows[i]));
+                    if ((!string.IsNullOrEmpty(value) || isReadonly.Equals("1")) && GetFilterFromDataRow(filterTable.Rows[i]) is { } filter)
+                        filters.Add(filter);
                 }
 
                 return filters;
