@@ -371,8 +371,13 @@ namespace CALVAREN.ACT.Screen.Generate.Controls
 				string gridSectionName = FieldsPrefix + sheet.Name;
 
 				// This can return null for a sheet name not in the current master file.
-				// ApplyDataGridSection then dereferences it once a field is present.
+				// Such a sheet has no tab in this form, so it is skipped.
 				var uiMasterFileBase = GetMasterFileObject(sheet.Name, selectedMasterFile);
+				if (uiMasterFileBase == null)
+				{
+					includeHeaderField = false;
+					continue;
+				}
 				// The tables and sections must already exist from RefreshMasterFile for this
 				// master file, because the header table is indexed by name.
 				ApplyTabHeaderSection(form, selectedMasterFile, includeHeaderField, sheet, headerSectionName);
@@ -396,16 +401,17 @@ namespace CALVAREN.ACT.Screen.Generate.Controls
 		{
 			if (!includeHeaderField)
 			{
-				// Overwrites the checkbox even for mandatory sheets, so a template with Selected
-				// false can show a locked sheet as excluded.
-				formObj.Data.Tables[headerSectionName].Rows[0][ActivateCheckboxField] = sheet.Selected ? "1" : "0";
+				// Mandatory sheets stay included whatever the template says, since their checkbox is locked.
+				bool mandatorySheet = masterFile.RelatedMasterFiles.Any(x => x.MasterFileName == sheet.Name && x.Mandatory)
+					|| masterFile.FlexiGroups.Any(x => x.MasterFileName == sheet.Name && x.Mandatory);
+				formObj.Data.Tables[headerSectionName].Rows[0][ActivateCheckboxField] = sheet.Selected || mandatorySheet ? "1" : "0";
 			}
 			IUiRelatedMasterFile selectedRelatedMasterFile =
 				masterFile.RelatedMasterFiles.FirstOrDefault(x => x.MasterFileName == sheet.Name);
 
 			if (selectedRelatedMasterFile != null)
 			{
-				selectedRelatedMasterFile.IsSelected = sheet.Selected;
+				selectedRelatedMasterFile.IsSelected = sheet.Selected || selectedRelatedMasterFile.Mandatory;
 			}
 
 			IUiFlexiGroup selectedGroupMasterFile =
@@ -413,7 +419,7 @@ namespace CALVAREN.ACT.Screen.Generate.Controls
 
 			if (selectedGroupMasterFile != null)
 			{
-				selectedGroupMasterFile.IsSelected = sheet.Selected;
+				selectedGroupMasterFile.IsSelected = sheet.Selected || selectedGroupMasterFile.Mandatory;
 			}
 		}
 
