@@ -339,6 +339,27 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void GenerateExcelKeepsItsFilterWhenAnotherUserOpensTheGenerateScreen()
+        {
+            var form = OpenGenerate("Supplier");
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "SupplierName");
+            form.SetValue("filter_table", "operator", 0, "Like");
+            form.SetValue("filter_table", "value", 0, "First%");
+            OpenGenerate("Customer");
+
+            form.CallAction("GenerateExcel");
+
+            Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
+            string id = null;
+            DatabaseContext.Current.ReadValue("SELECT param_value FROM acrrepordpar WHERE param_name = 'generate_id' ORDER BY orderno DESC", ref id);
+            var request = Encoding.UTF8.GetString(DatabaseContext.Current.GetBlob("amflgenerate", "blob", "id = '" + id + "'"));
+            Assert.Contains("\"MasterFileName\":\"Supplier\"", request);
+            Assert.Contains("\"Value\":\"First%\"", request);
+        }
+
+        [Fact]
         public void GenerateExcelWithAListFilterWithoutSeparatorOrdersNothing()
         {
             var form = OpenGenerate("Supplier");

@@ -83,11 +83,11 @@ namespace CALVAREN.ACT.Screen.Generate
         #region Fields
 
         /// <summary>
-        /// Static, so the cached selection is shared by every controller instance in the process,
-        /// not kept per form; each change of master file, attribute or template sets it to null to
+        /// Per controller instance, so the cached selection is kept per form and not shared across
+        /// the process; each change of master file, attribute or template sets it to null to
         /// force a reload.
         /// </summary>
-        private static IUiMasterFile _uiMasterFileSelected;
+        private IUiMasterFile _uiMasterFileSelected;
         /// <summary>
         /// Static and created once per process, unlike the per-instance writers made in the
         /// constructor.
@@ -403,6 +403,7 @@ namespace CALVAREN.ACT.Screen.Generate
                 return;
             }
 
+            this.GetUiMasterFileSelected();
             Controls.MasterFileFilter.SetListForColumnMasterfileInFilterTable(Form);
             var masterFileSelected = e.Row[MasterFileField].ToString();
 
@@ -434,6 +435,7 @@ namespace CALVAREN.ACT.Screen.Generate
 
             if (e.TableName.Equals("filter_table"))
             {
+                this.GetUiMasterFileSelected();
                 switch (e.FieldName)
                 {
                     case MasterFileField:
@@ -779,6 +781,9 @@ namespace CALVAREN.ACT.Screen.Generate
 
         private bool ValidateFilter()
         {
+            // The filter control's selection is shared by all forms, so it is pointed at this
+            // form's selection before the filters are read.
+            this.GetUiMasterFileSelected();
             var filterErrorList = Controls.MasterFileFilter.ValidateFilters(Form).ToArray();
 
             if (filterErrorList.Any())
