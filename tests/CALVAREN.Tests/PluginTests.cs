@@ -417,6 +417,20 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void LoadScreenClearedAfterAnUploadStoresAndOrdersNothing()
+        {
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+            var blobs = Count("SELECT COUNT(*) FROM amflblob");
+
+            form.UploadFile("Header", "Supplier.xlsx", Workbook("Supplier"));
+            form.Clear();
+            form.CallAction("Load");
+
+            Assert.Null(DialogText(form, "Simple"));
+            Assert.Equal(blobs, Count("SELECT COUNT(*) FROM amflblob"));
+        }
+
+        [Fact]
         public void LoadScreenWarnsAboutAWorkbookOfAnotherVersion()
         {
             byte[] workbook;

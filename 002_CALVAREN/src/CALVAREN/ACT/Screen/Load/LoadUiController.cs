@@ -70,6 +70,7 @@ namespace CALVAREN.ACT.Screen.Load
         {
             base.OnCleared(sender, e);
 
+            ClearUpload();
             ResetHeader();
         }
 
