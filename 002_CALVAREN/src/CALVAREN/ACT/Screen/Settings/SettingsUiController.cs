@@ -137,7 +137,10 @@ namespace CALVAREN.ACT.Screen.Settings
                     // InvalidCastException.
                     if ((bool) (e.Row[BatchSize_Id_LockBatchSize]))
                     {
-                        e.Row[BatchSize_Id_BatchSize] = true;
+                        foreach (var setting in SettingsManager.GetSettings().BatchSizes.Values.Where(p => p.Name == e.Row[BatchSize_Id_Name].ToString()))
+                        {
+                            e.Row[BatchSize_Id_BatchSize] = setting.BatchSize;
+                        }
                     }
                 }
             }
