@@ -232,14 +232,13 @@ internal sealed partial class dje_qJRL4XWRNAUCMZ99G76UQ784DAAYWKLDLKMFEUD2SPT8K8
                 new(dje_zRH5SQ5RU2YEDTEPTKNFDMYPJTQDZUBANSRN55CY4DMD32T3WL7W2Q_dortatix)
             )
         );
-        // In this block the key comes from one field and the descriptor stored in the pair comes
-        // from a different field. A lookup by this key gets back the descriptor read from that
-        // second field.
+        // In this block the key and the descriptor stored in the pair come from the same field.
+        // A lookup by this key gets back the descriptor read from that field.
         entry = source.dje_zXSCA53TL_dortatix;
         map.Add(
             entry.dje_z8U6H2YF8H7SLR2XMN64AE2LSUZA2K25P3XS8W83Z6SJKFK8RSXW2A_dortatix(),
             new(
-                source.dje_zAUAW33LX_dortatix,
+                source.dje_zXSCA53TL_dortatix,
                 new(dje_zJUU9XZKPM2N49S3PYHDFVVZFRRU3KNTWZTASWZAH_dortatix)
             )
         );
@@ -714,9 +713,8 @@ internal sealed partial class dje_qJRL4XWRNAUCMZ99G76UQ784DAAYWKLDLKMFEUD2SPT8K8
             entry.dje_z8U6H2YF8H7SLR2XMN64AE2LSUZA2K25P3XS8W83Z6SJKFK8RSXW2A_dortatix(),
             new(source.dje_z6RD2ZRVR_dortatix, new(dje_z3MGR6L6NHLMYQM5RL7P2PR6TX65YEJU5KERZ6T2UK2F8H4Z_dortatix))
         );
-        // This field also supplies the stored descriptor for an earlier registration. Each
-        // registration is keyed by its own entry's identifier, so both lookups return this same
-        // descriptor object, each paired with a different handler.
+        // This field is registered like the others, keyed by its own entry's identifier and
+        // paired with its own handler.
         entry = source.dje_zAUAW33LX_dortatix;
         map.Add(
             entry.dje_z8U6H2YF8H7SLR2XMN64AE2LSUZA2K25P3XS8W83Z6SJKFK8RSXW2A_dortatix(),
