@@ -138,18 +138,20 @@ namespace CALVAREN.Common.Helpers
                     calvarenService().GetAttributeValuesTempTable(_tempTableContext, GetAttributeId(attribute)));
             }
 
-            // An inner join on value keeps only relation rows that have a matching value row.
+            // A subquery on value keeps only value rows that have a matching relation row, each once.
             // Without relatedDimValue, every value related to any value of relatedAttribute is
             // returned.
             var sql =
-                $"SELECT m.* FROM {_activeAttValTables[attribute].relValTT} d INNER JOIN {_activeAttValTables[attribute].dimValTt} m ON m.value = d.value WHERE d.relation_attribute = '{escapeSqlValue(relatedAttribute)}'";
+                $"SELECT m.* FROM {_activeAttValTables[attribute].dimValTt} m WHERE m.value IN (SELECT d.value FROM {_activeAttValTables[attribute].relValTT} d WHERE d.relation_attribute = '{escapeSqlValue(relatedAttribute)}'";
 
             if (!string.IsNullOrEmpty(relatedDimValue))
             {
                 sql += $" AND d.relation_value = '{escapeSqlValue(relatedDimValue)}'";
             }
 
-            // The relation query repeats the same join and filters as the value query, so both
+            sql += ")";
+
+            // The relation query applies the same filters as the value query, so both
             // result sets cover the same values.
             var relSql =
                 $"SELECT d.* FROM {_activeAttValTables[attribute].relValTT} d INNER JOIN {_activeAttValTables[attribute].dimValTt} m ON m.value = d.value WHERE d.relation_attribute = '{escapeSqlValue(relatedAttribute)}'";
