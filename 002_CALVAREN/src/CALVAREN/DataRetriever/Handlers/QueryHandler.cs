@@ -533,7 +533,7 @@ namespace CALVAREN.DataRetriever.Handlers
                 }
                 else
                 {
-                    filterValues[i] = filterValues[i].Trim() ?? "";
+                    filterValues[i] = ToSqlLiteral(filterValues[i]);
                 }
             }
 
