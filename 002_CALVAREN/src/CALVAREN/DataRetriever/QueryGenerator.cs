@@ -665,7 +665,7 @@ namespace CALVAREN.DataRetriever
                 else if (value[7] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
@@ -684,7 +684,7 @@ namespace CALVAREN.DataRetriever
                 else if (value[8] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
@@ -703,7 +703,7 @@ namespace CALVAREN.DataRetriever
                 else if (value[7] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
@@ -722,7 +722,7 @@ namespace CALVAREN.DataRetriever
                 else if (value[8] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }

@@ -54,7 +54,7 @@ namespace CALVAREN.DataRetriever.Handlers
                 else if (value[7] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
@@ -73,7 +73,7 @@ namespace CALVAREN.DataRetriever.Handlers
                 else if (value[8] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
@@ -92,7 +92,7 @@ namespace CALVAREN.DataRetriever.Handlers
                 else if (value[7] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
@@ -111,7 +111,7 @@ namespace CALVAREN.DataRetriever.Handlers
                 else if (value[8] == 'B')
                 {
                     // Backwards in time
-                    var dateWildCard = DateTime.Today.AddYears(iInterval);
+                    var dateWildCard = DateTime.Today.AddYears(-iInterval);
                     returnValue = dateWildCard.ToString("d", System.Globalization.CultureInfo.GetCultureInfo("en-GB"));
                 }
             }
