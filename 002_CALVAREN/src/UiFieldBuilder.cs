@@ -42,10 +42,11 @@ internal abstract partial class UiFieldBuilder : ReportResources
         .Select(node => CreateField(isRelated, node))
         .ToList();
 
-        // The attribute rules act on masterFile.Fields, not on the list built here, so they need
-        // the master file's fields to be in place already.
+        // The attribute rules act on masterFile.Fields, so the list built here is put in place
+        // first and the visibility flags land on the fields that are returned.
         if (masterFile.MasterFileName == "Attribute")
         {
+            masterFile.Fields = fields;
             ApplyAttributeRules(masterFile);
         }
 

@@ -59,12 +59,24 @@ namespace CALVAREN.Definition.Base
             // Was unable to solve this in the definition xml, since don't know of a way to parse a combobox source.
             if (masterfileUiSettings.MasterFileName == "Attribute")
             {
-                // This works on masterfileUiSettings.Fields, not on the list built above, so the
-                // visibility flags land on the fields already held by the settings object.
-                HandleOwnerAndPeriodFieldsForAttributeMf(masterfileUiSettings);
+                // This works on the list built above, so the visibility flags land on the
+                // fields that are returned.
+                ApplyAttributeMfVisibility(masterfileUiSettings, fields);
             }
 
             return fields;
+        }
+
+        private static void ApplyAttributeMfVisibility(IUiMasterFileBase masterFile, List<IUiField> fields)
+        {
+            var attribute = ((IUiMasterFile)masterFile).Attribute;
+            if (string.IsNullOrEmpty(attribute))
+                return;
+            AttributeStructure attributeDefinition = CalvarenContext.AttributeDefinitions[attribute];
+            fields.Single(x => x.FieldName == "RelValue").Hidden = string.IsNullOrEmpty(attributeDefinition.DirectRelatedAttribute) && !attributeDefinition.Form;
+            fields.Single(x => x.FieldName == "Value1").Hidden = !attributeDefinition.Value;
+            fields.Single(x => x.FieldName == "PeriodFrom").Hidden = !attributeDefinition.PeriodSet;
+            fields.Single(x => x.FieldName == "PeriodTo").Hidden = !attributeDefinition.PeriodSet;
         }
 
         private static IUiField CreateUiFields(bool isRelatedMasterFile, XmlNode fieldInfo)
