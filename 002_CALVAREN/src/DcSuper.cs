@@ -1,13 +1,15 @@
 using System;
+using System.Runtime.CompilerServices;
 using AppContext = Agresso.Foundation.AppContext;
 
 /// <summary>
-/// Flag is read from the session once, on first use of this type, so On() reports the starting
+/// Flag is read from each session once, on its first use, so On() reports that session's starting
 /// state and not later SetOn/SetOff calls.
 /// </summary>
 internal static class DcSuper
 {
-    static readonly bool Flag = AppContext.Session.GetProperty("DCSuper") == "1";
+    static readonly ConditionalWeakTable<object, object> Flags = new ConditionalWeakTable<object, object>();
+    static bool Flag => (bool)Flags.GetValue(AppContext.Session, s => (object)(AppContext.Session.GetProperty("DCSuper") == "1"));
     public static bool On()
     {
         return Flag;

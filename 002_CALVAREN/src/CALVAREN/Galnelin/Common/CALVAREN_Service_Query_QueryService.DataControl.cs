@@ -1,3 +1,4 @@
+using System.Runtime.CompilerServices;
 using Agresso.Foundation;
 namespace CALVAREN.Galnelin.Common
 {
@@ -8,11 +9,16 @@ namespace CALVAREN.Galnelin.Common
 		/// </summary>
 		private static readonly bool isSuper = AppContext.Session.GetProperty("DCSuper") == "1";
 
+		/// <summary>
+		/// This is read once per session, from that session's flag at first use.
+		/// </summary>
+		private static readonly ConditionalWeakTable<object, object> sessionSuper = new ConditionalWeakTable<object, object>();
+
 		public static bool IsSuper
 		{
 			get
 			{
-				return DataControl.isSuper;
+				return (bool)DataControl.sessionSuper.GetValue(AppContext.Session, s => (object)(AppContext.Session.GetProperty("DCSuper") == "1"));
 			}
 		}
 
