@@ -30,7 +30,7 @@ namespace CALVAREN.Internal.Helper
                 double temp;
                 // Commas become dots so that "1,5" parses as 1.5 under the invariant culture. A
                 // value that still fails to parse falls through to zero.
-                if (Double.TryParse(field.Value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out temp))
+                if (Double.TryParse(NormalizeDecimal((string)field.Value), NumberStyles.Any, CultureInfo.InvariantCulture, out temp))
                 {
                     if (!field.DisplayAllDecimals)
                     {
@@ -60,7 +60,7 @@ namespace CALVAREN.Internal.Helper
             if (field.FieldType == typeof(float) && field.Value != null && field.Value is string)
             {
                 float temp;
-                if (float.TryParse(field.Value.Replace(",", "."), NumberStyles.Any, CultureInfo.InvariantCulture, out temp))
+                if (float.TryParse(NormalizeDecimal((string)field.Value), NumberStyles.Any, CultureInfo.InvariantCulture, out temp))
                 {
                     if (!field.DisplayAllDecimals)
                     {
@@ -101,6 +101,18 @@ namespace CALVAREN.Internal.Helper
 
             // Any other type or value falls back to its own ToString, and a null value gives null.
             return field.Value?.ToString();
+        }
+
+        // When both separators appear, the last one is the decimal separator and the other is dropped.
+        private static string NormalizeDecimal(string value)
+        {
+            int lastComma = value.LastIndexOf(',');
+            int lastDot = value.LastIndexOf('.');
+            if (lastComma >= 0 && lastDot >= 0)
+            {
+                value = lastComma > lastDot ? value.Replace(".", "") : value.Replace(",", "");
+            }
+            return value.Replace(",", ".");
         }
     }
 }
