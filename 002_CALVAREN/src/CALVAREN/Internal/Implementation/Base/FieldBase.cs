@@ -426,7 +426,7 @@ internal abstract partial class FieldBase : IFieldBase
                 }
 
                 var genericType = outputType.GetGenericArguments()[0];
-                output = Convert.ChangeType(value, genericType);
+                output = ParseValue(genericType, value);
                 return output;
             }
 
