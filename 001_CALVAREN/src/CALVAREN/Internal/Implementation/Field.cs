@@ -124,12 +124,11 @@ namespace CALVAREN.Internal.Implementation
 
             if (OwnerMasterFile.MasterFileName == MainSheetHeaders.MainAsset && FieldName == MainSheetHeaders.AssetGroup)
             {
-                // Single throws when the value matches no asset group or more than one, and that
-                // exception is not caught here.
+                // A value that matches no asset group is reported as an invalid asset group.
                 var selectedAssetGroup =
-                    AttributeRegistry.GetAssetGroups().Single(ag => ag.AssetGroup == value);
+                    AttributeRegistry.GetAssetGroups().SingleOrDefault(ag => ag.AssetGroup == value);
 
-                if (selectedAssetGroup.BaseAttribute != OwnerMasterFile.Attribute)
+                if (selectedAssetGroup?.BaseAttribute != OwnerMasterFile.Attribute)
                 {
                     throw new InvalidAssetGroupException(
                         Id,

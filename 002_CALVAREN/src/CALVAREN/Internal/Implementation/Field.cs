@@ -107,7 +107,7 @@ namespace CALVAREN.Internal.Implementation
 
             if (OwnerMasterFile.MasterFileName == "Asset"
                 && FieldName == "AssetGroup"
-                && CalvarenContext.AssetGroupDefinitions.Single(ag => ag.AssetGroup == value).BaseAttribute != OwnerMasterFile.Attribute)
+                && CalvarenContext.AssetGroupDefinitions.SingleOrDefault(ag => ag.AssetGroup == value)?.BaseAttribute != OwnerMasterFile.Attribute)
             {
                 throw new InvalidAssetGroupException(Id, OwnerMasterFile.DisplayName, value, OwnerMasterFile.Attribute);
             }
