@@ -20,6 +20,7 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
         private static readonly Random Random = new Random((int)DateTime.Now.Ticks);
         private readonly CALVARENService _serviceCaller = new CALVARENService();
         private readonly List<AcceptedField> _acceptedFields = new List<AcceptedField>();
+        private readonly List<ValueDescriptionStructure> _fieldValues = new List<ValueDescriptionStructure>();
 
         /// <summary>
         /// Values added before the first read of AcceptedValues end up in front of the values from
@@ -128,10 +129,10 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
         /// </summary>
         public ValueDescriptionStructure GetRandomAcceptedValue()
         {
-            // Before the first read this picks only from the added values and never calls
-            // GetValues; Random.Next throws if the list is empty.
+            // Before the first read the accepted values are built first, so GetValues is included;
+            // the lookup throws if the list is empty.
             if (_values is null) {
-                return AdditionalValues[Random.Next(AdditionalValues.Count)];
+                _ = AcceptedValues;
             } 
             return _values[Random.Next(_values.Count)];
         }
@@ -142,8 +143,11 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
         /// <param name="masterFile">The master file where values will be refreshed with values from accepted fields.</param>
         public void RefreshAcceptedValuesWithAcceptedFields(IMasterFileBase masterFile)
         {
-            // Field values are added to the shared list, so each refresh adds more and any
-            // duplicates stay.
+            // Field values from the previous refresh are removed from the shared list before the
+            // current ones are added.
+            foreach (var old in _fieldValues)
+                AdditionalValues.Remove(old);
+            _fieldValues.Clear();
             foreach (var field in AcceptedFields)
             {
                 if (field.MasterFile == masterFile.MasterFileName)
@@ -188,7 +192,11 @@ namespace CALVAREN.Internal.Implementation.Restriction.Base
             // Null and empty values are never added, so an empty field value never becomes
             // accepted through this path.
             if (!string.IsNullOrEmpty(value))
-                AdditionalValues.Add(new ValueDescriptionStructure(value));
+            {
+                var added = new ValueDescriptionStructure(value);
+                AdditionalValues.Add(added);
+                _fieldValues.Add(added);
+            }
         }
     }
 }
