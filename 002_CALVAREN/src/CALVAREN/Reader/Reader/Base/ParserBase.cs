@@ -177,9 +177,9 @@ namespace CALVAREN.Reader.Reader.Base
         {
             // The first key's length is taken as the length of every key; with more than one
             // value, the parent is found by the first key containing relatedId, then looked up
-            // again with relatedId followed by the rest of that key. With no parsed rows First
-            // throws before any lookup.
-            if (MasterFiles.First().Key.Count() > 1)
+            // again with relatedId followed by the rest of that key. With no parsed rows the
+            // multi-part lookup is skipped.
+            if (MasterFiles.Count > 0 && MasterFiles.First().Key.Count() > 1)
             {
                 var keys = MasterFiles.Keys.FirstOrDefault(x => x.FirstOrDefault(y => y == relatedId) != null)?.ToArray();
 
@@ -187,7 +187,11 @@ namespace CALVAREN.Reader.Reader.Base
                 {
                     var list = new List<string> { relatedId };
                     list.AddRange(keys.Skip(1));
-                    return MasterFiles[list];
+                    IMasterFile parent;
+                    if (MasterFiles.TryGetValue(list, out parent))
+                    {
+                        return parent;
+                    }
                 }
             }
 
