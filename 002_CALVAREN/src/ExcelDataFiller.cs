@@ -82,7 +82,7 @@ internal sealed class ExcelDataFiller : DataFiller
     {
         // Scans upward from the last used row and stops at the first row with any value. The
         // result is a count of data rows, for example sheet row 9 gives 5.
-        for (int rowNumber = worksheet.Dimension.End.Row; rowNumber >= 5; --rowNumber)
+        for (int rowNumber = worksheet.Dimension?.End.Row ?? 0; rowNumber >= 5; --rowNumber)
         {
             var foundData = true;
 

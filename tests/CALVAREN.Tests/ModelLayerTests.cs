@@ -92,6 +92,24 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void AnEmptiedAddressSheetReadsAsNoAddresses()
+        {
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");
+            byte[] workbook;
+            using (var package = Factory.CreateObject<IExcelWriter>().Write(SupplierUi(definition), definition, null, false, false, null))
+            {
+                SetRow(package.Workbook.Worksheets[definition.DisplayName], 5, new Dictionary<string, string> { ["SupplierID"] = "10001", ["ShortName"] = "FIRST2" });
+                package.Workbook.Worksheets["Address"].Cells.Clear();
+                workbook = package.GetAsByteArray();
+            }
+
+            var supplier = Assert.Single(Factory.CreateObject<IExcelReader>().Read(workbook));
+
+            Assert.False(supplier.HasError);
+            Assert.Empty(supplier.RelatedMasterFiles);
+        }
+
+        [Fact]
         public void TheIdsASaveGaveToNewSuppliersAreWrittenBackIntoTheirRowsAndAddresses()
         {
             var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Supplier", "SUPPLIER");

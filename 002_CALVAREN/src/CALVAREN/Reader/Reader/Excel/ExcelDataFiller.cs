@@ -82,14 +82,14 @@ namespace CALVAREN.Reader.Reader.Excel
         {
             // Scans upward from the sheet's last used row; the result counts data rows, so a last
             // value in row 7 gives 3.
-            for (var currentLine = worksheet.Dimension.End.Row; currentLine >= 5; currentLine--)
+            for (var currentLine = worksheet.Dimension?.End.Row ?? 0; currentLine >= 5; currentLine--)
             {
                 var emptyLine = true;
                 for (var currentColumn = 0; currentColumn < TotalColumns; currentColumn++)
                 {
-                    // This check starts at column 1 while values are read from column 2, so the
-                    // scanned window is shifted one column left.
-                    var value = worksheet.Cells[currentLine, currentColumn + 1]?.Value?.ToString();
+                    // This check starts at column 2, the same column values are read from, so the
+                    // scanned window matches the read window.
+                    var value = worksheet.Cells[currentLine, currentColumn + 2]?.Value?.ToString();
                     emptyLine &= string.IsNullOrEmpty(value);
                 }
 
