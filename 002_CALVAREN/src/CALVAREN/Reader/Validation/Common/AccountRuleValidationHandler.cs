@@ -271,10 +271,12 @@ namespace CALVAREN.Reader.Validation.Common
 
             if (!string.IsNullOrEmpty(accountRuleDim.RelatedAttribute))
             {
-                var allowWildcard = CalvarenContext.AttributeDefinitions[accountRuleDim.Attribute].Relations.FirstOrDefault(r => r.Attribute == accountRuleDim.RelatedAttribute)?.AllowWildcard;
+                var allowWildcard = CalvarenContext.AttributeDefinitions.ContainsKey(accountRuleDim.Attribute)
+                    ? CalvarenContext.AttributeDefinitions[accountRuleDim.Attribute].Relations.FirstOrDefault(r => r.Attribute == accountRuleDim.RelatedAttribute)?.AllowWildcard
+                    : null;
 
-                // An empty allowed set passes when the relation allows wildcards; the lookup uses
-                // the indexer, so the attribute must be in AttributeDefinitions here.
+                // An empty allowed set passes when the relation allows wildcards; an attribute
+                // missing from AttributeDefinitions does not allow them.
                 if (possibleDimValues.Length == 0 && allowWildcard == true) return;
             }
             FinalValidation(possibleDimValues);
