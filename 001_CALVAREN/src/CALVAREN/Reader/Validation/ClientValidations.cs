@@ -294,11 +294,11 @@ namespace CALVAREN.Reader.Validation
                     throw new TooManyCustomIndexesException(relatedMasterFile.Id, relatedMasterFile.DisplayName, docType);
                 }
 
-                // A value in the index one past the last defined one is refused (CustomIndex1 with
-                // no index, CustomIndex2 with one, ... CustomIndex10 with nine).
+                // A value in an index past the last defined one is refused (CustomIndex1 with no
+                // index, CustomIndex2 with at most one, ... CustomIndex10 with at most nine).
                 for (var number = 1; number <= 10; number++)
                 {
-                    if (indexes.Length == number - 1 && !string.IsNullOrEmpty(relatedMasterFile.GetFieldValue("CustomIndex" + number)))
+                    if (indexes.Length < number && !string.IsNullOrEmpty(relatedMasterFile.GetFieldValue("CustomIndex" + number)))
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterFile.Id, relatedMasterFile.DisplayName, docType, "CustomIndex" + number);
                     }

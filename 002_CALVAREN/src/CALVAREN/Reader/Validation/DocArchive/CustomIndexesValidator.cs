@@ -48,46 +48,45 @@ namespace CALVAREN.Reader.Validation.DocArchive
                         throw new TooManyCustomIndexesException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive);
                     }
 
-                    // Each CustomIndexN must be empty when the archive defines exactly N-1
-                    // indexes; only that one count is tested per field, so a value two or more
-                    // slots past the defined count passes these checks.
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex1")) && !indexes.Any())
+                    // Each CustomIndexN must be empty when the archive defines fewer than N
+                    // indexes.
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex1")) && indexes.Length < 1)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex1");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex2")) && indexes.Length == 1)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex2")) && indexes.Length < 2)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex2");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex3")) && indexes.Length == 2)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex3")) && indexes.Length < 3)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex3");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex4")) && indexes.Length == 3)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex4")) && indexes.Length < 4)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex4");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex5")) && indexes.Length == 4)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex5")) && indexes.Length < 5)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex5");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex6")) && indexes.Length == 5)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex6")) && indexes.Length < 6)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex6");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex7")) && indexes.Length == 6)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex7")) && indexes.Length < 7)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex7");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex8")) && indexes.Length == 7)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex8")) && indexes.Length < 8)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex8");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex9")) && indexes.Length == 8)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex9")) && indexes.Length < 9)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex9");
                     }
-                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex10")) && indexes.Length == 9)
+                    if (!string.IsNullOrEmpty(relatedMasterfile.GetFieldValue("CustomIndex10")) && indexes.Length < 10)
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterfile.Id, relatedMasterfile.DisplayName, documentArchive, "CustomIndex10");
                     }
