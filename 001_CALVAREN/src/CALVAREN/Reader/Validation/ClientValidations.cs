@@ -213,7 +213,7 @@ namespace CALVAREN.Reader.Validation
             var transType = line.GetFieldValue("TransType");
             var aparType = line.GetFieldValue("AparType");
             var aparId = line.GetFieldValue("AparId");
-            return (transType == "GL" && string.IsNullOrEmpty(aparType) && (aparType == "P" || aparType == "R"))
+            return (transType == "GL" && !string.IsNullOrEmpty(aparType) && (aparType == "P" || aparType == "R"))
                    || (transType == "AP" && (aparType != "P" || string.IsNullOrEmpty(aparId)))
                    || (transType == "AR" && (aparType != "R" || string.IsNullOrEmpty(aparId)));
         }
