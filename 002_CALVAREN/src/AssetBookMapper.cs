@@ -63,9 +63,10 @@ internal sealed class AssetBookMapper : RelatedEntitySyncBase<IAsset,AssetBookEn
             this.ValidateField((EntityBase) entity, relatedMasterFile, "date_to", relatedMasterFile.GetFieldDisplayName("DateTo"));
         if (((IMasterFileBase) relatedMasterFile).FieldExists("DeprMethod", true))
         {
-            // Only the first three characters are kept. A value shorter than three characters
-            // throws ArgumentOutOfRangeException, and a null value throws NullReferenceException.
-            entity.DeprMethod = ((IMasterFileBase) relatedMasterFile).GetFieldValue<string>("DeprMethod").Substring(0, 3);
+            // Only the first three characters are kept, and a shorter value is kept whole. A null
+            // value throws NullReferenceException.
+            var deprMethod = ((IMasterFileBase) relatedMasterFile).GetFieldValue<string>("DeprMethod");
+            entity.DeprMethod = deprMethod.Substring(0, Math.Min(3, deprMethod.Length));
             this.ValidateField((EntityBase) entity, relatedMasterFile, "depr_method", relatedMasterFile.GetFieldDisplayName("DeprMethod"));
         }
         if (((IMasterFileBase) relatedMasterFile).FieldExists("Frequency", true))

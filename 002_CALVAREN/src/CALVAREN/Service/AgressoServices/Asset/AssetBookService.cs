@@ -82,9 +82,10 @@ namespace CALVAREN.Service.AgressoServices.Asset
 
       if (aMasterFile.FieldExists("DeprMethod", true))
       {
-        // Only the first three characters of the imported method are kept, so a value shorter than
-        // three characters throws here.
-        aRelationEntity.DeprMethod = aMasterFile.GetFieldValue<string>("DeprMethod").Substring(0, 3);
+        // Only the first three characters of the imported method are kept; a shorter value is
+        // kept whole.
+        var deprMethod = aMasterFile.GetFieldValue<string>("DeprMethod");
+        aRelationEntity.DeprMethod = deprMethod.Substring(0, Math.Min(3, deprMethod.Length));
         ValidateField(aRelationEntity, aMasterFile, "depr_method", aMasterFile.GetFieldDisplayName("DeprMethod"));
       }
       if (aMasterFile.FieldExists("Frequency", true))
