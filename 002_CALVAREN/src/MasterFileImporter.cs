@@ -609,7 +609,7 @@ internal abstract partial class MasterFileImporter<TUseCase, TEntity> : MasterFi
             ids = GetServiceContext().MasterFiles
                 .Where(x => x.Operation.GetValueOrDefault() == Operation.Update)
                 .Select(x => ((DateTime)x.Fields.Single(field => field.FieldName == fieldName).Value).ToString(dateFormat));
-            if (DatabaseContext.Current.Info.Provider == DatabaseProviderType.Oracle)
+            if (DatabaseContext.Current.Info.Provider == DatabaseProviderType.Oracle && ids.Any())
             {
                 // On Oracle the filter uses date literals, for example (Date '2020-01-31', Date
                 // '2020-02-01'). The date branch does not escape quotes.

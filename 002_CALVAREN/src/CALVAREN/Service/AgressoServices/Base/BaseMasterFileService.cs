@@ -639,7 +639,7 @@ namespace CALVAREN.Service.AgressoServices.Base
                     .Where(m => m.Operation == Operation.Update)
                     .Select(m => ((DateTime)m.Fields.Single(f => f.FieldName == fieldName).Value).ToString(dateFormat));
 
-                if (DatabaseContext.Current.Info.Provider == DatabaseProviderType.SqlServer)
+                if (DatabaseContext.Current.Info.Provider == DatabaseProviderType.SqlServer && multipleKeys.Any())
                     return $"(Date '{string.Join("', Date '", multipleKeys)}')"; //in case of a SQL Server DB, dates need to start with a "Date" part
             }
             //otherwise, we surround the filter with a "'"
