@@ -302,7 +302,7 @@ namespace CALVAREN.Service.AgressoServices.Base
 
         private static bool ValuesBetweenEntityAndMasterFileAreDifferent(EntityBase entity, string propertyName, object value)
         {
-            return entity.GetType().GetProperty(propertyName)?.GetValue(entity).ToString() != value.ToString();
+            return entity.GetType().GetProperty(propertyName)?.GetValue(entity)?.ToString() != value.ToString();
         }
 
         private static bool EntityAndMasterFileValueIsDifferent(EntityBase entity, IMasterFileBase masterFile, string propertyName)
