@@ -580,8 +580,12 @@ namespace CALVAREN.Service.AgressoServices.Base
         protected override bool OnIsLegal(ClientContext client, ref object keyColumnValue, ref string errorMessage)
         {
             // The ref arguments are passed in an object array. A value the target assigns is
-            // written only into that array.
-            return (bool)CallOriginalMethod("OnIsLegal", new Type[] { typeof(ClientContext), typeof(object).MakeByRefType(), typeof(string).MakeByRefType() }, new object[] { client, keyColumnValue, errorMessage });
+            // written into that array and then copied back to the caller's arguments.
+            var args = new object[] { client, keyColumnValue, errorMessage };
+            var result = (bool)CallOriginalMethod("OnIsLegal", new Type[] { typeof(ClientContext), typeof(object).MakeByRefType(), typeof(string).MakeByRefType() }, args);
+            keyColumnValue = args[1];
+            errorMessage = (string)args[2];
+            return result;
         }
 
         protected override bool OnSave(ClientContext client, DataCarrier dc)
@@ -693,9 +697,11 @@ namespace CALVAREN.Service.AgressoServices.Base
 
         protected override void PrepareSelectWhere(ClientContext client, Agresso.Foundation.EntityQuery query, IEntityDefinition definition, string tablePrefix, ref string where)
         {
-            // The string "where" is passed by value in the argument array. Any change the target
-            // makes to it stays in that array, and the caller's "where" does not change.
-            CallOriginalMethod("PrepareSelectWhere", new Type[] { typeof(ClientContext), typeof(Agresso.Foundation.EntityQuery), typeof(IEntityDefinition), typeof(string), typeof(string).MakeByRefType() }, new object[] { client, query, definition, tablePrefix, where });
+            // The string "where" is passed in the argument array. Any change the target makes to
+            // it is written into that array and then copied back to the caller's "where".
+            var args = new object[] { client, query, definition, tablePrefix, where };
+            CallOriginalMethod("PrepareSelectWhere", new Type[] { typeof(ClientContext), typeof(Agresso.Foundation.EntityQuery), typeof(IEntityDefinition), typeof(string), typeof(string).MakeByRefType() }, args);
+            where = (string)args[4];
         }
 
         /// <summary>
@@ -773,8 +779,11 @@ namespace CALVAREN.Service.AgressoServices.Base
         public override bool ValidateDimValue(string field, IRow row, ref ValidationLevel level)
         {
             // The level passed here is the caller's current value. Any new value set by the target
-            // is written into the argument array only.
-            return (bool)CallOriginalMethod("ValidateDimValue", new Type[] { typeof(string), typeof(IRow), typeof(ValidationLevel).MakeByRefType() }, new object[] { field, row, level });
+            // is written into the argument array and then copied back to the caller's level.
+            var args = new object[] { field, row, level };
+            var result = (bool)CallOriginalMethod("ValidateDimValue", new Type[] { typeof(string), typeof(IRow), typeof(ValidationLevel).MakeByRefType() }, args);
+            level = (ValidationLevel)args[2];
+            return result;
         }
 
         public override bool ValidateRow(ClientContext client, IRow row)
