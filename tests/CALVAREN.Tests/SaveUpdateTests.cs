@@ -218,6 +218,20 @@ namespace CALVAREN.Tests
     
 
         [Fact]
+        public void TwoNewParticipantsOfACourseEventGetDifferentSequenceNumbers()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("CourseEvent_IG.csv", "CourseId,Course,Description\nE31,CO31,Course event"),
+                ("CourseEvent_Participant.csv", "RelatedId,Participant,AparType\nE31,R1,C0\nE31,R2,C0")));
+
+            Assert.Empty(result.Errors);
+            var numbers = Query("SELECT sequence_no FROM ataparticipants WHERE client = 'EN' AND course_id = 'E31'").Rows.Cast<DataRow>()
+                .Select(r => System.Convert.ToInt32(r["sequence_no"])).ToList();
+            Assert.Equal(2, numbers.Count);
+            Assert.Equal(2, numbers.Distinct().Count());
+        }
+
+        [Fact]
         public void ANewCustomerIsNumberedFromTheSeriesAndTheNewKeyIsReportedForItsFileId()
         {
             var result = _service.SaveUpdate(Read(

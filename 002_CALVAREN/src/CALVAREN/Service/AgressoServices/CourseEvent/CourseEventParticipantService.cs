@@ -57,8 +57,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 			{
 				var sequenceNoInDb = GetMaxSequenceNoFromDatabase();
 				// Falls back to the client-wide database maximum, so 7 gives 8. A maximum of 0 or
-				// no rows gives 0.
-				entity.SequenceNo = sequenceNoInDb == 0 ? 0 : sequenceNoInDb + 1;
+				// no rows gives 1.
+				entity.SequenceNo = sequenceNoInDb + 1;
 				return;
 			}
 			entity.SequenceNo = max + 1;
