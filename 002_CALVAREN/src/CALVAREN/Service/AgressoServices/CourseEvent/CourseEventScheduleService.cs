@@ -71,8 +71,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 			{
 				var sequenceNoInDb = GetMaxSequenceNoFromDatabase();
 				// A cached maximum of 0 falls back to the client-wide database maximum, so 12
-				// gives 13 and no rows gives 0.
-				entity.SequenceNo = sequenceNoInDb == 0 ? 0 : sequenceNoInDb + 1;
+				// gives 13 and no rows gives 1.
+				entity.SequenceNo = sequenceNoInDb + 1;
 				return;
 			}
 			entity.SequenceNo = max + 1;
