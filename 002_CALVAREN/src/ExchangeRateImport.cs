@@ -100,10 +100,10 @@ internal sealed class ExchangeRateImport : MasterFileImporter<ICustomExchangeRat
                 .And()
                 .AppendExpression("currency", TempTableOperator.Equals, masterFile.GetFieldValue<string>("Currency"))
                 .And()
-                .AppendExpression("date_from", TempTableOperator.GreaterThanOrEquals, masterFile.GetFieldValue<DateTime>("DateFrom"));
+                .AppendExpression("date_from", TempTableOperator.GreaterThan, masterFile.GetFieldValue<DateTime>("DateFrom"));
 
-            // Any existing rate from the same or a later start date blocks a change of the regular
-            // rate, but an unchanged rate still passes.
+            // Any existing rate from a later start date blocks a change of the regular rate, but an
+            // unchanged rate still passes.
             var checkEntity = GetEntitySearch().SelectOne<ExchangeRateEntity>(query, false);
 
             if (checkEntity != null)

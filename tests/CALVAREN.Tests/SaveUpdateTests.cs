@@ -218,6 +218,18 @@ namespace CALVAREN.Tests
     
 
         [Fact]
+        public void AChangedRateOfTheLatestExchangeRateIsSaved()
+        {
+            Assert.Empty(_service.SaveUpdate(Read(("ExchangeRate_A2.csv", "CurType,Currency,DateFrom,RegRate\nBANK,SEK,01/01/2026,9.5"))).Errors);
+
+            var result = _service.SaveUpdate(Read(("ExchangeRate_A2.csv", "CurType,Currency,DateFrom,RegRate\nBANK,SEK,01/01/2026,9.8")));
+
+            Assert.Empty(result.Errors);
+            var rate = Query("SELECT reg_rate FROM acrexchrates WHERE client = 'EN' AND cur_type = 'BANK' AND currency = 'SEK'").Rows.Cast<DataRow>().Single();
+            Assert.Equal(9.8, System.Convert.ToDouble(rate["reg_rate"]));
+        }
+
+        [Fact]
         public void TwoNewParticipantsOfACourseEventGetDifferentSequenceNumbers()
         {
             var result = _service.SaveUpdate(Read(

@@ -134,14 +134,13 @@ namespace CALVAREN.Service.AgressoServices.ExchangeRate
             else
             {
             	// For an existing row only the rate may change. The check looks for a stored rate
-            	// of the same type and currency starting on or before DateFrom.
+            	// of the same type and currency starting after DateFrom.
             	double registratedRate = masterFile.GetFieldValue<double>("RegRate");
-				// This query filters on Client, not _client, so it can search a different client
-				// from the one the row is saved under.
-				TempTableQuery newExchangeRateCheckQuery = new TempTableQuery().AppendExpression("client", TempTableOperator.Equal, Client).And()
+				// This query filters on _client, the client the row is saved under.
+				TempTableQuery newExchangeRateCheckQuery = new TempTableQuery().AppendExpression("client", TempTableOperator.Equal, _client).And()
 					.AppendExpression("cur_type", TempTableOperator.Equal, masterFile.Id).And()
 					.AppendExpression("currency", TempTableOperator.Equal, masterFile.GetFieldValue<string>("Currency")).And()
-					.AppendExpression("date_from", TempTableOperator.LessThanOrEqual, masterFile.GetFieldValue<DateTime>("DateFrom"));
+					.AppendExpression("date_from", TempTableOperator.GreaterThan, masterFile.GetFieldValue<DateTime>("DateFrom"));
 
             	if (CalvarenDataCarrier.SelectOne<ExchangeRateEntity>(newExchangeRateCheckQuery, false) != null)
                 {
