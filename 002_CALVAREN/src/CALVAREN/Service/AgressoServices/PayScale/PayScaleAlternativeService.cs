@@ -51,7 +51,7 @@ namespace CALVAREN.Service.AgressoServices.PayScale
 
         /// <summary>
         /// Turns the primary key off so the key columns can be assigned and then restored. Variant
-        /// and period come from the parent master file, not the alternative row, and the
+        /// and period come from the alternative row, and the
         /// description comes from the current header entity.
         /// </summary>
         protected override void MapToRelatedEntity(IRelatedMasterFile relatedMasterFile, WageRuleEntity relatedEntity)
@@ -59,8 +59,8 @@ namespace CALVAREN.Service.AgressoServices.PayScale
             relatedEntity.GetDataCarrier().PrimaryKeyOff();
             relatedEntity.WageRule = relatedMasterFile.ParentMasterFile.Id;
             relatedEntity.Description = CurrentParentEntity.GetString("description");
-            relatedEntity.Variant = relatedMasterFile.ParentMasterFile.GetFieldValue<int>("Variant");
-            relatedEntity.PeriodNo = relatedMasterFile.ParentMasterFile.GetFieldValue<int>("PeriodNo");
+            relatedEntity.Variant = relatedMasterFile.GetFieldValue<int>("Variant");
+            relatedEntity.PeriodNo = relatedMasterFile.GetFieldValue<int>("PeriodNo");
             relatedEntity.GetDataCarrier().PrimaryKeyOn();
             // The base mapping runs last, after the key fields are set.
             base.MapToRelatedEntity(relatedMasterFile, relatedEntity);
