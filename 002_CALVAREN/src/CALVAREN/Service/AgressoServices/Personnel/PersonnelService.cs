@@ -179,10 +179,13 @@ namespace CALVAREN.Service.AgressoServices.Personnel
             var supplier = CalvarenDataCarrier.SelectOne<SupplierEntity>($"{SupplierEntity.EntityTable_apar_id} = '{supplierId?.Replace("'", "''")}'");
             // The supplier takes the same number when the linked-object setting is on, or when the
             // supplier shares the personnel id.
-            if (UseLinkedPersonnelObject() || personnelEntity.ResourceId == supplier.SupplierID)
+            if (UseLinkedPersonnelObject() || (supplier != null && personnelEntity.ResourceId == supplier.SupplierID))
             {
                 personnelEntity.SupplierId = autonumberedId;
-                supplier.SupplierID = autonumberedId;
+                if (supplier != null)
+                {
+                    supplier.SupplierID = autonumberedId;
+                }
             }
 
             foreach (var resourceRelValueEntity in personnelEntity.Details<ResourceRelValueEntity>())
