@@ -6,6 +6,7 @@ using CALVAREN.Definition.Structures;
 using CALVAREN.Service.AgressoServices.Base;
 using CALVAREN.Service.Base;
 using System;
+using System.Linq;
 
 namespace CALVAREN.Service.AgressoServices.Product
 {
@@ -65,7 +66,9 @@ namespace CALVAREN.Service.AgressoServices.Product
 
             //The entity is not referenced directly,
             //therefore we use Type.GetType and call the CreateDefault method of the DataCarrier class
-            var type = Type.GetType("Agresso.Interface.ProcurementAndSales.Logistics.SalesPriceFilterEntity");
+            var type = AppDomain.CurrentDomain.GetAssemblies()
+                .Select(a => a.GetType("Agresso.Interface.ProcurementAndSales.Logistics.SalesPriceFilterEntity"))
+                .FirstOrDefault(t => t != null);
             // If the type or the created row cannot be obtained, the method returns without adding
             // a filter and without reporting anything.
             if (type == null)
