@@ -97,6 +97,7 @@ namespace CALVAREN.Service.AgressoServices.ReportBase
         {
             if (DoInit())
             {
+                SetDoInit(false);
                 // Validation data is removed from the carrier before ordering so it is not passed
                 // on with the report.
                 ValidationHandler.DeleteValidationData(CalvarenDataCarrier);
