@@ -152,7 +152,7 @@ internal sealed class PurchaseOrderDetailMapper : BaseMultipleRelationService<IP
             case "C":
                 // A closed line is rejected on any update or status change, but validation still
                 // runs so further errors are added.
-                if (detail.RowState == RowStateType.Update || orignalStatus != keyDetailStatus)
+                if (detail.RowState == RowStateType.Update || (keyDetailStatus != null && orignalStatus != keyDetailStatus))
                 {
                     detail.SetColumnError("status", "You can't update any field if the status is Closed.");
                 }

@@ -149,7 +149,7 @@ namespace CALVAREN.Service.AgressoServices.Requisition
                 // is rejected.
                 case "C":
                     if (entity.RowState == Agresso.Types.RowStateType.Updated || 
-                        previousStatus != newStatus)
+                        (newStatus != null && previousStatus != newStatus))
                     {
                         entity.SetColumnError("status", "You can't update any field if the status is Closed.");
                     }
