@@ -24,7 +24,7 @@ internal sealed class DocumentArchiveMapper : RelatedEntitySyncBase<IDocArchive,
     private static readonly IDocLibrary library = ObjectFactory.CreateInstance<IDocLibrary>();
     private static readonly IDocType type = ObjectFactory.CreateInstance<IDocType>();
     private static readonly IDocSystem system = ObjectFactory.CreateInstance<IDocSystem>();
-    private static bool _processed { get; set; }
+    private bool _processed { get; set; }
     private static IDocLibrary get_library() => library;
     private static IDocType get_type() => type;
 
@@ -66,9 +66,9 @@ internal sealed class DocumentArchiveMapper : RelatedEntitySyncBase<IDocArchive,
         agrEntity.TotalPages = 1;
         agrEntity.LatestRevision = 1;
 
-        // The result is kept in a static flag so that AddedEntityAction, which runs after this
-        // method, can drop a document that is already archived. The flag is shared by all
-        // instances of this mapper.
+        // The result is kept in a flag so that AddedEntityAction, which runs after this
+        // method, can drop a document that is already archived. The flag belongs to this
+        // instance of the mapper.
         _processed = CheckForExsitingDoc(rmf.Id, agrEntity, indexes);
 
         //Checks if already in archive
@@ -226,7 +226,7 @@ internal sealed class DocumentArchiveMapper : RelatedEntitySyncBase<IDocArchive,
             string sql = @"SELECT det.sequence_no SequenceNo,h.doc_key DocKey, h.doc_key_id DocKeyId, det.attribute_id AttributeId, " +
 
                          @"det.default_value DefaultValue, det.data_length DataLenght, det.data_type DataType, det.doc_type DocType, det.description Description " +
-                         @"FROM adsdoctypehead h JOIN adsdoctypedet det ON h.doc_type = det.doc_type and h.doc_library = det.doc_library WHERE h.doc_type = '" + docType?.Replace("'", "''") + @"' and det.index_key_flag = 1";
+                         @"FROM adsdoctypehead h JOIN adsdoctypedet det ON h.doc_type = det.doc_type and h.doc_library = det.doc_library WHERE h.doc_type = '" + docType?.Replace("'", "''") + @"' and det.index_key_flag = 1 ORDER BY det.sequence_no";
 
             //Script query
             var fileRows = DatabaseContext.Current.Read(sql, table);
@@ -234,8 +234,8 @@ internal sealed class DocumentArchiveMapper : RelatedEntitySyncBase<IDocArchive,
 
             if (fileRows > 0)
             {
-                // Rows are read by position, so the returned list follows the order in which the
-                // database returns them.
+                // Rows are read by position, so the returned list follows the sequence number
+                // order of the query.
                 for (int i = 0; i < fileRows; i++)
                 {
                     var item = new DocumentArchiveIndexes()

@@ -27,7 +27,7 @@ namespace CALVAREN.Service.AgressoServices.Shared
 			OverrideClient = string.IsNullOrEmpty(overrideClient) ? Ctx.Client : overrideClient;
 		}
 
-		private static bool haveAllColumnsBeenRemoved = false;
+		private bool haveAllColumnsBeenRemoved = false;
 
 		private static readonly Agresso.Interface.Fundamentals.DocArchive.IDocLibrary docLibrarySvc = Agresso.Foundation.ObjectFactory.CreateInstance<Agresso.Interface.Fundamentals.DocArchive.IDocLibrary>();
 
@@ -67,7 +67,7 @@ namespace CALVAREN.Service.AgressoServices.Shared
 
 			// The duplicate check builds its search from the same index list that is inserted, so
 			// a match means this title and description already exist for the same index values.
-			// The result sits in a static field, so it is shared across instances until
+			// The result is kept on this instance until
 			// AddedEntityAction resets it.
 			haveAllColumnsBeenRemoved = AreSameFilenameOrDescription(relatedMasterFile.Id,relatedEntity,indexes);
 
@@ -212,9 +212,8 @@ namespace CALVAREN.Service.AgressoServices.Shared
 			try
 			{
 				// The document type is put into the SQL text with single quotes doubled so that it
-				// stays one string literal. The query has no ORDER BY, so the row order comes from
-				// the database.
-				var query = "SELECT det.sequence_no SequenceNo,h.doc_key DocKey, h.doc_key_id DocKeyId, det.attribute_id AttributeId, det.default_value DefaultValue, det.data_length DataLenght, det.data_type DataType, det.doc_type DocType, det.description Description FROM adsdoctypehead h JOIN adsdoctypedet det ON h.doc_type = det.doc_type and h.doc_library = det.doc_library WHERE h.doc_type = '" + docType?.Replace("'", "''") + "' and det.index_key_flag = 1";
+				// stays one string literal. The rows are ordered by sequence number.
+				var query = "SELECT det.sequence_no SequenceNo,h.doc_key DocKey, h.doc_key_id DocKeyId, det.attribute_id AttributeId, det.default_value DefaultValue, det.data_length DataLenght, det.data_type DataType, det.doc_type DocType, det.description Description FROM adsdoctypehead h JOIN adsdoctypedet det ON h.doc_type = det.doc_type and h.doc_library = det.doc_library WHERE h.doc_type = '" + docType?.Replace("'", "''") + "' and det.index_key_flag = 1 ORDER BY det.sequence_no";
 				var rows = Agresso.Foundation.DatabaseContext.Current.Read(query, dt);
 
 				List<DocumentArchiveIndexes> indexes = new List<DocumentArchiveIndexes>();
