@@ -63,13 +63,13 @@ internal sealed class UserService(CalvarenServiceContext ctx) :
             return;
         }
 
-        // Roles are kept here when today lies on or outside their bounds: a role starting today or
-        // ending today also matches, so the check covers boundary days too. Example: a role dated
-        // from today to next year matches because DateFrom >= today.
+        // Roles are kept here when today lies outside their bounds: a role starting today or
+        // ending today does not match, as boundary days are valid. Example: a role dated
+        // from tomorrow to next year matches because DateFrom > today.
         var roles = CalvarenDataCarrier.GetEntities<RoleHeaderEntity>()
                                   .Where(x =>
-                                             x.DateFrom >= DateTime.Today ||
-                                             x.DateTo <= DateTime.Today);
+                                             x.DateFrom > DateTime.Today ||
+                                             x.DateTo < DateTime.Today);
 
         foreach (var role in roles)
         {
@@ -268,11 +268,13 @@ internal sealed class UserService(CalvarenServiceContext ctx) :
 
     protected internal override void MapToEntity(IMasterFile masterFile, UserEntity useCase)
     {
-        // These two are reset for every master file so a password or domain from the previous user
-        // is not reused. The Unit4 id and the two nullable flags are not reset here, so their
-        // values carry over to the next user when the column is absent.
+        // These are reset for every master file so a password, domain, Unit4 id or flag from the
+        // previous user is not reused.
         _formerPassword = string.Empty;
         _domainInfo = string.Empty;
+        _identityServicesInfo = null;
+        _forcePasswordChange = null;
+        _passwordNeverExpires = null;
 
         // Ids with lower case letters are rejected before anything is mapped, so no entity fields
         // are set for that user.
