@@ -48,12 +48,12 @@ internal sealed class CustomWorkOrderHandler :
     protected internal override bool BeforeSave()
     {
         // With more than one invoice rule header, the row without an invoice code is dropped
-        // before saving. First throws if every row has a code, so this assumes such a row exists.
+        // before saving. Nothing is dropped if every row has a code.
         if (GetDataCarrier().GetRows("atsInvRulesHeader").Count > 1)
         {
 	        GetDataCarrier().GetRows(
 		        "atsInvRulesHeader"
-	        ).First(r => string.IsNullOrEmpty(r.GetString("invoice_code"))).Remove();
+	        ).FirstOrDefault(r => string.IsNullOrEmpty(r.GetString("invoice_code")))?.Remove();
         }
         return base.BeforeSave();
     }

@@ -26,10 +26,10 @@ namespace CALVAREN.Service.AgressoServices.WorkOrder
         protected internal override bool BeforeSave()
         {
             // When more than one invoice rules header row exists, one with an empty invoice_code
-            // is dropped before saving. First throws if every row has an invoice_code.
+            // is dropped before saving. Nothing is dropped if every row has an invoice_code.
             if (CalvarenDataCarrier.GetRows("atsInvRulesHeader").Count > 1)
             {
-                CalvarenDataCarrier.GetRows("atsInvRulesHeader").First(a => string.IsNullOrEmpty(a.GetString("invoice_code"))).Remove();
+                CalvarenDataCarrier.GetRows("atsInvRulesHeader").FirstOrDefault(a => string.IsNullOrEmpty(a.GetString("invoice_code")))?.Remove();
             }
             return base.BeforeSave();
         }
