@@ -13,10 +13,9 @@ namespace CALVAREN.Service.Base.AES
     internal sealed class Crypter : IDisposable
     {
         /// <summary>
-        /// The key is static, so creating a second Crypter replaces the key used by every existing
-        /// instance.
+        /// The key belongs to this instance, so each Crypter keeps the key it was created with.
         /// </summary>
-        private static byte[] Key;
+        private readonly byte[] Key;
         private readonly AesCryptoServiceProvider _aesCryptoServiceProvider;
         private readonly Encoding _encoding;
         private readonly RandomNumberGenerator _random;
