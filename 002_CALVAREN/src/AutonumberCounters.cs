@@ -52,13 +52,15 @@ internal static class AutonumberCounters
     }
 
     /// <summary>
-    /// Writes back each loaded next_no with one UPDATE per row. Reset then clears the ids and
+    /// Writes back each loaded next_no with one UPDATE per row, newest first, so the earliest
+    /// loaded values are written last. Reset then clears the ids and
     /// lists, so Initialize must run again before another save.
     /// </summary>
     internal static void SaveNumbers(string client)
     {
-        foreach (var line in NumberLines)
+        for (int i = NumberLines.Count - 1; i >= 0; i--)
         {
+            var line = NumberLines[i];
             var sql = new Sql(@"  UPDATE aagiddetail SET");
             sql.Append(@"        next_no = @next_no");
             sql.Append(@" WHERE");
@@ -77,8 +79,9 @@ internal static class AutonumberCounters
 
         // Count detail rows are matched on client, series, line and rel_value. attribute_id is not
         // part of this key.
-        foreach (var entry in CountDetails)
+        for (int i = CountDetails.Count - 1; i >= 0; i--)
         {
+            var entry = CountDetails[i];
             var sql = new Sql(@"  UPDATE aagidcountdet SET");
             sql.Append(@"        next_no = @next_no");
             sql.Append(@" WHERE");

@@ -36,7 +36,8 @@ namespace CALVAREN.Service.Base
         internal static void SetNextNumber(IAutoNumberGenerator autoNumberGenerator, TAttId attributeId, IdHeaderEntity entity, DataCarrier dataCarrier, string client)
         {
             // There is no clear here, so calling this after GetAutoNumbersBeforeSave appends
-            // duplicate snapshots of the counters. Restore then writes the same values twice.
+            // further snapshots of the counters. Restore walks them newest first, so the earliest
+            // values are written last.
             GetAutoNumberRows(client);
             GetAutoNumberDetails(client);
             // The counters are captured before GetNewId advances them, so a restore puts them back
@@ -50,8 +51,9 @@ namespace CALVAREN.Service.Base
         /// </summary>
         internal static void RestoreCounters(string client)
         {
-            foreach (AutoNumberRow row in _autoNumberOriginalData)
+            for (int i = _autoNumberOriginalData.Count - 1; i >= 0; i--)
             {
+                AutoNumberRow row = _autoNumberOriginalData[i];
                 Sql sql = @"  UPDATE aagiddetail SET";
                 sql.Append("        next_no = @next_no");
                 sql.Append(" WHERE");
@@ -69,8 +71,9 @@ namespace CALVAREN.Service.Base
                 DatabaseContext.Current.Execute(sql);
             }
 
-            foreach (AutoNumberDetail detail in _autoNumberDetails)
+            for (int i = _autoNumberDetails.Count - 1; i >= 0; i--)
             {
+                AutoNumberDetail detail = _autoNumberDetails[i];
                 Sql sql = @"  UPDATE aagidcountdet SET";
                 sql.Append("        next_no = @next_no");
                 sql.Append(" WHERE");
@@ -79,9 +82,8 @@ namespace CALVAREN.Service.Base
                 sql.Append("        line_no = @line_no AND ");
                 sql.Append("        rel_value = @rel_value");
 
-                // This update uses the session client, not the client parameter, so both must be
-                // the same for a correct restore.
-                sql["client"]       = AppContext.Session.Client;
+                // This update uses the client parameter, the same client the details were read for.
+                sql["client"]       = client;
                 sql["no_series_id"] = GetNoSeriesId();
                 sql["line_no"]      = detail.GetLineNumber();
                 sql["rel_value"]    = detail.GetRelValue();
