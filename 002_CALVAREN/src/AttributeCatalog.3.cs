@@ -221,12 +221,13 @@ internal sealed partial class AttributeCatalog
 
             DatabaseContext.Current.Read(sql, table);
 
+            var requestedRef = sequenceRef;
             foreach (DataRow row in table.Rows)
             {
-                if (string.IsNullOrEmpty(sequenceRef))
+                if (string.IsNullOrEmpty(requestedRef))
                     sequenceRef = row["sequence_ref"].ToString();
 
-                if (employments.Any())
+                if (employments.ContainsKey(sequenceRef))
                     AddRelation(row, employments[sequenceRef]);
 
                 else

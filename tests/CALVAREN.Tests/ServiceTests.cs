@@ -104,6 +104,23 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void PersonnelEmploymentsOfAResourceWithTwoPositionsAreReadAsTwoPositions()
+        {
+            Agresso.Foundation.DatabaseContext.Current.Execute("INSERT INTO aprresourcepost (client, resource_id, post_id, sequence_ref, date_from, date_to) VALUES " +
+                "('EN', 'R2', 'POST1', 21, '2020-01-01 00:00:00', '2020-12-31 00:00:00'), ('EN', 'R2', 'POST2', 22, '2021-01-01 00:00:00', '2099-12-31 00:00:00')");
+            try
+            {
+                var employments = new CALVARENService().GetPersonnelEmploymentValues("EN", "R2", null);
+
+                Assert.Equal(new[] { "21:POST1", "22:POST2" }, employments.Select(e => e.SequenceRef + ":" + e.Position).OrderBy(e => e));
+            }
+            finally
+            {
+                Agresso.Foundation.DatabaseContext.Current.Execute("DELETE FROM aprresourcepost WHERE resource_id = 'R2'");
+            }
+        }
+
+        [Fact]
         public void ContextFilledFromTheLookupsGivesActiveValuesAndRefusesAnUnknownAttribute()
         {
             var context = new ContextHandler();

@@ -257,18 +257,19 @@ namespace CALVAREN.Service.Query
 
                 DatabaseContext.Current.Read(sql, dataTable);
 
+                var requestedRef = sequenceRef;
                 foreach (DataRow dataRow in dataTable.Rows)
                 {
-                    // With no sequence reference given, the key is taken from the first row only.
-                    // Every later row is then stored under that same key.
-                    if (string.IsNullOrEmpty(sequenceRef))
+                    // With no sequence reference given, the key is taken from each row's own
+                    // sequence reference.
+                    if (string.IsNullOrEmpty(requestedRef))
                     {
                         sequenceRef = dataRow["sequence_ref"].ToString();
                     }
 
-                    // Only the first row creates the structure. Each later row only adds its
-                    // relation to the existing entry.
-                    if (dictionary.Any())
+                    // Only the first row for a key creates the structure. Each later row only adds
+                    // its relation to the existing entry.
+                    if (dictionary.ContainsKey(sequenceRef))
                     {
                         AddToPersonnelEmploymentStructure(dataRow, dictionary[sequenceRef]);
                         continue;
