@@ -121,6 +121,16 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void ARawQueryRowWithoutADescriptionIsStillRead()
+        {
+            var values = new CALVARENService().ExecuteRawQuery("SELECT 'X1' AS Value, NULL AS Description");
+
+            var value = Assert.Single(values);
+            Assert.Equal("X1", value.Value);
+            Assert.Null(value.Description);
+        }
+
+        [Fact]
         public void ContextFilledFromTheLookupsGivesActiveValuesAndRefusesAnUnknownAttribute()
         {
             var context = new ContextHandler();

@@ -283,7 +283,7 @@ namespace CALVAREN.Service.Query
 
             foreach (DataRow row in dataTable.Rows)
             {
-                dataList.Add(new ValueDescriptionStructure { Value = (string)row["Value"], Description = (string)row["Description"] });
+                dataList.Add(new ValueDescriptionStructure { Value = Convert<string>(row["Value"]), Description = Convert<string>(row["Description"]) });
             }
 
             return dataList;
