@@ -87,14 +87,12 @@ namespace CALVAREN.Service.Retrieve
 					string text5 = temporaryTables.CreateTempTable(stringBuilder2.ToString());
 					DataTable dataTable2 = dataSet.Tables.Add(child.DataSetTableName);
 					DatabaseContext.Current.Read("SELECT * FROM " + text5, dataTable2);
-					List<DataColumn> list2 = (from dataColumn in dataSet.Tables[mainSelect.DataSetTableName].Columns.Cast<DataColumn>()
-											 where child.KeyParentColumns.Any((ParentColumnRelation parentColumnRelation) => parentColumnRelation.KeyColumn == dataColumn.ColumnName)
-											 select dataColumn).ToList<DataColumn>();
-					List<DataColumn> list3 = (from dataColumn in dataSet.Tables[child.DataSetTableName].Columns.Cast<DataColumn>()
-											 where child.KeyParentColumns.Any((ParentColumnRelation parentColumnRelation) => parentColumnRelation.ChildColumn == dataColumn.ColumnName)
-											 select dataColumn).ToList<DataColumn>();
-					// The relation pairs the key columns in each table's column order, so both
-					// arrays must line up pair by pair.
+					List<DataColumn> list2 = (from parentColumnRelation in child.KeyParentColumns
+											 select dataSet.Tables[mainSelect.DataSetTableName].Columns[parentColumnRelation.KeyColumn]).ToList<DataColumn>();
+					List<DataColumn> list3 = (from parentColumnRelation in child.KeyParentColumns
+											 select dataSet.Tables[child.DataSetTableName].Columns[parentColumnRelation.ChildColumn]).ToList<DataColumn>();
+					// The relation pairs the key columns in the order of the key pairs, so both
+					// arrays line up pair by pair.
 					DataRelation dataRelation = new DataRelation(mainSelect.DataSetTableName + "_" + child.DataSetTableName, list2.ToArray(), list3.ToArray());
 					dataSet.Relations.Add(dataRelation);
 				}
