@@ -296,7 +296,8 @@ namespace CALVAREN.Writer.Excel.Handlers
             // The red "invalid" rule is only added when the restriction takes no free alphanumeric
             // or numeric input and no other fields' values; otherwise an unlisted value may still
             // be legitimate and is only left without green.
-            if (!(currentField.Restriction.AcceptsAlphanumerical || currentField.Restriction.AcceptsNumerical || currentField.Restriction.AcceptedFields.Any()))
+            if (currentField.Restriction.Count < SettingsManager.GetSettings().MaxHelpTabItems &&
+                !(currentField.Restriction.AcceptsAlphanumerical || currentField.Restriction.AcceptsNumerical || currentField.Restriction.AcceptedFields.Any()))
             {
                 var invalidCondition = range.ConditionalFormatting.AddExpression();
                 invalidCondition.Formula = "ISERROR(MATCH(TRUE,EXACT(" + columnLetter + "5,'" + tabName + "'!" + GetAddress(top, bottom) + "),0))";
