@@ -89,8 +89,8 @@ internal sealed class CourseParticipantImport : RelatedEntitySyncBase<Agresso.In
       {
         int maxStoredSequenceNo = this.GetMaxSequenceNo();
         // With participants already stored at 1..5 the first new one gets 6; when nothing is
-        // stored the stored maximum is 0 and numbering starts at 0.
-        entity.SequenceNo = maxStoredSequenceNo != 0 ? maxStoredSequenceNo + 1 : 0;
+        // stored the stored maximum is 0 and numbering starts at 1.
+        entity.SequenceNo = maxStoredSequenceNo + 1;
       }
       else
         entity.SequenceNo = num + 1;

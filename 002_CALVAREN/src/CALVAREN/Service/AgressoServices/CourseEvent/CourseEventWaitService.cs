@@ -61,9 +61,8 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
             if (maxSequenceNoInMasterFile == 0)
             {
                 var maxSequenceNoInDatabase = GetMaxSequenceNo();
-                // A database maximum of 7 gives 8; an empty table or a maximum of 0 leaves the row
-                // at 0.
-                entity.SequenceNo = maxSequenceNoInDatabase != 0 ? maxSequenceNoInDatabase + 1 : 0;
+                // A database maximum of 7 gives 8; an empty table or a maximum of 0 gives 1.
+                entity.SequenceNo = maxSequenceNoInDatabase + 1;
             }
             else
             {
