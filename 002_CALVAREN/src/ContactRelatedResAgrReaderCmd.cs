@@ -13,12 +13,19 @@ internal sealed class ContactRelatedResAgrReaderCmd : RelatedEntitySyncBase<Agre
 	/// </summary>
 	private static int nextResContact = -1;
 
+	/// <summary>
+	/// The client that nextResContact belongs to; a different client reloads the counter.
+	/// </summary>
+	private static object nextResContactClient;
+
 	internal int GetNextContactNumber()
 	{
-		if (nextResContact < 0)
+		object client = GetServiceContext().Client;
+		if (nextResContact < 0 || !object.Equals(nextResContactClient, client))
 		{
-			// Loads the stored value once per process; later calls reuse the in-memory counter.
+			// Loads the stored value once per client; later calls for that client reuse the in-memory counter.
 			nextResContact = LoadNextContactNumber(); // if no value then set to zero.
+			nextResContactClient = client;
 		}
 
 		return nextResContact;
@@ -26,6 +33,7 @@ internal sealed class ContactRelatedResAgrReaderCmd : RelatedEntitySyncBase<Agre
 	internal void SetNextContactNumber(int lastResConact)
 	{
 		nextResContact = lastResConact;
+		nextResContactClient = GetServiceContext().Client;
 	}
 	
 	protected override string GetRelatedMasterFileName()             
