@@ -77,8 +77,8 @@ sealed class CourseSchedule : RelatedEntitySyncBase<ICourseEvent, CourseSchedule
             int lastUsedSequenceNo = GetSequenceNoFromDB();
 
             // When nothing has been collected yet, it continues from the highest number stored for
-            // the client, e.g. 41 gives 42; an empty table gives 0.
-            relatedEntity.SequenceNo = lastUsedSequenceNo != 0 ? (lastUsedSequenceNo + 1) : 0;
+            // the client, e.g. 41 gives 42; an empty table gives 1.
+            relatedEntity.SequenceNo = lastUsedSequenceNo + 1;
             return;
         }
         relatedEntity.SequenceNo = sequenceNo + 1;
