@@ -88,8 +88,8 @@ internal sealed class ExcelDataFiller : DataFiller
 
             for (var j = 0; j < TotalColumns; j++)
             {
-                // This check reads columns from 1, while values are read from column 2.
-                var obj = worksheet.Cells[rowNumber, j + 1]?.Value?.ToString();
+                // This check reads columns from 2, the same columns the values are read from.
+                var obj = worksheet.Cells[rowNumber, j + 2]?.Value?.ToString();
 
                 foundData &= String.IsNullOrEmpty(obj);
             }
