@@ -253,8 +253,9 @@ internal sealed class ExcelHelpTabWriter
             GenerateConditionalFormattingOnExcel(field, from + 1, _relRow);
             SetBold(excelWorksheet, from, _relRow);
         }
-        catch (Exception ex)
+        catch (Exception)
         {
+            throw;
         }
     }
 
@@ -295,7 +296,8 @@ internal sealed class ExcelHelpTabWriter
         // Red is only added when the restriction accepts nothing beyond its listed values. Free
         // alphanumeric, numeric or field-based input stays uncoloured rather than being flagged.
         if (!field.Restriction.AcceptsAlphanumerical && !field.Restriction.AcceptsNumerical &&
-            !field.Restriction.AcceptedFields.Any())
+            !field.Restriction.AcceptedFields.Any() &&
+            field.Restriction.Count < SettingsManager.GetSettings().MaxHelpTabItems)
         {
             IExcelConditionalFormattingExpression conditionalIfExistsFormula =
                 excelCells.ConditionalFormatting.AddExpression();
