@@ -94,7 +94,7 @@ internal sealed class ExchangeRateImport : MasterFileImporter<ICustomExchangeRat
             var originalRegRate = masterFile.GetFieldValue<double>("RegRate");
 
             var query = new TempTableQuery()
-                .AppendExpression("client", TempTableOperator.Equals, GetClient())
+                .AppendExpression("client", TempTableOperator.Equals, ExchangeRateClient)
                 .And()
                 .AppendExpression("cur_type", TempTableOperator.Equals, masterFile.Id)
                 .And()
