@@ -45,7 +45,7 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
 	public override byte[] GetBytes(int cb)
 	{
 		byte[] array = null;
-		if (!FallbackDeriveBytes.platformDerivationFailed)
+		if (!(this.inner is ManagedPbkdf2DeriveBytes))
 		{
 			try
 			{
@@ -61,7 +61,10 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
 		{
 			// Rebuilt from the stored inputs, so output restarts from the first derived byte
 			// rather than continuing the failed stream.
-			this.inner = new ManagedPbkdf2DeriveBytes(this.password, this.salt, this.iterations);
+			if (!(this.inner is ManagedPbkdf2DeriveBytes))
+			{
+				this.inner = new ManagedPbkdf2DeriveBytes(this.password, this.salt, this.iterations);
+			}
 			array = this.inner.GetBytes(cb);
 		}
 		return array;
