@@ -93,8 +93,8 @@ internal sealed partial class Interpreter
 			}
 			break;
 		}
-		// Both branches are identical. Convert.ToInt64 throws OverflowException above
-		// long.MaxValue whatever checkOverflow says.
+		// Convert.ToInt64 throws OverflowException above long.MaxValue; the unchecked branch
+		// wraps instead.
 		case 19:
 			if (checkOverflow)
 			{
@@ -102,7 +102,7 @@ internal sealed partial class Interpreter
 			}
 			else
 			{
-				pointer = new IntPtr(Convert.ToInt64(((UInt64Value)operand).GetUInt64()));
+				pointer = new IntPtr(unchecked((long)((UInt64Value)operand).GetUInt64()));
 			}
 			break;
 		default:
