@@ -102,7 +102,7 @@ internal static class MasterFileDataRetriever
     string sql = RetrieveQueryBuilder.BuildRelatedSelectQuery(currentMasterFile, related, currentFilters);
     DataSet dataSet = service.GetDataSet(sql);
     // The result table is named after the related table rather than the master file.
-    dataSet.Tables[0].TableName = related.TableName;
+    dataSet.Tables[0].TableName = related.DataSetTableName;
     if (dataSet.Tables[0].Columns.Contains("sequence_no"))
     {
       dataSet.Tables[0].Columns.Remove("sequence_no");

@@ -111,9 +111,9 @@ namespace CALVAREN.DataRetriever.Handlers
 
             var dataSet = CalvarenService.GetDataSet(sql);
 
-            // The single result table is renamed to the related file's table name, so later code
-            // finds it under that name rather than the default.
-            dataSet.Tables[0].TableName = relatedMasterFile.TableName;
+            // The single result table is renamed to the related file's data-set table name, so later
+            // code finds it under that name rather than the default.
+            dataSet.Tables[0].TableName = relatedMasterFile.DataSetTableName;
             if (dataSet.Tables[0].Columns.Contains("sequence_no"))
                 dataSet.Tables[0].Columns.Remove("sequence_no");
 
