@@ -158,6 +158,7 @@ internal abstract partial class MasterFileEntityAdapter<TParameters, TEntity> wh
                 {
                     message += " Agresso Message: " + agressoMessage;
                 }
+                GetServiceContext().AddError(new ParsingException(message));
             }
         }
         catch (Exception ex)
@@ -264,7 +265,7 @@ internal abstract partial class MasterFileEntityAdapter<TParameters, TEntity> wh
     {
         // Compares the string forms of both values, so the types can differ as long as their text
         // matches.
-        return ((object)entity).GetType().GetProperty(entityProp)?.GetValue(entity).ToString() !=
+        return ((object)entity).GetType().GetProperty(entityProp)?.GetValue(entity)?.ToString() !=
                mfVal.ToString();
     }
     

@@ -185,8 +185,7 @@ namespace CALVAREN.Service.AgressoServices.Base
                     }
                 }
 
-                // The message is only built when validation fails; it is reported only if a later
-                // step throws, so a failed validation without an exception adds no error here.
+                // The message is only built, and reported, when validation fails.
                 if (!UseCaseValidateField(entity, propertyName))
                 {
                     message = "ID: " + masterFile.Id + ". MF: \"" + masterFile.DisplayName + "\". " +
@@ -198,6 +197,7 @@ namespace CALVAREN.Service.AgressoServices.Base
                     {
                         message = message + " Agresso Message: " + agressoErrorMessage;
                     }
+                    Ctx.AddError(new AbwException(message));
                 }
             }
             catch (Exception ex)
