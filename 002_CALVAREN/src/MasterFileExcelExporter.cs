@@ -22,6 +22,7 @@ internal sealed class MasterFileExcelExporter
             masterFiles.First().DisplayName];
         // The grouping pass starts from the first record's transaction.
         _currentTransactionId = masterFiles[0].GetFieldValue("TransactionId");
+        _sequenceCount = 0;
 
         var masterFileArray = masterFiles.ToArray();
         WriteRows(masterFileArray, worksheet);
@@ -168,7 +169,7 @@ internal sealed class MasterFileExcelExporter
     {
         // Data is written from row 5, column B onward. Row 3 holds the field codes that pick each
         // column's value.
-        worksheet.Cells[5, 2, rowCount, columnCount]
+        worksheet.Cells[5, 2, 5 + rowCount - 1, 2 + columnCount - 1]
             .LoadFromArrays(values);
     }
 

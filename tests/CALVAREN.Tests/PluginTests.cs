@@ -241,6 +241,32 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void ExistingDocumentArchiveRowsOfASecondWorkbookAreGroupedByTheirOwnSequenceOnly()
+        {
+            CALVAREN.Definition.Structures.IMasterFile Document(string transaction, string sequence)
+            {
+                var document = new CALVAREN.Internal.Implementation.MasterFile { MasterFileName = "TransactionDocumentArchive", DisplayName = "Documents" };
+                foreach (var (name, value) in new[] { ("TransactionId", transaction), ("SequenceNo", sequence) })
+                    document.Fields.Add(new CALVAREN.Internal.Implementation.Field { FieldName = name, FieldType = typeof(string), Value = value, OwnerMasterFile = document });
+                return document;
+            }
+            ExcelWorksheet Export(params CALVAREN.Definition.Structures.IMasterFile[] documents)
+            {
+                var sheet = new ExcelPackage().Workbook.Worksheets.Add("Documents");
+                sheet.Cells[3, 2].Value = "TransactionId";
+                sheet.Cells[3, 3].Value = "SequenceNo";
+                new CALVAREN.Writer.Excel.Handlers.ExistingDataHandler().InsertExistingMasterFiles(sheet.Workbook, documents);
+                return sheet;
+            }
+
+            Export(Document("T1", "0"), Document("T1", "1"), Document("T1", "2"), Document("T1", "3"));
+            var second = Export(Document("T2", "0"));
+
+            // The header rows above the data (row 5 on) are never grouped.
+            Assert.All(new[] { 2, 3, 4 }, row => Assert.Equal(0, second.Row(row).OutlineLevel));
+        }
+
+        [Fact]
         public void SetupCheckerReportsClientsThatDoNotExistAndTheSourceClientItself()
         {
             var report = StartReport("CALVAREN07", new Dictionary<string, string>());

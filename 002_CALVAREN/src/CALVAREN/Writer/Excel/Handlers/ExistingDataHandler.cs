@@ -9,8 +9,8 @@ namespace CALVAREN.Writer.Excel.Handlers
     internal sealed class ExistingDataHandler
     {
         /// <summary>
-        /// Static state shared across calls and instances: the grouping depends on values left by
-        /// the previous call, so this is not thread safe.
+        /// Static state shared across calls and instances: each call resets it before grouping,
+        /// but this is not thread safe.
         /// </summary>
         private static int _subLevelCount;
         private static string _currentTrnId;
@@ -21,6 +21,7 @@ namespace CALVAREN.Writer.Excel.Handlers
             // Seeds the grouping with the first record's TransactionId; InsertOutlineGrouping
             // compares each row against it.
             _currentTrnId = fileCollection[0].GetFieldValue("TransactionId");
+            _subLevelCount = 0;
             InsertRows(fileCollection.ToArray(), ws);
 
             if (fileCollection.First().MasterFileName == "TransactionDocumentArchive")
