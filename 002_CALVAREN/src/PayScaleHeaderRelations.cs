@@ -70,9 +70,9 @@ internal sealed class PayScaleHeaderRelations : MasterFileImporter<IPayScale, Pa
     {
         var payScaleQuery = new EntityQuery(typeof(PayScaleHeaderEntity));
         payScaleQuery.AddFilter("client", GetClient());
-        // Uses Like rather than equality, so the id filter can match more than one dimension
+        // Uses In rather than equality, so the id filter can match more than one dimension
         // value.
-        payScaleQuery.AddFilter("dim_value", BinOpType.Like, GetIdFilter());
+        payScaleQuery.AddFilter("dim_value", BinOpType.In, GetIdFilter());
 
         return payScaleQuery;
     }

@@ -35,8 +35,8 @@ namespace CALVAREN.Service.AgressoServices.PayScale
         {
             var query = new EntityQuery(typeof(PayScaleHeaderEntity));
             query.AddFilter("client", Client);
-            // The id filter is applied with Like, so it can match several dim values.
-            query.AddFilter("dim_value", BinOpType.Like, GetIdFilter());
+            // The id filter is applied with In, so it can match several dim values.
+            query.AddFilter("dim_value", BinOpType.In, GetIdFilter());
             return query;
         }
 
