@@ -165,10 +165,13 @@ internal sealed class PersonnelMasterFileHandler : MasterFileImporter<IPersonnel
 
 		// The supplier takes the new id only when the HS_EQUAL_ID parameter is on or the supplier
 		// id already equals the resource id, keeping person and supplier ids linked.
-		if (IsMultiSupplierEnabled() || entity.ResourceId == supplierEntity.SupplierID)
+		if (IsMultiSupplierEnabled() || (supplierEntity != null && entity.ResourceId == supplierEntity.SupplierID))
 		{
 			entity.SupplierId = id;
-			supplierEntity.SupplierID = id;
+			if (supplierEntity != null)
+			{
+				supplierEntity.SupplierID = id;
+			}
 		}
 
 		// Only relations whose attribute and value point at this record's old id are redirected;
