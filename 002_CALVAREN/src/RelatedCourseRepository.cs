@@ -44,8 +44,8 @@ internal sealed class RelatedCourseRepository : RelatedEntitySyncBase<ICourse, R
     {
         Sql sql;
 
-        // Only rows whose RowState is Insert are written here; rows in any other state are passed
-        // over.
+        // Rows whose RowState is Insert are inserted here; modified rows have their comments
+        // updated below.
         foreach (var e in entity.Where(x => x.RowState == RowStateType.Insert))
         {
             sql = "INSERT INTO atarelcourse ";
@@ -68,7 +68,7 @@ internal sealed class RelatedCourseRepository : RelatedEntitySyncBase<ICourse, R
             DatabaseContext.Current.Execute(sql);
         }
 
-        foreach (var e in entity.Where(x => x.RowState == RowStateType.Insert))
+        foreach (var e in entity.Where(x => x.RowState == RowStateType.Modified))
         {
             // Changes comments only, matching the row by every key column including bflag and
             // sequence number.
