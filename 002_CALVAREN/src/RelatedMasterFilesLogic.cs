@@ -33,7 +33,7 @@ internal sealed class RelatedMasterFilesLogic
         !invoice.FieldHasError("AparId") &&
 
         ((invoice.GetFieldValue("TransType") == "GL" &&
-                string.IsNullOrEmpty(invoice.GetFieldValue("AparType")) &&
+                !string.IsNullOrEmpty(invoice.GetFieldValue("AparType")) &&
                 (invoice.GetFieldValue("AparType") == "P" ||
                  invoice.GetFieldValue("AparType") == "R")) ||
 
