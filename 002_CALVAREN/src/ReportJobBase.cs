@@ -94,9 +94,9 @@ internal abstract class ReportJobBase
     private void SetOutputType(IMasterFile masterFile, string parameterName, string propertyName)
     {
         string value;
-        if (masterFile.HasFieldWithValue(parameterName))
+        if (masterFile.HasFieldWithValue("OutputType"))
         {
-            value = masterFile.GetFieldValue<int>(parameterName).ToString();
+            value = masterFile.GetFieldValue<int>("OutputType").ToString();
         }
         else
         {

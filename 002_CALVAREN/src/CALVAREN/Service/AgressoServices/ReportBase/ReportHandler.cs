@@ -83,16 +83,15 @@ namespace CALVAREN.Service.AgressoServices.ReportBase
 
         /// <summary>
         /// Output type is stored as a number in text form. The two display names are mapped to "0"
-        /// and "6"; any other stored text is passed through unchanged. Here the field and fallback
-        /// column share the name "param_8".
+        /// and "6"; any other stored text is passed through unchanged.
         /// </summary>
         private void SetOutputType(IMasterFile masterFile, string fieldName, string propertyName)
         {
             string outputType;
 
-            if (masterFile.HasFieldWithValue(fieldName))
+            if (masterFile.HasFieldWithValue("OutputType"))
             {
-                var outputTypeNumber = masterFile.GetFieldValue<int>(fieldName);
+                var outputTypeNumber = masterFile.GetFieldValue<int>("OutputType");
                 
 				outputType = outputTypeNumber.ToString();
             }
