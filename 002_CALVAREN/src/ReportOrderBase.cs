@@ -115,6 +115,7 @@ abstract class ReportOrderBase : MasterFileImporter<ICustomReportService, Attrib
 			    GetServiceContext().AddMessage(!string.IsNullOrEmpty(message)
 		        ? "Error: The report was not ordered. Details: " + message
 		        : "Error: The report was not ordered. Could not extract the reason");
+			    return false;
 		    }
 			catch (Exception e)
             {
@@ -123,8 +124,7 @@ abstract class ReportOrderBase : MasterFileImporter<ICustomReportService, Attrib
 				return false;
 			}
         }
-        // Reaching this line after a failed order returns true when saving is enabled; the error
-        // is reported through the added message.
+        // Reaching this line means saving is disabled, so the result reflects that setting.
         return ShouldSave();
     }
 
