@@ -157,7 +157,7 @@ internal sealed class RequisitionDetailMapper : RelatedEntitySyncBase<IRequisiti
             case "C":
                 // A Closed line blocks both a modified row and any status change. An unchanged,
                 // unmodified Closed line passes on to the checks below.
-                if(requisitionDetail.RowState == RowStateType.Modified || reqDetailPreviousStatus != reqDetailStatus)
+                if(requisitionDetail.RowState == RowStateType.Modified || reqDetailStatus != null && reqDetailPreviousStatus != reqDetailStatus)
                 {
                     requisitionDetail.SetColumnError("status", "You can't update any field if the status is Closed.");
                 }
