@@ -59,8 +59,8 @@ internal sealed class SupplierFactorSaveUpdater : MasterFileImporter<ISupplierFa
     {
         EntityQuery entityQuery = new EntityQuery(typeof(SupplierFactoringEntity));
         entityQuery.AddFilter("client", this._calvarenEntityExtClient);
-        // Selects factoring rows whose factor_short matches the id filter pattern.
-        entityQuery.AddFilter("factor_short", BinOpType.Like, GetIdFilter());
+        // Selects factoring rows whose factor_short is one of the ids in the id filter.
+        entityQuery.AddFilter("factor_short", BinOpType.In, GetIdFilter());
 
         return entityQuery;
     }
