@@ -58,7 +58,7 @@ internal sealed class T01_BeforeShowRepOrderLog
          // Puts the variant on the session so later steps in the same session can read it.
          Agresso.Foundation.AppContext.Session.SetProperty("tra015_variant", variant.ToString());
 
-         CustomReportService.GetType().GetMethod("SetVariantId", System.Reflection.BindingFlags.Public)?.Invoke(CustomReportService, new object[] { variant });
+         CustomReportService.GetType().GetMethod("SetVariantId", System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)?.Invoke(CustomReportService, new object[] { variant });
 
          Agresso.Meta.DataCarrier variantData = ((IRepOrderSetup)CustomReportService).GetVariantData(GetC(), variant, true, true);
          // Variant values are merged into the caller's carrier before the queue is chosen, so the
