@@ -75,7 +75,7 @@ internal sealed class UserMasterFileHandler : MasterFileImporter<IUser, UserEnti
         // The role rows come from GetUsersUnitSettings, which loads every role linked to the users
         // or named on the sheet.
         var userRoles = GetDataCarrier().GetEntities<RoleHeaderEntity>()
-                                        .Where(roleHeader => roleHeader.DateFrom >= DateTime.Today || roleHeader.DateTo <= DateTime.Today);
+                                        .Where(roleHeader => roleHeader.DateFrom > DateTime.Today || roleHeader.DateTo < DateTime.Today);
 
         foreach (var role in userRoles)
         {
@@ -251,6 +251,9 @@ internal sealed class UserMasterFileHandler : MasterFileImporter<IUser, UserEnti
     {
         _password = string.Empty;
         _domainInfo = string.Empty;
+        _tokenId = null;
+        _forcePasswordChange = null;
+        _passwordNeverExpires = null;
 
         // An ID with any lower-case letter is rejected before anything is mapped, so the entity
         // stays untouched for this file.
