@@ -209,15 +209,15 @@ internal sealed partial class VirtualMachine
 			break;
 		case 19:
 		{
-			long num4 = System.Convert.ToInt64((object)((UInt64Value)left).GetRawValue());
-			long num5;
+			ulong num4 = System.Convert.ToUInt64((object)((UInt64Value)left).GetRawValue());
+			ulong num5;
 			if (right.GetTypeCode() == 1)
 			{
-				num5 = ((Int32Value)right).GetInt32();
+				num5 = (ulong)(long)((Int32Value)right).GetInt32();
 			}
 			else
 			{
-				num5 = System.Convert.ToInt64((object)((UInt64Value)right).GetRawValue());
+				num5 = System.Convert.ToUInt64((object)((UInt64Value)right).GetRawValue());
 			}
 			result = (num4 > num5);
 			break;
