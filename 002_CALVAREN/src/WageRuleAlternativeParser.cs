@@ -55,9 +55,9 @@ internal sealed class WageRuleAlternativeParser : RelatedEntitySyncBase<IPayScal
 		entity.GetDataCarrier().PrimaryKeyOff();
 		entity.WageRule = relatedMasterFile.ParentMasterFile.Id;
 		entity.Description = GetUseCaseEntity().GetString("description");
-		// Variant and period number are taken from the parent masterfile, not from this row.
-		entity.Variant = relatedMasterFile.ParentMasterFile.GetFieldValue<int>("Variant");
-		entity.PeriodNo = relatedMasterFile.ParentMasterFile.GetFieldValue<int>("PeriodNo");
+		// Variant and period number are taken from this row, not from the parent masterfile.
+		entity.Variant = relatedMasterFile.GetFieldValue<int>("Variant");
+		entity.PeriodNo = relatedMasterFile.GetFieldValue<int>("PeriodNo");
 		entity.GetDataCarrier().PrimaryKeyOn();
 
 		// Called last, so that the base mapping runs after the key columns have been filled.
