@@ -23,7 +23,7 @@ sealed class XsdRetrieve
             // Escaped "&lt;" and "&gt" in the stored SQL are turned back into comparison signs
             // before the query runs.
             string mainTempTableName = tempTableContext.CreateTempTable(
-                mainSelect.Sql.Replace("&lt;", "<").Replace("&gt", ">")
+                mainSelect.Sql.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&gt", ">")
             );
 
             // Each filtered child narrows the main set in turn, so the filters of several children
@@ -31,7 +31,7 @@ sealed class XsdRetrieve
             foreach (var child in childrenSelect.Where(w => w.HasFilter))
             {
                 string childTempTable = tempTableContext.CreateTempTable(
-                    child.SqlWithFilter.Replace("&lt;", "<").Replace("&gt", ">")
+                    child.SqlWithFilter.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&gt", ">")
                 );
 
                 StringBuilder query = new StringBuilder();
@@ -69,7 +69,7 @@ sealed class XsdRetrieve
             // set, so each relation finds its parent rows.
             foreach (var child in childrenSelect)
             {
-                string childTempTableName = child.HasFilter ? child.SqlWithFilter.Replace("&lt;", "<").Replace("&gt", ">") : child.SqlNoFilter.Replace("&lt;", "<").Replace("&gt", ">");
+                string childTempTableName = child.HasFilter ? child.SqlWithFilter.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&gt", ">") : child.SqlNoFilter.Replace("&lt;", "<").Replace("&gt;", ">").Replace("&gt", ">");
 
                 string tempTableName = tempTableContext.CreateTempTable(childTempTableName);
 
@@ -99,8 +99,8 @@ sealed class XsdRetrieve
 
                 // Relation columns are picked by matching names against the key pairs, so a key
                 // column missing from the result table leaves it out of the relation.
-                var parentColumns = dsRetrieve.Tables[mainSelect.DataSetTableName].Columns.Cast<DataColumn>().Where(dataColumn => child.KeyParentColumns.Any(keyParentCol => keyParentCol.KeyColumn == dataColumn.ColumnName)).ToList();
-                var childColumns = dsRetrieve.Tables[child.DataSetTableName].Columns.Cast<DataColumn>().Where(dataColumn => child.KeyParentColumns.Any(keyParentCol => keyParentCol.ChildColumn == dataColumn.ColumnName)).ToList();
+                var parentColumns = child.KeyParentColumns.Select(keyParentCol => dsRetrieve.Tables[mainSelect.DataSetTableName].Columns.Cast<DataColumn>().FirstOrDefault(dataColumn => keyParentCol.KeyColumn == dataColumn.ColumnName)).Where(dataColumn => dataColumn != null).ToList();
+                var childColumns = child.KeyParentColumns.Select(keyParentCol => dsRetrieve.Tables[child.DataSetTableName].Columns.Cast<DataColumn>().FirstOrDefault(dataColumn => keyParentCol.ChildColumn == dataColumn.ColumnName)).Where(dataColumn => dataColumn != null).ToList();
 
                 var relation = new DataRelation($"{mainSelect.DataSetTableName}_{child.DataSetTableName}", parentColumns.ToArray(), childColumns.ToArray());
                 dsRetrieve.Relations.Add(relation);
