@@ -82,14 +82,14 @@ internal sealed class ExcelDataFiller : DataFiller
     {
         // Scans upward from the last used row and stops at the first row with any value. The
         // result is a count of data rows, for example sheet row 9 gives 5.
-        for (int rowNumber = worksheet.Dimension.End.Row; rowNumber >= 5; --rowNumber)
+        for (int rowNumber = worksheet.Dimension?.End.Row ?? 0; rowNumber >= 5; --rowNumber)
         {
             var foundData = true;
 
             for (var j = 0; j < TotalColumns; j++)
             {
-                // This check reads columns from 1, while values are read from column 2.
-                var obj = worksheet.Cells[rowNumber, j + 1]?.Value?.ToString();
+                // This check reads columns from 2, the same columns the values are read from.
+                var obj = worksheet.Cells[rowNumber, j + 2]?.Value?.ToString();
 
                 foundData &= String.IsNullOrEmpty(obj);
             }

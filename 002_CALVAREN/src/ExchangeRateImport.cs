@@ -94,16 +94,16 @@ internal sealed class ExchangeRateImport : MasterFileImporter<ICustomExchangeRat
             var originalRegRate = masterFile.GetFieldValue<double>("RegRate");
 
             var query = new TempTableQuery()
-                .AppendExpression("client", TempTableOperator.Equals, GetClient())
+                .AppendExpression("client", TempTableOperator.Equals, ExchangeRateClient)
                 .And()
                 .AppendExpression("cur_type", TempTableOperator.Equals, masterFile.Id)
                 .And()
                 .AppendExpression("currency", TempTableOperator.Equals, masterFile.GetFieldValue<string>("Currency"))
                 .And()
-                .AppendExpression("date_from", TempTableOperator.GreaterThanOrEquals, masterFile.GetFieldValue<DateTime>("DateFrom"));
+                .AppendExpression("date_from", TempTableOperator.GreaterThan, masterFile.GetFieldValue<DateTime>("DateFrom"));
 
-            // Any existing rate from the same or a later start date blocks a change of the regular
-            // rate, but an unchanged rate still passes.
+            // Any existing rate from a later start date blocks a change of the regular rate, but an
+            // unchanged rate still passes.
             var checkEntity = GetEntitySearch().SelectOne<ExchangeRateEntity>(query, false);
 
             if (checkEntity != null)

@@ -241,6 +241,32 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void ExistingDocumentArchiveRowsOfASecondWorkbookAreGroupedByTheirOwnSequenceOnly()
+        {
+            CALVAREN.Definition.Structures.IMasterFile Document(string transaction, string sequence)
+            {
+                var document = new CALVAREN.Internal.Implementation.MasterFile { MasterFileName = "TransactionDocumentArchive", DisplayName = "Documents" };
+                foreach (var (name, value) in new[] { ("TransactionId", transaction), ("SequenceNo", sequence) })
+                    document.Fields.Add(new CALVAREN.Internal.Implementation.Field { FieldName = name, FieldType = typeof(string), Value = value, OwnerMasterFile = document });
+                return document;
+            }
+            ExcelWorksheet Export(params CALVAREN.Definition.Structures.IMasterFile[] documents)
+            {
+                var sheet = new ExcelPackage().Workbook.Worksheets.Add("Documents");
+                sheet.Cells[3, 2].Value = "TransactionId";
+                sheet.Cells[3, 3].Value = "SequenceNo";
+                new CALVAREN.Writer.Excel.Handlers.ExistingDataHandler().InsertExistingMasterFiles(sheet.Workbook, documents);
+                return sheet;
+            }
+
+            Export(Document("T1", "0"), Document("T1", "1"), Document("T1", "2"), Document("T1", "3"));
+            var second = Export(Document("T2", "0"));
+
+            // The header rows above the data (row 5 on) are never grouped.
+            Assert.All(new[] { 2, 3, 4 }, row => Assert.Equal(0, second.Row(row).OutlineLevel));
+        }
+
+        [Fact]
         public void SetupCheckerReportsClientsThatDoNotExistAndTheSourceClientItself()
         {
             var report = StartReport("CALVAREN07", new Dictionary<string, string>());
@@ -339,6 +365,27 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void GenerateExcelKeepsItsFilterWhenAnotherUserOpensTheGenerateScreen()
+        {
+            var form = OpenGenerate("Supplier");
+            form.AddRow("filter_table");
+            form.SetValue("filter_table", "masterfile", 0, "Supplier");
+            form.SetValue("filter_table", "field", 0, "SupplierName");
+            form.SetValue("filter_table", "operator", 0, "Like");
+            form.SetValue("filter_table", "value", 0, "First%");
+            OpenGenerate("Customer");
+
+            form.CallAction("GenerateExcel");
+
+            Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
+            string id = null;
+            DatabaseContext.Current.ReadValue("SELECT param_value FROM acrrepordpar WHERE param_name = 'generate_id' ORDER BY orderno DESC", ref id);
+            var request = Encoding.UTF8.GetString(DatabaseContext.Current.GetBlob("amflgenerate", "blob", "id = '" + id + "'"));
+            Assert.Contains("\"MasterFileName\":\"Supplier\"", request);
+            Assert.Contains("\"Value\":\"First%\"", request);
+        }
+
+        [Fact]
         public void GenerateExcelWithAListFilterWithoutSeparatorOrdersNothing()
         {
             var form = OpenGenerate("Supplier");
@@ -393,6 +440,20 @@ namespace CALVAREN.Tests
             Assert.StartsWith("Server process started. OrderId: ", DialogText(form, "Simple"));
             Assert.Equal(blobs + 1, Count("SELECT COUNT(*) FROM amflblob"));
             Assert.Equal(1, Count("SELECT COUNT(*) FROM acrrepordpar p INNER JOIN amflblob b ON b.id = p.param_value WHERE p.param_name = 'blob_id' AND b.file_name = 'Supplier.xlsx'"));
+        }
+
+        [Fact]
+        public void LoadScreenClearedAfterAnUploadStoresAndOrdersNothing()
+        {
+            var form = Open("TMFL03", new LoadUseCase(), new LoadUiController());
+            var blobs = Count("SELECT COUNT(*) FROM amflblob");
+
+            form.UploadFile("Header", "Supplier.xlsx", Workbook("Supplier"));
+            form.Clear();
+            form.CallAction("Load");
+
+            Assert.Null(DialogText(form, "Simple"));
+            Assert.Equal(blobs, Count("SELECT COUNT(*) FROM amflblob"));
         }
 
         [Fact]

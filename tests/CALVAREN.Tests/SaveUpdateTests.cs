@@ -218,6 +218,32 @@ namespace CALVAREN.Tests
     
 
         [Fact]
+        public void AChangedRateOfTheLatestExchangeRateIsSaved()
+        {
+            Assert.Empty(_service.SaveUpdate(Read(("ExchangeRate_A2.csv", "CurType,Currency,DateFrom,RegRate\nBANK,SEK,01/01/2026,9.5"))).Errors);
+
+            var result = _service.SaveUpdate(Read(("ExchangeRate_A2.csv", "CurType,Currency,DateFrom,RegRate\nBANK,SEK,01/01/2026,9.8")));
+
+            Assert.Empty(result.Errors);
+            var rate = Query("SELECT reg_rate FROM acrexchrates WHERE client = 'EN' AND cur_type = 'BANK' AND currency = 'SEK'").Rows.Cast<DataRow>().Single();
+            Assert.Equal(9.8, System.Convert.ToDouble(rate["reg_rate"]));
+        }
+
+        [Fact]
+        public void TwoNewParticipantsOfACourseEventGetDifferentSequenceNumbers()
+        {
+            var result = _service.SaveUpdate(Read(
+                ("CourseEvent_IG.csv", "CourseId,Course,Description\nE31,CO31,Course event"),
+                ("CourseEvent_Participant.csv", "RelatedId,Participant,AparType\nE31,R1,C0\nE31,R2,C0")));
+
+            Assert.Empty(result.Errors);
+            var numbers = Query("SELECT sequence_no FROM ataparticipants WHERE client = 'EN' AND course_id = 'E31'").Rows.Cast<DataRow>()
+                .Select(r => System.Convert.ToInt32(r["sequence_no"])).ToList();
+            Assert.Equal(2, numbers.Count);
+            Assert.Equal(2, numbers.Distinct().Count());
+        }
+
+        [Fact]
         public void ANewCustomerIsNumberedFromTheSeriesAndTheNewKeyIsReportedForItsFileId()
         {
             var result = _service.SaveUpdate(Read(

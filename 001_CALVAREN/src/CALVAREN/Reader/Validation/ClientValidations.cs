@@ -213,7 +213,7 @@ namespace CALVAREN.Reader.Validation
             var transType = line.GetFieldValue("TransType");
             var aparType = line.GetFieldValue("AparType");
             var aparId = line.GetFieldValue("AparId");
-            return (transType == "GL" && string.IsNullOrEmpty(aparType) && (aparType == "P" || aparType == "R"))
+            return (transType == "GL" && !string.IsNullOrEmpty(aparType) && (aparType == "P" || aparType == "R"))
                    || (transType == "AP" && (aparType != "P" || string.IsNullOrEmpty(aparId)))
                    || (transType == "AR" && (aparType != "R" || string.IsNullOrEmpty(aparId)));
         }
@@ -294,11 +294,11 @@ namespace CALVAREN.Reader.Validation
                     throw new TooManyCustomIndexesException(relatedMasterFile.Id, relatedMasterFile.DisplayName, docType);
                 }
 
-                // A value in the index one past the last defined one is refused (CustomIndex1 with
-                // no index, CustomIndex2 with one, ... CustomIndex10 with nine).
+                // A value in an index past the last defined one is refused (CustomIndex1 with no
+                // index, CustomIndex2 with at most one, ... CustomIndex10 with at most nine).
                 for (var number = 1; number <= 10; number++)
                 {
-                    if (indexes.Length == number - 1 && !string.IsNullOrEmpty(relatedMasterFile.GetFieldValue("CustomIndex" + number)))
+                    if (indexes.Length < number && !string.IsNullOrEmpty(relatedMasterFile.GetFieldValue("CustomIndex" + number)))
                     {
                         throw new CustomIndexMustBeEmptyException(relatedMasterFile.Id, relatedMasterFile.DisplayName, docType, "CustomIndex" + number);
                     }
