@@ -2,26 +2,24 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
 using OfficeOpenXml.FormulaParsing.ExpressionGraph;
-using Argument = OfficeOpenXml.FormulaParsing.Excel.Functions.FunctionArgument;
-using EvaluationContext = OfficeOpenXml.FormulaParsing.ParsingContext;
-using FunctionResult = OfficeOpenXml.FormulaParsing.ExpressionGraph.CompileResult;
-using ScalarFunction = OfficeOpenXml.FormulaParsing.Excel.Functions.ExcelFunction;
+using OfficeOpenXml.FormulaParsing;
+using OfficeOpenXml.FormulaParsing.Excel.Functions;
 
 /// <summary>
 /// Function that returns its second argument when more than one argument is given,
 /// otherwise its first argument. The value returned is a <see cref="string"/>.
 /// </summary>
-/// <see cref="ScalarFunction"/>
+/// <see cref="ExcelFunction"/>
 [ComVisible( true )]
-public sealed class FirstOrSecondArgument : ScalarFunction
+public sealed class FirstOrSecondArgument : ExcelFunction
 {
    /// <summary>
    /// Evaluates the function with the given arguments.
    /// </summary>
-   /// <returns>The instance of <see cref="FunctionResult"/> holding the selected argument.</returns>
+   /// <returns>The instance of <see cref="CompileResult"/> holding the selected argument.</returns>
    /// <param name="arguments">Arguments.</param>
    /// <param name="context">Evaluation context.</param>
-   public override FunctionResult Execute( IEnumerable <Argument> arguments, EvaluationContext context )
+   public override CompileResult Execute( IEnumerable <FunctionArgument> arguments, ParsingContext context )
    {
       // At least one argument is required; ArgToString(arguments, 0) below relies on it.
       ValidateArguments(arguments, 1);

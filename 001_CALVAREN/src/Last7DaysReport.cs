@@ -33,7 +33,7 @@ public sealed class Last7DaysReport : ReportBase
    /// The namespaces manager. If null, the one of the 
    /// document context is used.
    /// </param>
-   internal Last7DaysReport(ReportSource source, Int32 identifier, DocumentContext context, XmlNode element, XmlNamespaceManager namespaceManager)
+   internal Last7DaysReport(ReportSource source, Int32 identifier, ExcelWorksheet context, XmlNode element, XmlNamespaceManager namespaceManager)
       :
       base(DateRange.Last7Days, source, identifier, context, element, namespaceManager == null ? context.GetNamespaceManager() : namespaceManager)
    {
@@ -52,14 +52,14 @@ public sealed class Last7DaysReport : ReportBase
    /// <summary>
    /// Passing null for the namespace manager makes the base receive the document context's manager.
    /// </summary>
-   internal Last7DaysReport(ReportSource source, Int32 identifier, DocumentContext context, XmlNode element)
+   internal Last7DaysReport(ReportSource source, Int32 identifier, ExcelWorksheet context, XmlNode element)
       :
       this(source, identifier, context, element, null) { }//Constructor
 
    /// <summary>
    /// With no element the report always starts in error status.
    /// </summary>
-   internal Last7DaysReport(ReportSource source, Int32 identifier, DocumentContext context)
+   internal Last7DaysReport(ReportSource source, Int32 identifier, ExcelWorksheet context)
       :
       this(source, identifier, context, null, null) { }//Constructor
    #endregion

@@ -22,7 +22,7 @@ public sealed class ThreeColorScaleRule : MasterFileConditionalFormattingTree, I
   /// A null namespace manager is replaced by the definition's reader. When an XML node is given, no
   /// default scale values are created here.
   /// </summary>
-  internal ThreeColorScaleRule(ReportSource parent, int level, DocumentContext definition, XmlNode xmlNode, XmlNamespaceManager nsManager)
+  internal ThreeColorScaleRule(ReportSource parent, int level, ExcelWorksheet definition, XmlNode xmlNode, XmlNamespaceManager nsManager)
       : base(DateRange.ThreeColorScale, parent, level, definition, xmlNode, nsManager == null ? definition.GetReader() : nsManager)
   {
     if (xmlNode != null) return;
@@ -50,13 +50,13 @@ public sealed class ThreeColorScaleRule : MasterFileConditionalFormattingTree, I
   /// <summary>
   /// Uses the definition's reader for namespaces.
   /// </summary>
-  internal ThreeColorScaleRule(ReportSource parent, int level, DocumentContext definition, XmlNode xmlNode)
+  internal ThreeColorScaleRule(ReportSource parent, int level, ExcelWorksheet definition, XmlNode xmlNode)
     : this(parent, level, definition, xmlNode, null) { }
 
   /// <summary>
   /// Builds a new rule with the default low, middle and high values.
   /// </summary>
-  internal ThreeColorScaleRule(ReportSource parent, int level, DocumentContext definition)
+  internal ThreeColorScaleRule(ReportSource parent, int level, ExcelWorksheet definition)
     : this(parent, level, definition, null, null) { }
 
   #endregion Constructors

@@ -1,7 +1,6 @@
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Interface;
 using OfficeOpenXml;
-using DocumentContext = OfficeOpenXml.ExcelWorksheet;
 using CALVAREN.Common.Interface.Structures;
 using System;
 using System.Collections.Generic;
@@ -165,7 +164,7 @@ namespace CALVAREN.Writer.Implementation
             SetMasterFilesId(linkStruct.ChildField, masterFileSheet, masterFilesKeyFieldsValues);
         }
 
-        private static DocumentContext GetMasterFileSheet(ExcelPackage package, string masterFileDisplayName)
+        private static ExcelWorksheet GetMasterFileSheet(ExcelPackage package, string masterFileDisplayName)
         {
             return package.Workbook.Worksheets[masterFileDisplayName];
         }
@@ -179,7 +178,7 @@ namespace CALVAREN.Writer.Implementation
         /// For each old-to-new pair, every data cell in the column whose text equals the old value
         /// gets the new value; if several pairs share an old value, the last one wins.
         /// </summary>
-        private void SetMasterFilesId(string excelFieldName, DocumentContext masterFileSheet, IEnumerable<KeyPair> masterFileKeyFieldsValues)
+        private void SetMasterFilesId(string excelFieldName, ExcelWorksheet masterFileSheet, IEnumerable<KeyPair> masterFileKeyFieldsValues)
         {
             foreach (var masterFileKeyFieldsValue in masterFileKeyFieldsValues)
             {
@@ -202,7 +201,7 @@ namespace CALVAREN.Writer.Implementation
             }
         }
 
-        private static string SearchAddress(DocumentContext masterFileSheet, string value, string cellRange)
+        private static string SearchAddress(ExcelWorksheet masterFileSheet, string value, string cellRange)
         {
             // Matching is by exact, case-sensitive text of the cell value.
             return masterFileSheet.Cells[cellRange].FirstOrDefault(c => c.Value?.ToString() == value)?.Address;

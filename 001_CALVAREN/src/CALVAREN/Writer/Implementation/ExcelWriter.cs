@@ -1,9 +1,5 @@
 using CALVAREN.Common.Helpers;
 using OfficeOpenXml;
-using DocumentContext = OfficeOpenXml.ExcelWorksheet;
-using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
-using CellRange = OfficeOpenXml.ExcelRange;
-using SheetVisibility = OfficeOpenXml.eWorkSheetHidden;
 using CALVAREN.Common.Interface;
 using CALVAREN.Common.Interface.Structures;
 using CALVAREN.Common.Interface.Structures.Helpers;
@@ -40,7 +36,7 @@ namespace CALVAREN.Writer.Implementation
 
         #region Properties
 
-        private SpreadsheetWorkbook Workbook { get; set; }
+        private ExcelWorkbook Workbook { get; set; }
 
         private bool AddExampleRows { get; set; }
 
@@ -252,7 +248,7 @@ namespace CALVAREN.Writer.Implementation
             }
             worksheet.Cells[5, 1].Value = ApplicationConstants.SheetHiddenControlFieldBridgeVersionNo;
             worksheet.Cells[5, 2].Value = ApplicationConstants.BridgeVersionNumber;
-            worksheet.Hidden = SheetVisibility.Hidden;
+            worksheet.Hidden = eWorkSheetHidden.Hidden;
         }
 
         private void CreateSheet<T>(string sheetName, List<T> fields, Color tabColor, bool isAssetOrAttributeMasterFile = false) where T : IUiField
@@ -298,7 +294,7 @@ namespace CALVAREN.Writer.Implementation
             }
         }
 
-        private static void AddComment<T>(List<T> fields, int i, DocumentContext workSheet) where T : IUiField
+        private static void AddComment<T>(List<T> fields, int i, ExcelWorksheet workSheet) where T : IUiField
         {
             var comment = fields[i].Description;
             // The default-value note is added only when a default value is given.
@@ -322,7 +318,7 @@ namespace CALVAREN.Writer.Implementation
             SetCellComment(workSheet.Cells[4, i + 2], comment);
         }
 
-        private static void SetCellComment(CellRange range, string text)
+        private static void SetCellComment(ExcelRange range, string text)
         {
             range.AddComment(text, ApplicationConstants.ClientName);
             range.Comment.AutoFit = true;
@@ -330,7 +326,7 @@ namespace CALVAREN.Writer.Implementation
             range.Comment.Font.Size = 10;
         }
 
-        private void SetMandatoryCell(IUiField field, int i, DocumentContext workSheet)
+        private void SetMandatoryCell(IUiField field, int i, ExcelWorksheet workSheet)
         {
             if (field.Mandatory == MandatoryMode.StandardEntry)
             {
@@ -352,7 +348,7 @@ namespace CALVAREN.Writer.Implementation
             }
         }
 
-        private static void SetDefaultCell(IUiField field, int i, DocumentContext workSheet)
+        private static void SetDefaultCell(IUiField field, int i, ExcelWorksheet workSheet)
         {
             // A field that does not accept defaults gets its row 1 cell merged and unlocked by the
             // formatter rather than given a value.

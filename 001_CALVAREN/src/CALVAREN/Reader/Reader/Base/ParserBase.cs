@@ -1,8 +1,6 @@
 using CALVAREN.Common.Interface.Structures;
 using OfficeOpenXml;
 using Mandatory = global::MandatoryMode;
-using DocumentContext = OfficeOpenXml.ExcelWorksheet;
-using SpreadsheetWorkbook = OfficeOpenXml.ExcelWorkbook;
 using CALVAREN.Reader.Exceptions;
 using CALVAREN.Reader.Validation;
 using System;
@@ -19,8 +17,8 @@ namespace CALVAREN.Reader.Reader.Base
         /// All parsing state is static, so every parser instance shares one worksheet, value grid
         /// and record dictionary; ClearData must run before another sheet is parsed.
         /// </summary>
-        protected static DocumentContext Worksheet;
-        protected static SpreadsheetWorkbook Workbook;
+        protected static ExcelWorksheet Worksheet;
+        protected static ExcelWorkbook Workbook;
         private static int _totalRows;
         protected static readonly List<string> FieldNames = new List<string>();
         protected static readonly Dictionary<Tuple<int, int>, string> Values = new Dictionary<Tuple<int, int>, string>();
