@@ -2,13 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using Selvanex.Foundation;
-using Selvanex.Interface.DocArchive;
-using Selvanex.Interface.Fundamentals.Users;
-using Selvanex.Interface.HRMS.Personnel;
-using Selvanex.Interface.HRMS.Position;
-using Selvanex.Meta;
-using Selvanex.Types;
+using Agresso.Foundation;
+using Agresso.Interface.DocArchive;
+using Agresso.Interface.Fundamentals.Users;
+using Agresso.Interface.HRMS.Personnel;
+using Agresso.Interface.HRMS.Position;
+using Agresso.Meta;
+using Agresso.Types;
 
 using CALVAREN.Definition.Structures;
 using CALVAREN.Service.Base;
