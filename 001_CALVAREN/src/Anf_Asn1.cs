@@ -124,7 +124,7 @@ public sealed class OidWithParameters : Asn1Encodable
 {
 	private readonly DerObjectIdentifier algorithm;
 
-	private readonly Asn1Node parameters;
+	private readonly Asn1Object parameters;
 
 	public OidWithParameters(DerObjectIdentifier algorithm)
 		: this(algorithm, null)
@@ -186,20 +186,20 @@ public sealed class OidWithParameters : Asn1Encodable
 		return algorithm;
 	}
 
-	public Asn1Node GetParameters()
+	public Asn1Object GetParameters()
 	{
 		return parameters;
 	}
 
-	public override Asn1Node ToAsn1Object()
+	public override Asn1Object ToAsn1Object()
 	{
 		// The parameters element is left out entirely when absent, so the sequence holds one
 		// element. Reading it back through the sequence constructor gives null parameters again.
-		Asn1SequenceBuilder asn1EncodableVector = new Asn1SequenceBuilder(new Asn1Encodable[1] { algorithm });
+		Asn1EncodableVector asn1EncodableVector = new Asn1EncodableVector(new Asn1Encodable[1] { algorithm });
 		if (parameters != null)
 		{
 			asn1EncodableVector.Add(new Asn1Encodable[1] { parameters });
 		}
-		return new DerSequenceWrapper(asn1EncodableVector);
+		return new DerSequence(asn1EncodableVector);
 	}
 }

@@ -100,9 +100,9 @@ public sealed class TaggedFieldSequence : Org.BouncyCastle.Asn1.Asn1Encodable
     {
         return this.content;
     }
-    public override Asn1Node ToAsn1Object()
+    public override Org.BouncyCastle.Asn1.Asn1Object ToAsn1Object()
     {
-        Asn1SequenceBuilder asn1EncodableVector = new Asn1SequenceBuilder(new Org.BouncyCastle.Asn1.Asn1Encodable[0]);
+        Org.BouncyCastle.Asn1.Asn1EncodableVector asn1EncodableVector = new Org.BouncyCastle.Asn1.Asn1EncodableVector(new Org.BouncyCastle.Asn1.Asn1Encodable[0]);
         this.AddOptional(asn1EncodableVector, 0, this.tagged0);
         this.AddOptional(asn1EncodableVector, 1, this.tagged1);
         this.AddOptional(asn1EncodableVector, 2, this.tagged2);
@@ -112,9 +112,9 @@ public sealed class TaggedFieldSequence : Org.BouncyCastle.Asn1.Asn1Encodable
         {
             this.content
         });
-        return new DerSequenceWrapper(asn1EncodableVector);
+        return new Org.BouncyCastle.Asn1.DerSequence(asn1EncodableVector);
     }
-    private void AddOptional(Asn1SequenceBuilder v, int tagNo, Org.BouncyCastle.Asn1.Asn1Encodable obj)
+    private void AddOptional(Org.BouncyCastle.Asn1.Asn1EncodableVector v, int tagNo, Org.BouncyCastle.Asn1.Asn1Encodable obj)
     {
         if (obj != null)
         {

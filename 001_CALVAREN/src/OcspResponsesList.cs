@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Esf;
-using Asn1Node = Org.BouncyCastle.Asn1.Asn1Object;
-using Asn1SequenceBuilder = Org.BouncyCastle.Asn1.Asn1EncodableVector;
-using CollectionChecks = Org.BouncyCastle.Utilities.Collections.CollectionUtilities;
-using DerSequenceWrapper = Org.BouncyCastle.Asn1.DerSequence;
+using Org.BouncyCastle.Utilities.Collections;
 
 /// <summary>
 /// A sequence of OCSP response identifiers.
@@ -41,7 +38,7 @@ public sealed class OcspResponsesList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(ocspResponses));
     }
-    responses = new DerSequenceWrapper(ocspResponses);
+    responses = new DerSequence(ocspResponses);
   }
 
   public OcspResponsesList(IEnumerable ocspResponses)
@@ -50,11 +47,11 @@ public sealed class OcspResponsesList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(ocspResponses));
     }
-    if (!CollectionChecks.CheckElementsAreOfType(ocspResponses, typeof(OcspResponsesID)))
+    if (!CollectionUtilities.CheckElementsAreOfType(ocspResponses, typeof(OcspResponsesID)))
     {
       throw new ArgumentException("All elements must be OcspResponsesID objects.", nameof(ocspResponses));
     }
-    responses = new DerSequenceWrapper(Asn1SequenceBuilder.FromEnumerable(ocspResponses));
+    responses = new DerSequence(Asn1EncodableVector.FromEnumerable(ocspResponses));
   }
 
   /// <summary>
@@ -90,8 +87,8 @@ public sealed class OcspResponsesList : Asn1Encodable
   /// Wraps the list in an outer sequence, giving the one-element shape the parsing constructor
   /// expects.
   /// </summary>
-  public override Asn1Node ToAsn1Object()
+  public override Asn1Object ToAsn1Object()
   {
-    return new DerSequenceWrapper(responses);
+    return new DerSequence(responses);
   }
 }

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Esf;
-using Asn1Node = Org.BouncyCastle.Asn1.Asn1Object;
-using Asn1SequenceBuilder = Org.BouncyCastle.Asn1.Asn1EncodableVector;
-using CollectionChecks = Org.BouncyCastle.Utilities.Collections.CollectionUtilities;
-using DerSequenceWrapper = Org.BouncyCastle.Asn1.DerSequence;
+using Org.BouncyCastle.Utilities.Collections;
 
 /// <summary>
 /// A sequence of other certificate identifiers.
@@ -37,7 +34,7 @@ public sealed class OtherCertIdList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(certIds));
     }
-    content = new DerSequenceWrapper(certIds);
+    content = new DerSequence(certIds);
   }
 
   public OtherCertIdList(IEnumerable certIds)
@@ -46,11 +43,11 @@ public sealed class OtherCertIdList : Asn1Encodable
     {
       throw new ArgumentNullException(nameof(certIds));
     }
-    if (!CollectionChecks.CheckElementsAreOfType(certIds, typeof(OtherCertID)))
+    if (!CollectionUtilities.CheckElementsAreOfType(certIds, typeof(OtherCertID)))
     {
       throw new ArgumentException("All elements must be OtherCertID objects.", nameof(certIds));
     }
-    content = new DerSequenceWrapper(Asn1SequenceBuilder.FromEnumerable(certIds));
+    content = new DerSequence(Asn1EncodableVector.FromEnumerable(certIds));
   }
 
   /// <summary>
@@ -85,7 +82,7 @@ public sealed class OtherCertIdList : Asn1Encodable
   /// <summary>
   /// Returns the stored sequence itself.
   /// </summary>
-  public override Asn1Node ToAsn1Object()
+  public override Asn1Object ToAsn1Object()
   {
     return content;
   }

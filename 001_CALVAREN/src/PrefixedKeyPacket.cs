@@ -1,13 +1,12 @@
 using System;
 using System.IO;
 using Org.BouncyCastle.Bcpg;
-using PayloadFormat = Org.BouncyCastle.Bcpg.Attr.ImageAttrib.Format;
-using SubpacketBase = Org.BouncyCastle.Bcpg.UserAttributeSubpacket;
+using Org.BouncyCastle.Bcpg.Attr;
 
 /// <summary>
 /// Packet whose data starts with a header holding its length, two flags and a format byte.
 /// </summary>
-public sealed partial class PrefixedKeyPacket : SubpacketBase
+public sealed partial class PrefixedKeyPacket : UserAttributeSubpacket
 {
   /// <summary>
   /// Twelve zero bytes pad the built header to 4 + 12 = 16 bytes, matching the length written in
@@ -41,12 +40,12 @@ public sealed partial class PrefixedKeyPacket : SubpacketBase
     Array.Copy(data, headerLength, payload, 0, payload.Length);
   }
 
-  public PrefixedKeyPacket(PayloadFormat format, byte[] payload)
+  public PrefixedKeyPacket(ImageAttrib.Format format, byte[] payload)
     : this(BuildData(format, payload))
   {
   }
 
-  private static byte[] BuildData(PayloadFormat format, byte[] payload)
+  private static byte[] BuildData(ImageAttrib.Format format, byte[] payload)
   {
     MemoryStream stream = new MemoryStream();
     // Header: length 16, low byte then high byte, then first flag 1 and second flag the format.

@@ -1,4 +1,5 @@
 using Org.BouncyCastle.Asn1;
+using Org.BouncyCastle.Security;
 
 /// <summary>
 /// Signer parameters built from key pair parameters or from a named parameter set.
@@ -11,13 +12,13 @@ public sealed class PublicKeyWrapper : SignerParameters
   /// <summary>
   /// The signer size is the bit length of the parameters' N.
   /// </summary>
-  public PublicKeyWrapper(KeyPairParams parameters, RequestContext context)
+  public PublicKeyWrapper(KeyPairParams parameters, SecureRandom context)
     : base(context, parameters.GetN().BitLength)
   {
     keyParameters = parameters;
   }
 
-  public PublicKeyWrapper(DerObjectIdentifier identifier, RequestContext context)
+  public PublicKeyWrapper(DerObjectIdentifier identifier, SecureRandom context)
     : this(CurveRegistry.FindParameters(identifier), context)
   {
     // Only this constructor sets the identifier. With the other one it stays null.

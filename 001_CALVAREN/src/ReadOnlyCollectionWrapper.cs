@@ -1,12 +1,11 @@
 using System;
 using System.Collections;
 using Org.BouncyCastle.Utilities.Collections;
-using ReadOnlySetBase = Org.BouncyCastle.Utilities.Collections.UnmodifiableSet;
 
 /// <summary>
 /// Read-only view on a set.
 /// </summary>
-public sealed class ReadOnlyCollectionWrapper : ReadOnlySetBase
+public sealed class ReadOnlyCollectionWrapper : UnmodifiableSet
 {
   /// <summary>
   /// Reads go straight to the wrapped set, so later changes to it show through this view. A null

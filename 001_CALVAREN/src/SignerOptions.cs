@@ -1,15 +1,15 @@
 using System;
-using CipherParameters = Org.BouncyCastle.Crypto.ICipherParameters;
-using RequestContext = Org.BouncyCastle.Security.SecureRandom;
+using Org.BouncyCastle.Crypto;
+using Org.BouncyCastle.Security;
 
 /// <summary>
 /// The constructor rejects nulls, so neither getter ever returns null.
 /// </summary>
-public sealed class SignerOptions : CipherParameters
+public sealed class SignerOptions : ICipherParameters
 {
-    private readonly CipherParameters inner;
-    private readonly RequestContext context;
-    public SignerOptions(CipherParameters inner, RequestContext context)
+    private readonly ICipherParameters inner;
+    private readonly SecureRandom context;
+    public SignerOptions(ICipherParameters inner, SecureRandom context)
     {
         if (inner == null)
         {
@@ -25,18 +25,18 @@ public sealed class SignerOptions : CipherParameters
     /// <summary>
     /// Each instance gets its own new context, so wrappers built this way never share one.
     /// </summary>
-    public SignerOptions(CipherParameters inner) : this(inner, new RequestContext())
+    public SignerOptions(ICipherParameters inner) : this(inner, new SecureRandom())
     {
     }
-    public RequestContext GetOptions()
+    public SecureRandom GetOptions()
     {
         return ReadOptions();
     }
-    public RequestContext ReadOptions()
+    public SecureRandom ReadOptions()
     {
         return this.context;
     }
-    public CipherParameters GetInnerProcessor()
+    public ICipherParameters GetInnerProcessor()
     {
         return this.inner;
     }

@@ -1,13 +1,12 @@
 using System;
 using System.IO;
-using DerivedKey = Org.BouncyCastle.Cms.CmsReadable;
-using SigningTarget = Org.BouncyCastle.Cms.CmsProcessable;
-using StreamUtilities = Org.BouncyCastle.Utilities.IO.Streams;
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Utilities.IO;
 
 /// <summary>
 /// Wraps a stream that may be handed out or copied only once.
 /// </summary>
-public sealed class SingleUseStream : SigningTarget, DerivedKey
+public sealed class SingleUseStream : CmsProcessable, CmsReadable
 {
   private Stream stream;
   private bool used;
@@ -32,7 +31,7 @@ public sealed class SingleUseStream : SigningTarget, DerivedKey
     CheckSingleUsage();
     // Copies all remaining data into the output and closes the wrapped stream. The output stays
     // open.
-    StreamUtilities.PipeAll(stream, output);
+    Streams.PipeAll(stream, output);
     stream.Close();
   }
 

@@ -1,10 +1,10 @@
 using System.IO;
-using InputStreamBase = Org.BouncyCastle.Utilities.IO.BaseInputStream;
+using Org.BouncyCastle.Utilities.IO;
 
 /// <summary>
 /// Reads from one stream and copies everything read into a second stream.
 /// </summary>
-public sealed class TeeStream : InputStreamBase
+public sealed class TeeStream : BaseInputStream
 {
   private readonly Stream input;
   private readonly Stream output;

@@ -1,7 +1,10 @@
 using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.X509;
+using Org.BouncyCastle.Cms;
+using Org.BouncyCastle.Crypto;
 using Org.BouncyCastle.Crypto.Parameters;
 using Org.BouncyCastle.Math;
+using Org.BouncyCastle.Security;
 using System;
 using System.ComponentModel;
 using System.Drawing;
@@ -15,11 +18,11 @@ public sealed class SignedRequestBuilder : RequestBuilderBase
 	{
 	}
 
-	public SignedRequestBuilder(RequestContext a) : base(a)
+	public SignedRequestBuilder(SecureRandom a) : base(a)
 	{
 	}
 
-	private SignedRequest BuildRequest(SigningTarget a, string b, SignatureEngine c)
+	private SignedRequest BuildRequest(CmsProcessable a, string b, SignatureEngine c)
 	{
 		Asn1Primitive issuerAndSerialNumber = null;
 		KeyParameter key;
@@ -29,7 +32,7 @@ public sealed class SignedRequestBuilder : RequestBuilderBase
 			byte[] t = c.GetEncodedData();
 			key = KeyFactory.CreateKey(b, t);
 			Asn1Encodable encObj = GetAlgorithmParameters(b, t);
-			CipherParameters recParams;
+			ICipherParameters recParams;
 			issuerAndSerialNumber = CreateSignerIdentifier(b, key, encObj, out recParams);
 			CipherEngine instance = SigningFactory.GetCipher(b);
 			instance.Init(true, new SignerOptions(recParams, RandomSource));
@@ -57,7 +60,7 @@ public sealed class SignedRequestBuilder : RequestBuilderBase
 		#endregion
 		// Signed attributes are built after the content key exists, because each attribute is
 		// derived from that key.
-		Asn1SequenceBuilder attributes = new Asn1SequenceBuilder(new Asn1Encodable[0]);
+		Asn1EncodableVector attributes = new Asn1EncodableVector(new Asn1Encodable[0]);
 		foreach (AttributeItem attributeItem in SignedAttributes)
 		{
 			try
@@ -85,7 +88,7 @@ public sealed class SignedRequestBuilder : RequestBuilderBase
 		return new SignedRequest(contentInfo);
 	}
 
-	public SignedRequest CreateRequest(SigningTarget a, string b)
+	public SignedRequest CreateRequest(CmsProcessable a, string b)
 	{
 		try
 		{
@@ -101,7 +104,7 @@ public sealed class SignedRequestBuilder : RequestBuilderBase
 		}
 	}
 
-	public SignedRequest CreateRequestWithSeed(SigningTarget a, string b, int c)
+	public SignedRequest CreateRequestWithSeed(CmsProcessable a, string b, int c)
 	{
 		try
 		{
