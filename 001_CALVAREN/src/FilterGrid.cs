@@ -1,5 +1,4 @@
 using CALVAREN.Common;
-using ContextInfo = CALVAREN.Common.DateFormat;
 using CALVAREN.Common.CommonStructures;
 using CALVAREN.Common.Helpers;
 using CALVAREN.Common.Interface.Structures.UI;
@@ -850,7 +849,7 @@ public sealed class FilterGrid : DataGridView
 		// names the expected format so the user can correct the value.
 		if (type == typeof(DateTime) && !DateTime.TryParseExact(value, MasterFileRules.jde(), CultureInfo.InvariantCulture, DateTimeStyles.None, out _))
 		{
-			errors.Add(ResourceStrings.hjs(-994840352) + value + ResourceStrings.hjs(-994840444) + fieldName + ResourceStrings.hjs(-994840307) + BooleanConverter.uou<ContextInfo>((ContextInfo)AppSettings.aiuv().atbl()));
+			errors.Add(ResourceStrings.hjs(-994840352) + value + ResourceStrings.hjs(-994840444) + fieldName + ResourceStrings.hjs(-994840307) + BooleanConverter.uou<DateFormat>(AppSettings.aiuv().atbl()));
 		}
 	}
 }
