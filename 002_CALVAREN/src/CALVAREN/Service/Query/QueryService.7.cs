@@ -1,6 +1,0 @@
-namespace CALVAREN.Service.Query
-{
-	internal sealed partial class QueryService
-	{
-	}
-}
