@@ -2,7 +2,8 @@ using System.Collections.Generic;
 using System.Runtime.Serialization;
 
 // The retrieve request's data contracts of the proxy (the same shape as the server's
-// CALVAREN.Service.Retrieve classes); the rest of the proxy is the web-service issue's.
+// CALVAREN.Service.Retrieve classes); the contract and its other data classes are in
+// CALVARENServiceContract.cs and Reference.cs.
 namespace CALVAREN.Desktop.CALVARENServiceProxy
 {
     [DataContract(Name = "MainSelect", Namespace = "http://services.agresso.com/CALVARENService/CALVARENService")]
