@@ -1448,7 +1448,7 @@ INSERT INTO agldimension (client, attribute_id, att_name, description, status) V
 INSERT INTO agldimension (client, attribute_id, att_name, description, status) VALUES ('EN', 'BF', 'WORKORDER', 'Work order', 'N');
 -- End of the definition tables.
 
--- Tables the master-file save services write (save/update issue)
+-- Tables the master-file save services write
 CREATE TABLE adsdocument (
     doc_guid        VARCHAR(36) NOT NULL PRIMARY KEY,
     doc_library     VARCHAR(25) NOT NULL DEFAULT '',
