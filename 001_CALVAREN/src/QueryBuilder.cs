@@ -8,121 +8,119 @@ internal static class QueryBuilder
 {
     public static string BuildSelectQuery(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters)
     {
-        string text = masterFile.SelectQuery;
+        string sql = masterFile.SelectQuery;
         string name = masterFile.MasterFileName;
         if (name == ResourceStrings.hjs(-994897024))
         {
-            string text2 = string.Join(ResourceStrings.hjs(-994879287), from t in (from t in AttributeRegistry.jsm()
+            string assetGroups = string.Join(ResourceStrings.hjs(-994879287), from t in (from t in AttributeRegistry.jsm()
                                                                                    where t.BaseAttribute == masterFile.Attribute
                                                                                    select t).ToList<CALVAREN.Common.Context.Structure.AssetGroupStructure>()
                                                                         select ResourceStrings.hjs(-994882810) + t.AssetGroup + ResourceStrings.hjs(-994882810));
-            text = text + ResourceStrings.hjs(-994848653) + text2 + ResourceStrings.hjs(-994884516);
+            sql = sql + ResourceStrings.hjs(-994848653) + assetGroups + ResourceStrings.hjs(-994884516);
         }
         else if (name == ResourceStrings.hjs(-994897004) || name == ResourceStrings.hjs(-994890527))
         {
-            text = text + ResourceStrings.hjs(-994848747) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
+            sql = sql + ResourceStrings.hjs(-994848747) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
         }
         name = masterFile.MasterFileName;
         if (name != ResourceStrings.hjs(-994890429) && name != ResourceStrings.hjs(-994890027))
         {
             if (name == ResourceStrings.hjs(-994890466) || name == ResourceStrings.hjs(-994890479) || name == ResourceStrings.hjs(-994890435))
             {
-                text = ApplyEvaluation(text, AlternativeClientSettings.vgd());
+                sql = ApplyEvaluation(sql, AlternativeClientSettings.vgd());
             }
             else if (name == ResourceStrings.hjs(-994897027) || name == ResourceStrings.hjs(-994897140) || name == ResourceStrings.hjs(-994897128))
             {
-                text = ApplyEvaluation(text, AlternativeClientSettings.vgf());
+                sql = ApplyEvaluation(sql, AlternativeClientSettings.vgf());
             }
             else if (name == ResourceStrings.hjs(-994890105))
             {
-                text = ApplyEvaluation(text, AlternativeClientSettings.vgh());
+                sql = ApplyEvaluation(sql, AlternativeClientSettings.vgh());
             }
             else
             {
-                text = ApplyEvaluation(text, AppSettings.aiuv().atbd());
+                sql = ApplyEvaluation(sql, AppSettings.aiuv().atbd());
             }
         }
-        text = ApplyFilters(filters, masterFile, text);
-        text += BuildMasterFrom(masterFile);
-        return text;
+        sql = ApplyFilters(filters, masterFile, sql);
+        sql += BuildMasterFrom(masterFile);
+        return sql;
     }
     public static FilterableSql BuildRelatedQueryPair(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile, CALVAREN.Common.CommonStructures.Filter[] filters)
     {
         if (mfRelatedMasterFile.MasterFileName.Contains(ResourceStrings.hjs(-994845806)))
         {
-            string text;
-            string text2 = text = BuildAssetEvaluationQuery(masterFile, mfRelatedMasterFile, filters);
-            text = ApplyFilters(filters, mfRelatedMasterFile, text);
-            text += BuildAssetEvaluationFrom(mfRelatedMasterFile);
-            text2 += BuildAssetEvaluationFrom(mfRelatedMasterFile);
-            return new FilterableSql(text, text2);
+            string evaluationSql;
+            string evaluationSqlNoFilter = evaluationSql = BuildAssetEvaluationQuery(masterFile, mfRelatedMasterFile, filters);
+            evaluationSql = ApplyFilters(filters, mfRelatedMasterFile, evaluationSql);
+            evaluationSql += BuildAssetEvaluationFrom(mfRelatedMasterFile);
+            evaluationSqlNoFilter += BuildAssetEvaluationFrom(mfRelatedMasterFile);
+            return new FilterableSql(evaluationSql, evaluationSqlNoFilter);
         }
         if (mfRelatedMasterFile.MasterFileName == ResourceStrings.hjs(-994883966))
         {
             return new FilterableSql(BuildCyclicQuery(masterFile, mfRelatedMasterFile, filters, GetEvaluationSql(masterFile.MasterFileName)));
         }
-        string text3;
-        string text4 = text3 = BuildRelatedSelect(masterFile, mfRelatedMasterFile, filters);
-        text3 = ApplyFilters(filters, mfRelatedMasterFile, text3);
-        text3 += BuildRelatedFrom(mfRelatedMasterFile);
-        text4 += BuildRelatedFrom(mfRelatedMasterFile);
-        return new FilterableSql(text3, text4);
+        string relatedSql;
+        string relatedSqlNoFilter = relatedSql = BuildRelatedSelect(masterFile, mfRelatedMasterFile, filters);
+        relatedSql = ApplyFilters(filters, mfRelatedMasterFile, relatedSql);
+        relatedSql += BuildRelatedFrom(mfRelatedMasterFile);
+        relatedSqlNoFilter += BuildRelatedFrom(mfRelatedMasterFile);
+        return new FilterableSql(relatedSql, relatedSqlNoFilter);
     }
     public static FilterableSql BuildFlexiGroupQueryPair(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IFlexiGroup flexiGroup, CALVAREN.Common.CommonStructures.Filter[] filters)
     {
         flexiGroup.OwnerMasterFile = masterFile;
-        string text;
-        string text2 = text = flexiGroup.SelectQuery;
-        text2 = ApplyFlexiFilters(filters, flexiGroup, text2);
+        string sqlNoFilter;
+        string sql = sqlNoFilter = flexiGroup.SelectQuery;
+        sql = ApplyFlexiFilters(filters, flexiGroup, sql);
         if (flexiGroup.AllowDuplicates)
         {
-            text2 += ResourceStrings.hjs(-994848713);
-            text += ResourceStrings.hjs(-994848713);
+            sql += ResourceStrings.hjs(-994848713);
+            sqlNoFilter += ResourceStrings.hjs(-994848713);
         }
-        return new FilterableSql(text2, text);
+        return new FilterableSql(sql, sqlNoFilter);
     }
     public static string BuildRelatedQuery(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile, CALVAREN.Common.CommonStructures.Filter[] filters)
     {
-        string text = BuildRelatedSelect(masterFile, mfRelatedMasterFile, filters);
-        text = ApplyFilters(filters, mfRelatedMasterFile, text);
-        return text;
+        string sql = BuildRelatedSelect(masterFile, mfRelatedMasterFile, filters);
+        sql = ApplyFilters(filters, mfRelatedMasterFile, sql);
+        return sql;
     }
-    private static Tuple<string, string> BuildCyclicQuery(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile, CALVAREN.Common.CommonStructures.Filter[] filters, string text)
+    private static Tuple<string, string> BuildCyclicQuery(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile, CALVAREN.Common.CommonStructures.Filter[] filters, string evaluationSql)
     {
         if (masterFile.MasterFileName == ResourceStrings.hjs(-994890027))
         {
-            text = ResourceStrings.hjs(-994883970);
+            evaluationSql = ResourceStrings.hjs(-994883970);
         }
-        string text2;
-        string item = text2 = mfRelatedMasterFile.SelectQuery + ResourceStrings.hjs(-994848747) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994848289) + text + ResourceStrings.hjs(-994882810);
-        text2 = ApplyFilters(filters, mfRelatedMasterFile, text2);
-        return new Tuple<string, string>(text2, item);
+        string sql;
+        string sqlNoFilter = sql = mfRelatedMasterFile.SelectQuery + ResourceStrings.hjs(-994848747) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994848289) + evaluationSql + ResourceStrings.hjs(-994882810);
+        sql = ApplyFilters(filters, mfRelatedMasterFile, sql);
+        return new Tuple<string, string>(sql, sqlNoFilter);
     }
-    private static string ApplyFilters(IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters, CALVAREN.Common.Interface.Structures.IMasterFileBase masterFile, string text)
+    private static string ApplyFilters(IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters, CALVAREN.Common.Interface.Structures.IMasterFileBase masterFile, string select)
     {
-        CALVAREN.Common.Interface.Structures.IMasterFileBase mf = masterFile;
-        string select = text;
         if (!select.Contains(ResourceStrings.hjs(-994848282)))
         {
             select += ResourceStrings.hjs(-994848262);
         }
-        string[] array = (from Match m in Regex.Matches(@select, ResourceStrings.hjs(-994848375), RegexOptions.IgnoreCase | RegexOptions.Compiled)
+        string[] tableNames = (from Match m in Regex.Matches(@select, ResourceStrings.hjs(-994848375), RegexOptions.IgnoreCase | RegexOptions.Compiled)
                           select m.Groups[ResourceStrings.hjs(-994848661)].Value).ToArray<string>();
-        string text3 = array.Length == 1 ? array[0] : mf.TableName;
+        string tableName = tableNames.Length == 1 ? tableNames[0] : masterFile.TableName;
         if (filters != null)
         {
-            filters.Where((CALVAREN.Common.CommonStructures.Filter f) => f.MasterFileName == mf.MasterFileName).ToList<CALVAREN.Common.CommonStructures.Filter>().ForEach(delegate (CALVAREN.Common.CommonStructures.Filter a)
+            filters.Where((CALVAREN.Common.CommonStructures.Filter f) => f.MasterFileName == masterFile.MasterFileName).ToList<CALVAREN.Common.CommonStructures.Filter>().ForEach(delegate (CALVAREN.Common.CommonStructures.Filter filter)
             {
-                CALVAREN.Common.Interface.Structures.IField filter = mf.Fields.First((CALVAREN.Common.Interface.Structures.IField f) => f.FieldName == a.FieldName);
+                CALVAREN.Common.Interface.Structures.IField field = masterFile.Fields.First((CALVAREN.Common.Interface.Structures.IField f) => f.FieldName == filter.FieldName);
                 select = string.Concat(new string[]
                 {
                 select,
                 ResourceStrings.hjs(-994848641),
-                text3,
+                tableName,
                 ResourceStrings.hjs(-994883517),
-                filter.DatabaseName,
+                field.DatabaseName,
                 ResourceStrings.hjs(-994879295),
-                FormatCondition(filter.FieldType, a.Operator, (a.Value != null) ? a.Value.Replace('*', '%') : null)
+                FormatCondition(field.FieldType, filter.Operator, (filter.Value != null) ? filter.Value.Replace('*', '%') : null)
                 });
             });
         }
@@ -131,50 +129,50 @@ internal static class QueryBuilder
     private static string BuildAssetEvaluationQuery(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile, IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters)
     {
         string tableName = mfRelatedMasterFile.TableName;
-        string text;
+        string sql;
         if (tableName == ResourceStrings.hjs(-994848345))
         {
-            text = ResourceStrings.hjs(-994848445) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994848112) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994882810);
+            sql = ResourceStrings.hjs(-994848445) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994848112) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994882810);
         }
         else if (tableName == ResourceStrings.hjs(-994848526))
         {
-            text = ResourceStrings.hjs(-994848160);
+            sql = ResourceStrings.hjs(-994848160);
             switch (AttributeRegistry.jrm())
             {
                 case DatabaseProvider.SqlServer:
-                    text += ResourceStrings.hjs(-994848256);
+                    sql += ResourceStrings.hjs(-994848256);
                     break;
                 case DatabaseProvider.Oracle:
-                    text += ResourceStrings.hjs(-994847838);
+                    sql += ResourceStrings.hjs(-994847838);
                     break;
             }
-            text = text + ResourceStrings.hjs(-994841382) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994841511);
-            text = text + ResourceStrings.hjs(-994841600) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994882810);
+            sql = sql + ResourceStrings.hjs(-994841382) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994841511);
+            sql = sql + ResourceStrings.hjs(-994841600) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994882810);
             if (mfRelatedMasterFile.ParentMasterFile.MasterFileName == ResourceStrings.hjs(-994890634))
             {
-                text += ResourceStrings.hjs(-994841562);
+                sql += ResourceStrings.hjs(-994841562);
             }
         }
         else if (tableName == ResourceStrings.hjs(-994848331))
         {
             if (masterFile.MasterFileName == ResourceStrings.hjs(-994897004))
             {
-                text = ResourceStrings.hjs(-994841123) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994840879) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
+                sql = ResourceStrings.hjs(-994841123) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994840879) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
             }
             else if (masterFile.MasterFileName == ResourceStrings.hjs(-994896898))
             {
-                text = ResourceStrings.hjs(-994840848) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994840879) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
+                sql = ResourceStrings.hjs(-994840848) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994840879) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
             }
             else
             {
-                text = ResourceStrings.hjs(-994840587) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994840879) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
+                sql = ResourceStrings.hjs(-994840587) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994840879) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
             }
         }
         else
         {
-            text = ResourceStrings.hjs(-994842388) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842370) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842468) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842548) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994842519) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842614) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994882810);
+            sql = ResourceStrings.hjs(-994842388) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842370) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842468) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842548) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994842519) + mfRelatedMasterFile.TableName + ResourceStrings.hjs(-994842614) + AppSettings.aiuv().atbd() + ResourceStrings.hjs(-994882810);
         }
-        return text;
+        return sql;
     }
     private static string BuildAssetEvaluationFrom(CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile)
     {
@@ -198,16 +196,16 @@ internal static class QueryBuilder
     }
     private static string BuildRelatedSelect(CALVAREN.Common.Interface.Structures.IMasterFile masterFile, CALVAREN.Common.Interface.Structures.IRelatedMasterFile masterFileBase, IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters)
     {
-        string text = masterFileBase.SelectQuery;
+        string sql = masterFileBase.SelectQuery;
         if (!masterFileBase.MasterFileName.Contains(ResourceStrings.hjs(-994890027)))
         {
-            text = ApplyEvaluation(text, GetEvaluationSql(masterFileBase.MasterFileName));
+            sql = ApplyEvaluation(sql, GetEvaluationSql(masterFileBase.MasterFileName));
         }
         if (masterFileBase.MasterFileName == ResourceStrings.hjs(-994841915))
         {
-            text = text + ResourceStrings.hjs(-994841878) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
+            sql = sql + ResourceStrings.hjs(-994841878) + AttributeHelper.GetAttributeId(masterFile.Attribute) + ResourceStrings.hjs(-994882810);
         }
-        return text;
+        return sql;
     }
     private static string BuildRelatedFrom(CALVAREN.Common.Interface.Structures.IRelatedMasterFile mfRelatedMasterFile)
     {
@@ -217,33 +215,33 @@ internal static class QueryBuilder
         }
         return string.Empty;
     }
-    private static string ApplyFlexiFilters(IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters, CALVAREN.Common.Interface.Structures.IFlexiGroup flexiGroup, string text)
+    private static string ApplyFlexiFilters(IEnumerable<CALVAREN.Common.CommonStructures.Filter> filters, CALVAREN.Common.Interface.Structures.IFlexiGroup flexiGroup, string sql)
     {
-        filters.Where((CALVAREN.Common.CommonStructures.Filter f) => f.MasterFileName == flexiGroup.DisplayName).ToList<CALVAREN.Common.CommonStructures.Filter>().ForEach(delegate (CALVAREN.Common.CommonStructures.Filter a)
+        filters.Where((CALVAREN.Common.CommonStructures.Filter f) => f.MasterFileName == flexiGroup.DisplayName).ToList<CALVAREN.Common.CommonStructures.Filter>().ForEach(delegate (CALVAREN.Common.CommonStructures.Filter filter)
         {
-            CALVAREN.Common.Interface.Structures.IFlexiField flexiField = flexiGroup.FlexiFields.First((CALVAREN.Common.Interface.Structures.IFlexiField f) => f.FieldName == a.FieldName);
-            text = string.Concat(new string[]
+            CALVAREN.Common.Interface.Structures.IFlexiField flexiField = flexiGroup.FlexiFields.First((CALVAREN.Common.Interface.Structures.IFlexiField f) => f.FieldName == filter.FieldName);
+            sql = string.Concat(new string[]
             {
-            text,
+            sql,
             ResourceStrings.hjs(-994848641),
             flexiField.DatabaseName,
             ResourceStrings.hjs(-994879295),
-            FormatCondition(flexiField.FieldType, a.Operator, (a.Value != null) ? a.Value.Replace('*', '%') : null)
+            FormatCondition(flexiField.FieldType, filter.Operator, (filter.Value != null) ? filter.Value.Replace('*', '%') : null)
             });
         });
-        return text;
+        return sql;
     }
-    private static string ApplyEvaluation(string @string, string evaluation)
+    private static string ApplyEvaluation(string sql, string evaluation)
     {
-        if (@string.Contains(ResourceStrings.hjs(-994842004)))
+        if (sql.Contains(ResourceStrings.hjs(-994842004)))
         {
-            return @string.Replace(ResourceStrings.hjs(-994842004), evaluation);
+            return sql.Replace(ResourceStrings.hjs(-994842004), evaluation);
         }
-        if (@string.Contains(ResourceStrings.hjs(-994848282)))
+        if (sql.Contains(ResourceStrings.hjs(-994848282)))
         {
-            return string.Concat(new string[] { @string, ResourceStrings.hjs(-994841998), evaluation, ResourceStrings.hjs(-994882810) });
+            return string.Concat(new string[] { sql, ResourceStrings.hjs(-994841998), evaluation, ResourceStrings.hjs(-994882810) });
         }
-        return @string + ResourceStrings.hjs(-994842084) + evaluation + ResourceStrings.hjs(-994882810);
+        return sql + ResourceStrings.hjs(-994842084) + evaluation + ResourceStrings.hjs(-994882810);
     }
     private static string GetEvaluationSql(string masterFileName)
     {
@@ -354,14 +352,14 @@ internal static class QueryBuilder
     private static string FormatDate(string value)
     {
         string[] parts = value.Split(new char[] { '/', '-', '.' });
-        string text = AppSettings.aiuv().atbl() == 0
+        string date = AppSettings.aiuv().atbl() == 0
             ? parts[2] + ResourceStrings.hjs(-994877905) + parts[1] + ResourceStrings.hjs(-994877905) + parts[0]
             : parts[2] + ResourceStrings.hjs(-994877905) + parts[0] + ResourceStrings.hjs(-994877905) + parts[1];
         if (AttributeRegistry.jrm() == DatabaseProvider.Oracle)
         {
-            return ResourceStrings.hjs(-994843443) + text + ResourceStrings.hjs(-994882810);
+            return ResourceStrings.hjs(-994843443) + date + ResourceStrings.hjs(-994882810);
         }
-        return ResourceStrings.hjs(-994882810) + text + ResourceStrings.hjs(-994882810);
+        return ResourceStrings.hjs(-994882810) + date + ResourceStrings.hjs(-994882810);
     }
     private static string BuildMasterFrom(CALVAREN.Common.Interface.Structures.IMasterFile masterFile)
     {
