@@ -208,11 +208,11 @@ public sealed class FilterGrid : DataGridView
 			return;
 		}
 
-		object[] array;
+		object[] choices;
 		IUiMasterFileBase masterFileUi;
 		IField field;
-		string value;
-		string value2;
+		string sourceDisplayName;
+		string displayName;
 		// Changing the source in column 0 invalidates field, operator and value, so all three are
 		// cleared before the field list is rebuilt. Setting the field to the first item then
 		// raises this handler again for column 1, which fills the operators in turn.
@@ -221,8 +221,8 @@ public sealed class FilterGrid : DataGridView
 			Rows[e.RowIndex].Cells[1].Value = null;
 			Rows[e.RowIndex].Cells[2].Value = null;
 			Rows[e.RowIndex].Cells[3].Value = null;
-			var value3 = (string)Rows[e.RowIndex].Cells[0].Value;
-			masterFileUi = GetUiMasterFileByDisplayName(value3);
+			sourceDisplayName = (string)Rows[e.RowIndex].Cells[0].Value;
+			masterFileUi = GetUiMasterFileByDisplayName(sourceDisplayName);
 			// A display name that matches no master file, related file or flexi group leaves the
 			// field list as it was and only the cleared cells change.
 			if (masterFileUi == null)
@@ -234,16 +234,15 @@ public sealed class FilterGrid : DataGridView
 			if (masterFileUi is IUiMasterFile)
 			{
 				var items = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[1]).Items;
-				array = masterFileUi.Fields.Where(v => v.ShowInDataRetrieve).Select(v => v.DisplayName).ToArray();
-				items.AddRange(array);
+				choices = masterFileUi.Fields.Where(v => v.ShowInDataRetrieve).Select(v => v.DisplayName).ToArray();
+				items.AddRange(choices);
 				((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[1]).Value = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[1]).Items[0];
 				return;
 			}
 
-			var array2 = masterFileUi.Fields.Where(v => v.ShowInDataRetrieve).Select(v => v.DisplayName).ToArray();
+			var fieldNames = masterFileUi.Fields.Where(v => v.ShowInDataRetrieve).Select(v => v.DisplayName).ToArray();
 			var items2 = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[1]).Items;
-			array = array2;
-			items2.AddRange(array);
+			items2.AddRange(fieldNames);
 			((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[1]).Value = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[1]).Items[0];
 			return;
 		}
@@ -252,12 +251,12 @@ public sealed class FilterGrid : DataGridView
 		{
 			Rows[e.RowIndex].Cells[2].Value = null;
 			Rows[e.RowIndex].Cells[3].Value = null;
-			value = (string) Rows[e.RowIndex].Cells[0].Value;
-			value2 = (string)Rows[e.RowIndex].Cells[1].Value;
+			sourceDisplayName = (string) Rows[e.RowIndex].Cells[0].Value;
+			displayName = (string)Rows[e.RowIndex].Cells[1].Value;
 			// Flexi groups are not found among the business master files, so this returns null for
 			// them and GetField then looks the field up through GetFlexiGroup instead.
-			var masterFileBusiness = GetMasterFileByDisplayName(value);
-			field = GetField(masterFileBusiness, value, value2);
+			var masterFileBusiness = GetMasterFileByDisplayName(sourceDisplayName);
+			field = GetField(masterFileBusiness, sourceDisplayName, displayName);
 			((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items.Clear();
 			// The operators offered depend on the field type. Strings get like, list and emptiness
 			// tests, bools get true, false and emptiness tests, and dates get equality and
@@ -266,7 +265,7 @@ public sealed class FilterGrid : DataGridView
 			// fails and the row is dropped.
 			if (field.FieldType == typeof(string))
 			{
-				var array3 = new []
+				var stringOperators = new []
 				{
 					ResourceStrings.hjs(-994840505),
 					ResourceStrings.hjs(-994840486),
@@ -276,15 +275,14 @@ public sealed class FilterGrid : DataGridView
 					ResourceStrings.hjs(-994840563)
 				};
 				var items3 = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items;
-				array = array3;
-				items3.AddRange(array);
+				items3.AddRange(stringOperators);
 				((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Value = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items[0];
 				return;
 			}
 
 			if (field.FieldType == typeof(bool))
 			{
-				var array4 = new []
+				var boolOperators = new []
 				{
 					ResourceStrings.hjs(-994840547),
 					ResourceStrings.hjs(-994840560),
@@ -292,15 +290,14 @@ public sealed class FilterGrid : DataGridView
 					ResourceStrings.hjs(-994840563)
 				};
 				var items4 = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items;
-				array = array4;
-				items4.AddRange(array);
+				items4.AddRange(boolOperators);
 				((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Value = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items[0];
 				return;
 			}
 
 			if (field.FieldType == typeof(DateTime))
 			{
-				var array5 = new []
+				var dateOperators = new []
 				{
 					ResourceStrings.hjs(-994840540),
 					ResourceStrings.hjs(-994840520),
@@ -310,13 +307,12 @@ public sealed class FilterGrid : DataGridView
 					ResourceStrings.hjs(-994840186)
 				};
 				var items5 = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items;
-				array = array5;
-				items5.AddRange(array);
+				items5.AddRange(dateOperators);
 				((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Value = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items[0];
 				return;
 			}
 
-			var array6 = new object[]
+			var allOperators = new object[]
 			{
 				ResourceStrings.hjs(-994840540),
 				ResourceStrings.hjs(-994840520),
@@ -332,8 +328,7 @@ public sealed class FilterGrid : DataGridView
 				ResourceStrings.hjs(-994840563)
 			};
 			var items6 = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items;
-			array = array6;
-			items6.AddRange(array);
+			items6.AddRange(allOperators);
 			((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Value = ((DataGridViewComboBoxCell) Rows[e.RowIndex].Cells[2]).Items[0];
 			return;
 		}
@@ -341,11 +336,11 @@ public sealed class FilterGrid : DataGridView
 		if (e.ColumnIndex == 2)
 		{
 			Rows[e.RowIndex].Cells[3].Value = null;
-			value2 = (string)Rows[e.RowIndex].Cells[2].Value;
+			displayName = (string)Rows[e.RowIndex].Cells[2].Value;
 			// Operators whose display text contains one of these fragments take no value, so the
 			// value cell is locked and greyed. GetActiveFilters keeps such a row even though its
 			// value is null, because the cell is read-only.
-			if (value2.ToLower().Contains(ResourceStrings.hjs(-994840246)) || value2.ToLower().Contains(ResourceStrings.hjs(-994877457)) || value2.ToLower().Contains(ResourceStrings.hjs(-994877470)))
+			if (displayName.ToLower().Contains(ResourceStrings.hjs(-994840246)) || displayName.ToLower().Contains(ResourceStrings.hjs(-994877457)) || displayName.ToLower().Contains(ResourceStrings.hjs(-994877470)))
 			{
 				Rows[e.RowIndex].Cells[3].ReadOnly = true;
 				Rows[e.RowIndex].Cells[3].Style.BackColor = Color.LightGray;
@@ -450,16 +445,16 @@ public sealed class FilterGrid : DataGridView
 	/// <returns>Filter value.</returns>
 	private string GetFilterValue(DataGridViewRow row)
 	{
-		var text = GetUiMasterFileByDisplayName((string)row.Cells[0].Value).Fields.First(v => v.DisplayName == (string)row.Cells[1].Value).FieldName;
-		var text2 = (string)row.Cells[3].Value;
+		var fieldName = GetUiMasterFileByDisplayName((string)row.Cells[0].Value).Fields.First(v => v.DisplayName == (string)row.Cells[1].Value).FieldName;
+		var value = (string)row.Cells[3].Value;
 		// Only for this one field, and only when the typed text is a known attribute name, the
 		// filter carries the attribute id instead of the text the user typed.
-		if (text == ResourceStrings.hjs(-994846207) && text2 != null && AttributeRegistry.jry().ContainsKey(text2))
+		if (fieldName == ResourceStrings.hjs(-994846207) && value != null && AttributeRegistry.jry().ContainsKey(value))
 		{
-			return AttributeHelper.GetAttributeId(text2);
+			return AttributeHelper.GetAttributeId(value);
 		}
 
-		return text2;
+		return value;
 	}
 
 	/// <summary>
