@@ -325,8 +325,8 @@ using CALVAREN.Common.Interface.Structures;
         {
             UserAccessStructure access = AttributeRegistry.GetUserAccessInformation().FirstOrDefault((UserAccessStructure l) => l.MasterFileName == mdmName);
             AccessFlags accessFlags = (AccessFlags)((access == null) ? 0 : (int)access.AccessLevel);
-            bool flag = records.Any((IMasterFile m) => m.Operation == OperationType.dbChange);
-            bool flag2 = records.Any((IMasterFile m) => m.Operation == OperationType.dbCreate);
+            bool hasChanges = records.Any((IMasterFile m) => m.Operation == OperationType.dbChange);
+            bool hasCreates = records.Any((IMasterFile m) => m.Operation == OperationType.dbCreate);
             switch (accessFlags)
             {
                 case AccessFlags.None:
@@ -340,7 +340,7 @@ using CALVAREN.Common.Interface.Structures;
                     // Create-only rights: with AllowablesById 1 or 2, changed records are logged
                     // as refused and dropped, so only creates remain. With AllowablesById 0 the
                     // changes are kept.
-                    if ((AppSettings.GetInstance().GetAllowablesById() == 1 || AppSettings.GetInstance().GetAllowablesById() == 2) && flag)
+                    if ((AppSettings.GetInstance().GetAllowablesById() == 1 || AppSettings.GetInstance().GetAllowablesById() == 2) && hasChanges)
                     {
                         MasterFileLoader.LogNoAccessToRecord(mdmName, false);
                         records = records.Where((IMasterFile m) => m.Operation == OperationType.dbCreate).ToList<IMasterFile>();
@@ -350,7 +350,7 @@ using CALVAREN.Common.Interface.Structures;
                 case AccessFlags.Read | AccessFlags.Update:
                     // Update-only rights: with AllowablesById 0 or 2, new records are logged as
                     // refused and dropped, so only changes remain.
-                    if ((AppSettings.GetInstance().GetAllowablesById() == 0 || AppSettings.GetInstance().GetAllowablesById() == 2) && flag2)
+                    if ((AppSettings.GetInstance().GetAllowablesById() == 0 || AppSettings.GetInstance().GetAllowablesById() == 2) && hasCreates)
                     {
                         MasterFileLoader.LogNoAccessToRecord(mdmName, true);
                         records = records.Where((IMasterFile m) => m.Operation == OperationType.dbChange).ToList<IMasterFile>();
@@ -361,7 +361,7 @@ using CALVAREN.Common.Interface.Structures;
                 // type is kept; if it declines, false is returned and nothing is saved.
                 case AccessFlags.Update | AccessFlags.Create:
                 case AccessFlags.All:
-                    if (AppSettings.GetInstance().GetAllowablesById() == 1 && flag2)
+                    if (AppSettings.GetInstance().GetAllowablesById() == 1 && hasCreates)
                     {
                         if (this.ProcessFile(mdmName, false))
                         {
@@ -370,7 +370,7 @@ using CALVAREN.Common.Interface.Structures;
                         }
                         return false;
                     }
-                    else if (AppSettings.GetInstance().GetAllowablesById() == 0 && flag)
+                    else if (AppSettings.GetInstance().GetAllowablesById() == 0 && hasChanges)
                     {
                         if (this.ProcessFile(mdmName, true))
                         {

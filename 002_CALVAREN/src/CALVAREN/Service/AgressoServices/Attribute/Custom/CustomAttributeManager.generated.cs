@@ -134,8 +134,8 @@ internal sealed class CustomAttributeManager : CALVAREN.Service.AgressoServices.
 
     protected override bool OnSave(ClientContext client, DataCarrier dc)
     {
-        bool flag = Enumerable.Any<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>((IEnumerable<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>)dc.GetEntities<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>(), (Func<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity, bool>)(r => ((RowBase)r).RowState == RowStateType.Added));
-        if (flag && this.IsAutoNumbering())
+        bool hasNewRows = Enumerable.Any<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>((IEnumerable<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>)dc.GetEntities<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>(), (Func<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity, bool>)(r => ((RowBase)r).RowState == RowStateType.Added));
+        if (hasNewRows && this.IsAutoNumbering())
         {
             // Before any id is replaced, each row's entered value is kept in "newId".
             dc.GetTable<Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity>().AddColumn("newId", typeof(string));
@@ -148,10 +148,10 @@ internal sealed class CustomAttributeManager : CALVAREN.Service.AgressoServices.
             SeriesLockHelper.LockSeries(((IdHeaderEntityBase)dc.Get<Agresso.Interface.Fundamentals.Attributes.IdHeaderEntity>()).NoSeriesId, AttributeId, Ctx.Client);
         }
 
-        bool flag1;
+        bool saved;
         try
         {
-            flag1 = base.OnSave(client, dc);
+            saved = base.OnSave(client, dc);
         }
         catch (Exception)
         {
@@ -163,10 +163,10 @@ internal sealed class CustomAttributeManager : CALVAREN.Service.AgressoServices.
 
         // A save that returns false without throwing must still release the lock taken above. The
         // check repeats the same conditions so that no unlock happens when no lock was taken.
-        if (flag && this.IsAutoNumbering() && !flag1)
+        if (hasNewRows && this.IsAutoNumbering() && !saved)
             SeriesLockHelper.UnlockSeries(Ctx.Client);
 
-        return flag1;
+        return saved;
     }
 
     protected override bool BeforeSave(ClientContext client, DataCarrier dc)
