@@ -20,7 +20,7 @@ namespace CALVAREN.Reader.Reader.Base
     {
 		internal void Populate(IList<string> lines, object definition)
 		{
-			string text;
+			string definitionName;
 			TotalRows = 0;
 			DefaultValues.Clear();
 			FieldNames.Clear();
@@ -29,19 +29,19 @@ namespace CALVAREN.Reader.Reader.Base
 			{
 			// Unrecognised definition types get an empty name rather than failing here.
 			default:
-				text = "";
+				definitionName = "";
 				break;
-			case IMasterFileBase imasterFileBase:
-				text = imasterFileBase.MasterFileName;
+			case IMasterFileBase masterFile:
+				definitionName = masterFile.MasterFileName;
 				break;
-			case IFlexiGroup ifb:
-				text = ifb.FlexiGroupName;
+			case IFlexiGroup flexiGroup:
+				definitionName = flexiGroup.FlexiGroupName;
 				break;
 			}
 			Populate(lines);
 			// The dynamic cast makes the overload of CheckOrphanValues be chosen from the runtime
 			// type of the definition.
-			CheckOrphanValues(text, (dynamic)definition);
+			CheckOrphanValues(definitionName, (dynamic)definition);
 		}
 
 		private void Populate(IList<string> lines)
@@ -55,7 +55,7 @@ namespace CALVAREN.Reader.Reader.Base
 		internal static List<string> SplitAndValidateLines(string fileName, string content)
 		{
 			//Remove blank lines
-			List<string> list = (from line in content.Split(new string[]
+			List<string> lines = (from line in content.Split(new string[]
 			{
 				Environment.NewLine,
 				"\n"
@@ -67,15 +67,15 @@ namespace CALVAREN.Reader.Reader.Base
 			})).ToList<string>();
 			// Any line that splits into one field or fewer has no separating comma, so the whole
 			// file is rejected.
-			bool flag = list.Any((string row) => row.Split(new char[]
+			bool lacksSeparator = lines.Any((string row) => row.Split(new char[]
 			{
 				','
 			}).Length <= 1);
-			if (flag)
+			if (lacksSeparator)
 			{
 				throw new PopupException("File " + fileName + " does not have a correct comma separator", false);
 			}
-			return list;
+			return lines;
 		}
 
 		private void FillValues(IList<string> lines)
@@ -83,27 +83,25 @@ namespace CALVAREN.Reader.Reader.Base
 			// Row keys are zero-based data rows, so file line i is stored as row i - 1.
 			for (int i = 1; i < lines.Count; i++)
 			{
-				List<string> list = ParseCsvLine(lines[i]).ToList<string>();
-				int count = list.Count;
-				int totalColumns = TotalColumns;
-				if (count != totalColumns)
+				List<string> fields = ParseCsvLine(lines[i]).ToList<string>();
+				if (fields.Count != TotalColumns)
 				{
 					// Unless the setting allows it, every data line must match the header's field
 					// count.
 					if (!SettingsManager.GetSettings().AllowEmptyCsvFields)
 					{
-						throw new PopupException(string.Format("Line {0} has {1} fields and it should have {2}. ", i, list.Count, TotalColumns) + "The same number of fields as the header row", false);
+						throw new PopupException(string.Format("Line {0} has {1} fields and it should have {2}. ", i, fields.Count, TotalColumns) + "The same number of fields as the header row", false);
 					}
 					// Short lines are padded with empty strings; a line longer than the header
 					// keeps only its first TotalColumns fields.
-					while (list.Count < TotalColumns)
+					while (fields.Count < TotalColumns)
 					{
-						list.Add(string.Empty);
+						fields.Add(string.Empty);
 					}
 				}
 				for (int j = 0; j < TotalColumns; j++)
 				{
-					Values.Add(new Tuple<int, int>(i - 1, j), list[j]);
+					Values.Add(new Tuple<int, int>(i - 1, j), fields[j]);
 				}
 			}
 		}

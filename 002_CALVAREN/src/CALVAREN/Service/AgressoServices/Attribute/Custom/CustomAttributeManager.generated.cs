@@ -213,24 +213,24 @@ internal sealed class CustomAttributeManager : CALVAREN.Service.AgressoServices.
       dc.GetTable<Agresso.Interface.Fundamentals.Attributes.RelValueEntity>().AddColumn("original_value", typeof (string));
       foreach (Agresso.Interface.Fundamentals.Attributes.RelValueEntity entity in (IEnumerable<Agresso.Interface.Fundamentals.Attributes.RelValueEntity>) recursiveRelations)
         ((RowBase) entity).SetString("original_value", ((Agresso.Interface.Fundamentals.Attributes.RelValueEntityBase) entity).RelValue);
-      bool flag = base.BeforeSave(client, dc);
-      if (flag)
+      bool saved = base.BeforeSave(client, dc);
+      if (saved)
       {
         // The relation rows are selected again after the base save, so that the restore works on
         // the rows as they stand after it.
         recursiveRelations = dc.SelectEntities<Agresso.Interface.Fundamentals.Attributes.RelValueEntity>("attribute_id = rel_attr_id");
         foreach (Agresso.Interface.Fundamentals.Attributes.RelValueEntity relValueEntity in (IEnumerable<Agresso.Interface.Fundamentals.Attributes.RelValueEntity>) recursiveRelations)
         {
-          string str = ((RowBase) relValueEntity).GetString("original_value");
+          string originalValue = ((RowBase) relValueEntity).GetString("original_value");
           // An empty original value is skipped so that the value set during the save is kept.
-          if (!string.IsNullOrEmpty(str))
-            ((Agresso.Interface.Fundamentals.Attributes.RelValueEntityBase) relValueEntity).RelValue = str;
+          if (!string.IsNullOrEmpty(originalValue))
+            ((Agresso.Interface.Fundamentals.Attributes.RelValueEntityBase) relValueEntity).RelValue = originalValue;
         }
       }
       // The temporary column is always dropped, even when the save returned false, so it is never
       // left in the carrier.
       dc.GetTable<Agresso.Interface.Fundamentals.Attributes.RelValueEntity>().GetColumn("original_value").Delete();
-      return flag;
+      return saved;
     }
 
     private string GetNewId(DataCarrier dc, DataCarrier relValueCarrier, Agresso.Interface.Fundamentals.Attributes.AttributeValueMasterFileEntity currentAttribute)
