@@ -241,35 +241,35 @@ namespace CALVAREN.ACT
 
         private void StoreFile(byte[] file)
         {
-            long num;
+            long blobId;
             var order = int.Parse(ServerAPI.Current.GetParameter("orderno"));
 
             using (var tr = new DatabaseTransaction())
             {
-                num = Agresso.Interface.CommonExtension.CurrentContext.Services.GetCounter().Get("REPBLOB_ID", "AGR");
+                blobId = Agresso.Interface.CommonExtension.CurrentContext.Services.GetCounter().Get("REPBLOB_ID", "AGR");
 
-                var sql = new Sql("INSERT INTO acrprintblob (blob_id, blob_size, type) VALUES (@blob_id, @blob_size, @type)")
+                var blobSql = new Sql("INSERT INTO acrprintblob (blob_id, blob_size, type) VALUES (@blob_id, @blob_size, @type)")
                 {
-                    ["blob_id"] = num,
+                    ["blob_id"] = blobId,
                     ["blob_size"] = file.Length,
                     ["type"] = "0"
                 };
 
-                if (DatabaseContext.Current.Execute(sql) > 0)
+                if (DatabaseContext.Current.Execute(blobSql) > 0)
                 {
-                    DatabaseContext.Current.UpdateBlob("acrprintblob", "blob_image", " blob_id = " + num + " ", file);
-                    var sql2 = (Sql)"INSERT INTO acrrepfile (blob_id, description, flag, orderno, report_name, sequence_no, type, user_id) VALUES (@blob_id, @description, @flag, @orderno, @report_name, @sequence_no, @type, @user_id)";
+                    DatabaseContext.Current.UpdateBlob("acrprintblob", "blob_image", " blob_id = " + blobId + " ", file);
+                    var fileSql = (Sql)"INSERT INTO acrrepfile (blob_id, description, flag, orderno, report_name, sequence_no, type, user_id) VALUES (@blob_id, @description, @flag, @orderno, @report_name, @sequence_no, @type, @user_id)";
 
-                    sql2["blob_id"] = num;
-                    sql2["description"] = this._fileName;
-                    sql2["flag"] = 0;
-                    sql2["orderno"] = order;
-                    sql2["report_name"] = "CALVAREN05";
-                    sql2["sequence_no"] = GetSequenceNo(order);
-                    sql2["type"] = "R";
-                    sql2["user_id"] = Agresso.Foundation.AppContext.Session.UserId;
+                    fileSql["blob_id"] = blobId;
+                    fileSql["description"] = this._fileName;
+                    fileSql["flag"] = 0;
+                    fileSql["orderno"] = order;
+                    fileSql["report_name"] = "CALVAREN05";
+                    fileSql["sequence_no"] = GetSequenceNo(order);
+                    fileSql["type"] = "R";
+                    fileSql["user_id"] = Agresso.Foundation.AppContext.Session.UserId;
 
-                    if (DatabaseContext.Current.Execute(sql2) > 0)
+                    if (DatabaseContext.Current.Execute(fileSql) > 0)
                     {
                         tr.Commit();
                     }
