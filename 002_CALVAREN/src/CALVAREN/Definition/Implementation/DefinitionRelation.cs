@@ -125,7 +125,7 @@ namespace CALVAREN.Definition.Implementation
             
             if (masterFile.MasterFileName == "Attribute" || masterFile.MasterFileName == "Account")
             {
-                // To fix issue with two rows for an account, #RH090122027
+                // Handles an account that has two address rows.
                 relatedMF.SelectQuery = "SELECT agladdress.* FROM (SELECT agladdress.*, d.period_from FROM agladdress INNER JOIN agldimvalue d ON d.client = agladdress.client AND d.dim_value = agladdress.dim_value AND d.attribute_id = agladdress.attribute_id) agladdress";
                 // The select joins period_from from agldimvalue, so an account can have one
                 // address row per period; the key must include period_from to keep those rows

@@ -30,7 +30,7 @@ namespace CALVAREN.Service.AgressoServices.Project
             entity.Project = relatedMasterFile.ParentMasterFile.Id;
             entity.Activity = relatedMasterFile.GetFieldValue<string>("Activity");
 
-            //Validate that the id field is not empty (IMF-195763)
+            //Validate that the id field is not empty
             if (relatedMasterFile.Operation == Operation.Insert)
                 ValidateField(entity, relatedMasterFile, "activity", relatedMasterFile.GetFieldDisplayName("Activity"));
 
