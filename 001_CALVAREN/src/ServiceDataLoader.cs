@@ -331,7 +331,7 @@ internal sealed class ServiceDataLoader : ServiceClientBase
             Select(a => new UserAccessStructure
             {
                 MasterFileName = CombinedFileHelper.sds(a.MenuId),
-                AccessLevel = aseh(a.AccessLevel),
+                AccessLevel = ToAccessFlags(a.AccessLevel),
                 MenuId = a.MenuId
             }).ToList();
     }
@@ -402,12 +402,12 @@ internal sealed class ServiceDataLoader : ServiceClientBase
 
     #region Private Methods
 
-    private AccessFlags aseh(int pIn)
+    private AccessFlags ToAccessFlags(int accessLevel)
     {
         // Odd and even values map to the same flags, so the lowest bit makes no difference here.
         // For example, 10 and 11 both give Read | Update. Any value below 2 or above 15 gives
         // None.
-        return pIn switch
+        return accessLevel switch
         {
             2 or 3 => AccessFlags.Update,
             4 or 5 => AccessFlags.Create,
@@ -534,7 +534,7 @@ internal sealed class ServiceDataLoader : ServiceClientBase
             if (allRecords.Any(d => d.Key == sequenceRef))
             {
                 var localRecord = allRecords[sequenceRef];
-                asel(row, localRecord);
+                AddRelationValue(row, localRecord);
             }
             else
             {
@@ -550,14 +550,14 @@ internal sealed class ServiceDataLoader : ServiceClientBase
 
                 // The first row of a record can also hold a relation, so it is added here as well
                 // as in the branch above.
-                asel(row, allRecords[sequenceRef]);
+                AddRelationValue(row, allRecords[sequenceRef]);
             }
         }
 
         return allRecords.Values.ToList();
     }
 
-    private static void asel(DataRow row, PersonnelEmploymentStructure localRecord)
+    private static void AddRelationValue(DataRow row, PersonnelEmploymentStructure localRecord)
     {
         // A row with any one of these six columns null adds no relation at all. The record itself
         // is kept, so an employment can have an empty Relations list.
