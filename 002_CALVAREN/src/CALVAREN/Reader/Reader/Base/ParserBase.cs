@@ -17,9 +17,9 @@ namespace CALVAREN.Reader.Reader.Base
     {
         #region Attributes
 
-        private readonly IMasterFile aer;
-        private readonly DataFiller aet;
-        private readonly MasterFileValidator aeq = new MasterFileValidator();
+        private readonly IMasterFile _definition;
+        private readonly DataFiller _data;
+        private readonly MasterFileValidator _masterFileValidator = new MasterFileValidator();
 
         #endregion
 
@@ -33,11 +33,11 @@ namespace CALVAREN.Reader.Reader.Base
         protected static Dictionary<IEnumerable<string>, IMasterFile> MasterFiles { get; } =
             new Dictionary<IEnumerable<string>, IMasterFile>(new SequenceComparer<string>());
 
-        protected MasterFileValidator MasterFileValidator => aeq;
+        protected MasterFileValidator MasterFileValidator => _masterFileValidator;
 
-        public IMasterFile Definition => aer;
+        public IMasterFile Definition => _definition;
 
-        public DataFiller Data => aet;
+        public DataFiller Data => _data;
 
         #endregion
 
@@ -45,8 +45,8 @@ namespace CALVAREN.Reader.Reader.Base
 
         protected ParserBase(IMasterFile definition, DataFiller data)
         {
-            aer = definition;
-            aet = data;
+            _definition = definition;
+            _data = data;
         }
 
         #endregion
