@@ -64,16 +64,15 @@ internal sealed class EmploymentRelValueRelation : RelatedEntitySyncBase<IPositi
         TempTableQuery tempTableQuery = new TempTableQuery();
         // The filter is client, then position id, then attribute id, so each stored list holds one
         // attribute's values for one position.
-        TempTableQuery num = tempTableQuery.AppendExpression("client", TempTableOperator.Equals,
+        TempTableQuery byClient = tempTableQuery.AppendExpression("client", TempTableOperator.Equals,
             GetServiceContext().Client);
-        TempTableQuery num1 = num.And();
-        IRelatedMasterFile mob = masterFile;
-        TempTableQuery num2 = num1.AppendExpression("post_id", TempTableOperator.Equals,
-            mob.ParentMasterFile.Id);
-        TempTableQuery num12 = num2.And();
-        TempTableQuery num22 = num12.AppendExpression("rel_attr_id", TempTableOperator.Equals,
+        TempTableQuery byClientAnd = byClient.And();
+        TempTableQuery byPost = byClientAnd.AppendExpression("post_id", TempTableOperator.Equals,
+            masterFile.ParentMasterFile.Id);
+        TempTableQuery byPostAnd = byPost.And();
+        TempTableQuery byAttribute = byPostAnd.AppendExpression("rel_attr_id", TempTableOperator.Equals,
             masterFile.GetFieldValue<string>("RelAttrId"));
-        return num22;
+        return byAttribute;
     }
 
     protected override void BeforeEntityAction(
@@ -166,15 +165,15 @@ internal sealed class ArticleRelValueRelation
     protected override TempTableQuery GetFilterQuery(IRelatedMasterFile masterFile)
     {
         TempTableQuery tempTableQuery = new TempTableQuery();
-        TempTableQuery num = tempTableQuery.AppendExpression("client", TempTableOperator.Equals,
+        TempTableQuery byClient = tempTableQuery.AppendExpression("client", TempTableOperator.Equals,
             GetServiceContext().Client);
-        TempTableQuery num1 = num.And();
-        TempTableQuery num2 = num1.AppendExpression("article_id", TempTableOperator.Equals,
+        TempTableQuery byClientAnd = byClient.And();
+        TempTableQuery byArticle = byClientAnd.AppendExpression("article_id", TempTableOperator.Equals,
             ProductArticleImporter.GetCurrentArticleId());
-        TempTableQuery num12 = num2.And();
-        TempTableQuery num22 = num12.AppendExpression("rel_attr_id", TempTableOperator.Equals,
+        TempTableQuery byArticleAnd = byArticle.And();
+        TempTableQuery byAttribute = byArticleAnd.AppendExpression("rel_attr_id", TempTableOperator.Equals,
             masterFile.GetFieldValue<string>("RelAttrId"));
-        return num22;
+        return byAttribute;
     }
     
     protected override ArticleRelValueEntity RetrieveEntityFromDataCarrier(
