@@ -6,9 +6,7 @@ namespace CALVAREN.Internal.Helper
     {
         public object GetFormat(Type requestedType)
         {
-            Type formatType = requestedType;
-
-            if (formatType == typeof(System.Globalization.DateTimeFormatInfo))
+            if (requestedType == typeof(System.Globalization.DateTimeFormatInfo))
             {
                 if (SettingsManager.GetSettings().DateFormat != 0)
                 {
