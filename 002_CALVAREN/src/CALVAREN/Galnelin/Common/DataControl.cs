@@ -5,11 +5,6 @@ namespace CALVAREN.Galnelin.Common
 	internal class DataControl
 	{
 		/// <summary>
-		/// This is read once for the type, from the session's flag at first use.
-		/// </summary>
-		private static readonly bool isSuper = AppContext.Session.GetProperty("DCSuper") == "1";
-
-		/// <summary>
 		/// This is read once per session, from that session's flag at first use.
 		/// </summary>
 		private static readonly ConditionalWeakTable<object, object> sessionSuper = new ConditionalWeakTable<object, object>();
