@@ -85,7 +85,7 @@ namespace CALVAREN.Service.AgressoServices.ReportBase
         /// Output type is stored as a number in text form. The two display names are mapped to "0"
         /// and "6"; any other stored text is passed through unchanged.
         /// </summary>
-        private void SetOutputType(IMasterFile masterFile, string fieldName, string propertyName)
+        private void SetOutputType(IMasterFile masterFile, string paramId, string propertyName)
         {
             string outputType;
 
@@ -97,7 +97,7 @@ namespace CALVAREN.Service.AgressoServices.ReportBase
             }
             else
             {
-                outputType = CalvarenDataCarrier.Get("repparamdata").GetString(fieldName);
+                outputType = CalvarenDataCarrier.Get("repparamdata").GetString(paramId);
                 switch (outputType)
                 {
                     case "Auto-select":
