@@ -526,25 +526,25 @@ namespace CALVAREN.DataRetriever
             switch (sqlOperator)
             {
                 case SqlOperator.Like:
-                    return "LIKE '" + value + "'";
+                    return "LIKE '" + value?.Replace("'", "''") + "'";
                 case SqlOperator.NotLike:
-                    return value.Contains('%') ? "NOT LIKE " + "'" + value + "'" : "NOT LIKE " + "'%" + value + "%'";
+                    return value.Contains('%') ? "NOT LIKE " + "'" + value.Replace("'", "''") + "'" : "NOT LIKE " + "'%" + value.Replace("'", "''") + "%'";
                 case SqlOperator.Equal:
-                    return "= " + value;
+                    return "= " + ToSqlLiteral(value);
                 case SqlOperator.NotEqual:
-                    return "!= " + value;
+                    return "!= " + ToSqlLiteral(value);
                 case SqlOperator.Between:
-                    return "BETWEEN " + value.Replace(" ", "").Replace(",", " and ");
+                    return "BETWEEN " + String.Join(" and ", value.Replace(" ", "").Split(',').Select(ToSqlLiteral));
                 case SqlOperator.NotBetween:
-                    return "NOT BETWEEN " + value.Replace(" ", "").Replace(",", " and ");
+                    return "NOT BETWEEN " + String.Join(" and ", value.Replace(" ", "").Split(',').Select(ToSqlLiteral));
                 case SqlOperator.GreaterThan:
-                    return "> " + value;
+                    return "> " + ToSqlLiteral(value);
                 case SqlOperator.GreaterThanOrEqualTo:
-                    return ">= " + value;
+                    return ">= " + ToSqlLiteral(value);
                 case SqlOperator.LessThan:
-                    return "< " + value;
+                    return "< " + ToSqlLiteral(value);
                 case SqlOperator.LessThanOrEqualTo:
-                    return "<= " + value;
+                    return "<= " + ToSqlLiteral(value);
                 case SqlOperator.InList:
                     return "IN (" + MakeListEntriesDatabaseValues(value, type) + ")";
                 case SqlOperator.NotInList:
@@ -560,6 +560,19 @@ namespace CALVAREN.DataRetriever
                 default:
                     throw new Exception("Operator not defined");
             }
+        }
+
+        /// <summary>
+        ///     A quoted string or a number is kept as it is; anything else becomes a quoted string literal.
+        /// </summary>
+        private static string ToSqlLiteral(string value)
+        {
+            var trimmed = value?.Trim() ?? "";
+            if (Regex.IsMatch(trimmed, @"^(?:'(?:[^']|'')*'|[+-]?\d+(?:\.\d+)?)\z"))
+            {
+                return trimmed;
+            }
+            return "'" + trimmed.Replace("'", "''") + "'";
         }
 
         /// <summary>
@@ -605,11 +618,11 @@ namespace CALVAREN.DataRetriever
             {
                 if (type == typeof (string))
                 {
-                    splitted[i] = "'" + splitted[i].Trim() + "'";
+                    splitted[i] = "'" + splitted[i].Trim().Replace("'", "''") + "'";
                 }
                 else
                 {
-                    splitted[i] = splitted[i].Trim();
+                    splitted[i] = ToSqlLiteral(splitted[i]);
                 }
             }
 
