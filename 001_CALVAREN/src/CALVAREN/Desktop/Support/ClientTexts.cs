@@ -15,8 +15,8 @@ public static class ApplicationConstants
     public static readonly string ExcelDetailsDefaultValueTextItalic = "#ApplicationConstants.ExcelDetailsDefaultValueTextItalic";
     public static readonly string ExcelDetailsFieldNamesText = "#ApplicationConstants.ExcelDetailsFieldNamesText";
     public static readonly string ExcelDetailsMaxLengthText = "#ApplicationConstants.ExcelDetailsMaxLengthText";
-    public const string ExcelHeaderSearchRangeEnd = "4";
-    public const string ExcelHeaderSearchRangeStart = "A4:";
+    public const string ExcelHeaderSearchRangeEnd = "3";
+    public const string ExcelHeaderSearchRangeStart = "A3:";
     public const string ExcelRangeFormat = "{0}{1}";
     public const string ExcelRangeFormatWithBrackets = ":{0}{1}";
     public const string ExcelTextNumberFormat = "@";

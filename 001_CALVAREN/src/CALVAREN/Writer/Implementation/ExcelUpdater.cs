@@ -161,6 +161,12 @@ namespace CALVAREN.Writer.Implementation
             var masterFilesKeyFieldsValues = result.Where(r => !r.HasErrors()).SelectMany(m => m.GetKeyFieldValues()).SelectMany(m => m.KeyFieldValue).ToArray();
             var masterFileSheet = GetMasterFileSheet(package, childDefinition.DisplayName);
 
+            // A linked type need not have a sheet in the workbook; then there is nothing to rewrite.
+            if (masterFileSheet == null)
+            {
+                return;
+            }
+
             SetMasterFilesId(linkStruct.ChildField, masterFileSheet, masterFilesKeyFieldsValues);
         }
 
