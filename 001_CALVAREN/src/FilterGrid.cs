@@ -807,8 +807,9 @@ public sealed class FilterGrid : DataGridView
 			var fieldName = uiMasterFile.FlexiGroups.First(a => a.DisplayName == flexiGroupName).FlexiGroupName;
 
 			// The UI group supplies its group name, which is matched against the business group's
-			// display name. First throws when no business group matches.
-			return masterFile.FlexiGroups.First(a => a.DisplayName == fieldName);
+			// group name (its display name carries the combined file's prefix). First throws when no
+			// business group matches.
+			return masterFile.FlexiGroups.First(a => a.FlexiGroupName == fieldName);
 		}
 
 		return null;
