@@ -91,7 +91,7 @@ internal sealed class AlgBatchInputProcessor : ReportOrderBase
 	#endregion
 
 	private readonly ReportJobBase _recordSet = new AglBatchInputService();
-	private readonly BatchRecordBase _resultTable = new BatchRecord();
+	private readonly BatchRecordBase _resultTable = new AlgbatchinputBuildEntityData();
 	private readonly BatchDataCarrier _dataCarrier = new BatchDataCarrier();
 }
 #endregion

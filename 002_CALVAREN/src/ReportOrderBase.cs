@@ -151,7 +151,7 @@ abstract class ReportOrderBase : MasterFileImporter<ICustomReportService, Attrib
         // into the carrier.
         MenuContextHelper.RegisterMenuItem(GetReportName(), GetTemplateName());
         GetVariantLoader().LoadVariant(GetUseCase(), GetCurrentCarrier(), masterFile);
-        GetRecordSet().ApplyMasterFile(GetCurrentCarrier(), masterFile);
+        GetRecordSet().CreateRecord(GetCurrentCarrier(), masterFile);
         GetDataCarrier().CreateCarrier(GetServiceContext().Client);
 
         // Insert into orderParamreter
