@@ -460,7 +460,7 @@ namespace CALVAREN.Reader.Validation
         {
             var relations = entries.Where(e => e.Flagged).Select(e => e.Relation).ToArray();
             var ordered = relations.OrderBy(w => w.DateFrom).ThenBy(r => r.Value).ToArray();
-            if (relations.Length > ordered.Length && !ordered.Select(o => o.LineNumber).SequenceEqual(Enumerable.Range(0, ordered.Length)))
+            if (!ordered.Select(o => o.LineNumber).SequenceEqual(relations.Select(r => r.LineNumber).OrderBy(n => n)))
             {
                 throw new InvalidRelationOrderException(ParentKey, relatedAttributeKey, relations.Select(r => r.Value), ordered.Any(o => o.DateFrom != null || o.DateTo != null));
             }

@@ -215,14 +215,14 @@ namespace CALVAREN.Reader.Validation.Relation
                 .Select(e => e.GetRelationValue())
                 .ToArray();
 
-            // Entries are sorted by start date, with the value as the tie-breaker.
+            // Entries are sorted by start date, with the value as the tie-breaker; their line
+            // numbers must then ascend.
             var ordered = relations
                 .OrderBy(w => w.DateFrom)
                 .ThenBy(r => r.Value)
                 .ToArray();
 
-            if (relations.Length > ordered.Length &&
-                !ordered.Select(o => o.LineNumber).SequenceEqual(Enumerable.Range(0, ordered.Length)))
+            if (!ordered.Select(o => o.LineNumber).SequenceEqual(relations.Select(r => r.LineNumber).OrderBy(n => n)))
             {
                 throw new InvalidRelationOrderException(GetParentMasterFileKey(), GetRelatedAttributeKey(),
                     relations.Select(r => r.Value),
