@@ -38,7 +38,10 @@ sealed class CourseSchedule : RelatedEntitySyncBase<ICourseEvent, CourseSchedule
         relatedEntity.Date1 = relatedMasterFile.GetFieldValue<DateTime>("Date1");
         MapTime(relatedMasterFile, relatedEntity);
 
-        SetSequenceNo(relatedMasterFile, relatedEntity);
+        if (SuppressSetModified)
+        {
+            SetSequenceNo(relatedMasterFile, relatedEntity);
+        }
 
         base.MapToRelatedEntity(relatedMasterFile, relatedEntity);
     }
@@ -49,9 +52,11 @@ sealed class CourseSchedule : RelatedEntitySyncBase<ICourseEvent, CourseSchedule
         {
             int timeFrom;
             // "09:30" becomes 930; a value that does not parse leaves the existing time unchanged,
-            // but the field is still removed.
+            // but the field is still removed. The base mapping no longer sees the field, so a
+            // changed time marks the row changed here.
             if (Int32.TryParse(relatedMasterFile.GetFieldValue<string>("TimeFrom").Replace(":", ""), out timeFrom))
             {
+                ValueChanged |= relatedEntity.TimeFrom != timeFrom;
                 relatedEntity.TimeFrom = timeFrom;
             }
             RemoveField(relatedMasterFile, "TimeFrom", false);
@@ -62,6 +67,7 @@ sealed class CourseSchedule : RelatedEntitySyncBase<ICourseEvent, CourseSchedule
             int timeTo;
             if (Int32.TryParse(relatedMasterFile.GetFieldValue<string>("TimeTo").Replace(":", ""), out timeTo))
             {
+                ValueChanged |= relatedEntity.TimeTo != timeTo;
                 relatedEntity.TimeTo = timeTo;
             }
             RemoveField(relatedMasterFile, "TimeTo", false);

@@ -90,6 +90,15 @@ namespace Agresso.Interface.HRMS.Training
     internal sealed class CourseEventUseCase : EntityUseCase, ICourseEvent
     {
         public CourseEventUseCase() : base(typeof(Agresso.Interface.HRMS.Training.CourseEventEntity)) { }
+
+        /// <summary>A course event is read with its schedule lines.</summary>
+        public override DataCarrier Select(ClientContext client, EntityQuery query, DataCarrier dataCarrier)
+        {
+            var dc = base.Select(client, query, dataCarrier);
+            var ids = dc.GetEntities<CourseEventEntity>().Select(e => "'" + e.CourseId.Replace("'", "''") + "'");
+            EntityStore.Load(dc, new EntityQuery(typeof(CourseScheduleEntity)).AddFilter("client", client.Client).AddFilter("course_id", BinOpType.In, "(" + string.Join(",", ids) + ")"));
+            return dc;
+        }
     }
 
     [Table("ataoutlineinfo", "client", "attribute_id", "dim_value", "type")]

@@ -31,9 +31,11 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 			// This runs before the base mapping, so the time fields are already removed when it
 			// starts.
 			MapTimes(relatedMasterFile, entity);
-			// Unlike participants, a number is assigned on every mapping, including updates of
-			// existing rows.
-			SetSequenceNo(entity); //Get SequenceNo
+			// As for participants, only new rows get a number; an existing row keeps the one stored.
+			if (RowAdded)
+			{
+				SetSequenceNo(entity); //Get SequenceNo
+			}
 			base.MapToRelatedEntity(relatedMasterFile, entity);
 		}
 
@@ -42,9 +44,11 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 			if (relatedMasterFile.FieldExists("TimeFrom"))
 			{
 				// "09:30" becomes "0930" and then 930. Text that still fails to parse leaves
-				// TimeFrom unchanged.
+				// TimeFrom unchanged. The base mapping no longer sees the field, so a changed time
+				// marks the row modified here.
 				if (int.TryParse(relatedMasterFile.GetFieldValue<string>("TimeFrom").Replace(":", ""), out int timeFrom))
 				{
+					RowModified |= entity.TimeFrom != timeFrom;
 					entity.TimeFrom = timeFrom;
 				}
 
@@ -56,6 +60,7 @@ namespace CALVAREN.Service.AgressoServices.CourseEvent
 			{
 				if (int.TryParse(relatedMasterFile.GetFieldValue<string>("TimeTo").Replace(":", ""), out int timeTo))
 				{
+					RowModified |= entity.TimeTo != timeTo;
 					entity.TimeTo = timeTo;
 				}
 
