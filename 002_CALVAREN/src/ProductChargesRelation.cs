@@ -36,10 +36,10 @@ internal sealed class ProductChargesRelation : RelatedEntitySyncBase<Agresso.Int
 
     protected override void MapToRelatedEntity(IRelatedMasterFile relatedMasterFile, ProductChargesEntity entity)
     {
-        entity.ChargeCode = relatedMasterFile.GetFieldValue<string>("ChargeCode");
-        // Runs after ChargeCode is assigned, checking the imported value against charge_code
-        // before the base mapping.
+        // Runs before ChargeCode is assigned, so a changed or new charge code is validated before
+        // the base mapping.
         SetAndValidateIfValueIsDifferent(entity,relatedMasterFile, "ChargeCode", "charge_code");
+        entity.ChargeCode = relatedMasterFile.GetFieldValue<string>("ChargeCode");
         base.MapToRelatedEntity(relatedMasterFile, entity);
     }
 }

@@ -31,9 +31,9 @@ namespace CALVAREN.Service.AgressoServices.Product
         protected override void MapToRelatedEntity(IRelatedMasterFile relatedMasterFile, ProductChargesEntity entity)
         {
             // The charge code is part of the filter key, so it is set before the remaining fields
-            // are mapped by the base class.
-            entity.ChargeCode = relatedMasterFile.GetFieldValue<string>("ChargeCode");
+            // are mapped by the base class. It is compared and validated before it is assigned.
             SetAndValidateIfValueIsDifferent(entity, relatedMasterFile, "ChargeCode", "charge_code");
+            entity.ChargeCode = relatedMasterFile.GetFieldValue<string>("ChargeCode");
 
             base.MapToRelatedEntity(relatedMasterFile, entity);
         }
