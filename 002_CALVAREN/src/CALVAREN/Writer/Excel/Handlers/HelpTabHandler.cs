@@ -35,7 +35,8 @@ namespace CALVAREN.Writer.Excel.Handlers
 
         /// <summary>
         /// Any exception from building the sheet is caught here and dropped, so the workbook can
-        /// end up with a partly filled or missing help sheet and no error shown.
+        /// end up with a partly filled or missing help sheet and no error shown; only the popup
+        /// meant for the user is passed on.
         /// </summary>
         internal void CreateHelpSheet(Color color)
         {
@@ -84,6 +85,10 @@ namespace CALVAREN.Writer.Excel.Handlers
                 workSheet.Column(CommonHelper.GetColumnNumberEquivalent("E")).AutoFit();
                 workSheet.Column(CommonHelper.GetColumnNumberEquivalent("F")).Width = 50;
                 workSheet.Column(CommonHelper.GetColumnNumberEquivalent("F")).AutoFit();
+            }
+            catch (PopupException)
+            {
+                throw;
             }
             catch (Exception)
             {
@@ -255,6 +260,11 @@ namespace CALVAREN.Writer.Excel.Handlers
                 FillFieldWhiteSpaces(currentField, top + 1, currentRow);
                 var bottom = currentRow;
                 FillHelpTab(worksheet, top, bottom);
+            }
+            catch (PopupException)
+            {
+                // The popup GetFieldCell raises is meant for the user.
+                throw;
             }
             catch (Exception)
             {
