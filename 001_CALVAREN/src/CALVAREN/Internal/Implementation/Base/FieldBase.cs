@@ -469,10 +469,10 @@ namespace CALVAREN.Internal.Implementation.Base
             try
             {
                 // Range checks apply only to numeric field types and only when the text parses as
-                // an int; values such as "2.5" or numbers beyond the int range skip the check.
+                // a number, read as the value is (invariant culture); "10.5" is above a maximum of 10.
                 if (Max != null &&
                     (FieldType == typeof(Int32) || FieldType == typeof(Double) || FieldType == typeof(Single) || FieldType == typeof(Int64)) &&
-                    (int.TryParse(value, out int valueParsed)) &&
+                    (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double valueParsed)) &&
                     (valueParsed > Max))
                 {
                     throw new ValueOutOfMaxLimitException(Id, SheetName, DisplayName, valueParsed, (int)Max);
@@ -492,7 +492,7 @@ namespace CALVAREN.Internal.Implementation.Base
             {
                 if (Min != null &&
                     (FieldType == typeof(Int32) || FieldType == typeof(Double) || FieldType == typeof(Single) || FieldType == typeof(Int64)) &&
-                    (int.TryParse(value, out int valueParsed)) &&
+                    (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out double valueParsed)) &&
                     (valueParsed < Min))
                 {
                     throw new ValueOutOfMinLimitException(Id, SheetName, DisplayName, valueParsed, (int)Min);

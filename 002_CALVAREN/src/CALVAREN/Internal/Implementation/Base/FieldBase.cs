@@ -589,13 +589,12 @@ internal abstract partial class FieldBase : IFieldBase
                     || FieldType == typeof(float)
                     || FieldType == typeof(long)))
             {
-                // Limits are checked only when the text parses as int. For example, with Max 10,
-                // "11" fails, while "11.5" or a number beyond the int range is not limit-checked
-                // here.
-                if (int.TryParse(value, out var intValue)
-                    && intValue > Max)
+                // Limits are checked when the text parses as a number, read as the value is
+                // (invariant culture). For example, with Max 10, "11" and "10.5" fail.
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number)
+                    && number > Max)
                 {
-                    throw new ValueOutOfMaxLimitException(Id, SheetName, DisplayName, intValue, Max.Value);
+                    throw new ValueOutOfMaxLimitException(Id, SheetName, DisplayName, number, Max.Value);
                 }
             }
         }
@@ -617,10 +616,10 @@ internal abstract partial class FieldBase : IFieldBase
                     || FieldType == typeof(float)
                     || FieldType == typeof(long)))
             {
-                if (int.TryParse(value, out var intValue)
-                    && intValue < Min)
+                if (double.TryParse(value, NumberStyles.Float, CultureInfo.InvariantCulture, out var number)
+                    && number < Min)
                 {
-                    throw new ValueOutOfMinLimitException(Id, SheetName, DisplayName, intValue, Min.Value);
+                    throw new ValueOutOfMinLimitException(Id, SheetName, DisplayName, number, Min.Value);
                 }
             }
         }
