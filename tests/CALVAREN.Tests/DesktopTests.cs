@@ -159,6 +159,31 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void NewIdsAreWrittenBackForACombinedFileWhoseLinkedTypeHasNoSheet()
+        {
+            var (definition, path) = WriteTemplate();
+            using (var package = new ExcelPackage(new FileInfo(path)))
+            {
+                package.Workbook.Worksheets[MasterFileName].Cells[5, 2].Value = "S-OLD";
+                package.Save();
+            }
+            var combined = new desktop::CALVAREN.Internal.Implementation.CombinedMasterFile();
+            combined.MasterFiles.Add(definition);
+            combined.MasterFiles.Add(Locator.Resolve<IDefinition>().GetMasterFileDefinition("Customer", null));
+            combined.Links[MasterFileName] = new List<CALVAREN.Common.CommonStructures.MasterFileLink>
+                { new CALVAREN.Common.CommonStructures.MasterFileLink { ChildMasterFileName = "Customer", ParentField = "SupplierID", ChildField = "SupplierID" } };
+            var saved = new desktop::KeyResult();
+            saved.KeyFieldValue.Add(new desktop::KeyPair { Key = "S-OLD", Value = "10002" });
+
+            Locator.Resolve<IExcelUpdater>().UpdateMasterFileIds(combined, definition, new List<desktop::KeyResult> { saved }, path).Wait();
+
+            using (var package = new ExcelPackage(new FileInfo(path)))
+            {
+                Assert.Equal("10002", package.Workbook.Worksheets[MasterFileName].Cells[5, 2].Text);
+            }
+        }
+
+        [Fact]
         public void CommandLineLoadStopsAtTheRestrictedLicence()
         {
             var (_, path) = WriteTemplate();

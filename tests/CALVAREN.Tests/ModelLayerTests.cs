@@ -184,6 +184,57 @@ namespace CALVAREN.Tests
         }
 
         [Fact]
+        public void RelationLinesWhoseLineNumbersDoNotFollowTheirDatesAreFlagged()
+        {
+            // Each project's last line ends when the project does (31/12/2099).
+            SettingsManager.GetSettings().DateFormat = (int)DateFormat.DayMonthYear;
+            var files = new[]
+            {
+                new KeyValuePair<string, string>("Project_B0.csv", "Project,Description\nP7,Seventh project\nP8,Eighth project"),
+                new KeyValuePair<string, string>("Project_Relation.csv", "RelatedId,RelAttr,LineNo,RelValue,DateFrom,DateTo\n" +
+                    "P7,COSTC,0,100,01/06/2026,31/12/2099\nP7,COSTC,1,200,01/01/2026,31/05/2026\n" +
+                    "P8,COSTC,0,100,01/01/2026,31/05/2026\nP8,COSTC,1,200,01/06/2026,31/12/2099"),
+            };
+
+            var projects = Factory.CreateObject<ICsvReader>().Read(files).ToDictionary(m => m.Id);
+
+            Assert.True(projects["P7"].HasError);
+            Assert.False(projects["P8"].HasError);
+        }
+
+        [Fact]
+        public void ANumberWithDecimalsAboveAFieldsMaximumIsFlagged()
+        {
+            var balance = Assert.Single(Factory.CreateObject<ICsvReader>().Read(new[]
+                { new KeyValuePair<string, string>("Balance_C0.csv", "DimValue,ValueId,DateFrom,Value1\nR1,HOLIDAY,01/01/2026,25") }));
+            var value = balance.Fields.Single(f => f.FieldName == "Value1");
+            value.Max = 30;
+
+            value.SetValue("29.5");
+            Assert.False(value.HasError);
+            value.SetValue("30.5");
+            Assert.True(value.HasError);
+        }
+
+        [Fact]
+        public void AHelpTabFieldThatItsSheetDoesNotHoldIsReportedToTheUser()
+        {
+            var definition = Factory.CreateObject<IDefinition>().GetMasterFileDefinition("Role");
+            var uiDefinition = Factory.CreateObject<IUiDefinition>();
+            var ui = uiDefinition.GetUiDefinition("Role");
+            uiDefinition.LoadRelationAndFlexiFields(ui, definition);
+            ui.Fields.ForEach(f => f.IsSelected = true);
+            using (var package = new OfficeOpenXml.ExcelPackage())
+            {
+                // The role sheet lacks the field header row the help tab links to.
+                package.Workbook.Worksheets.Add(definition.DisplayName);
+
+                Assert.Throws<CALVAREN.Common.Exceptions.Types.PopupException>(() =>
+                    new CALVAREN.Writer.Excel.Handlers.HelpTabHandler(package.Workbook, ui, definition).CreateHelpSheet(System.Drawing.Color.Empty));
+            }
+        }
+
+        [Fact]
         public void AFieldTemplateSavesTheSelectedFieldsAndFiltersAndLoadsThemBack()
         {
             var ui = Factory.CreateObject<IUiDefinition>().GetUiDefinition("Supplier");
