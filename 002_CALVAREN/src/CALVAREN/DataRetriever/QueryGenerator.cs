@@ -530,21 +530,21 @@ namespace CALVAREN.DataRetriever
                 case SqlOperator.NotLike:
                     return value.Contains('%') ? "NOT LIKE " + "'" + value.Replace("'", "''") + "'" : "NOT LIKE " + "'%" + value.Replace("'", "''") + "%'";
                 case SqlOperator.Equal:
-                    return "= " + ToSqlLiteral(value);
+                    return "= " + QueryHandler.ToSqlLiteral(value);
                 case SqlOperator.NotEqual:
-                    return "!= " + ToSqlLiteral(value);
+                    return "!= " + QueryHandler.ToSqlLiteral(value);
                 case SqlOperator.Between:
-                    return "BETWEEN " + String.Join(" and ", value.Replace(" ", "").Split(',').Select(ToSqlLiteral));
+                    return "BETWEEN " + String.Join(" and ", value.Replace(" ", "").Split(',').Select(QueryHandler.ToSqlLiteral));
                 case SqlOperator.NotBetween:
-                    return "NOT BETWEEN " + String.Join(" and ", value.Replace(" ", "").Split(',').Select(ToSqlLiteral));
+                    return "NOT BETWEEN " + String.Join(" and ", value.Replace(" ", "").Split(',').Select(QueryHandler.ToSqlLiteral));
                 case SqlOperator.GreaterThan:
-                    return "> " + ToSqlLiteral(value);
+                    return "> " + QueryHandler.ToSqlLiteral(value);
                 case SqlOperator.GreaterThanOrEqualTo:
-                    return ">= " + ToSqlLiteral(value);
+                    return ">= " + QueryHandler.ToSqlLiteral(value);
                 case SqlOperator.LessThan:
-                    return "< " + ToSqlLiteral(value);
+                    return "< " + QueryHandler.ToSqlLiteral(value);
                 case SqlOperator.LessThanOrEqualTo:
-                    return "<= " + ToSqlLiteral(value);
+                    return "<= " + QueryHandler.ToSqlLiteral(value);
                 case SqlOperator.InList:
                     return "IN (" + MakeListEntriesDatabaseValues(value, type) + ")";
                 case SqlOperator.NotInList:
@@ -560,19 +560,6 @@ namespace CALVAREN.DataRetriever
                 default:
                     throw new Exception("Operator not defined");
             }
-        }
-
-        /// <summary>
-        ///     A quoted string or a number is kept as it is; anything else becomes a quoted string literal.
-        /// </summary>
-        private static string ToSqlLiteral(string value)
-        {
-            var trimmed = value?.Trim() ?? "";
-            if (Regex.IsMatch(trimmed, @"^(?:'(?:[^']|'')*'|[+-]?\d+(?:\.\d+)?)\z"))
-            {
-                return trimmed;
-            }
-            return "'" + trimmed.Replace("'", "''") + "'";
         }
 
         /// <summary>
@@ -622,7 +609,7 @@ namespace CALVAREN.DataRetriever
                 }
                 else
                 {
-                    splitted[i] = ToSqlLiteral(splitted[i]);
+                    splitted[i] = QueryHandler.ToSqlLiteral(splitted[i]);
                 }
             }
 

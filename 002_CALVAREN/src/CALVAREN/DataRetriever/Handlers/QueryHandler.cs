@@ -500,7 +500,7 @@ namespace CALVAREN.DataRetriever.Handlers
             }
         }
 
-        private static string ToSqlLiteral(string value)
+        internal static string ToSqlLiteral(string value)
         {
             var trimmed = value?.Trim() ?? "";
             if (Regex.IsMatch(trimmed, @"^(?:'(?:[^']|'')*'|[+-]?\d+(?:\.\d+)?)\z"))
