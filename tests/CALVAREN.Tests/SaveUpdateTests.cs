@@ -249,8 +249,7 @@ namespace CALVAREN.Tests
             Assert.Empty(_service.SaveUpdate(Read(
                 ("CourseEvent_IG.csv", "CourseId,Course,Description\nE71,CO31,Course event"),
                 ("CourseEvent_Schedule.csv", "RelatedId,Date1,TimeFrom,TimeTo\nE71,01/02/2026,09:00,10:00\nE71,02/02/2026,09:00,10:00"))).Errors);
-            var before = Query("SELECT sequence_no FROM ataschedule WHERE client = 'EN' AND course_id = 'E71' ORDER BY date_1").Rows.Cast<DataRow>()
-                .Select(r => System.Convert.ToInt32(r["sequence_no"])).ToList();
+            var before = System.Convert.ToInt32(Query("SELECT sequence_no FROM ataschedule WHERE client = 'EN' AND course_id = 'E71' ORDER BY date_1").Rows[0]["sequence_no"]);
             // The next load reads the stored course event (and its schedule) as an update.
             RefreshContext();
 
@@ -261,7 +260,7 @@ namespace CALVAREN.Tests
             Assert.Empty(result.Errors);
             var changed = Query("SELECT time_from, sequence_no FROM ataschedule WHERE client = 'EN' AND course_id = 'E71' ORDER BY date_1").Rows.Cast<DataRow>().First();
             Assert.Equal("1100", changed["time_from"].ToString());
-            Assert.Equal(before[0], System.Convert.ToInt32(changed["sequence_no"]));
+            Assert.Equal(before, System.Convert.ToInt32(changed["sequence_no"]));
         }
 
         [Fact]
